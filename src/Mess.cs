@@ -1,0 +1,24 @@
+using script;
+using script.component.lightAndWallState;
+using script.common;
+using script.PeiJianInterface;
+using DG.Tweening;
+using MyClass;
+using UnityEngine.Networking;
+using UnityEngine;
+/// <summary>
+/// Wraps view-change broadcasts so callers do not build the message themselves.
+/// </summary>
+public class Mess
+{
+    /// <summary>
+    /// UnitNav listens for this to show its button only in ThreeD and Free views.
+    /// </summary>
+    public static void OnViewState(Enums.ViewType m_viewType)
+    {
+        MessageInterface<MessageDef.OnViewState>.Dispatch(new MessageDef.OnViewState()
+        {
+            arg_viewTypee = m_viewType
+        });
+    }
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using script.common;
+using script.bean;
+
+/// <summary>
+/// Placeholder panel; Init accepts any data and Start is not overridden.
+/// </summary>
+public class UIEditorAttrPanel : UIBase
+{
+    public override bool Init(UIData data)
+    {
+        return true;
+    }
+}

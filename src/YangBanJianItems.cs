@@ -1,0 +1,24 @@
+using script.common;
+using script.webSocket;
+using MyClass;
+using UnityEngine;
+using UnityEngine.UI;
+using script;
+
+using System.Net.NetworkInformation;
+using System.Collections.Concurrent;
+using System.Net.Sockets;
+using script.webSocket.myNetWork;
+using MyLitJson;
+using Newtonsoft.Json;
+using script.loginRegister;
+using eventState = script.common.Enums.EventState;
+/// <summary>
+/// Holds the icon, description and use-button references for one list item.
+/// </summary>
+public class YangBanJianItems : MonoBehaviour
+{
+    public Image headIcon;
+    public Text describeLab;
+    public Button useBtn;
+}
