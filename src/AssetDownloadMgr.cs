@@ -1,10 +1,6 @@
 using Alchemy;
-using DorritorVR;
 using LitJson;
-using Michsky.UI.ModernUIPack;
-using Pvr_UnitySDKAPI;
 using script;
-using script.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using MeshMakerNamespace;
 using System.Collections.Generic;
 using UnityEngine;
 

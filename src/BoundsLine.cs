@@ -1,7 +1,6 @@
 using Alchemy;
 using System.Collections.Generic;
 using UnityEngine;
-using Alchemy.Inspector;
 
 /// <summary>
 /// Draws the box-collider outline of each object in dicPrepare after each frame's render, using GL

@@ -3,7 +3,6 @@ using AnalyticGeometry2D;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.PostProcessing;
-using ZenbeRen.Base;
 
 /// <summary>
 /// Static bridge that switches the house view into render mode (RenderValue) and back (RefValue);

@@ -48,8 +48,8 @@ public class BtnChangePanel : MonoBehaviour, IPointerEnterHandler,IPointerExitHa
         }
         else
         {
-            // The "toolBtn" submenu never opens in Horizontal or Top view.
-            if (EnumList.viewMode != Enums.ViewType.Horizontal && EnumList.viewMode != Enums.ViewType.Top)
+            // The "toolBtn" submenu never opens in the floor-plan (TwoD) or Top view.
+            if (EnumList.viewMode != Enums.ViewType.TwoD && EnumList.viewMode != Enums.ViewType.Top)
             {
                 if (setPanel != null)
                 {

@@ -4,11 +4,9 @@ using UnityEngine;
 using LitJson;
 using UnityEngine.UI;
 using script.common;
-using Pathfinding.Ionic.Zlib;
 using script.loginRegister;
 using System;
 using MessageDef;
-using Net.Protocol;
 
 /// <summary>
 /// Singleton that shows or locks the toolbar's paid tool buttons from purchase dates and opens a

@@ -1,5 +1,4 @@
 using System;
-using MyClass;
 using script;
 using Zenrovik.EditPloy;
 using UnityEngine;
@@ -95,7 +94,7 @@ public class Camera3D
     public static void CameraControll()
     {
         //绘制模式视角灯光 2D视角切换
-        if (OverrideModelToolPlaneController.SType != DesignType.Move)
+        if (OverrideModelToolPlaneController.SType != OverrideModelToolPlaneController.ToolSelect.TiHuanMaterial)
         {
             // Culling mask follows camera height: above the wall height, between the floor and the
             // wall height, and below the floor each get their own layer set. flag keeps the mask
@@ -424,9 +423,9 @@ public class Cam
             return;
         }
 
-        // Pans with the middle button, or with the left button while both region and house drawing
-        // are in Draw mode.
-        if (Input.GetMouseButton(2) || (Input.GetMouseButton(0) && EditRegion.drawType == EditRegion.RgDraw.Draw && DrawHouseUnit.unique.drawType == DrawHouseUnit.DrawType.Draw))
+        // Pans with the middle button, or with the left button while neither region nor house
+        // drawing is under way.
+        if (Input.GetMouseButton(2) || (Input.GetMouseButton(0) && EditRegion.drawType == Enums.DrawType.None && DrawHouseUnit.unique.drawType == Enums.DrawType.None))
         {
             Camera.main.transform.Translate(Vector3.right * -Input.GetAxisRaw("Mouse X") * panSpeed, Space.Self);
             Camera.main.transform.Translate(Camera.main.transform.up * -Input.GetAxisRaw("Mouse Y") * panSpeed, Space.World);

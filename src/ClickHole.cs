@@ -1,6 +1,5 @@
 using MessageDef;
 using System;
-using UIManager;
 using UnityEngine;
 
 public class ClickHole : MonoBehaviour
@@ -29,7 +28,7 @@ public class ClickHole : MonoBehaviour
         // Sizes are shown in the panel at 1000 times their scene value.
         CommInter.OnOpenWindow(PanelName.UIHoleAtt, new UIHoleData(width * 1000,
             hight * 1000, arcHight * 1000, dWinfo),
-            true, null, UITrasType.DefUI);
+            true, null, UIManager.UITrasType.DefUI);
     }
 
     void On_Mess(OnHoleAttr onHoleAttr)

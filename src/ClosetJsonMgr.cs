@@ -786,7 +786,7 @@ public class ClosetJsonMgr  {
         handle.layer = LayerMask.NameToLayer("Board");
         ClosetHandleMgr.AddHandleEvt(d.parent, handle);
     }
-    static Vector3 Get9Pos(GameObject door,GameObject handle,YiGuiSystem.AnZhuangPosition part)
+    public static Vector3 Get9Pos(GameObject door,GameObject handle,YiGuiSystem.AnZhuangPosition part)
     {
         // The handle is parented first so its local position is in door space. The door must have
         // a BoxCollider.

@@ -1,4 +1,3 @@
-using ArxEngine;
 using MessageDef;
 using System;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Alchemy;
-using Rendering;
 using System;
 
 /// <summary>

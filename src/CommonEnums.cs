@@ -4,6 +4,7 @@
 public enum AngelType
 {
     angel_0,
+    angel_none = angel_0,
     angel_90,
     angel_180,
     angel_270
@@ -391,7 +392,8 @@ public enum PanelName
     UILampBeltSetting,
     UIHoleAtt,
     UICeramicTilePlans,
-    UICeramicTilePlans_New
+    UICeramicTilePlans_New,
+    UIMedallionReset
 }
 
 public enum PartType

@@ -4,8 +4,6 @@ using UnityEngine.EventSystems;
 using System.Linq;
 using LitJson;
 using System;
-using EnumList;
-using HoleMaker;
 
 public class DWinfo : SelecteUtil
 {
@@ -984,7 +982,7 @@ public class DWinfo : SelecteUtil
         }
 
         CommInter.OnOpenWindow(PanelName.UIMenu
-            , new UIMenuData(new TipsData(json), OnRotate, Delete, null, ShareFunction.TurnToUGUI(Input.mousePosition + new Vector3(100, 30, 0))), true, null
+            , new UIMenuData(new EnumList.TipsData(json), OnRotate, Delete, null, ShareFunction.TurnToUGUI(Input.mousePosition + new Vector3(100, 30, 0))), true, null
             , UIManager.UITrasType.DefUI);
     }
     private void CloseUI()

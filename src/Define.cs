@@ -18,6 +18,23 @@ public class Define
         MVR = 7,
     }
 
+    /// <summary>
+    /// Layer codes of closet and cabinet parts as the goods info gives them ("layer"); the same
+    /// codes prefix the part names that ClosetJsonMgr.GetTypeByName reads.
+    /// </summary>
+    public enum LayerMask
+    {
+        Frame = 80,
+        Ground = 81,
+        Ceil = 82,
+        KitchenBox = 83,
+        Upper = 84,
+        Connector = 85,
+        TailorHole = 851,
+        VerticalLintel = 86,
+        SidePillar = 87,
+    }
+
     public enum SelectStatus
     {
         Empty = 0,

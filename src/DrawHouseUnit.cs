@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using RegionAlgorism;
-using System.Windows.Forms;
 using UnityEngine.UI;
 using Enums;
 
@@ -134,7 +133,7 @@ public class DrawHouseUnit : Region
     /// </summary>
     public static void StartDraw()
     {
-        if (EnumList.viewMode != Enums.ViewMode.twoDemision)
+        if (EnumList.viewMode != Enums.ViewType.TwoD)
         {
             return;
         }
@@ -372,11 +371,11 @@ public class DrawHouseUnit : Region
         sizeLinePoint = null;
         if (HouseMng.Draft2D)
         {
-            Destroy(HouseMng.Draft2D.gameObject);
+            UnityEngine.Object.Destroy(HouseMng.Draft2D.gameObject);
         }
         if (HouseMng.House3D)
         {
-            Destroy(HouseMng.House3D.gameObject);
+            UnityEngine.Object.Destroy(HouseMng.House3D.gameObject);
         }
 
         points.Clear();
@@ -703,7 +702,7 @@ public class DrawHouseUnit : Region
     {
         if (points.ContainsKey(p as DHPoint))
         {
-            Destroy(points[p as DHPoint]);
+            UnityEngine.Object.Destroy(points[p as DHPoint]);
             points.Remove(p as DHPoint);
         }
     }
@@ -727,7 +726,7 @@ public class DrawHouseUnit : Region
         ((DHPoint)edge.p2).linkedEdges.Remove(edge);
         if (walls.ContainsKey(edge))
         {
-            Destroy(walls[edge]);
+            UnityEngine.Object.Destroy(walls[edge]);
             walls.Remove(edge);
         }
     }
@@ -741,7 +740,7 @@ public class DrawHouseUnit : Region
     private void CreatePoint(DHPoint point)
     {
         // The point marker sits at DHConfig.PointHight. Plan y maps to world z.
-        GameObject pointObj= Instantiate(Resources.Load("Model/Point1") as GameObject);
+        GameObject pointObj= UnityEngine.Object.Instantiate(Resources.Load("Model/Point1") as GameObject);
         pointObj.name = "Point" + points.Count;
         pointObj.transform.localPosition = new Vector3(point.x, DHConfig.PointHight, point.y);
         pointObj.layer = LyMgr.L_WallLayer;

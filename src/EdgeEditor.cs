@@ -52,8 +52,8 @@ public class EdgeEditor : MonoBehaviour
         if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) return;
         // Only edges whose type is NONE can be highlighted or dragged; every mouse handler returns
         // early for other types.
-        if (e.type != EnumList.LinType.NONE) return;
-        if (EditRegion.drawType != Enums.RegionDrawType.Selected) return;
+        if (e.type != Enums.EdgeType.normal) return;
+        if (EditRegion.drawType != Enums.DrawType.None) return;
         highLtMat.color = new Color32(88, 163, 243, 255);
         Alchemy.UFrame.OnLineHighLightEvt += HighLight;
     }
@@ -61,7 +61,7 @@ public class EdgeEditor : MonoBehaviour
     void OnMouseExit()
     {
         if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) return;
-        if (e.type != EnumList.LinType.NONE) return;
+        if (e.type != Enums.EdgeType.normal) return;
         if (!dragFlag)
             Alchemy.UFrame.OnLineHighLightEvt -= HighLight;
     }
@@ -69,9 +69,9 @@ public class EdgeEditor : MonoBehaviour
     void OnMouseDown()
     {
         if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) return;
-        if (e.type != EnumList.LinType.NONE) return;
+        if (e.type != Enums.EdgeType.normal) return;
 
-        if (EditRegion.drawType != Enums.RegionDrawType.Selected) return;
+        if (EditRegion.drawType != Enums.DrawType.None) return;
 
         Vector3 mPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         offset = mPos - this.transform.position;
@@ -92,10 +92,10 @@ public class EdgeEditor : MonoBehaviour
     void OnMouseUp()
     {
         if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) return;
-        if (e.type != EnumList.LinType.NONE) return;
+        if (e.type != Enums.EdgeType.normal) return;
 
         dragFlag = false;
-        if (EditRegion.drawType != Enums.RegionDrawType.Selected) return;
+        if (EditRegion.drawType != Enums.DrawType.None) return;
         // This clears every highlight subscriber, not just this edge's handler.
         Alchemy.UFrame.OnLineHighLightEvt = null;
         // A click with no drag leaves the moved points null, so the edge stays as it was and the
@@ -113,12 +113,12 @@ public class EdgeEditor : MonoBehaviour
     void OnMouseDrag()
     {
         if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject()) return;
-        if (e.type != EnumList.LinType.NONE) return;
+        if (e.type != Enums.EdgeType.normal) return;
 
         // This flag stops OnMouseExit from removing the highlight while the cursor leaves the edge
         // mid-drag.
         dragFlag = true;
-        if (EditRegion.drawType != Enums.RegionDrawType.Selected) return;
+        if (EditRegion.drawType != Enums.DrawType.None) return;
         Cam.freezeCam = true;
 
         Vector3 mPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);

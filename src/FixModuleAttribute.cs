@@ -1,3 +1,4 @@
+using Alchemy;
 using System.Text.RegularExpressions;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using getDate;
 using Zenrovik.EditPloy;
 using UnityEngine;
 using UnityEngine.UI;

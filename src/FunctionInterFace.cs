@@ -1,11 +1,7 @@
 using DG.Tweening;
 using LitJson;
 using script.common;
-using script.common.Tools;
-using script.controller;
 using script.loginRegister;
-using script.projectsModel;
-using script.jalteVoSystem.tools;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -79,7 +75,7 @@ public class FunctionInterFace
     {
         // Placing a structure switches to the 2D view unless the free 3D view is on, and freezes
         // the camera in both cases.
-        if (EnumList.viewMode != Enums.ViewType.FreeThree)
+        if (EnumList.viewMode != Enums.ViewType.Free)
         {
             Mess.OnViewState(Enums.ViewType.TwoD);
         }

@@ -4,16 +4,12 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Newtonsoft.Json.Linq;
 using script.common;
-using script.file;
 using script.loginRegister;
 using Zenrovik.EditPloy;
-using UModelerUtilities.EpsExport;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using LitJson;
 using MessageDef;
-using Net.Protocol;
 /// <summary>
 /// Toolbar host: wires the import, library and export buttons and attaches MainFrame or ViewMode to
 /// child objects by their names.

@@ -401,7 +401,7 @@ public class HouseMng
     /// <summary>
     /// The name is shown only when enabled and the view is Top or Ground.
     /// </summary>
-    public static bool ShowRoom { get => showRoom && (EnumList.viewMode == Enums.ViewType.Top || EnumList.viewMode == Enums.ViewType.Ground); }
+    public static bool ShowRoom { get => showRoom && (EnumList.viewMode == Enums.ViewType.Top || EnumList.viewMode == Enums.ViewType.TwoD); }
     public static void OnShowRoom(bool b)
     {
         // Compares the view-dependent getter, not the raw flag, so in other views a change to true
@@ -415,7 +415,7 @@ public class HouseMng
     }
 
     static bool shouArea = true;
-    public static bool ShouArea { get => shouArea && (EnumList.viewMode == Enums.ViewType.Top || EnumList.viewMode == Enums.ViewType.Ground); }
+    public static bool ShouArea { get => shouArea && (EnumList.viewMode == Enums.ViewType.Top || EnumList.viewMode == Enums.ViewType.TwoD); }
     public static void OnShowArea(bool b)
     {
         if(shouArea == b) return;

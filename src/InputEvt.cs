@@ -1,7 +1,6 @@
 using System;
 using AnalyticGeometry2D;
 using script.common;
-using script.model;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using alravik;
-using script.huxing;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -25,7 +23,7 @@ public class JieGouDrag : ModelSelect
         {
             return;
         }
-        if (EnumList.viewMode != EnumList.DimensionMode.in2d)
+        if (EnumList.viewMode != Enums.ViewType.TwoD)
         {
             return;
         }
@@ -116,7 +114,7 @@ public class JieGouDrag : ModelSelect
         }
         // Moves the piece only when no handle drag is in progress, so resizing through a handle
         // does not also move it.
-        if (EnumList.viewMode == EnumList.DimensionMode.in2d  && JieGouMgr.dragType == JieGouMgr.DragType.NONE)
+        if (EnumList.viewMode == Enums.ViewType.TwoD  && JieGouMgr.dragType == JieGouMgr.DragType.NONE)
         {           
             JieGouMgr.SetPosition(transform.parent.gameObject, offset);
         }
@@ -127,7 +125,7 @@ public class JieGouDrag : ModelSelect
         {
             return;
         }
-        if (EnumList.viewMode == EnumList.DimensionMode.in2d)
+        if (EnumList.viewMode == Enums.ViewType.TwoD)
         {
             OperateTool.UpdateTool(transform.parent);
             transform.parent.GetComponent<OpenGLOutLine>().enabled = true;

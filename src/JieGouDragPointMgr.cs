@@ -1,5 +1,4 @@
 using UnityEngine;
-using script.huxing;
 
 public class JieGouDragPointMgr : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using alravik;
 using UnityEngine;
 
 /// <summary>

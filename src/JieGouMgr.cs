@@ -118,7 +118,7 @@ public class JieGouMgr
     public static void CreateJieGou(JieGouType type)
     {
         // Parts can be created only in the 3D view.
-        if (EnumList.viewMode != Enums.ViewType.F3D)
+        if (EnumList.viewMode != Enums.ViewType.ThreeD)
             return;
         DrawHouseUnit.SetActive(false);
         MEventType.gLType = MEventType.GLType.RAY_DIS;
@@ -397,7 +397,7 @@ public class JieGouMgr
                     MergeDrag.CreateEightPoints(ClickModeType.JieGou, trans.gameObject);
                     trans.position = pos;
                     OperateTool.UpdateTool(trans);
-                    if (JieGouDrag.lastEelecObj != null && JieGouDrag.lastEelecObj.name.Contains("hengliang") && EnumList.viewMode == Enums.ViewType.F3D && !ShareFunction.CursorOnGUI && ModelAttribute_Struc.runingEnd == 0)
+                    if (JieGouDrag.lastEelecObj != null && JieGouDrag.lastEelecObj.name.Contains("hengliang") && EnumList.viewMode == Enums.ViewType.ThreeD && !ShareFunction.CursorOnGUI && ModelAttribute_Struc.runingEnd == 0)
                     {
                         ModelAttribute_Struc.useFunc = ModelAttribute_Struc.UseFunc.Scale;
                         ModelAttribute_Struc.GetModelSize(AttrNameType.struct_hengliang);
@@ -413,7 +413,7 @@ public class JieGouMgr
     /// </summary>
     public static void mRoation(Transform terrian)
     {
-        if (mTrans && mTrans.name == "rotation" && (EnumList.viewMode == Enums.ViewType.F3D || EnumList.viewMode == Enums.ViewType.Top))
+        if (mTrans && mTrans.name == "rotation" && (EnumList.viewMode == Enums.ViewType.ThreeD || EnumList.viewMode == Enums.ViewType.Top))
         {
             if (mTrans.parent.gameObject.activeSelf)
             {

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using System;
 using DG.Tweening;
 using System.Linq;
-using UnityEngine.AI;
 
 /// <summary>
 /// Static helpers for resizing the selected structural block by its handles and for placing a
@@ -500,7 +499,7 @@ public class JieGouRayline
             obj.transform.position = point;
 
 
-            if (EnumList.payProject == default(EnumList.project))
+            if (EnumList.payProject == default(EnumList.PayProjec))
             {
                 OperateTool.UpdateTool(obj.transform);
             }

@@ -1,7 +1,6 @@
 using Alchemy;
 using AnalyticGeometry2D;
 using DG.Tweening;
-using DWMng;
 using Enums;
 using MessageDef;
 using System.Collections.Generic;
@@ -226,7 +225,7 @@ public class LinMoTuSM : MonoBehaviour
         // Scale factor from the ruler's x scale and the entered length: x scale 2 with input 500
         // gives 2*100/500*1000 = 400.
         float relative = LinMoTuMgr.scale.transform.Find("scale").localScale.x * 100f / float.Parse(rulerInput.text) * 1000f;
-         Recognize recognize = new Recognize(null);
+         Recognize recognize = new Recognize(LinMoTuMgr.copyCAD.GetComponent<Renderer>().material.mainTexture as Texture2D);
          List<double[]> forWall = recognize.Recognization(1);
          List<double[]> forWindow = recognize.Recognization(4);
          List<Edge> edgesWall = recognize.LineToEdge(forWall, relative);
@@ -262,7 +261,7 @@ public class LinMoTuSM : MonoBehaviour
          DrawHouseUnit.unique.CalcHouse();
          var regions = DrawHouseUnit.unique.regions;
          var outlineRegions = DrawHouseUnit.unique.outlineRegions;
-         List<Info> info = new List<Info>();
+         List<HouseMng.Info> info = new List<HouseMng.Info>();
          Debug.Log(LinMoTuMgr.copyCAD.GetComponent<Renderer>().material.mainTexture.width);
         Debug.Log(LinMoTuMgr.copyCAD.GetComponent<Renderer>().material.mainTexture.width);
     }

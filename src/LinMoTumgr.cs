@@ -166,7 +166,7 @@ public class LinMoTuMgr
             return;
         }
         // The sheet shows only in top view and only while isCadVisoal is set.
-        if (EnumList.viewMode != EnumList.ViewMode.Top || !isCadVisoal)
+        if (EnumList.viewMode != Enums.ViewType.Top || !isCadVisoal)
         {
             copyCAD.SetActive(false);
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ClientCore;
 using Alchemy;
-using Alchemy.Inspector;
 using Object = UnityEngine.Object;
 using ProtoBuf;
 using System.IO;

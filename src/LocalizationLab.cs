@@ -24,8 +24,8 @@ public class LocalizationLab : MonoBehaviour
 
     private void OnChangeLang(MessageDef.OnChangeLang arg)
     {
-        // Only CH selects the Chinese table; any other language value falls back to English.
-        if (arg.arg_lang == CommData.LangType.CH)
+        // Only Chinese selects the Chinese table; any other language value falls back to English.
+        if (arg.arg_lang == EnumList.Language.Chinese)
         {
             this.GetComponent<Text>().text = ChineseManager.GetInstance.GetValue(key);
         }

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public delegate bool MBaseDelegateEvent(MEventType.EventType type, Object obj,Vector3 mousePos);
-public delegate void BoundPointDelegateEvent(GameObject obj, MEventType.EventType type);
-public delegate void UnVisibleEvent(MEventType.EngineType type, bool bl);
-
 /// <summary>
 /// Singleton that carries the bound and visibility events between the drag tools.
 /// </summary>
@@ -113,7 +109,7 @@ public class MBaseEvent
     void VisibleCtr(MEventType.EngineType type, bool bl)
     {
         // Overlay changes apply only in plan view; in 3D this does nothing.
-        if (EnumList.viewMode == EnumList.Mode.mode2D)
+        if (EnumList.viewMode == Enums.ViewType.TwoD)
         {
             switch (type)
             {

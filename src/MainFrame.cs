@@ -3,13 +3,10 @@ using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using HouseMng = script.HouseMng;
 using LitJson;
 using script.common;
 using script.loginRegister;
 using Zenrovik.EditPloy;
-using UModelerUtilities.EpsExport;
-using DALDENIADataService;
 using MessageDef;
 
 public class MainFrame : MonoBehaviour
@@ -189,12 +186,12 @@ public class MainFrame : MonoBehaviour
     }
 
     /// <summary>
-    /// Plan shows four toggles (panel height 185), Top shows two (100), and every other view shows
+    /// 2D shows four toggles (panel height 185), Top shows two (100), and every other view shows
     /// only the wall toggle (60).
     /// </summary>
     void PatternInit(Enums.ViewType m_type)
     {
-        if (m_type == Enums.ViewType.Plan)
+        if (m_type == Enums.ViewType.TwoD)
         {
             ShowRoomNameObj.SetActive(true);
             ShowAreaObj.SetActive(true);
@@ -357,12 +354,12 @@ public class MainFrame : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs every update; in Plan, Top and Free views both history buttons are always disabled,
+    /// Runs every update; in 2D, Top and Free views both history buttons are always disabled,
     /// whatever the history state.
     /// </summary>
     void OpenBtn()
     {
-        if (EnumList.viewMode == Enums.ViewType.Plan || EnumList.viewMode == Enums.ViewType.Top || EnumList.viewMode == Enums.ViewType.Free)
+        if (EnumList.viewMode == Enums.ViewType.TwoD || EnumList.viewMode == Enums.ViewType.Top || EnumList.viewMode == Enums.ViewType.Free)
         {
             chexiao.interactable = false;
             huifu.interactable = false;
@@ -399,10 +396,10 @@ public class MainFrame : MonoBehaviour
 
     void KeyBoardCtr()
     {
-        // Shortcuts work only outside Plan view, with no material replacement under way and the
-        // Img pay project active.
-        if (EnumList.viewMode != Enums.ViewType.Plan && EnumList.tihuan == EnumList.TiHuanMaterial.NO &&
-            EnumList.payProject == EnumList.PayProject.Img)
+        // Shortcuts work only outside the 2D view, with no material replacement under way and no
+        // pay project (module) active.
+        if (EnumList.viewMode != Enums.ViewType.TwoD && EnumList.tihuan == EnumList.TiHuanMaterial.NO &&
+            EnumList.payProject == EnumList.PayProjec.NONE)
         {
             //按下Ctrl+z
             if ((UnityEngine.Input.GetKey(KeyCode.LeftControl) || UnityEngine.Input.GetKey(KeyCode.RightControl))

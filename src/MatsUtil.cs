@@ -197,7 +197,7 @@ public class MatsUtil
         return matInfos.ContainsKey(GetKey(name, matID));
     }
 
-    internal static MatInfoEx Get(string name, int matID)
+    internal static MatInfoEx Get(string name, int matID = 0)
     {
         string key = GetKey(name, matID);
         if (matInfos.ContainsKey(key))
@@ -257,7 +257,7 @@ public class MatsUtil
         mat = null;
     }
 
-    internal static bool Remove(string name, int matID)
+    internal static bool Remove(string name, int matID = 0)
     {
         string key = GetKey(name, matID);
         if (matInfos.ContainsKey(key))

@@ -1,10 +1,6 @@
 using script;
-using script.component.lightAndWallState;
 using script.common;
-using script.PeiJianInterface;
 using DG.Tweening;
-using MyClass;
-using UnityEngine.Networking;
 using UnityEngine;
 /// <summary>
 /// Wraps view-change broadcasts so callers do not build the message themselves.

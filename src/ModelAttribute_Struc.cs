@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using LitJson;
-using ParamDatas;
 using script;
 using script.common;
-using script.template;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 
 public class ModelAttribute_Struc

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using LitJson;
-using ParamDatas;
 using script;
 using script.common;
 using UnityEngine;

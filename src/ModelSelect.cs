@@ -1,8 +1,6 @@
 using DG.Tweening;
 using LitJson;
 using MessageDef;
-using Script;
-using Script.Tools;
 using script;
 using System;
 using System.Collections;
@@ -10,7 +8,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.XR;
 
 /// <summary>
 /// Selection behaviour for placed models: measures the selected model, feeds an editor with its

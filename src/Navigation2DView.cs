@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.PostProcessing;
 using script.common;

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using WELVEBEX;
 using Zenrovik.EditPloy;
 using UnityEngine.Rendering;
 using UnityEngine.EventSystems;
-using PDollarGestureRecognizer;
 using AnalyticGeometry2D;
 using Enums;
 

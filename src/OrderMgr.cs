@@ -62,7 +62,7 @@ public class OrderMgr
     {
         if (autoSO)
         {
-            if (EnumList.viewMode != EnumList.EViewMode.Top)
+            if (EnumList.viewMode != Enums.ViewType.Top)
             {
                 if (DataMgr.AllModelInfoList.Count != 0)
                 {

@@ -22,7 +22,7 @@ public class PlaneEditor : SelecteUtil
     private void CreateUI()
     {
         Vector2 pos = ShareFunction.TurnToUGUI(Input.mousePosition) + new Vector3(180, -40, 0);
-        CommInter.OnOpenWindow(PanelName.CommOneTips, new CommOneTipsData(pos, "绘制局部吊顶", "绘制踢脚线", CreateBoda, YaoXian, null, null), true, null, UIManager.UITrasType.DefUI);
+        CommInter.OnOpenWindow(PanelName.CommOneTips, new CommOneTipsData(pos, null, null, CreateBoda, YaoXian, null, null), true, null, UIManager.UITrasType.DefUI);
     }
 
     void CreateBoda()

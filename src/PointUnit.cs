@@ -41,7 +41,7 @@ public class PointUnit : MonoBehaviour
         {
             return;
         }
-        if (EnumList.viewMode != EnumList.ViewMode.model2D)
+        if (EnumList.viewMode != Enums.ViewType.TwoD)
         {
             return;
         }
@@ -71,7 +71,7 @@ public class PointUnit : MonoBehaviour
         {
             return;
         }
-        if (EnumList.viewMode != EnumList.ViewMode.model2D || DrawHouseUnit.unique.drawType != 0)
+        if (EnumList.viewMode != Enums.ViewType.TwoD || DrawHouseUnit.unique.drawType != 0)
         {
             return;
         }
@@ -99,7 +99,7 @@ public class PointUnit : MonoBehaviour
 
     private void OnMouseUp()
     {
-        if (EnumList.viewMode != EnumList.ViewMode.model2D || DrawHouseUnit.unique.drawType != 0)
+        if (EnumList.viewMode != Enums.ViewType.TwoD || DrawHouseUnit.unique.drawType != 0)
         {
             return;
         }
@@ -144,7 +144,7 @@ public class PointUnit : MonoBehaviour
     /// </summary>
     private void OnMouseDrag()
     {
-        if (EnumList.viewMode != EnumList.ViewMode.model2D || DrawHouseUnit.unique.drawType != 0)
+        if (EnumList.viewMode != Enums.ViewType.TwoD || DrawHouseUnit.unique.drawType != 0)
         {
             return;
         }

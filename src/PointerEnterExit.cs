@@ -5,12 +5,10 @@ using LitJson;
 
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using script.Controller;
 using UnityEngine.Events;
 using Zenrovik.EditPloy;
 using YiGuiSystem;
 using script.common;
-using Data.Save;
 
 /// <summary>
 /// Shows a child with the same name as this object while the pointer is over it. If no such child

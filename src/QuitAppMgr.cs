@@ -1,5 +1,4 @@
 using UnityEngine;
-using MyClass;
 
 //退出应用主入口
 public class QuitAppMgr
@@ -27,7 +26,7 @@ public class QuitAppMgr
             EnumList.payProject = EnumList.PayProjec.NONE;
             return;
         }
-        if (EnumList._viewTex == EnumList._ViewTex.DS) {
+        if (EnumList._viewTex == EnumList.ViewTex.YES) {
             RenderTexList.CloseBigTexture();
             return;
         }

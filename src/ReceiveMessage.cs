@@ -2,15 +2,8 @@
 using UnityEngine;
 using Alchemy;
 using Enums;
-using Game.UI;
-using Jalneren.Nav_Model;
 using script;
 using script.common;
-using script.joinery;
-using script.main;
-using script.room.drawHint_output;
-using script.room.measure;
-using norrino.ceiling;
 using UnityEngine.UI;
 using LitJson;
 #endregion
@@ -105,7 +98,7 @@ public class ReceiveMessage : Singleton<ReceiveMessage>
             CommInter.OnCloseWindow(PanelName.UIProduct);
         }
 
-        if (arg.arg_viewTypee == Enums.ViewType.Fix || arg.arg_viewTypee == Enums.ViewType.Top)
+        if (arg.arg_viewTypee == Enums.ViewType.TwoD || arg.arg_viewTypee == Enums.ViewType.Top)
         {
         }
         else
@@ -131,7 +124,7 @@ public class ReceiveMessage : Singleton<ReceiveMessage>
     /// </summary>
     void YiGuiCabinetsShow(EnumList.CabinetsShow m_show, bool m_ison)
     {
-        if (m_show == EnumList.CabinetsShow.yiGui)
+        if (m_show == EnumList.CabinetsShow.Cabinets)
         {
             IsShowCabinet = m_ison;
             if (IsShowCabinet)
@@ -609,7 +602,7 @@ public class ReceiveMessage : Singleton<ReceiveMessage>
         {
             m_mainStateStr = "橱柜_";
         }
-        else if (m_mainState == MainState.Model)
+        else if (m_mainState == MainState.General)
         {
             m_mainStateStr = "主界面_";
         }

@@ -12,7 +12,6 @@ using UnityEngine.SceneManagement;
 using script.common;
 using script.loginRegister;
 using Zenrovik.EditPloy;
-using UIManager;
 
 /// <summary>
 /// 恢复门窗和模型
@@ -87,7 +86,7 @@ public class RegainHouseMgr
             if (www.isDone && www.error == null)
             {
                 JsonData json = JsonMapper.ToObject(www.text);
-                ShareFunction.SaveLog("C:/", "log.txt", www.text);
+                ShareFunction.SaveLog(Application.persistentDataPath + "/", "log.txt", www.text);
                 if (json["code"].ToString() == "200")
                 {
                     JsonData data = json["data"];
@@ -97,7 +96,7 @@ public class RegainHouseMgr
                     }
                     LoginSucces.uid = data["user_id"].ToString();
 
-                    ShareFunction.SaveLog("C:/", "regain_detail.txt", ConvertToUTF8(data["order_detail"].ToString()));
+                    ShareFunction.SaveLog(Application.persistentDataPath + "/", "regain_detail.txt", ConvertToUTF8(data["order_detail"].ToString()));
                     JsonData orderDetail = JsonMapper.ToObject(ConvertToUTF8(data["order_detail"].ToString()));
 
                     // Each top-level key of order_detail is taken as one floor layer, so the key

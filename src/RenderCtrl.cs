@@ -1,4 +1,3 @@
-using Analytic;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -6,7 +5,6 @@ using UnityEngine.Rendering;
 using UnityEngine.PostProcessing;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using protocol;
 using System.IO;
 using System.Net.Sockets;
 using System.Linq;

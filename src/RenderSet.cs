@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using UnityEngine.UI;
 using UnityEngine.Rendering;
-using Random = UnityEngine.Random;
 /// <summary>
 /// 用来保存静态变量 和  每启动程序执行一次的方法
 /// </summary>

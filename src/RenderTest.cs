@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.PostProcessing;
-using protocol;
 
 /// <summary>
 /// Hidden debug control: a triple click hides its parent and ends the render.

@@ -167,7 +167,7 @@ public class RenderTexList
         obj.name = parent.childCount.ToString();
         obj.GetComponent<RawImage>().texture = tex;
         string m_type = "0";
-        if (RenderCtrl._renderType == RenderCtrl._renderType_Eun.pic)
+        if (RenderCtrl._renderType != Enums.RenderType.VR)
         {
             m_type = "1";
         }
@@ -240,7 +240,7 @@ public class RenderTexList
         Button btn = obj.GetComponent<Button>();
         btn.interactable = true;
         string m_type = "0";
-        if (RenderCtrl._renderType == RenderCtrl._renderType_Eun.pic)
+        if (RenderCtrl._renderType != Enums.RenderType.VR)
         {
             m_type = "1";
         }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using script.common;
 using UnityEngine.EventSystems;
 
 public class SelectionMgr {
@@ -577,7 +578,7 @@ public class SelectionMgr {
 
 
     private void Clear() {
-        if (EnumList.payProject == EnumList.PayProjec.YiGui || EnumList.viewMode == EnumList.ViewMode._3D) {
+        if (EnumList.payProject == EnumList.PayProjec.YiGui || EnumList.viewMode == Enums.ViewType.ThreeD) {
             foreach (var item in allObjs) {
                 GameObject.Destroy(item);
             }

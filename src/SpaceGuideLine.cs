@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Alchemy.UFrame;
 using Alchemy;
 using script.common;
 using System;

@@ -1,4 +1,3 @@
-using Obtero.FrameWork.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;

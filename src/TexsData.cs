@@ -95,7 +95,7 @@ public class TexsData
             // The null entry is added before the request so that parallel calls wait on this
             // download.
             textsInMemery.Add(ID, null);
-            WWW www = new WWW(IUrl.goods_info + ID);
+            WWW www = new WWW(script.common.IUrl.goods_info + ID);
             while (!www.isDone)
             {
                 yield return Message_Deal.IEwaitForEndOfFrame;

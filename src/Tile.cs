@@ -1,11 +1,8 @@
-using PDollarGestureRecognizer;
 using System.Collections.Generic;
 using Zenrovik.EditPloy;
 using UnityEngine;
-using WELVEBEX;
 using Enums;
 using System.Linq;
-using Zenrovik.EditPloy.DataStruct;
 
 /// <summary>
 /// Static state for the tile-laying mode: one mode session at a time, one dragged object, one

@@ -39,49 +39,49 @@ public class TopHyState : MonoBehaviour
 
     void OnDistribution()
     {
-        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = script.common.CommData.CountlyType.Distribution, arg_commInyType = CommIngType.none });
+        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.Distribution, arg_commInyType = CommIngType.none });
         Debug.LogError("配电");
     }
 
     void OnLoop()
     {
-        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = script.common.CommData.CountlyType.Loop, arg_commInyType = CommIngType.none });
+        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.Loop, arg_commInyType = CommIngType.none });
         Debug.LogError("回路");
     }
 
     void OnLampControl()
     {
-        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = script.common.CommData.CountlyType.LampControl, arg_commInyType = CommIngType.none });
+        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.LampControl, arg_commInyType = CommIngType.none });
         Debug.LogError("灯控");
     }
 
     void OnPipelineLayout()
     {
-        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = script.common.CommData.CountlyType.PipelineLayout, arg_commInyType = CommIngType.none });
+        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.PipelineLayout, arg_commInyType = CommIngType.none });
         Debug.LogError("管线布置");
     }
 
     void OnShow()
     {
-        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = script.common.CommData.CountlyType.Show, arg_commInyType = CommIngType.none });
+        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.Show, arg_commInyType = CommIngType.none });
         Debug.LogError("显示");
     }
 
     void OnChexiao()
     {
-        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = script.common.CommData.CountlyType.Revoke, arg_commInyType = CommIngType.none });
+        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.Revoke, arg_commInyType = CommIngType.none });
         Debug.LogError("撤销");
     }
 
     void OnHuifu()
     {
-        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = script.common.CommData.CountlyType.Recovery, arg_commInyType = CommIngType.none });
+        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.Recovery, arg_commInyType = CommIngType.none });
         Debug.LogError("恢复");
     }
 
     void OnClean()
     {
-        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = script.common.CommData.CountlyType.Cleans, arg_commInyType = CommIngType.none });
+        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.Cleans, arg_commInyType = CommIngType.none });
         Debug.LogError("清空");
     }
 
@@ -91,7 +91,7 @@ public class TopHyState : MonoBehaviour
     /// </summary>
     void OnDrawing()
     {
-        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = script.common.CommData.CountlyType.DrawLine, arg_commInyType = CommIngType.none });
+        MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.DrawLine, arg_commInyType = CommIngType.none });
         Debug.LogError("图纸");
     }
 

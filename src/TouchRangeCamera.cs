@@ -77,8 +77,8 @@ public class TouchRangeCamera : UFrame
     }
     void Update()
     {
-        // Horizontal view always uses TwoView, whatever tool is selected.
-        if (EnumList.viewMode == Enums.ViewType.Horizontal)
+        // The 2D view always uses TwoView, whatever tool is selected.
+        if (EnumList.viewMode == Enums.ViewType.TwoD)
         {
             typeName = typeof(TwoView).Name;
             if (!TouchWindow.instance.gameObject.activeSelf)

@@ -82,16 +82,16 @@ public class TouchWindow : UIBase
 
     private void Update()
     {
-        if (EnumList.viewMode == Enums.ViewType.Horizontal ||
+        if (EnumList.viewMode == Enums.ViewType.TwoD ||
             EnumList.payProject == EnumList.PayProjec.YingZhuang)
         {
             Vector3 mousePos = Input.mousePosition;
             // Only hits on "FloorLayer" move the camera.
             if (Physics.Raycast(Camera.main.ScreenPointToRay(mousePos), out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("FloorLayer")))
             {
-                // Fixed mode jumps when the cursor is far away; otherwise it creeps toward the
+                // When not drawing, it jumps when the cursor is far away; otherwise it creeps toward the
                 // cursor once it leaves the footprint.
-                if (DrawHouseUnit.unique.drawType == Enums.DrawType.Fixed)
+                if (DrawHouseUnit.unique.drawType == Enums.DrawType.None)
                 {
                     Vector3 camPos = touchRangeCam.transform.position;//相机的位置
                     // Diagonal of the distance-1 footprint plus 0.1, e.g. 2 x 1 gives sqrt(5) +

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Floor-standing item that the user can select and drag across the floor. Dragging only happens
-/// outside top view, in the JianBao project type and when not in material-replacement mode.
+/// outside top view, with no pay project (module) active and when not in material-replacement mode.
 /// </summary>
 public class TuoDongFloor : ModelSelect
 {
@@ -51,7 +51,7 @@ public class TuoDongFloor : ModelSelect
             return;
         mouseFirstDown = true;
         RaycastHit hit;
-        if (EnumList.viewMode != Enums.ViewType.Top && EnumList.payProject == Enums.PayProjectType.JianBao && EnumList.tihuan == EnumList.TiHuanMaterial.NO)
+        if (EnumList.viewMode != Enums.ViewType.Top && EnumList.payProject == EnumList.PayProjec.NONE && EnumList.tihuan == EnumList.TiHuanMaterial.NO)
         {
             // The hit point on the floor layer fixes the grab offset, so the item keeps its
             // position relative to the cursor instead of snapping its pivot to it.
@@ -70,7 +70,7 @@ public class TuoDongFloor : ModelSelect
     {
         if (ShareFunction.CursorOnGUI || Input.GetKey(KeyCode.LeftShift)||OperateTool.mouseOnTool)
             return;
-        if (EnumList.viewMode != Enums.ViewType.Top && EnumList.payProject == Enums.PayProjectType.JianBao && EnumList.tihuan == EnumList.TiHuanMaterial.NO)
+        if (EnumList.viewMode != Enums.ViewType.Top && EnumList.payProject == EnumList.PayProjec.NONE && EnumList.tihuan == EnumList.TiHuanMaterial.NO)
         {
             // mouseDown is first set in OnMouseUp, so the very first press-and-drag after spawning
             // does not move the item.
@@ -110,7 +110,7 @@ public class TuoDongFloor : ModelSelect
         mouseDown = true;
         mouseFirstDown = false;
 
-        if (EnumList.viewMode != Enums.ViewType.Top && EnumList.payProject == Enums.PayProjectType.JianBao && EnumList.tihuan == EnumList.TiHuanMaterial.NO)
+        if (EnumList.viewMode != Enums.ViewType.Top && EnumList.payProject == EnumList.PayProjec.NONE && EnumList.tihuan == EnumList.TiHuanMaterial.NO)
         {
             if (mouseDown)
             {

@@ -47,9 +47,9 @@ public class TuoDongQiangMian : ModelSelect
     {
         if (ShareFunction.CursorOnGUI || Input.GetKey(KeyCode.LeftShift))
             return;
-        if (EnumList.viewMode != Enums.ViewType.Scherm && EnumList.viewMode != Enums.ViewType.Top)//当前视图模式
+        if (EnumList.viewMode != Enums.ViewType.TwoD && EnumList.viewMode != Enums.ViewType.Top)//当前视图模式
         {
-            if (EnumList.payProject == Enums.PayProjectType.JianBao && EnumList.tihuan == EnumList.TiHuanMaterial.NO)
+            if (EnumList.payProject == EnumList.PayProjec.NONE && EnumList.tihuan == EnumList.TiHuanMaterial.NO)
             {
                 var wallLayer = 1 << LayerMask.NameToLayer("WallLayer");
                 RaycastHit hitInfo;
@@ -152,9 +152,9 @@ public class TuoDongQiangMian : ModelSelect
                 ID = 1;
                 return;
             }
-            if (EnumList.viewMode == Enums.ViewType.Scherm || EnumList.viewMode == Enums.ViewType.Top)//判断当前视图模式
+            if (EnumList.viewMode == Enums.ViewType.TwoD || EnumList.viewMode == Enums.ViewType.Top)//判断当前视图模式
                 return;
-            else if (EnumList.payProject != Enums.PayProjectType.JianBao) return;
+            else if (EnumList.payProject != EnumList.PayProjec.NONE) return;
             else if (EnumList.tihuan != EnumList.TiHuanMaterial.NO) return;
             var wallLayer = 1 << LayerMask.NameToLayer("WallLayer");
             RaycastHit hitInfo;
@@ -188,9 +188,9 @@ public class TuoDongQiangMian : ModelSelect
     {
         if (ShareFunction.CursorOnGUI || Input.GetKey(KeyCode.LeftShift))
             return;
-        if (EnumList.viewMode == Enums.ViewType.Scherm || EnumList.viewMode == Enums.ViewType.Top)//判断当前视图模式
+        if (EnumList.viewMode == Enums.ViewType.TwoD || EnumList.viewMode == Enums.ViewType.Top)//判断当前视图模式
             return;
-        else if (EnumList.payProject != Enums.PayProjectType.JianBao) return;
+        else if (EnumList.payProject != EnumList.PayProjec.NONE) return;
         else if (EnumList.tihuan != EnumList.TiHuanMaterial.NO) return;
         if (ID == 2 && mouseEvent == MouseEvent.down)
         {
@@ -224,9 +224,9 @@ public class TuoDongQiangMian : ModelSelect
 
     void OnMouseUp()
     {
-        if (EnumList.viewMode != Enums.ViewType.Scherm && EnumList.viewMode != Enums.ViewType.Top)//判断当前视图模式
+        if (EnumList.viewMode != Enums.ViewType.TwoD && EnumList.viewMode != Enums.ViewType.Top)//判断当前视图模式
         {
-            if (EnumList.payProject == Enums.PayProjectType.JianBao && EnumList.tihuan == EnumList.TiHuanMaterial.NO && mouseEvent == MouseEvent.down)
+            if (EnumList.payProject == EnumList.PayProjec.NONE && EnumList.tihuan == EnumList.TiHuanMaterial.NO && mouseEvent == MouseEvent.down)
             {
                 // The drop is recorded only when the release ray also hits the floor layer.
                 // Otherwise mouseEvent stays down.

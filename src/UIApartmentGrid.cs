@@ -1,6 +1,4 @@
 using Alchemy;
-using common;
-using Game.UI;
 using LitJson;
 using Newtonsoft.Json.Linq;
 using script;
@@ -9,7 +7,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Wilberforce;
 
 /// <summary>
 /// 户型列表 UIApartment

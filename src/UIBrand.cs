@@ -33,7 +33,7 @@ public class UIBrand : MonoBehaviour
             // current species, depending on the load mode.
             itemPage.Init(new PageItemData(1,1,(page)=> {
                 itemPage.PageData(page);
-                if (EnumList._branBtnLoadMode == EnumList.BranBtnLoadMode.allBrand)
+                if (EnumList._branBtnLoadMode == EnumList.BranBtnLoadMode.Brand)
                 {
                     SystemEvt.StartCoroutineAction(FunctionInterFace.RefreshBrandList(page, CommData.curSpecies));
                 }
@@ -89,7 +89,7 @@ public class UIBrand : MonoBehaviour
         go.SetActive(true);
         if (FunctionInterFace.list != null) {
 
-            if (EnumList._branBtnLoadMode == EnumList.BranBtnLoadMode.allBrand)
+            if (EnumList._branBtnLoadMode == EnumList.BranBtnLoadMode.Brand)
             {
                 StartCoroutine(FunctionInterFace.SetBrandsBtn(dataIndex, go));
             }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using EnumList;
+using static EnumList;
 using MessageDef;
 using UnityEngine.EventSystems;
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using script.ManMachine;
 /// <summary>
 /// 定制 天花板
 /// </summary>

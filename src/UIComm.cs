@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Networking;
 using LitJson;
 using UnityEngine.UI;
-using GameConfig;
 
 public class UIComm : UIBase
 {
@@ -54,17 +52,17 @@ public class UIComm : UIBase
     {
         if (!m_Flag)
             linmotuObj.SetActive(false);
-        // Runs after the hide check, so in wall view with the linmoTu panel the object is shown
+        // Runs after the hide check, so in 2D view with the linmoTu panel the object is shown
         // even when the ruler flag is off.
-        if (EnumList.viewMode == Enums.ViewType.Wall && EnumList.mPanelType == EnumList.PanelType.linmoTu)
+        if (EnumList.viewMode == Enums.ViewType.TwoD && EnumList.mPanelType == EnumList.PanelType.linmoTu)
             linmotuObj.SetActive(true);
     }
 
     private void OnPatternchange(MessageDef.OnViewState arg)
     {
-        // Wall and top views hide the product tools; any other view hides linmotuObj and closes
+        // 2D and top views hide the product tools; any other view hides linmotuObj and closes
         // the delete panel instead.
-        if (arg.arg_viewTypee == Enums.ViewType.Wall || arg.arg_viewTypee==Enums.ViewType.Top)
+        if (arg.arg_viewTypee == Enums.ViewType.TwoD || arg.arg_viewTypee==Enums.ViewType.Top)
         {
             m_productTool.gameObject.SetActive(false);
 
@@ -80,14 +78,14 @@ public class UIComm : UIBase
             linmotuObj.gameObject.SetActive(false);
             CommInter.OnCloseWindow(PanelName.UIDel, true);
         }
-        if (arg.arg_viewTypee == Enums.ViewType.Wall)
+        if (arg.arg_viewTypee == Enums.ViewType.TwoD)
             OnImport(true);
         else
             OnImport(false);
     }
 
     /// <summary>
-    /// The import button only exists in wall view; the toolbar widens from 111 to 200 and shifts
+    /// The import button only exists in 2D view; the toolbar widens from 111 to 200 and shifts
     /// left from -444 to -488 to make room for it.
     /// </summary>
     public void OnImport(bool bl)

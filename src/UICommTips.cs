@@ -1,5 +1,4 @@
 using Alchemy;
-using MyLitJson;
 using script;
 using script.common;
 using UnityEngine;

@@ -570,8 +570,8 @@ public class UICommSliderPanel : UIBase
         // or a destroyed panel would keep getting messages.
         MessageInterface<MessageDef.IsData>.msgHandler += OnIsData;
         MessageInterface<MessageDef.IsBrand>.msgHandler += IsBrand;
-        SystemEvt.StartCoroutineAction(FunctionInterFace.RefreshList(EnumList.OnGoodsClass.getPipai, string.Format(script.common.IUrl.brand_list_goods, string.Empty, string.Empty)));//线条的品牌
-        SystemEvt.StartCoroutineAction(FunctionInterFace.RefreshList(EnumList.OnGoodsClass.getColor,null));//线条的颜色
+        SystemEvt.StartCoroutineAction(FunctionInterFace.RefreshList(EnumList.OnGoodsClass.getPipai, string.Format(script.common.IUrl.brand_list_goods, string.Empty, string.Empty), null));//线条的品牌
+        SystemEvt.StartCoroutineAction(FunctionInterFace.RefreshList(EnumList.OnGoodsClass.getColor,null, null));//线条的颜色
     }
 
     void OnSearch()

@@ -2,11 +2,10 @@ using DG.Tweening;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Unity.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static MessageDef;
+using MessageDef;
 
 public class UICommonAttribute : UIBase
 {

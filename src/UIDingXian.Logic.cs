@@ -1,4 +1,3 @@
-using script.bean;
 using UnityEngine;
 using UnityEngine.Events;
 using DG.Tweening;

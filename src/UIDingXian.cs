@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using script.common;
-using script.data;
-using script.bean;
 
 /// <summary>
 /// Panel that generates either skirting (jiaoxian) or ceiling (dingxian) trim, chosen by the

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using script.common;
-using script.bean;
 
 /// <summary>
 /// Placeholder panel; Init accepts any data and Start is not overridden.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using script.common;
-using script.bean;
 
 /// <summary>
 /// Opening arguments for UIEditorPanel; the custom variables list is read in Start and must not be

@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using script.common;
 using System;
-using script.bean;
-using script.data;
 
 /// <summary>
 /// Variable editor with three tabs (system, custom, intermediate); only the custom grid is filled
@@ -63,7 +61,7 @@ public class UIEditorPanel : UIBase
         // every row fits.
         m_CustomGrid.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(m_CustomGrid.gameObject.GetComponent<RectTransform>().sizeDelta.x, m_customCount * (cellSize_y+spacing_y));
 
-        CommonUtils.SortUI(m_SystemVariablesObj);
+        CommonUtils.SortUI(m_SystemVariablesObj.transform);
         
         m_togg0.onValueChanged.AddListener((bool _ison) => {
             ToggToPanel(0, _ison);
@@ -96,7 +94,7 @@ public class UIEditorPanel : UIBase
 
     GameObject AddPrefabs(string m_name,   string m_mark ,float m_value, float m_maxValue, float m_minValue)
     {
-        GameObject _go = Singleton<UIManager>.Instance.AddPrefabs(m_CustomGrid.transform, "EditorItem/m_editorInput");
+        GameObject _go = Singleton<UIManager>.Instance.AddPrefabs(m_CustomGrid.transform, "EditorItem/m_editorInput", Vector3.zero);
         _go.transform.Find("m_name").GetComponent<Text>().text = m_mark;
         // The name and mark labels both show the mark, which is the enum name of the variable.
         _go.transform.Find("m_mark").GetComponent<Text>().text = m_mark;

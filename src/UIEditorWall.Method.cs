@@ -1,6 +1,5 @@
 using UnityEngine;
 using script.common;
-using script.bean;
 
 /// <summary>
 /// Opening arguments for UIEditorWall: the menu position and one callback per button; any callback

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using script.common;
-using script.bean;
 
 /// <summary>
 /// Small wall-edit menu placed at a given local position, with curve, split and delete buttons;

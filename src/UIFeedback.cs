@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using script.common;
-using script.bean;
 using LitJson;
 using script.loginRegister;
 using System;

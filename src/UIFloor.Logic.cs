@@ -1,5 +1,4 @@
 using UnityEngine;
-using script.bean;
 
 /// <summary>
 /// Opening arguments for UIFloor with the lowest and highest floor numbers.

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using script.bean;
 using script.common;
-using script.data;
 
 /// <summary>
 /// Floor switcher: lists floors from maxID down to minID, skipping 0, and lets the user add, delete

@@ -1,5 +1,4 @@
 using UnityEngine;
-using script.bean;
 
 /// <summary>
 /// Opening arguments for UIFloorSetting with the starting storey height and floor thickness values.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using script.bean;
 using script.common;
 
 /// <summary>

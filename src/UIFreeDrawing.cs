@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using script.common;
-using script.bean;
 
 /// <summary>
 /// Free-drawing toolbar: closing only hides the object and does not go through the window manager.

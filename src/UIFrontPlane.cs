@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Alchemy.UFrame;
 
 /// <summary>
 /// Panel for picking one wall from a top-down view; confirming switches the main camera to a front
@@ -13,6 +12,11 @@ public class UIFrontPlane : UIBase
     GameObject overObj; //移动到上面的物体
     GameObject clickObj; //点击的物体
     public int clickState; //点击状态 0 没有 1点击
+    /// <summary>
+    /// Told which closet view stays when the front view is left; by default it keeps it in
+    /// EnumList.yiGuiView.
+    /// </summary>
+    public static System.Action<EnumList.YiGuiView> IsPatternEvt = view => EnumList.yiGuiView = view;
     public override bool Init(UIData data)
     {
         return true;
@@ -140,7 +144,7 @@ public class UIFrontPlane : UIBase
     void RayCheck()
     {
         // View dragging is held closed on every frame while a wall is being picked.
-        YiGuiViewCtr.dragAble = YiGuiViewCtr.DragAble.close;
+        YiGuiViewCtr.dragAble = YiGuiViewCtr.drag_a.NotAllow;
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit;
         // The mask is a single bit, so only colliders on WallLayer can be hit.

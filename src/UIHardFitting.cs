@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using script.ManMachine;
 
 public class UIHardFitting : UITagBase
 {
@@ -197,7 +198,7 @@ public class UIHardFitting : UITagBase
                 OnTogg(m_togg[1]);
             } 
         }
-        else if(m_type == Enums.PavingMethodType.automaticMethod)
+        else if(m_type == Enums.PavingMethodType.none)
         {
             m_togg[0].gameObject.SetActive(true);
             m_togg[1].gameObject.SetActive(true);

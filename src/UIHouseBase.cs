@@ -1,12 +1,7 @@
 using Alchemy;
-using common;
-using Game.UI;
-using Jalneren.Nav_Model;
 using LitJson;
 using script;
 using script.common;
-using script.Model;
-using script.room.drawHint_output;
 using UnityEngine;
 using UnityEngine.UI;
 /// <summary>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using script.ManMachine;
 
 public class UIHydroelectricModule : UITagBase
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DG.Tweening;
-using SCLMTSpace;
 
 /// <summary>
 /// Shows an image preview and starts tracing it, either automatically or by hand.

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
 using System;
-using UnityEngine.Networking;
 using script.common;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
@@ -460,7 +459,7 @@ public class UILogin : UIBase
 
         if(Input.GetKeyUp(KeyCode.KeypadEnter) || Input.GetKeyUp(KeyCode.Tab) || Input.GetKeyUp(KeyCode.Return))
         {
-            if (Singleton<UIManager>.Instance.IsPanel(PanelName.UICommonTips))
+            if (Singleton<UIManager>.Instance.IsPanel(PanelName.UICommonTips.ToString()))
             {
                 CommInter.OnCloseWindow(PanelName.UICommonTips, true);
                 return;

@@ -263,7 +263,7 @@ public class UIManager : Singleton<UIManager>
         }
     }
 
-    public GameObject AddPrefabs(Transform parent, string name, Vector3 pos)
+    public GameObject AddPrefabs(Transform parent, string name, Vector3 pos = default(Vector3))
     {
         if (parent == null)
         {

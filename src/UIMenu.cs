@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using script.common;
-using MyLitJson;
 using script;
-using script.PeiJianInterface;
 using Newtonsoft.Json;
 
 /// <summary>

@@ -245,7 +245,7 @@ public class UIMy : MonoBehaviour
             HouseMng.CurHuxingName = m_name;
         }
         // m_id must parse as an int. A non-numeric id throws here, on the click.
-        RegainHouseMgr.RegainHouseData(int.Parse(m_id));
+        RegainHouseMgr.RegainHouseData(int.Parse(m_id), true);
     }
 	/// <summary>
 	/// Loads cell i's thumbnail, then fills its labels and click handlers. Retries only on a

@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using LitJson;
-using MyClass;
 using script.common;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using system;
-using sound;
 
 /// <summary>
 /// Product details popup: image, name, seller and a button that opens the product page.

@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using sound;
-using system;
-using UnityEngine.Assertions;
 using System.Collections.Generic;
 using DG.Tweening;
 

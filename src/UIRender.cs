@@ -1,7 +1,6 @@
 using System;
 using LitJson;
 using script.common;
-using script.common.render;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -128,7 +127,7 @@ public class UIRender : UIBase {
                     if(_ison){
                         // The size enum is picked from the state stored when the sub-panel's
                         // toggle was last turned on.
-                        if(EnumList.mIsPotoState == EnumList.IsPotoState.Jisu){
+                        if(EnumList.mIsPotoState == EnumList.IsPotoState.jisu){
                         MessageInterface<MessageDef.IsRenderPoto>.Dispatch(new MessageDef.IsRenderPoto(){arg_potoState = EnumList.mIsPotoState,arg_jisuSize=(EnumList.IsJiSuSize)m_id});
                         }else{
                         MessageInterface<MessageDef.IsRenderPoto>.Dispatch(new MessageDef.IsRenderPoto(){arg_potoState = EnumList.mIsPotoState,arg_potoSize=(EnumList.IsPotoSize)m_id});

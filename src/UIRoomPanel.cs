@@ -4,7 +4,6 @@ using System.Diagnostics;
 using script.common;
 using LitJson;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 using Image = UnityEngine.UI.Image;

@@ -4,8 +4,6 @@ using script.common;
 using script.loginRegister;
 using LitJson;
 using MessageDef;
-using HFrame;
-using script.models;
 
 /// <summary>
 /// 保存户型

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using script.common;
-using HFrame;
 
 /// <summary>
 /// 搜索小区

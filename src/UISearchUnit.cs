@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using script.common;
 using LitJson;
-using HFrame;
 
 /// <summary>
 /// 搜索户型

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using script.common;
 using MessageDef;
-using script.models;
 using LitJson;
 
 public class UISliderPanel : UIBase {

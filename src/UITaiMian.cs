@@ -86,7 +86,7 @@ public class UITaiMian : UIBase {
         materialBtn.onClick.AddListener(OnMaterial);
         // Unsubscribed in OnDestroy; the static handler would otherwise keep calling a destroyed
         // panel.
-        MessageDef.OnTaimainData.msgHandler += OnTaimian;
+        MessageInterface<MessageDef.OnTaimainData>.msgHandler += OnTaimian;
     }
     /// <summary>
     /// 接收材质ID
@@ -181,7 +181,7 @@ public class UITaiMian : UIBase {
 
     protected override void OnDestroy() {
         base.OnDestroy();
-        MessageDef.OnTaimainData.msgHandler -= OnTaimian;
+        MessageInterface<MessageDef.OnTaimainData>.msgHandler -= OnTaimian;
     }
 }
 

@@ -341,7 +341,7 @@ public class UITihuanMaterial : UIBase
             foreach (KeyValuePair<string, Material> kvp in m_CombineParentObj.GetComponent<ComebinMesheDemo>().returnMaterial)
             {
                 i++;
-                MessageDef.OnMaterialPart.Dispatch(new MessageDef.OnMaterialPart() { arg_key = kvp.Key, arg_id = i, arg_mat = kvp.Value, arg_obj = Combine });
+                MessageInterface<MessageDef.OnMaterialPart>.Dispatch(new MessageDef.OnMaterialPart() { arg_key = kvp.Key, arg_id = i, arg_mat = kvp.Value, arg_obj = Combine });
             }
         }
     }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using script.bean;
 
 /// <summary>
 /// Slides a panel horizontally to a target local x position.

@@ -82,6 +82,15 @@ public class DHEdge : RegionAlgorism.RegEdge
     }
 
     /// <summary>
+    /// Edge without width or owner (wall-face offsets and the joins between them); Refresh sets
+    /// its midpoint and normal.
+    /// </summary>
+    public DHEdge(AnalyticGeometry2D.Point _p1, AnalyticGeometry2D.Point _p2) : base(_p1, _p2)
+    {
+        Refresh();
+    }
+
+    /// <summary>
     /// Copies the endpoints as new points but shares wallEdges and dws with the source, and keeps
     /// its midpoint without calling Refresh.
     /// </summary>

@@ -1,5 +1,4 @@
 using script.common;
-using script.Data;
 using script.loginRegister;
 using UnityEngine;
 using UnityEngine.UI;

@@ -141,7 +141,7 @@ public class UIWelcomePanel : UIBase
     private void OnBtnClicked(int index)
     {
         WelcomeType type = (WelcomeType)index;
-        if (type == WelcomeType.help)
+        if (type == WelcomeType.tuwen)
         {
             Application.OpenURL(IUrl.HelpList);
         }

@@ -1,14 +1,9 @@
 using Alchemy;
-using Alchemy.UComponent;
-using Alchemy.UComponent.YiMen;
-using Alchemy.UFrame.MyClass;
-using Model;
 using script.common;
-using Thinksquirrel.Fastikon;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using static script.common.CommData;
+using static CommData;
 
 /// <summary>
 /// Toolbar for the cabinet editor: edit mode, undo/redo, open all doors and drawers, clear scene,
@@ -218,7 +213,7 @@ public class UIYIGUiTools : MonoBehaviour
         // is cancelled; CleanData only runs on confirm.
         CommInter.OnOpenWindow(PanelName.UICommonTips, new UICommonTipData("温馨提示", "是否清空当前界面所有衣柜？", string.Empty, TipsType.sureAndCancel, null, delegate
         {
-            script.common.SystemEvt.CleanData.Invoke();
+            SystemEvt.CleanData.Invoke();
         }));
     }
 

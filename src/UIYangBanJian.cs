@@ -1,4 +1,3 @@
-using script.Data;
 using UnityEngine;
 using UnityEngine.UI;
 using script.loginRegister;

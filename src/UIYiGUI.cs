@@ -1,5 +1,4 @@
 using System.Collections;
-using script.Data;
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;

@@ -1,4 +1,3 @@
-using semi.global.MessageDefine;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
 using System;
 using System.Collections;
-using WELVEBEX;
 
 /// <summary>
 /// Switches between the desktop view and a VR rig built from the "VR" resource.

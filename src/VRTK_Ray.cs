@@ -75,7 +75,7 @@ public class VRTK_Ray : MonoBehaviour
     private void DoButtonTwoPressed(object sender, ControllerInteractionEventArgs e)
     {
         // Button two toggles the main menu between its Show and Hide states.
-        if (VRCanvas_Main.instance.vrMainCanvasHildShow == VRCanvas_Main.VRMainCanvasHildShow.Hide)
+        if (VRCanvas_Main.instance.vrMainCanvasHildShow == VRCanvas_Main.VRMainCanvasHildShow.Hild)
         {
             VRCanvas_Main.instance.MainCanvasHildShow(true);
         }

@@ -1,7 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using alravik;
-using MyClass;
 public class VRUiModelBridge
 {
     public static GameObject currTarget;
@@ -17,7 +15,7 @@ public class VRUiModelBridge
     static IEnumerator YieldLoadModel(int id)
     {
         yield return VRDownModel.GoodInfo(id);
-        if (VREnum.loadModelState != VREnum.LoadModelState.TiHuan && VREnum.loadType == VREnum.LoadModelType.Init)
+        if (VREnum.loadModelState != VREnum.LoadModelState.TiHuan && VREnum.loadType == VREnum.LoadType.Model)
         {
             if (!currTarget.GetComponent<VRMoveModel>())
             {

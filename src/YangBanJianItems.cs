@@ -1,6 +1,4 @@
 using script.common;
-using script.webSocket;
-using MyClass;
 using UnityEngine;
 using UnityEngine.UI;
 using script;
@@ -8,11 +6,8 @@ using script;
 using System.Net.NetworkInformation;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
-using script.webSocket.myNetWork;
-using MyLitJson;
 using Newtonsoft.Json;
 using script.loginRegister;
-using eventState = script.common.Enums.EventState;
 /// <summary>
 /// Holds the icon, description and use-button references for one list item.
 /// </summary>

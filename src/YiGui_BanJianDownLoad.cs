@@ -1,18 +1,13 @@
 using Alchemy;
 using DG.Tweening;
 using LitJson;
-using Michsky.UI.ModernUIPack;
-using Polyglot;
-using Pvr_UnitySDKAPI;
 using script;
-using script.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using DorritorVR;
 
 /// <summary>
 /// Catalogue item that starts a model download when pressed; the pointer-down sets the drag state

@@ -1,14 +1,10 @@
 using Alchemy;
 using LitJson;
-using Michsky.UI.ModernUIPack;
-using Pvr_UnitySDKAPI;
 using script;
-using script.Data;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using DorritorVR;
     
 public class YiGui_CloseToggle : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {

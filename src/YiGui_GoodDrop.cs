@@ -1,12 +1,9 @@
 using Alchemy;
 using LitJson;
-using Michsky.UI.ModernUIPack;
-using Pvr_UnitySDKAPI;
 using script;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using DorritorVR;
 
 public class YiGui_GoodDrop : MonoBehaviour
 {

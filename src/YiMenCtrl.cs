@@ -1,5 +1,4 @@
 using script.common;
-using script.Model;
 using System;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using System.Windows.Forms;
 using UnityEngine.EventSystems;
 using AnalyticGeometry2D;
 using Object = UnityEngine.Object;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Alchemy
 {
-    public class ClosetTools
+    public static class ClosetTools
     {
         public static bool isCouldDrag = true;//关闭影子Canvas上的拖动UI时长按拖动正在拖动的物件，检索的时候，被Canvas挡了。
         public static Dictionary<GameObject, BoxData> dicClosets = new Dictionary<GameObject, BoxData>();
@@ -128,7 +128,7 @@ namespace Alchemy
 
             return fs;
         }
-        public static SidePos GetSidePos(GameObject obj, bool worldSpace)
+        public static SidePos GetSidePos(this GameObject obj, bool worldSpace)
         {
             SidePos sp = new SidePos();
             Quaternion rotation = obj.transform.rotation;
@@ -676,7 +676,7 @@ namespace Alchemy
 
         //获取组件中心坐标，Reset的时候改了size和center的计算方式，避免每次计算size和center，加上方便维护，所以将中心点和size分开来计算。
         //SetCabinetScale中缩放时要获取组件缩放之前的size和中心点。
-        public static Vector3 GetCabinetCenter(GameObject target_obj, ClosetGeometryTool cg, GameObject drag_obj = null)
+        public static Vector3 GetCabinetCenter(this GameObject target_obj, ClosetGeometryTool cg, GameObject drag_obj = null)
         {
             Vector3[] vertexs = null;
             BoxData data = GetData(target_obj);

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 //Space Algrim to calculate the space left and the position of the space.
 namespace Alchemy
 {
-    public class SpaceAlgrim
+    public static class SpaceAlgrim
     {//范围检测
         private static SpaceAndSize _sas;
         public static SpaceAndSize SAS { get { return _sas; } }
@@ -478,6 +478,15 @@ namespace Alchemy
 
         #region 射线检测
         /// <summary>
+        /// The six rays with no length limit, for measuring to whatever is nearest.
+        /// </summary>
+        public static CheckData RayCheck(Vector3 startPoint, int mask, Quaternion direction)
+        {
+            Vector3 unlimited = new Vector3(Mathf.Infinity, Mathf.Infinity, Mathf.Infinity);
+            return RayCheck(startPoint, mask, direction, unlimited, Vector3.one);
+        }
+
+        /// <summary>
         /// 射线检测，分为六个方向
         /// </summary>
         /// <param name="startPoint">射线发起源</param>
@@ -533,7 +542,7 @@ namespace Alchemy
         /// the result goes through the inverse rotation with absolute values, so all three
         /// components are non-negative. With neither component the size is zero.
         /// </summary>
-        public static Vector3 GetBoundSize(GameObject obj, Quaternion rotation)
+        public static Vector3 GetBoundSize(this GameObject obj, Quaternion rotation)
         {
             Vector3 boundSize = new Vector3();
             var render = obj.GetComponent<MeshRenderer>();
@@ -558,7 +567,7 @@ namespace Alchemy
         /// 矩阵辅助计算
         /// </summary>
         /// <returns></returns>
-        public static Vector3 RoByMtx(Vector3 point, Quaternion rotate, bool inverse = true, bool abs = true)
+        public static Vector3 RoByMtx(this Vector3 point, Quaternion rotate, bool inverse = true, bool abs = true)
         {
             Matrix4x4 mtx = new Matrix4x4();
             mtx.SetTRS(Vector3.zero, rotate, Vector3.one);

@@ -70,10 +70,10 @@ namespace GameTool {
         void OnMouseDrag()
         {
             OperateTool.GameCtr(transform, 1);
-            // The run state is changed only for a "hengliang" selection in first-person view with
+            // The run state is changed only for a "hengliang" selection in first-person (Free) view with
             // the cursor off the GUI.
             if (JieGouDrag.lastEelecObj == null) { return; }
-            if (JieGouDrag.lastEelecObj.name.Contains("hengliang")&&EnumList.viewMode== EnumList.ViewMode.FirstPerspectiveView&& !ShareFunction.CursorOnGUI) {
+            if (JieGouDrag.lastEelecObj.name.Contains("hengliang")&&EnumList.viewMode== Enums.ViewType.Free&& !ShareFunction.CursorOnGUI) {
                 ModelAttribute_Struc.runingEnd = ModelAttribute_Struc.RuningEnd.Runing;
             }
         }
@@ -81,7 +81,7 @@ namespace GameTool {
         {
             OperateTool.GameCtr(transform, 2);
             if (JieGouDrag.lastEelecObj == null) { return; }
-            if (JieGouDrag.lastEelecObj.name.Contains("hengliang") && EnumList.viewMode == EnumList.ViewMode.FirstPerspectiveView && !ShareFunction.CursorOnGUI) {
+            if (JieGouDrag.lastEelecObj.name.Contains("hengliang") && EnumList.viewMode == Enums.ViewType.Free && !ShareFunction.CursorOnGUI) {
                 // On release the JIEGOU visibility is turned back on and the run state is marked
                 // End, pairing with Runing set during the drag.
                 MBaseEvent.Instane.mVisibleCtr(MEventType.EngineType.JIEGOU, true);

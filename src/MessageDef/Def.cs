@@ -4,8 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using YiGuiSystem;
 using Zenrovik.EditPloy;
-using VoxeLibrary;
-using Data.Save;
 
 namespace MessageDef
 {
@@ -159,6 +157,13 @@ public class MessageInterface <T> {
         {
             msgHandler(arg);
         }
+    }
+    /// <summary>
+    /// Sends a message that carries nothing (its default value).
+    /// </summary>
+    public static void Dispatch()
+    {
+        Dispatch(default(T));
     }
 }
 /// <summary>

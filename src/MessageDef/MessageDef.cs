@@ -87,6 +87,13 @@ namespace MessageDef
         public string arg_id;
     }
 
+    /// <summary>
+    /// Sent when the tool buttons' interactable state may have changed, so hover colours refresh.
+    /// </summary>
+    public struct IsBtnInter
+    {
+    }
+
     public struct IsCommTexture
     {
         public CommIngType arg_Type;
@@ -138,6 +145,13 @@ namespace MessageDef
         public bool arg_ison;
     }
 
+    /// <summary>
+    /// Clears the search text of the closet parts panel when another menu entry is chosen.
+    /// </summary>
+    public class IsCleanYGSearch
+    {
+    }
+
     public struct IsReadData
     {
         public bool arg_ison;
@@ -159,6 +173,13 @@ namespace MessageDef
     {
         public MainState m_State;
         public bool arg_flag;
+    }
+
+    /// <summary>
+    /// Sent when a module launcher button is pressed, so the open tool panel closes.
+    /// </summary>
+    public struct IsTool
+    {
     }
 
     /// <summary>
@@ -200,6 +221,13 @@ namespace MessageDef
     public struct OnCutting
     {
         public bool arg_ison;
+    }
+
+    /// <summary>
+    /// Sent when the ceiling medallion is removed.
+    /// </summary>
+    public struct OnDestroyMedalion
+    {
     }
 
     public struct OnEditeDefine
@@ -270,6 +298,13 @@ namespace MessageDef
         public int arg_matID;
     }
 
+    /// <summary>
+    /// Sent when a welcome panel button has switched the main panels.
+    /// </summary>
+    public struct OnPanelchange
+    {
+    }
+
     public struct OnParquet
     {
         public Vector3 po;
@@ -302,6 +337,13 @@ namespace MessageDef
     {
         public List<Texture> arg_texture;
         public GameObject arg_obj;
+    }
+
+    /// <summary>
+    /// Sent when the ceiling medallion is put back to its defaults.
+    /// </summary>
+    public struct OnResetMedalion
+    {
     }
 
     public struct OnRoomName
@@ -391,5 +433,12 @@ namespace MessageDef
     {
         public CommData.CountlyType arg_type;
         public CommIngType arg_commInyType;
+    }
+
+    /// <summary>
+    /// Sent when the render panel opens, so panels over the view close.
+    /// </summary>
+    public struct XuanRanIson
+    {
     }
 }

@@ -1,4 +1,3 @@
-using Zenrovik.UModeler.UI;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Zenrovik.Geometry;
 
 namespace Zenrovik.EditPloy
 {

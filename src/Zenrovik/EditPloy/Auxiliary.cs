@@ -1,7 +1,6 @@
 using Alchemy;
 using System;
 using System.Collections.Generic;
-using Zenrovik.UModeler.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 namespace Zenrovik.EditPloy

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenrovik.UModeler.UI;
 using UnityEngine;
 
 namespace Zenrovik.EditPloy

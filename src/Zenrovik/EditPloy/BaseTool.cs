@@ -208,6 +208,11 @@ namespace Zenrovik.EditPloy
 		 /// Either type may be null to go without that settings object; only the first gets a back
 		 /// link to the tool, so only it raises OnPropertiesChanged.
 		 /// </summary>
+		 protected void SetProperties(System.Type propertiesType)
+		 {
+			SetProperties(propertiesType, null);
+		 }
+
 		 protected void SetProperties(System.Type propertiesType, System.Type properties1Type)
 		 {
 			properties_ = propertiesType == null ? null : CreateInstance(propertiesType) as BaseToolProperties;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEditor;
 using UnityEngine;
 
 namespace Zenrovik.EditPloy {
@@ -519,7 +518,7 @@ namespace Zenrovik.EditPloy {
 						}
 						for (int j = 0; j < hole_polygons.Count; j++) {
 							for (int k = j + 1; k < hole_polygons.Count; k++) {
-								if (SimplePolygon.IntersectionTest(hole_polygons[j], hole_polygons[k]) != EXPolygonIntersection.Out) {
+								if (SimplePolygon.IntersectionTest(hole_polygons[j], hole_polygons[k]) != EIntersection.None) {
 									return false;
 								}
 							}

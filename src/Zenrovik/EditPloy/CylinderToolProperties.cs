@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenrovik.UModeler.Model;
 
 namespace Zenrovik.EditPloy
 {

@@ -534,8 +534,8 @@ namespace Zenrovik.EditPloy
                 Edge edge = new Edge(segment.vertices[index].pos, segment.vertices[(index + 1) % segment.vertices.Count].pos);
                 IndexPair edgeIndexPair = polygon.FindEdgeIndexPair(edge);
                 // Edges not found in the polygon are still drawn. Found edges are drawn only when
-                // their selection state is not ES_NONE.
-                if (edgeIndexPair == null || edgeIndexPair.selection != Enums.ES_NONE)
+                // their selection state is not None.
+                if (edgeIndexPair == null || edgeIndexPair.selection != SelectionType.None)
                     Gizmos.DrawLine(edge.p0 + polygon.Plane.Normal * offset, edge.p1 + polygon.Plane.Normal * offset);
             }
         }
@@ -546,7 +546,7 @@ namespace Zenrovik.EditPloy
             {
                 Edge edge = new Edge(segment.vertices[index].pos, segment.vertices[(index + 1) % segment.vertices.Count].pos);
                 IndexPair edgeIndexPair = polygon.FindEdgeIndexPair(edge);
-                if (edgeIndexPair == null || edgeIndexPair.selection != Enums.ES_NONE)
+                if (edgeIndexPair == null || edgeIndexPair.selection != SelectionType.None)
                     GLUtil.DrawLine(edge.p0 + polygon.Plane.Normal * offset, edge.p1 + polygon.Plane.Normal * offset);
             }
         }

@@ -309,7 +309,7 @@ namespace Zenrovik.EditPloy
 
             // In roof mode, forces the cursor to wall height plus delta so roof outlines stay on
             // one level.
-            if (EnumList.viewMode == EnumList.EMode.Roof&& UModelerEditor.GetLastPolygonInfo.tag== "roof")
+            if (EnumList.viewMode == Enums.ViewType.Top&& UModelerEditor.GetLastPolygonInfo.tag== "roof")
             {
                 cursor_.pos= new Vector3(cursor_.pos.x, DHConfig.WallHeight + delta, cursor_.pos.z);
             }

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Zenrovik.UModeler.UI;
 
 namespace Zenrovik.EditPloy
 {
-    [global::Tool(EToolGroup.Add, true, "", visible = true, displayName = "Multi PushPull", desc = "Multiple polygons are pushed or pulled along a helper line\n\n" + 
+    [Tool(EToolGroup.Add, true, "", visible = true, displayName = "Multi PushPull", desc = "Multiple polygons are pushed or pulled along a helper line\n\n" + 
         "<b>Steps</b>\n" +
         "1. Go to Multi PushPull Tool.\n" +
         "2. If no selected polygons, select several polygons.Then you can see the Help Line in yellow.\n" +

@@ -1,8 +1,5 @@
 using UnityEngine;
-using UnityEditor;
 using System.Collections.Generic;
-using CydaRex;
-using Zenrovik.UModeler.UI;
 
 namespace Zenrovik.EditPloy
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Zenrovik.UModelerX.Runtime;
 
 namespace Zenrovik.EditPloy
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Zenrovik.UModelerX.Runtime;
 
 namespace Zenrovik.EditPloy
 {

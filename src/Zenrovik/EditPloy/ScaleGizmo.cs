@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenrovik.UModelerX.Runtime;
 
 namespace Zenrovik.EditPloy
 {

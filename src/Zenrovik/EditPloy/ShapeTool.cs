@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Zenrovik.Modeller;
-using UModelerIcons;
 
 namespace Zenrovik.EditPloy
 {

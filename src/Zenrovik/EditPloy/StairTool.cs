@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MyMeshEditor;
 
 namespace Zenrovik.EditPloy
 {
@@ -81,7 +80,7 @@ namespace Zenrovik.EditPloy
 			// Share of the height taken by the leftover step, used to give its tread a
 			// proportional depth.
 			float num3 = num2 / stairToolProperties.height;
-			PlaneEx planeEx = BaseTool.FindBestPlane(this.spot_[0], this.spot_[1]);
+			PlaneEx planeEx = this.FindBestPlane(this.spot_[0], this.spot_[1]);
 			Vector2 vector = planeEx.ToPlaneCoord(this.spot_[0].pos);
 			Vector2 vector2 = planeEx.ToPlaneCoord(this.spot_[1].pos);
 			if (stairToolProperties.reverse)

@@ -8,7 +8,7 @@ namespace Zenrovik.EditPloy
     public class VertexTool : TransformTool
     {
         public VertexTool() : base(EElementType.Vertex)
-        {}
+        { canTrans = true; }
     }
 }
 

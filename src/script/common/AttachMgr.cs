@@ -1,7 +1,5 @@
 using Alchemy;
-using DrawArc;
 using MessageDef;
-using script.manager;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using LitJson;
 using System.Security.Cryptography;
-using UnityEngine.Networking;
 
 namespace script.common
 {

@@ -16,9 +16,10 @@ namespace script.common
 
         /// <summary>
         /// Every API address carries both keys in its query string. The trailing "&amp;" lets each
-        /// entry start directly with controller=.
+        /// entry start directly with controller=. The setting SHOP_ROOT, where it is set, names the
+        /// shop server's address in place of the fixed host.
         /// </summary>
-        public static string root = "https://www.mall.example/index.php?keyid=" + keyID + "&accesskey=" + accesskey + "&";
+        public static string root = (System.Environment.GetEnvironmentVariable("SHOP_ROOT") ?? "https://www.mall.example/index.php?") + "keyid=" + keyID + "&accesskey=" + accesskey + "&";
 
         //注册接口
         public static string regin = root + "controller=sapi&action=register";

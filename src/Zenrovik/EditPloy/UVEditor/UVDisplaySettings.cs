@@ -1,9 +1,7 @@
 using System;
 
 using UnityEngine;
-using UnityEditor;
 
-using Zenrovik.UModeler.UI;
 
 namespace Zenrovik.EditPloy.UVEditor
 {

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using UnityEditor;
 using Zenrovik.EditPloy.UVEditor;
-using Zenrovik.UModeler.UI;
 
 namespace Zenrovik.EditPloy.UVEditor
 {

@@ -1,8 +1,5 @@
 using UnityEngine;
-using UnityEditor;
 
-using UModeler.UI;
-using Zenrovik.UModeler.UI;
 
 namespace Zenrovik.EditPloy.UVEditor
 {

@@ -1,0 +1,155 @@
+// The host's part: builds the objects that a scene would hold, adds the project's start components,
+// runs the engine loop and takes typed commands (one a line) from stdin.
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+public static class Player
+{
+    /// <summary>Builds the named objects that scene <paramref name="name"/> holds and that the code finds.</summary>
+    public static void BuildScene(string name)
+    {
+        if (GameObject.Find("Canvas") == null)
+        {
+            var uiCamera = new GameObject("UI Camera", typeof(Camera)).GetComponent<Camera>();
+            foreach (string canvas in new[] { "Canvas", "TopCanvas" })
+            {
+                var c = new GameObject(canvas, typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
+                c.renderMode = RenderMode.ScreenSpaceOverlay;
+                c.worldCamera = uiCamera;
+            }
+        }
+        if (EventSystem.current == null)
+        {
+            new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule));
+        }
+        if (name == "Login")
+        {
+            new GameObject("SystemEvt", typeof(SystemEvt));
+            new GameObject("StartInit", typeof(StartInit));
+        }
+        else if (name == "Main")
+        {
+            var cam = new GameObject("Main Camera", typeof(Camera));
+            cam.tag = "MainCamera";
+            new GameObject("Directional Light", typeof(Light));
+        }
+        Canvas.ForceUpdateCanvases();
+    }
+
+    /// <summary>Starts the program: the login scene, with the scene builder handed to the engine.</summary>
+    public static void Start()
+    {
+        SceneManager.sceneBuilder = BuildScene;
+        BuildScene("Login");
+    }
+
+    public static GameObject FindPath(string path)
+    {
+        string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
+        foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
+        {
+            if (root.name != parts[0]) continue;
+            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+            if (t != null) return t.gameObject;
+        }
+        return null;
+    }
+
+    /// <summary>Runs one command; returns false on quit. What it prints goes to <paramref name="output"/>.</summary>
+    public static bool Run(string line, StringBuilder output)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, 3);
+        if (words[0].Length == 0) return true;
+        switch (words[0])
+        {
+            case "quit":
+                return false;
+            case "echo":
+                output.AppendLine(line.Substring(4).Trim());
+                return true;
+            case "frames":
+                for (int i = int.Parse(words[1]); i > 0; i--)
+                {
+                    EngineLoop.RunFrame();
+                    Thread.Sleep((int)(Time.frameLength * 1000));
+                }
+                return true;
+            case "tree":
+                foreach (GameObject root in words.Length > 1 ? new[] { Need(words[1]) } : SceneManager.GetActiveScene().GetRootGameObjects())
+                    Tree(root.transform, "", output);
+                return true;
+            case "click":
+                UIDriver.Click(Need(line.Substring(6).Trim()));
+                break;
+            case "type":
+                UIDriver.Type(Need(words[1]), words.Length > 2 ? words[2] : "");
+                break;
+            case "key":
+                var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+                Input.PressKey(key);
+                EngineLoop.RunFrame();
+                Input.ReleaseKey(key);
+                break;
+            case "mouse":
+                Input.MoveMouse(new Vector3(float.Parse(words[1]), float.Parse(words[2].Split(' ')[0]), 0));
+                break;
+            case "down":
+                Input.PressKey(KeyCode.Mouse0 + int.Parse(words[1]));
+                break;
+            case "up":
+                Input.ReleaseKey(KeyCode.Mouse0 + int.Parse(words[1]));
+                break;
+            default:
+                output.AppendLine("unknown command: " + words[0]);
+                return true;
+        }
+        EngineLoop.RunFrame();
+        return true;
+    }
+
+    static GameObject Need(string path)
+    {
+        return FindPath(path) ?? throw new ArgumentException("no object at " + path);
+    }
+
+    static void Tree(Transform t, string indent, StringBuilder output)
+    {
+        string state = UIDriver.Describe(t.gameObject);
+        output.AppendLine(indent + t.name + (t.gameObject.activeSelf ? "" : " (inactive)") + (state.Length > 0 ? "  " + state : ""));
+        foreach (Transform child in t) Tree(child, indent + "  ", output);
+    }
+
+    public static void Main(string[] args)
+    {
+        Console.OutputEncoding = new UTF8Encoding(false);
+        var lines = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string l;
+            while ((l = Console.ReadLine()) != null) lines.Add(l);
+            lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
+        Start();
+        EngineLoop.RunFrame();
+        while (!Application.quitRequested)
+        {
+            if (lines.TryTake(out string line, (int)(Time.frameLength * 1000)))
+            {
+                var output = new StringBuilder();
+                bool go;
+                try { go = Run(line, output); }
+                catch (Exception e) { output.AppendLine("error: " + e.Message); go = true; }
+                Console.Write(output);
+                if (!go) break;
+            }
+            else if (lines.IsCompleted) break;
+            else EngineLoop.RunFrame();
+        }
+    }
+}

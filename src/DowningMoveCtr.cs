@@ -1,0 +1,109 @@
+using UnityEngine;
+
+/// <summary>
+/// While a good downloads, its stand-in (the progress bar, or the model itself) follows the mouse
+/// over the surface its placement code belongs on: the floor, the roof or a wall face. A left
+/// click that is not on the UI drops it where it is. While something follows the mouse, the drag
+/// components leave the mouse alone (mGetBool).
+/// </summary>
+public class DowningMoveCtr : MonoBehaviour
+{
+    public enum LayerType
+    {
+        Floor,
+        Roof,
+        Face
+    }
+
+    /// <summary>
+    /// The surface of the last placed good; ReceiveMessage.SetCompont sets it from the placement
+    /// code.
+    /// </summary>
+    public static LayerType type = LayerType.Floor;
+
+    /// <summary>
+    /// The object that follows the mouse.
+    /// </summary>
+    public static GameObject obj;
+
+    /// <summary>
+    /// The placement code of the good being downloaded; it picks the surface to follow.
+    /// </summary>
+    public string layer;
+
+    private static DowningMoveCtr following;
+
+    public static bool mGetBool()
+    {
+        return following != null && obj != null;
+    }
+
+    void OnEnable()
+    {
+        following = this;
+    }
+
+    void OnDisable()
+    {
+        if (following == this)
+        {
+            following = null;
+        }
+    }
+
+    void Update()
+    {
+        if (obj == null)
+        {
+            enabled = false;
+            return;
+        }
+        if (Input.GetMouseButtonDown(0) && !ShareFunction.CursorOnGUI)
+        {
+            // Dropped: it stays where it is and the drag components take the mouse back.
+            enabled = false;
+            return;
+        }
+        Camera cam = Camera.main;
+        if (cam == null)
+        {
+            return;
+        }
+        RaycastHit hit;
+        if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, SurfaceMask()))
+        {
+            obj.transform.position = hit.point;
+        }
+    }
+
+    private int SurfaceMask()
+    {
+        LayerType surface = type;
+        switch (layer)
+        {
+            case "1":
+            case "63":
+                surface = LayerType.Floor;
+                break;
+            case "2":
+            case "201":
+            case "61":
+            case "64":
+                surface = LayerType.Roof;
+                break;
+            case "3":
+            case "62":
+                surface = LayerType.Face;
+                break;
+        }
+        switch (surface)
+        {
+            case LayerType.Roof:
+                return 1 << LyMgr.L_RoofLayer;
+            case LayerType.Face:
+                return 1 << LyMgr.L_WallLayer;
+            default:
+                return 1 << LyMgr.L_FloorLayer;
+        }
+    }
+}

@@ -1,0 +1,144 @@
+// A small working replacement of the shop server (the fixed host that IUrl.root names): an HTTP server on 127.0.0.1 that
+// answers the `controller=...&action=...` requests the program sends, from its own data files (data/) and from what
+// clients post to it, kept in a state folder (users, sessions, feedback).
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Web;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+public class ShopServer
+{
+    readonly HttpListener listener = new HttpListener();
+    readonly string dataDir, stateDir;
+    readonly object gate = new object();
+    public readonly string BaseUrl;
+
+    public ShopServer(int port, string stateDir)
+    {
+        dataDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+        this.stateDir = stateDir;
+        Directory.CreateDirectory(stateDir);
+        BaseUrl = "http://127.0.0.1:" + port + "/";
+        listener.Prefixes.Add(BaseUrl);
+    }
+
+    public static void Main(string[] args)
+    {
+        int port = args.Length > 0 ? int.Parse(args[0]) : 8765;
+        string state = args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "state");
+        var server = new ShopServer(port, state);
+        server.listener.Start();
+        Console.WriteLine("shop server on " + server.BaseUrl + "index.php?  state in " + state);
+        while (true)
+        {
+            HttpListenerContext ctx = server.listener.GetContext();
+            try { server.Handle(ctx); }
+            catch (Exception e) { Console.WriteLine(e); ctx.Response.StatusCode = 500; ctx.Response.Close(); }
+        }
+    }
+
+    void Handle(HttpListenerContext ctx)
+    {
+        string path = ctx.Request.Url.AbsolutePath.TrimStart('/');
+        if (path.StartsWith("files/"))
+        {
+            string file = Path.Combine(dataDir, "files", Path.GetFileName(path));
+            Send(ctx, File.Exists(file) ? File.ReadAllBytes(file) : null, "image/png");
+            return;
+        }
+        NameValueCollection query = ctx.Request.QueryString;
+        NameValueCollection form = new NameValueCollection();
+        if (ctx.Request.HttpMethod == "POST")
+        {
+            using (var reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+                form = HttpUtility.ParseQueryString(reader.ReadToEnd());
+        }
+        JObject reply;
+        lock (gate) reply = Answer(query["action"] ?? "", query, form);
+        Console.WriteLine(ctx.Request.HttpMethod + " " + query["action"] + " -> " + reply["code"]);
+        Send(ctx, Encoding.UTF8.GetBytes(reply.ToString(Formatting.None)), "application/json; charset=utf-8");
+    }
+
+    static void Send(HttpListenerContext ctx, byte[] body, string type)
+    {
+        if (body == null) ctx.Response.StatusCode = 404;
+        else
+        {
+            ctx.Response.ContentType = type;
+            ctx.Response.ContentLength64 = body.Length;
+            ctx.Response.OutputStream.Write(body, 0, body.Length);
+        }
+        ctx.Response.Close();
+    }
+
+    static JObject Ok(JToken data) { return new JObject { ["code"] = "200", ["data"] = data }; }
+    static JObject Fail(string message) { return new JObject { ["code"] = "100", ["data"] = message }; }
+
+    JObject Answer(string action, NameValueCollection query, NameValueCollection form)
+    {
+        switch (action)
+        {
+            case "register": return Register(form["username"], form["password"], form["password_confirm"]);
+            case "login": return Login(form["username"], form["password"]);
+            case "getAdList": return Ok(new JArray(Data("ads").Select(ad => { var a = (JObject)ad.DeepClone(); a["content"] = BaseUrl + a["content"]; return a; })));
+            case "createSuggestion": return Suggest(form);
+            default: return Fail("unknown action " + action);
+        }
+    }
+
+    JArray Data(string name) { return JArray.Parse(File.ReadAllText(Path.Combine(dataDir, name + ".json"))); }
+
+    JArray State(string name)
+    {
+        string file = Path.Combine(stateDir, name + ".json");
+        return File.Exists(file) ? JArray.Parse(File.ReadAllText(file)) : new JArray();
+    }
+
+    void Save(string name, JArray rows) { File.WriteAllText(Path.Combine(stateDir, name + ".json"), rows.ToString()); }
+
+    JObject Register(string user, string password, string confirm)
+    {
+        if (string.IsNullOrEmpty(user) || string.IsNullOrEmpty(password)) return Fail("用户名和密码不能为空");
+        if (password != confirm) return Fail("两次输入的密码不一致");
+        JArray users = State("users");
+        if (users.Any(u => (string)u["username"] == user)) return Fail("用户名已存在");
+        users.Add(new JObject { ["uid"] = (users.Count + 1).ToString(), ["username"] = user, ["password"] = password });
+        Save("users", users);
+        return Ok("注册成功");
+    }
+
+    JObject Login(string user, string password)
+    {
+        JToken found = State("users").FirstOrDefault(u => (string)u["username"] == user && (string)u["password"] == password);
+        if (found == null) return Fail("用户名或密码错误");
+        string token = Guid.NewGuid().ToString("N");
+        JArray sessions = State("sessions");
+        sessions.Add(new JObject { ["token"] = token, ["uid"] = found["uid"] });
+        Save("sessions", sessions);
+        JObject reply = Ok(token);
+        reply["uid"] = found["uid"];
+        return reply;
+    }
+
+    string UidOf(string token)
+    {
+        return (string)State("sessions").FirstOrDefault(s => (string)s["token"] == token)?["uid"];
+    }
+
+    JObject Suggest(NameValueCollection form)
+    {
+        string uid = UidOf(form["token"]);
+        if (uid == null) return Fail("请先登录");
+        if (string.IsNullOrEmpty(form["content"])) return Fail("内容不能为空");
+        JArray rows = State("feedback");
+        rows.Add(new JObject { ["uid"] = uid, ["title"] = form["title"], ["content"] = form["content"], ["time"] = form["time"] });
+        Save("feedback", rows);
+        return Ok("提交成功");
+    }
+}

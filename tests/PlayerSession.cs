@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+
+/// <summary>The program as its users start it: the Player under mono, fed commands on stdin, with its own PlayerPrefs folder.</summary>
+public sealed class PlayerSession : IDisposable
+{
+    readonly Process process;
+    readonly StringBuilder output = new StringBuilder();
+    public readonly string PersistentFolder;
+
+    public PlayerSession(string persistentFolder = null)
+    {
+        PersistentFolder = persistentFolder ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(PersistentFolder);
+        string dir = AppDomain.CurrentDomain.BaseDirectory;
+        var info = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "Player.exe") + "\"")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            UseShellExecute = false,
+            StandardOutputEncoding = Encoding.UTF8,
+        };
+        info.EnvironmentVariables["GAME_PERSISTENT"] = PersistentFolder;
+        process = Process.Start(info);
+        process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
+        process.BeginOutputReadLine();
+    }
+
+    public void Send(string command)
+    {
+        process.StandardInput.WriteLine(command);
+        process.StandardInput.Flush();
+    }
+
+    public string Output { get { lock (output) return output.ToString(); } }
+
+    /// <summary>Waits until the output holds <paramref name="text"/>; returns whether it came in time.</summary>
+    public bool WaitFor(string text, int seconds = 20)
+    {
+        var watch = Stopwatch.StartNew();
+        while (watch.Elapsed.TotalSeconds < seconds)
+        {
+            if (Output.Contains(text)) return true;
+            Thread.Sleep(50);
+        }
+        return false;
+    }
+
+    /// <summary>Prints the tree below <paramref name="path"/> and returns what it printed.</summary>
+    public string Tree(string path = "")
+    {
+        string marker = "--end " + Guid.NewGuid().ToString("N");
+        int start = Output.Length;
+        Send("tree " + path);
+        Send("echo " + marker);
+        WaitFor(marker);
+        string all = Output;
+        return all.Substring(start, all.IndexOf(marker, start) - start);
+    }
+
+    public void Dispose()
+    {
+        try
+        {
+            if (!process.HasExited)
+            {
+                Send("quit");
+                if (!process.WaitForExit(5000)) process.Kill();
+            }
+        }
+        catch (InvalidOperationException) { }
+        process.Dispose();
+    }
+}
