@@ -38,6 +38,7 @@ public static class Player
             var cam = new GameObject("Main Camera", typeof(Camera));
             cam.tag = "MainCamera";
             new GameObject("Directional Light", typeof(Light));
+            new GameObject("MainInit", typeof(MainInit));
         }
         Canvas.ForceUpdateCanvases();
     }

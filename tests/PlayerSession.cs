@@ -11,7 +11,7 @@ public sealed class PlayerSession : IDisposable
     readonly StringBuilder output = new StringBuilder();
     public readonly string PersistentFolder;
 
-    public PlayerSession(string persistentFolder = null)
+    public PlayerSession(ShopProcess shop = null, string persistentFolder = null)
     {
         PersistentFolder = persistentFolder ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(PersistentFolder);
@@ -24,6 +24,7 @@ public sealed class PlayerSession : IDisposable
             StandardOutputEncoding = Encoding.UTF8,
         };
         info.EnvironmentVariables["GAME_PERSISTENT"] = PersistentFolder;
+        if (shop != null) info.EnvironmentVariables["SHOP_ROOT"] = shop.Root;
         process = Process.Start(info);
         process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
         process.BeginOutputReadLine();

@@ -12,7 +12,15 @@ using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-public class ShopServer
+/// <summary>Marks a method that answers one action: JObject Name(NameValueCollection query, NameValueCollection form).</summary>
+[AttributeUsage(AttributeTargets.Method)]
+public sealed class ActionAttribute : Attribute
+{
+    public readonly string Name;
+    public ActionAttribute(string name) { Name = name; }
+}
+
+public partial class ShopServer
 {
     readonly HttpListener listener = new HttpListener();
     readonly string dataDir, stateDir;
@@ -80,16 +88,27 @@ public class ShopServer
     static JObject Ok(JToken data) { return new JObject { ["code"] = "200", ["data"] = data }; }
     static JObject Fail(string message) { return new JObject { ["code"] = "100", ["data"] = message }; }
 
+    Dictionary<string, System.Reflection.MethodInfo> actions;
+
     JObject Answer(string action, NameValueCollection query, NameValueCollection form)
     {
-        switch (action)
+        if (actions == null)
         {
-            case "register": return Register(form["username"], form["password"], form["password_confirm"]);
-            case "login": return Login(form["username"], form["password"]);
-            case "getAdList": return Ok(new JArray(Data("ads").Select(ad => { var a = (JObject)ad.DeepClone(); a["content"] = BaseUrl + a["content"]; return a; })));
-            case "createSuggestion": return Suggest(form);
-            default: return Fail("unknown action " + action);
+            actions = new Dictionary<string, System.Reflection.MethodInfo>();
+            foreach (var m in GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public))
+                foreach (ActionAttribute a in m.GetCustomAttributes(typeof(ActionAttribute), false))
+                    actions[a.Name] = m;
         }
+        if (!actions.TryGetValue(action, out var method)) return Fail("unknown action " + action);
+        return (JObject)method.Invoke(this, new object[] { query, form });
+    }
+
+    [Action("register")] JObject Register(NameValueCollection query, NameValueCollection form) { return Register(form["username"], form["password"], form["password_confirm"]); }
+    [Action("login")] JObject Login(NameValueCollection query, NameValueCollection form) { return Login(form["username"], form["password"]); }
+    [Action("getAdList")]
+    JObject AdList(NameValueCollection query, NameValueCollection form)
+    {
+        return Ok(new JArray(Data("ads").Select(ad => { var a = (JObject)ad.DeepClone(); a["content"] = BaseUrl + a["content"]; return a; })));
     }
 
     JArray Data(string name) { return JArray.Parse(File.ReadAllText(Path.Combine(dataDir, name + ".json"))); }
@@ -131,7 +150,8 @@ public class ShopServer
         return (string)State("sessions").FirstOrDefault(s => (string)s["token"] == token)?["uid"];
     }
 
-    JObject Suggest(NameValueCollection form)
+    [Action("createSuggestion")]
+    JObject Suggest(NameValueCollection query, NameValueCollection form)
     {
         string uid = UidOf(form["token"]);
         if (uid == null) return Fail("请先登录");
