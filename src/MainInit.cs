@@ -13,6 +13,17 @@ public class MainInit : MonoBehaviour
         CommInter.OnOpenWindow(PanelName.UIComm);
         CommInter.OnOpenWindow(PanelName.UITitle);
         new Message_Deal();
+        // The closet and cabinet handlers: they listen from here on and act once the closet mode starts.
+        new SelectionMgr();
+        new ClosetDrag();
+        new ClosetScale();
+        new BoundsLine();
+        new SpaceGuideLine();
+        new PillarScale();
+        new WaterTankCreator();
+        new FrameDoorCreator();
+        new UI_OpenDoor();
+        ClosetDoorMgr.ListenOpen();
         SystemEvt.InitManager();
         Singleton<LoadDataManager>.Instance.LoadAllData();
     }

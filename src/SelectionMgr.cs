@@ -63,6 +63,7 @@ public class SelectionMgr {
         YiGui_BanJianDownLoad.LoadedObjEvt -= LoadedObjEvtHdl;
         SystemEvt.CleanData -= Clear;
         BoundsLine.CancelAllDraw();
+        SpaceGuideLine.ClearLine();
     }
 
     public static void AddSelectionEvtListener(SelectionCallback callback, BoxType type) {
@@ -243,6 +244,7 @@ public class SelectionMgr {
                 if (SelectingObjEvt != null) {
                     SelectingObjEvt(selectedObj);
                 }
+                SpaceGuideLine.AddLine(selectedObj, SpaceGuideLine.LineDir.All);
 
                 // 判断是否为 前挡脸
                 BoxType bt = ClosetTools.GetData(selectedObj).type;
@@ -370,6 +372,7 @@ public class SelectionMgr {
                 UI_OpenDoor.Show(false, UI_OpenDoor.ShowPos.MousePos);
                 BoundsLine.CancelAllDraw();
                 CommInter.OnCloseWindow(PanelName.UICommonAttribute, true);
+                SpaceGuideLine.ClearLine();
 
                 ChangeChildsLayer(selectedObj, false);
                 selectedObj = null;
@@ -475,6 +478,7 @@ public class SelectionMgr {
         // Unlike the click path, this call does not check for listeners and throws if none are
         // subscribed.
         SelectingObjEvt(obj);
+        SpaceGuideLine.AddLine(obj, SpaceGuideLine.LineDir.All);
         #endregion
         isLoadedObj = true;
 		// 可进行 删除 或 其它操作

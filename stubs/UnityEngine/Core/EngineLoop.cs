@@ -122,7 +122,7 @@ namespace UnityEngine
 
         static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
 
-        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, end-of-frame coroutines, then deferred destroys.</summary>
+        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, the cameras' render callbacks, end-of-frame coroutines, then deferred destroys.</summary>
         public static void RunFrame()
         {
             Time.Advance();
@@ -140,6 +140,10 @@ namespace UnityEngine
             StepCoroutines(false);
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Contains(mb)) Call(mb, "LateUpdate");
+            // Rendering: each enabled camera, by depth, calls OnPreRender and OnPostRender on the behaviours of its object.
+            foreach (Camera cam in Camera.allCameras)
+                foreach (MonoBehaviour mb in cam.GetComponents<MonoBehaviour>())
+                    if (Live(mb) && started.Contains(mb)) { Call(mb, "OnPreRender"); Call(mb, "OnPostRender"); }
             StepCoroutines(true);
             foreach (var pair in destroyQueue.ToArray())
             {
