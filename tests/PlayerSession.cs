@@ -62,6 +62,21 @@ public sealed class PlayerSession : IDisposable
         return all.Substring(start, all.IndexOf(marker, start) - start);
     }
 
+    /// <summary>Runs frames until the tree below <paramref name="path"/> holds <paramref name="text"/>; returns that tree (or the last one).</summary>
+    public string WaitForTree(string path, string text, int seconds = 20)
+    {
+        var watch = Stopwatch.StartNew();
+        string tree;
+        do
+        {
+            tree = Tree(path);
+            if (tree.Contains(text)) break;
+            Send("frames 3");
+        }
+        while (watch.Elapsed.TotalSeconds < seconds);
+        return tree;
+    }
+
     public void Dispose()
     {
         try
