@@ -81,4 +81,23 @@ public class AccountTests
             Assert.True(player.WaitFor("OpenURL: http://www.mall.example/index.php?controller=site&action=survey"));
         }
     }
+
+    [Fact]
+    public void TheFeedbackFormPostsAMessageThatTheServerKeeps()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = MainSceneTests.LogIn(shop, "fay"))
+        {
+            player.Send("click Canvas/UITitle/bg/grid/talk_btn");
+            player.Send("click Canvas/UIFeedback/types/gaishan");
+            player.Send("type Canvas/UIFeedback/input 灯光太暗");
+            player.Send("click Canvas/UIFeedback/submit");
+            Assert.Contains("提交反馈意见成功", player.WaitForTree("TopCanvas", "提交反馈意见成功"));
+            Assert.DoesNotContain("UIFeedback", player.Tree("Canvas"));
+            string kept = File.ReadAllText(shop.StateFile("feedback"));
+            Assert.Contains("灯光太暗", kept);
+            Assert.Contains("改善建议", kept);
+            Assert.Contains("\"uid\": \"1\"", kept);
+        }
+    }
 }

@@ -154,7 +154,7 @@ public partial class ShopServer
     JObject Suggest(NameValueCollection query, NameValueCollection form)
     {
         string uid = UidOf(form["token"]);
-        if (uid == null) return Fail("请先登录");
+        if (uid == null || uid != form["uid"]) return Fail("请先登录");
         if (string.IsNullOrEmpty(form["content"])) return Fail("内容不能为空");
         JArray rows = State("feedback");
         rows.Add(new JObject { ["uid"] = uid, ["title"] = form["title"], ["content"] = form["content"], ["time"] = form["time"] });
