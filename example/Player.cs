@@ -35,7 +35,7 @@ public static class Player
         }
         else if (name == "Main")
         {
-            var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour));
+            var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour), typeof(Alchemy.UFrame));
             cam.tag = "MainCamera";
             new GameObject("Directional Light", typeof(Light));
             new GameObject("MainInit", typeof(MainInit));
@@ -98,7 +98,7 @@ public static class Player
                 Input.ReleaseKey(key);
                 break;
             case "mouse":
-                Input.MoveMouse(new Vector3(float.Parse(words[1]), float.Parse(words[2].Split(' ')[0]), 0));
+                Input.MoveMouse(ScreenPoint(line.Substring(5).Trim()));
                 break;
             case "down":
                 Input.PressKey(KeyCode.Mouse0 + int.Parse(words[1]));
@@ -112,6 +112,21 @@ public static class Player
         }
         EngineLoop.RunFrame();
         return true;
+    }
+
+    /// <summary>"X Y": a screen point; "X Y Z": the screen point of a point of the world, as the main camera shows it;
+    /// otherwise the path of an object: the centre of its rect on the screen, or the screen point of its position.</summary>
+    static Vector3 ScreenPoint(string arg)
+    {
+        string[] n = arg.Split(' ');
+        var v = new float[n.Length];
+        if (n.Length >= 2 && n.Length <= 3 && n.Select((s, i) => float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v[i])).All(ok => ok))
+            return n.Length == 2 ? new Vector3(v[0], v[1], 0) : Camera.main.WorldToScreenPoint(new Vector3(v[0], v[1], v[2]));
+        Transform t = Need(arg).transform;
+        if (!(t is RectTransform rt)) return Camera.main.WorldToScreenPoint(t.position);
+        var corners = new Vector3[4];
+        rt.GetWorldCorners(corners);
+        return (corners[0] + corners[2]) / 2f;
     }
 
     static GameObject Need(string path)

@@ -155,11 +155,13 @@ public class ClosetHandleMgr
     }
 
     /// <summary>
-    /// A selected door or drawer shows its handle in the attribute panel.
+    /// A selected door shows its handle in the attribute panel (only a door's panel has a handle
+    /// section); the doors of a selected closet are passed over.
     /// </summary>
     static void OnFrontSelected(GameObject front)
     {
         MessageDef.OnEditHandle h;
+        if (front != SelectionMgr.selectedObj || ClosetTools.GetData(front).type != BoxType.Door) return;
         if (front && dicHandle.TryGetValue(front, out h) && h.arg_obj)
         {
             MessageInterface<MessageDef.OnEditHandle>.Dispatch(new MessageDef.OnEditHandle

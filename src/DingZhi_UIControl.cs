@@ -183,7 +183,8 @@ public class DingZhi_UIControl
     }
 
     /// <summary>
-    /// The reply is a goods list whose last entry holds the paging (page_count).
+    /// The reply is an object of the page's goods ("0", "1", ...) and the paging: page_count for a
+    /// category, extend_data.page_total for a search.
     /// </summary>
     static IEnumerator LoadGoods(string url, string id, string search, int page, string extra)
     {
@@ -202,15 +203,19 @@ public class DingZhi_UIControl
         }
         JsonData getData = json["data"];
         int pageCount = 0;
+        if (ReadJSON.ContainsKey(getData, "page_count"))
+        {
+            pageCount = int.Parse(getData["page_count"].ToString());
+        }
+        else if (ReadJSON.ContainsKey(getData, "extend_data"))
+        {
+            pageCount = int.Parse(getData["extend_data"]["page_total"].ToString());
+        }
         JsonData items = new JsonData();
         items.SetJsonType(JsonType.Array);
         for (int i = 0; i < getData.Count; i++)
         {
-            if (ReadJSON.ContainsKey(getData[i], "page_count"))
-            {
-                pageCount = int.Parse(getData[i]["page_count"].ToString());
-            }
-            else if (ReadJSON.ContainsKey(getData[i], "goods_id"))
+            if (getData[i] != null && getData[i].IsObject && ReadJSON.ContainsKey(getData[i], "goods_id"))
             {
                 items.Add(getData[i]);
             }

@@ -58,6 +58,7 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitingOn;
         internal float resumeAt;
+        internal int yieldFrame = -1;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -72,6 +73,8 @@ namespace UnityEngine
             object w = waitingOn;
             if (w is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame) return false;
+            // As in Unity, a routine that yielded (other than for the end of the frame) resumes in a later frame.
+            if (yieldFrame == Time.frameCount) return false;
             if (w == null || w is WaitForFixedUpdate) return true;
             if (w is WaitForSeconds) return Time.time >= resumeAt;
             if (w is Coroutine c) return c.done;
@@ -93,6 +96,7 @@ namespace UnityEngine
                 object y = top.Current;
                 if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { stack.Push(nested); continue; }
                 waitingOn = y;
+                yieldFrame = Time.frameCount;
                 if (y is WaitForSeconds ws) resumeAt = Time.time + ws.seconds;
                 return true;
             }

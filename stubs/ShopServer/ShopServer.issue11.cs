@@ -1,0 +1,59 @@
+// The closet and kitchen-cabinet catalogue of the shop server: its category trees (data/closet/categories.json), the goods'
+// cabinet packages (data/closet/<package_file>.json: the boards of a cabinet, sent as the JSON text of a good's "package"),
+// the sections of countertop edges and trim lines (a good's "profile", sent the same way as a list of points) and the
+// variants of a catalogue item (goods rows whose "item" names the first of them, listed as one row of comma lists).
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+public partial class ShopServer
+{
+    /// <summary>The catalogue trees: the main one and the closet ones.</summary>
+    IEnumerable<JToken> CategoryTrees() { return Data("goods_category").Concat(Data("closet/categories")); }
+
+    /// <summary>The tree under a top-level category as a one-entry list, or null when no tree has that root.</summary>
+    JArray CategoryTree(string id)
+    {
+        JToken root = CategoryTrees().FirstOrDefault(c => (string)c["id"] == id);
+        return root == null ? null : new JArray(root);
+    }
+
+    /// <summary>Whether a good is filed under the category or under one below it.</summary>
+    bool InCategory(JToken good, string cid)
+    {
+        string own = (string)good["cid"];
+        if (own == null || cid == null) return false;
+        if (own == cid) return true;
+        foreach (JToken top in CategoryTrees())
+            foreach (JToken second in top["second"] ?? new JArray())
+                foreach (JToken third in second["third"] ?? new JArray())
+                    if ((string)third["id"] == own && ((string)second["id"] == cid || (string)top["id"] == cid)) return true;
+        return false;
+    }
+
+    /// <summary>List rows with the variants of an item folded into its row: goods_id, name, img and goods_no become comma lists, the item's own first.</summary>
+    static IEnumerable<JToken> Variants(IEnumerable<JToken> rows, IEnumerable<JToken> goods)
+    {
+        var itemOf = goods.ToDictionary(g => (string)g["goods_id"], g => (string)g["item"] ?? (string)g["goods_id"]);
+        foreach (var group in rows.GroupBy(r => itemOf.TryGetValue((string)r["goods_id"], out string item) ? item : (string)r["goods_id"]))
+        {
+            var row = (JObject)group.First().DeepClone();
+            if (group.Count() > 1)
+                foreach (string f in new[] { "goods_id", "name", "img", "goods_no" })
+                    row[f] = string.Join(",", group.Select(r => (string)r[f]));
+            yield return row;
+        }
+    }
+
+    /// <summary>A good's package as the client reads it: the JSON text of its cabinet's boards, or of its section's points.</summary>
+    string Package(JToken good)
+    {
+        if (good["package_file"] != null)
+            return JToken.Parse(File.ReadAllText(Path.Combine(dataDir, "closet", (string)good["package_file"] + ".json"))).ToString(Formatting.None);
+        if (good["profile"] != null)
+            return new JArray(good["profile"].Select(p => new JObject { ["x"] = p[0], ["y"] = p[1] })).ToString(Formatting.None);
+        return (string)good["package"] ?? "";
+    }
+}
