@@ -206,6 +206,11 @@ public class RegainHouseMgr
                     // Furniture is always read from FloorLayer1 structures, whatever the current
                     // floor is.
                     RegainModel(data["goods_info"], orderDetail["FloorLayer1"]);
+                    // The plan's closets, as orderDesign saved them.
+                    if (ReadJSON.ContainsKey(data, "design_info"))
+                    {
+                        ClosetTools.RegainYGData(data["design_info"]);
+                    }
 
                     // Edit regions wait in RegainEditeRegion until door and window restore has
                     // brought dwCount down.

@@ -1,8 +1,10 @@
 // The closet and kitchen-cabinet catalogue of the shop server: its category trees (data/closet/categories.json), the goods'
 // cabinet packages (data/closet/<package_file>.json: the boards of a cabinet, sent as the JSON text of a good's "package"),
 // the sections of countertop edges and trim lines (a good's "profile", sent the same way as a list of points) and the
-// variants of a catalogue item (goods rows whose "item" names the first of them, listed as one row of comma lists).
+// variants of a catalogue item (goods rows whose "item" names the first of them, listed as one row of comma lists), and
+// the closets of saved plans (state "designs": the JSON text that orderDesign posts for an order).
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
@@ -55,5 +57,26 @@ public partial class ShopServer
         if (good["profile"] != null)
             return new JArray(good["profile"].Select(p => new JObject { ["x"] = p[0], ["y"] = p[1] })).ToString(Formatting.None);
         return (string)good["package"] ?? "";
+    }
+
+    /// <summary>Keeps the closets of a saved plan: the posted JSON replaces what the order had.</summary>
+    [Action("orderDesign")]
+    JObject OrderDesign(NameValueCollection query, NameValueCollection form)
+    {
+        if (UidOf(form["token"]) == null) return Fail("请先登录");
+        if (string.IsNullOrEmpty(form["orderId"])) return Fail("方案不存在");
+        JArray rows = State("designs");
+        foreach (JToken old in rows.Where(d => (string)d["orderId"] == form["orderId"]).ToList()) old.Remove();
+        rows.Add(new JObject { ["orderId"] = form["orderId"], ["json"] = form["json"] ?? "[]" });
+        Save("designs", rows);
+        return Ok("保存成功");
+    }
+
+    /// <summary>The closets of a plan as its detail gives them (design_info: entries with the JSON text): what was saved for the order, or the plan's own.</summary>
+    JArray Designs(string orderId, JToken plan)
+    {
+        var saved = State("designs").Where(d => (string)d["orderId"] == orderId).Select(d => (JToken)new JObject { ["json"] = d["json"] });
+        var own = (plan?["design_info"] ?? new JArray()).Select(d => (JToken)new JObject { ["json"] = d["json"].Type == JTokenType.String ? d["json"] : d["json"].ToString(Formatting.None) });
+        return new JArray(saved.Concat(own));
     }
 }
