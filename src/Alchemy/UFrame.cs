@@ -40,7 +40,11 @@ namespace Alchemy
 
         void Update()
         {
-            UpdateEvt?.Invoke();
+            // Only the main camera's hooks run the frame handlers; a capture camera's are there for its drawing.
+            if (inst == this)
+            {
+                UpdateEvt?.Invoke();
+            }
         }
 
         void OnPostRender()
