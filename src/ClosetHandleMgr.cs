@@ -65,9 +65,10 @@ public class ClosetHandleMgr
         {
             AddFronts(UI_OpenDrawer.drawerList);
         }
-        // A single selected door or drawer that is not in the lists above.
+        // A single selected door or drawer that is not in the lists above, with a handle or without.
         GameObject sel = SelectionMgr.selectedObj;
-        if (handleParentList.Count == 0 && sel && dicHandle.ContainsKey(sel))
+        BoxType selType = sel ? ClosetTools.GetData(sel).type : BoxType.Board;
+        if (handleParentList.Count == 0 && (selType == BoxType.Door || selType == BoxType.Drawer))
         {
             handleParentList.Add(sel);
         }
