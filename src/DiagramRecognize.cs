@@ -271,7 +271,7 @@ public class DiagramRecognize
     {
         // Converts in place, so the input Mat is overwritten and is no longer the plain texture
         // copy.
-        Imgproc.cvtColor(img, img, Imgproc.COLOR_BayerGB2BGR);      //拜耳格式转换为彩色矩阵
+        Imgproc.cvtColor(img, img, Imgproc.COLOR_RGB2BGR);      //RGB纹理转换为BGR彩色矩阵
         Mat gry_img = img.clone();
         Imgproc.cvtColor(img, gry_img, Imgproc.COLOR_BGR2GRAY);     //克隆灰度矩阵为灰度图
         Mat bw = gry_img.clone(); //构建二值空矩阵

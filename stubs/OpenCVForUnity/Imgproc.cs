@@ -5,8 +5,8 @@ namespace OpenCVForUnity
 {
     public class Imgproc
     {
+        public const int COLOR_RGB2BGR = 4;
         public const int COLOR_BGR2GRAY = 6;
-        public const int COLOR_BayerGB2BGR = 47;
 
         public const int ADAPTIVE_THRESH_MEAN_C = 0;
         public const int ADAPTIVE_THRESH_GAUSSIAN_C = 1;

@@ -161,6 +161,7 @@ namespace UnityEngine
         {
             if (value.Type == JTokenType.Null) return null;
             if (typeof(Object).IsAssignableFrom(type)) return Resolve((string)value, type, root);
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(type) && value is JArray calls) return PersistentCalls(calls, type, root);
             if (type.IsArray && value is JArray arr)
             {
                 Type e = type.GetElementType();
