@@ -85,6 +85,9 @@ public static class Player
                 foreach (GameObject root in words.Length > 1 ? new[] { Need(words[1]) } : SceneManager.GetActiveScene().GetRootGameObjects())
                     Tree(root.transform, "", output);
                 return true;
+            case "inspect":
+                Inspect(Need(words[1]), output);
+                return true;
             case "click":
                 UIDriver.Click(Need(line.Substring(6).Trim()));
                 break;
@@ -123,6 +126,22 @@ public static class Player
     static GameObject Need(string path)
     {
         return FindPath(path) ?? throw new ArgumentException("no object at " + path);
+    }
+
+    /// <summary>Prints an object's world position and scale and, for a renderer, its material's colour and texture size.</summary>
+    static void Inspect(GameObject go, StringBuilder output)
+    {
+        Func<Vector3, string> v = p => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.###}, {1:0.###}, {2:0.###})", p.x, p.y, p.z);
+        output.Append(go.name + (go.activeInHierarchy ? "" : " (inactive)") + " position " + v(go.transform.position) + " scale " + v(go.transform.lossyScale));
+        Renderer r = go.GetComponent<Renderer>();
+        if (r != null && r.sharedMaterial != null)
+        {
+            Color c = r.sharedMaterial.color;
+            Texture tex = r.sharedMaterial.mainTexture;
+            output.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, " color ({0:0.###}, {1:0.###}, {2:0.###}, {3:0.###})", c.r, c.g, c.b, c.a));
+            if (tex != null) output.Append(" texture " + tex.width + "x" + tex.height);
+        }
+        output.AppendLine();
     }
 
     static void Tree(Transform t, string indent, StringBuilder output)

@@ -165,8 +165,9 @@ public class LinMoTuMgr
         {
             return;
         }
-        // The sheet shows only in top view and only while isCadVisoal is set.
-        if (EnumList.viewMode != Enums.ViewType.Top || !isCadVisoal)
+        // The sheet shows only in the top-down views (floor plan and ceiling plan) and only while
+        // isCadVisoal is set.
+        if (EnumList.viewMode != Enums.ViewType.TwoD && EnumList.viewMode != Enums.ViewType.Top || !isCadVisoal)
         {
             copyCAD.SetActive(false);
         }
