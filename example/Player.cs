@@ -86,7 +86,7 @@ public static class Player
                     Tree(root.transform, "", output);
                 return true;
             case "inspect":
-                Inspect(Need(words[1]), output);
+                Inspect(Need(line.Trim().Substring(7).Trim()), output);
                 return true;
             case "click":
                 UIDriver.Click(Need(line.Substring(6).Trim()));

@@ -51,11 +51,16 @@ public sealed class PlayerSession : IDisposable
     }
 
     /// <summary>Prints the tree below <paramref name="path"/> and returns what it printed.</summary>
-    public string Tree(string path = "")
+    public string Tree(string path = "") { return Ask("tree " + path); }
+
+    /// <summary>Prints the object's position, scale and material (the Player's inspect) and returns what it printed.</summary>
+    public string Inspect(string path) { return Ask("inspect " + path); }
+
+    string Ask(string command)
     {
         string marker = "--end " + Guid.NewGuid().ToString("N");
         int start = Output.Length;
-        Send("tree " + path);
+        Send(command);
         Send("echo " + marker);
         WaitFor(marker);
         string all = Output;

@@ -25,11 +25,44 @@ public class TracingImageTests
     }
 
     /// <summary>Logs in, opens the tracing image from the toolbar and picks the plan in the file dialog.</summary>
-    static void ImportPlan(PlayerSession player)
+    static PlayerSession ImportPlan(ShopProcess shop)
     {
-        player.LogIn();
-        player.Send("click Canvas/UIComm/GongJu/import/importBtn/Pnl/linmotu");
+        PlayerSession player = MainSceneTests.LogIn(shop);
+        player.Send("click Canvas/UIWelcomePanel/btns/trace");
         player.Send("pick " + MakePlan(player.PersistentFolder));
         player.Send("frames 3");
+        return player;
+    }
+
+    [Fact]
+    public void ATracingImageLiesUnderThePlanWithItsRulerAndIsScaledShownHiddenAndDeleted()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = ImportPlan(shop))
+        {
+            Assert.Contains("rawimage", player.WaitForTree("Canvas/UILMTBtnPanel", "rawimage"));
+            player.Send("click " + Panel + "ManualDrawingBtn");
+            Assert.DoesNotContain("UILMTBtnPanel", player.Tree("Canvas"));
+            Assert.Contains("copyCAD position (0, -0.1, 0) scale (0.4, 1, 0.3) color (1, 1, 1, 1) texture 400x300", player.Inspect("copyCAD"));
+            Assert.Contains("scale position (0, 4, 0) scale (1, 1, 1)", player.Inspect("Scale(Clone)/scale"));
+
+            player.Send("type " + Lmt + "rulerInput 2000");
+            player.Send("click " + Lmt + "proportPanel/OnsureBtn");
+            Assert.Contains("scale (0.8, 2, 0.6)", player.Inspect("copyCAD"));
+            Assert.Contains("proportPanel (inactive)", player.Tree(Lmt));
+
+            player.Send("click " + Lmt + "settingPanel/isShowLinMotu");
+            player.Send("frames 2");
+            Assert.Contains("copyCAD (inactive)", player.Inspect("copyCAD"));
+            player.Send("click " + Lmt + "settingPanel/lmtSettingBtn");
+            player.Send("frames 2");
+            Assert.DoesNotContain("inactive", player.Inspect("copyCAD"));
+            Assert.DoesNotContain("proportPanel (inactive)", player.Tree(Lmt));
+
+            player.Send("click " + Lmt + "settingPanel/delBtn");
+            Assert.Contains("linmotu (inactive)", player.Tree("Canvas/UIComm"));
+            Assert.Contains("no object at copyCAD", player.Inspect("copyCAD"));
+            Assert.Contains("no object at Scale(Clone)", player.Inspect("Scale(Clone)"));
+        }
     }
 }

@@ -142,7 +142,14 @@ namespace UnityEngine
             farPoint = inv.MultiplyPoint(new Vector3(x, y, 1f));
         }
 
-        public void Render() { }
+        // Nothing is drawn; a solid-colour clear fills the target texture with the background colour.
+        public void Render()
+        {
+            if (target == null || clear != CameraClearFlags.SolidColor) return;
+            Color32 c = background;
+            Color32[] pixels = target.Pixels;
+            for (int i = 0; i < pixels.Length; i++) pixels[i] = c;
+        }
         public void RenderWithShader(Shader shader, string replacementTag) { }
         public void SetReplacementShader(Shader shader, string replacementTag) { }
         public void ResetReplacementShader() { }
