@@ -161,9 +161,13 @@ namespace RegionAlgorism
                         }
 
                         Point newPoint = NewPoint(crossPoint);
-                        // A crossing at an existing endpoint needs no split.
+                        // A crossing at an existing endpoint needs no split of that edge; the new
+                        // edge is still cut there.
                         if (newPoint.Equals(crossEdges[j].p1) || newPoint.Equals(crossEdges[j].p2))
+                        {
+                            crossPoints[Point.Distance(edges[i].p1, newPoint)] = newPoint.Equals(crossEdges[j].p1) ? crossEdges[j].p1 : crossEdges[j].p2;
                             continue;
+                        }
                         // Keyed by distance from p1 so the new edge is cut in order along its
                         // length. Two crossings at the same distance would throw on Add.
                         crossPoints.Add(Point.Distance(edges[i].p1, newPoint), newPoint);
@@ -172,7 +176,7 @@ namespace RegionAlgorism
                         AddEdge(newPoint, crossEdges[j].p2, crossEdges[j]);
                     }
 
-                    // If every crossing was at an existing endpoint, the edge itself is not added.
+                    // If every crossing was an overlap, the edge itself is not added.
                     if(crossPoints.Count == 0)
                         continue;
 
