@@ -28,6 +28,7 @@ public class TracingImageTests
     static PlayerSession ImportPlan(ShopProcess shop)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
+        player.Send("frames 1");
         player.Send("click Canvas/UIWelcomePanel/btns/trace");
         player.Send("pick " + MakePlan(player.PersistentFolder));
         player.Send("frames 3");
@@ -63,6 +64,87 @@ public class TracingImageTests
             Assert.Contains("linmotu (inactive)", player.Tree("Canvas/UIComm"));
             Assert.Contains("no object at copyCAD", player.Inspect("copyCAD"));
             Assert.Contains("no object at Scale(Clone)", player.Inspect("Scale(Clone)"));
+        }
+    }
+
+    /// <summary>Recognises the imported plan's walls with a ruler length of 1000 (100 pixels a metre).</summary>
+    static PlayerSession RecognisePlan(ShopProcess shop)
+    {
+        PlayerSession player = ImportPlan(shop);
+        player.WaitForTree("Canvas/UILMTBtnPanel", "rawimage");
+        player.Send("click " + Panel + "AutomaticBtn");
+        player.Send("type " + Lmt + "rulerInput 1000");
+        player.Send("click " + Lmt + "proportPanel/OnsureBtn");
+        return player;
+    }
+
+    [Fact]
+    public void RecognitionTurnsTheImagesWallLinesIntoWallsAndRoomsUnderTransparentFloors()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = RecognisePlan(shop))
+        {
+            string labels = player.Tree("Canvas/ImportObj");
+            Assert.Contains("area  text \"2.81m²\"", labels);
+            Assert.Contains("area  text \"2.83m²\"", labels);
+            Assert.Contains("text \"3090\"", labels);
+            Assert.Contains("text \"2100\"", labels);
+            string house = player.Tree("ROOT");
+            Assert.Contains("Room1_Floor", house);
+            Assert.DoesNotContain("Room2", house);
+            Assert.Contains("color (0.784, 0.784, 0.784, 0.5)", player.Inspect("ROOT/HouseFloor/Room0_Floor"));
+            player.Send("set " + Lmt + "settingPanel/alphaSlider 0.3");
+            Assert.Contains("color (0.784, 0.784, 0.784, 0.3)", player.Inspect("ROOT/HouseFloor/Room1_Floor"));
+        }
+    }
+
+    [Fact]
+    public void TheConstructionDrawingOfAPlanIsSavedAsAnImageUnderStreamingAssets()
+    {
+        string file = Path.Combine(Application.streamingAssetsPath, "ScreenShot.png");
+        File.Delete(file);
+        try
+        {
+            using (var shop = new ShopProcess())
+            using (var player = RecognisePlan(shop))
+            {
+                player.Send("click Canvas/UIComm/GongJu/export");
+                string window = player.Tree("Canvas/UICeramicTilePlans_New");
+                Assert.Contains("套内面积:5.64m²", window);
+                Assert.Contains("uiArea  input \"5.64\"", window);
+                player.Send("click Canvas/UICeramicTilePlans_New/largeBtn");
+                Assert.Contains("scale (1.1, 1.1, 1.1)", player.Inspect("Canvas/UICeramicTilePlans_New/ScaleRT"));
+                player.Send("click Canvas/UICeramicTilePlans_New/WholeHouseBtn");
+                player.Tree("Canvas");
+                var drawing = new Texture2D(2, 2);
+                Assert.True(drawing.LoadImage(File.ReadAllBytes(file)));
+                Assert.Equal(1200, drawing.width);
+                Assert.Equal(900, drawing.height);
+            }
+        }
+        finally { File.Delete(file); }
+    }
+
+    [Fact]
+    public void ACancelledFileDialogOpensNothingAndARulerLengthOfZeroIsRefused()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = MainSceneTests.LogIn(shop))
+        {
+            player.Send("frames 1");
+            player.Send("click Canvas/UIWelcomePanel/btns/trace");
+            player.Send("pick");
+            player.Send("frames 3");
+            Assert.DoesNotContain("UILMTBtnPanel", player.Tree("Canvas"));
+            player.Send("click Canvas/UIComm/GongJu/import/importBtn/Pnl/linmotu");
+            player.Send("pick " + MakePlan(player.PersistentFolder));
+            player.WaitForTree("Canvas/UILMTBtnPanel", "rawimage");
+            player.Send("click " + Panel + "AutomaticBtn");
+            player.Send("type " + Lmt + "rulerInput 0");
+            player.Send("click " + Lmt + "proportPanel/OnsureBtn");
+            Assert.Contains("proportPanel (inactive)", player.Tree(Lmt));
+            Assert.Contains("scale (0.4, 1, 0.3)", player.Inspect("copyCAD"));
+            Assert.DoesNotContain("Wall0", player.Tree());
         }
     }
 }
