@@ -53,6 +53,11 @@ namespace Zenrovik.EditPloy
 
         private void BakeTransform(BakerDelegate Baker) {
             EditorUndo.StartRecordingUndo("UModeler : Bake Transform");
+            foreach (EditablePoly modeler in EditorUtil.FindSelectedModelers()) {
+                EditorUndo.RecordScene(UndoFlag.Scene | UndoFlag.RecordNow, modeler, "UModeler : Bake Transform");
+                Baker(modeler);
+                new EditPolyContext(modeler).CompileAll();
+            }
             EditorUndo.FinishRecordingUndo();
         }
 

@@ -38,13 +38,23 @@ namespace Zenrovik.EditPloy
 		}
 		void AddCollider()
 		{
-			// Opens and closes an undo group named for the action.
 			EditorUndo.StartRecordingUndo("UModeler : Adds Collider");
+			foreach (EditablePoly modeler in EditorUtil.FindSelectedModelers())
+			{
+				if (modeler.GetComponent<MeshCollider>() == null)
+					modeler.gameObject.AddComponent<MeshCollider>().sharedMesh = modeler.GetComponent<MeshFilter>().sharedMesh;
+			}
 			EditorUndo.FinishRecordingUndo();
 		}
 		void RemoveCollider()
 		{
 			EditorUndo.StartRecordingUndo("UModeler : Removes Collider");
+			foreach (EditablePoly modeler in EditorUtil.FindSelectedModelers())
+			{
+				MeshCollider collider = modeler.GetComponent<MeshCollider>();
+				if (collider != null)
+					Object.DestroyImmediate(collider);
+			}
 			EditorUndo.FinishRecordingUndo();
 		}
 	}

@@ -221,7 +221,7 @@ namespace Zenrovik.EditPloy
 
         public static void OnMouseMove()
         {
-            if (currentTool_ == null || Context == null || InputEvt.Draging)
+            if (currentTool_ == null || Context == null)
                 return;
             currentTool_.OnMouseMove();
         }

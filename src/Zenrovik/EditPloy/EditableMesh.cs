@@ -334,6 +334,15 @@ namespace Zenrovik.EditPloy
                 SimplePolygon rest = q.Clone();
                 rest.instanceID = q.instanceID;
                 rest.Subtract(polygon);
+                if (rest.IsEmpty())
+                {
+                    // A face lying inside the new one stays; the new one goes around it.
+                    polygon = polygon.Clone();
+                    polygon.Subtract(q);
+                    if (polygon.IsEmpty())
+                        return;
+                    continue;
+                }
                 ReplaceByPieces(q, rest);
             }
             AddPolygon(polygon);

@@ -64,6 +64,16 @@ namespace Zenrovik.EditPloy
         }
 
         /// <summary>
+        /// The model's inspector: the panel of the current tool (its buttons), while this model
+        /// is being edited.
+        /// </summary>
+        void OnGUI()
+        {
+            if (activeObj_ == this && UModelerEditor.IsRunning && EditPolyEx.CurrentTool != null)
+                EditPolyEx.CurrentTool.OnInspectorGUI();
+        }
+
+        /// <summary>
         /// Makes sure material slot matID exists, filling new slots with copies of the default
         /// material.
         /// </summary>

@@ -21,6 +21,8 @@ namespace Zenrovik.EditPloy
             public ElementSet selection;
             public UnityEngine.Object settings;
             public Dictionary<FieldInfo, object> fields;
+            public Vector3 position, scale;
+            public Quaternion rotation;
         }
 
         const int kMaxSteps = 100;
@@ -58,6 +60,9 @@ namespace Zenrovik.EditPloy
                     step.mesh.Canvas = target.EditableMesh.Canvas;
                 }
                 step.materials = target.materials != null ? new List<Material>(target.materials) : null;
+                step.position = target.transform.localPosition;
+                step.rotation = target.transform.localRotation;
+                step.scale = target.transform.localScale;
             }
             step.selection = EditPolyEx.SelectedElements.Clone();
             return step;
@@ -199,6 +204,9 @@ namespace Zenrovik.EditPloy
                 target.EditableMesh.Canvas = canvas;
                 if (step.materials != null)
                     target.materials = new List<Material>(step.materials);
+                target.transform.localPosition = step.position;
+                target.transform.localRotation = step.rotation;
+                target.transform.localScale = step.scale;
             }
             EditPolyEx.SelectedElements.ReplaceWith(step.selection);
             EditPolyEx.SelectedElements.Relink(target.EditableMesh);

@@ -1494,7 +1494,9 @@ namespace Zenrovik.EditPloy
         // 영역 선택한 UModeler를 리턴한다. (부모 자식 관계 상관없음)
         public static EditablePoly[] FindSelectedModelers()
         {
-            List<EditablePoly> modelers = new List<EditablePoly>();
+            List<EditablePoly> modelers = new List<EditablePoly>(EditPolyEx.SelectedObjects);
+            if (EditablePoly.ActiveObj != null && !modelers.Contains(EditablePoly.ActiveObj))
+                modelers.Add(EditablePoly.ActiveObj);
             return modelers.ToArray();
         }
 

@@ -474,14 +474,16 @@ namespace Zenrovik.EditPloy
         #region FOR INTERFACES
 
         /// <summary>
-        /// The hover test decides the element type: over an edge the tool works on edges, otherwise
-        /// on polygons.
+        /// The hover test decides the element type of an edge or polygon tool: over an edge it
+        /// works on edges, otherwise on polygons. A vertex tool stays on vertices.
         /// </summary>
         public override void OnMouseMove()
         {
             if (EditPolyEx.SelectedElements.Count == 0)
                 base.OnMouseMove();
             UpdateCursor(ECursorUpdate.OnPolygon, 0);
+            if (elementType_ == EElementType.Vertex)
+                return;
             if (cursor_.IsOnEdge())
                 elementType_ = EElementType.Edge;
             else

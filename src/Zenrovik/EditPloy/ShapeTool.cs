@@ -18,12 +18,14 @@ namespace Zenrovik.EditPloy
 
         #region ITool OVERRIDES
         /// <summary>
-        /// Clears edge flags and the selection before the base class ends the tool.
+        /// Clears edge flags and the selection of a drawing tool before the base class ends the
+        /// tool; what a selection tool selected stays for the tool that follows.
         /// </summary>
         public override void End()
         {
             SelectExtended.UnselectAllEdges();
-            EditPolyEx.SelectedElements.Clear();
+            if (!(this is SelectTool))
+                EditPolyEx.SelectedElements.Clear();
             base.End();
         }
         #endregion

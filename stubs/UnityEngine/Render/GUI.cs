@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's immediate-mode GUI, written for this project: draws nothing, no control is ever pressed; Event.current follows Input.
+// Stand-in for the Unity engine's immediate-mode GUI, written for this project: draws nothing; a button (or grid item) is pressed
+// only when the host presses it by its label (GUI.Press), in the next OnGUI pass; Event.current follows Input.
 namespace UnityEngine
 {
     public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
@@ -98,25 +99,42 @@ namespace UnityEngine
         public static void Label(Rect position, GUIContent content) { }
         public static void Box(Rect position, string text) { }
         public static void Box(Rect position, GUIContent content) { }
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, GUIContent content) { return false; }
+        public static bool Button(Rect position, string text) { return Pressed(text); }
+        public static bool Button(Rect position, GUIContent content) { return Pressed(content.text); }
         public static void DrawTexture(Rect position, Texture image) { }
         public static void FocusControl(string name) { }
         public static void SetNextControlName(string name) { }
+
+        // The host's side: the control labelled text is pressed in the next OnGUI pass of this frame.
+        static string pressed;
+        static GUI() { EngineLoop.EndOfFrame += () => pressed = null; }
+        public static void Press(string text) { pressed = text; }
+        internal static bool Pressed(string text)
+        {
+            if (pressed == null || pressed != text) return false;
+            pressed = null;
+            return true;
+        }
+        internal static int PressedItem(int selected, string[] texts)
+        {
+            for (int i = 0; texts != null && i < texts.Length; i++)
+                if (Pressed(texts[i])) return i;
+            return selected;
+        }
     }
 
     public static class GUILayout
     {
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
+        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUI.Pressed(content.text); }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUI.Pressed(text); }
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
         public static void Label(GUIContent content, params GUILayoutOption[] options) { }
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
         public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return value; }
-        public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return selected; }
-        public static int SelectionGrid(int selected, GUIContent[] contents, int xCount, params GUILayoutOption[] options) { return selected; }
+        public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return GUI.PressedItem(selected, texts); }
+        public static int SelectionGrid(int selected, GUIContent[] contents, int xCount, params GUILayoutOption[] options) { return GUI.PressedItem(selected, System.Array.ConvertAll(contents ?? new GUIContent[0], c => c.text)); }
         public static void Space(float pixels) { }
         public static void FlexibleSpace() { }
         public static void BeginArea(Rect screenRect) { }
