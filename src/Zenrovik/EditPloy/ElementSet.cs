@@ -179,7 +179,8 @@ namespace Zenrovik.EditPloy
         }
 
         /// <summary>
-        /// The selected edges and the edges of the selected polygons; null when there are none.
+        /// The selected edges, the edges of the selected polygons and a point edge for each
+        /// selected vertex; null when there are none.
         /// </summary>
         public List<Edge> GetAllEdges()
         {
@@ -187,7 +188,13 @@ namespace Zenrovik.EditPloy
             for (int i = 0; i < elements_.Count; i++)
             {
                 Element e = elements_[i];
-                if (e.type == EElementType.Edge)
+                if (e.type == EElementType.Vertex && e.Vertex != null)
+                {
+                    if (list == null)
+                        list = new List<Edge>();
+                    list.Add(new Edge(e.Vertex.pos, e.Vertex.pos));
+                }
+                else if (e.type == EElementType.Edge)
                 {
                     if (list == null)
                         list = new List<Edge>();

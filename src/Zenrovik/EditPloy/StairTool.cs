@@ -109,7 +109,7 @@ namespace Zenrovik.EditPloy
 			// direction was dragged.
 			float num9 = (num4 > 0f) ? 1f : -1f;
 			float num10 = (num5 > 0f) ? 1f : -1f;
-			bool flag2 = flag ? (num9 * num10 == -1f) : (num9 * num10 == 1f);
+			bool flag2 = flag ? (num9 * num10 == 1f) : (num9 * num10 == -1f);
 			using (new CanvasReconstructor(null))
 			{
 				EditPolyEx.Context.EditableMesh.Canvas = 1;
