@@ -99,8 +99,8 @@ namespace Zenrovik.EditPloy
     }
 
     /// <summary>
-    /// Orders edges by their end points regardless of direction, so an edge and its inverse are
-    /// the same key.
+    /// Orders edges by their start point, then their end point: an edge and its inverse are
+    /// different keys.
     /// </summary>
     public class EdgeComparer : IComparer<Edge>
     {
@@ -109,8 +109,6 @@ namespace Zenrovik.EditPloy
         public int Compare(Edge a, Edge b)
         {
             Vector3 a0 = a.p0, a1 = a.p1, b0 = b.p0, b1 = b.p1;
-            if (posComparer.Compare(a0, a1) > 0) { Vector3 t = a0; a0 = a1; a1 = t; }
-            if (posComparer.Compare(b0, b1) > 0) { Vector3 t = b0; b0 = b1; b1 = t; }
             int c = posComparer.Compare(a0, b0);
             if (c != 0)
                 return c;

@@ -275,7 +275,8 @@ namespace Zenrovik.EditPloy
                 List<SimplePolygon> pieces = changed.SplitIntoPieces();
                 for (int i = 0; i < pieces.Count; i++)
                 {
-                    if (pieces[i].IsEmpty())
+                    // A piece that is already a face of the mesh is not doubled.
+                    if (pieces[i].IsEmpty() || FindEquivalentPolygon(pieces[i]) != null)
                         continue;
                     if (index >= 0)
                         Current.Insert(Mathf.Min(index++, Current.Count), pieces[i]);
@@ -701,7 +702,7 @@ namespace Zenrovik.EditPloy
             List<SimplePolygon> result = null;
             for (int i = 0; edge != null && i < Current.Count; i++)
             {
-                if (Current[i].ContainsEdge(edge))
+                if (Current[i].HasEdge(edge))
                 {
                     if (result == null)
                         result = new List<SimplePolygon>();

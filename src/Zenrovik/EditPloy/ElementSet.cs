@@ -180,34 +180,26 @@ namespace Zenrovik.EditPloy
 
         /// <summary>
         /// The selected edges, the edges of the selected polygons and a point edge for each
-        /// selected vertex; null when there are none.
+        /// selected vertex, each edge once whichever way it runs; null when there are none.
         /// </summary>
         public List<Edge> GetAllEdges()
         {
-            List<Edge> list = null;
+            List<Edge> list = new List<Edge>();
             for (int i = 0; i < elements_.Count; i++)
             {
                 Element e = elements_[i];
+                List<Edge> edges = new List<Edge>();
                 if (e.type == EElementType.Vertex && e.Vertex != null)
-                {
-                    if (list == null)
-                        list = new List<Edge>();
-                    list.Add(new Edge(e.Vertex.pos, e.Vertex.pos));
-                }
+                    edges.Add(new Edge(e.Vertex.pos, e.Vertex.pos));
                 else if (e.type == EElementType.Edge)
-                {
-                    if (list == null)
-                        list = new List<Edge>();
-                    list.Add(e.Edge);
-                }
+                    edges.Add(e.Edge);
                 else if (e.type == EElementType.Polygon && e.Polygon != null)
-                {
-                    if (list == null)
-                        list = new List<Edge>();
-                    list.AddRange(e.Polygon.GetEdgeList());
-                }
+                    edges.AddRange(e.Polygon.GetEdgeList());
+                foreach (Edge edge in edges)
+                    if (!list.Exists(x => x.IsEquivalent(edge)))
+                        list.Add(edge);
             }
-            return list;
+            return list.Count > 0 ? list : null;
         }
 
         public bool ContainsPolygon(SimplePolygon polygon)

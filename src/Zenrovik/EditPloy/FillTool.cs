@@ -67,7 +67,7 @@ namespace Zenrovik.EditPloy
         }
 
         /// <summary>
-        /// The face spanning two edges: edge0 reversed, then the ends of edge1 in the order that
+        /// The face spanning two edges: edge0 as it runs, then the ends of edge1 in the order that
         /// keeps the sides from crossing. Edges sharing an end give a triangle. Null when the
         /// points lie on one line.
         /// </summary>
@@ -75,15 +75,15 @@ namespace Zenrovik.EditPloy
         {
             if (edge0 == null || edge1 == null)
                 return null;
-            List<Vector3> positions = new List<Vector3>() { edge0.p1, edge0.p0 };
-            Vector3 a = edge1.p1, b = edge1.p0;
-            // edge0.p0 goes on to a, and b comes back to edge0.p1; swap when those sides cross.
+            List<Vector3> positions = new List<Vector3>() { edge0.p0, edge0.p1 };
+            Vector3 a = edge1.p0, b = edge1.p1;
+            // edge0.p1 goes on to a, and b comes back to edge0.p0; swap when those sides cross.
             PlaneEx plane = MathUtil.ComputePlane(new List<Vector3>() { edge0.p0, edge0.p1, edge1.p0, edge1.p1 });
             if (plane != null)
             {
                 Vector2 q0 = plane.ToPlaneCoord(edge0.p0), q1 = plane.ToPlaneCoord(edge0.p1);
                 Vector2 qa = plane.ToPlaneCoord(a), qb = plane.ToPlaneCoord(b);
-                if (MathUtil.SegmentsCrossProperly(q0, qa, qb, q1))
+                if (MathUtil.SegmentsCrossProperly(q1, qa, qb, q0))
                 {
                     Vector3 t = a;
                     a = b;

@@ -512,7 +512,7 @@ namespace Zenrovik.EditPloy
                     return;
                 }
 
-                if (editableMesh != null)
+                if (editableMesh_ != null)
                 {
                     editableMesh.Clear(-1);
                 }

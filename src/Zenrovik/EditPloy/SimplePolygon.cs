@@ -497,13 +497,19 @@ namespace Zenrovik.EditPloy
         }
 
         /// <summary>
-        /// True when the polygon has this edge, in either direction.
+        /// True when the polygon has this edge running this way.
         /// </summary>
         public bool ContainsEdge(Edge edge)
         {
-            if (edge == null)
-                return false;
-            return FindEdgeIndex(edge) >= 0 || FindEdgeIndex(edge.Clone().Invert()) >= 0;
+            return FindEdgeIndex(edge) >= 0;
+        }
+
+        /// <summary>
+        /// True when the polygon has this edge running either way.
+        /// </summary>
+        public bool HasEdge(Edge edge)
+        {
+            return edge != null && (FindEdgeIndex(edge) >= 0 || FindEdgeIndex(edge.Clone().Invert()) >= 0);
         }
 
         /// <summary>
@@ -624,7 +630,7 @@ namespace Zenrovik.EditPloy
             for (int i = 0; i < edges_.Count; i++)
             {
                 Edge e = GetPureEdge(i);
-                if (polygon.ContainsEdge(e))
+                if (polygon.HasEdge(e))
                     result.Add(e);
             }
             return result;
@@ -1077,7 +1083,7 @@ namespace Zenrovik.EditPloy
                 return false;
             for (int i = 0; i < edges_.Count; i++)
             {
-                if (polygon.ContainsEdge(GetPureEdge(i)))
+                if (polygon.HasEdge(GetPureEdge(i)))
                     return true;
             }
             return false;

@@ -341,7 +341,7 @@ namespace Zenrovik.EditPloy
                 for (int k = 0; k < islands_[i].GetPolygonCount(); k++)
                 {
                     SimplePolygon p = islands_[i].GetPolygon(k);
-                    if (p.ContainsEdge(edge))
+                    if (p.HasEdge(edge))
                     {
                         island = islands_[i];
                         return p;
