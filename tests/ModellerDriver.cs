@@ -32,7 +32,7 @@ public static class Modeller
         EngineLoop.RunFrame();
     }
 
-    /// <summary>A new session on an empty model, the camera looking down at the origin from the front.</summary>
+    /// <summary>A new session on an empty model with the polygon tool, the camera looking down at the origin from the front.</summary>
     public static void Begin()
     {
         UModelerEditor.Instance.End();
@@ -43,7 +43,7 @@ public static class Modeller
         Look(new Vector3(0, 8, -8), Vector3.zero);
         Frame();
         UModelerEditor.Instance.Start();
-        Frame();
+        Use<PolygonTool>();
     }
 
     public static void Look(Vector3 from, Vector3 at)

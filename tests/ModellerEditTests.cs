@@ -155,4 +155,91 @@ public class ModellerEditTests
         Assert.Equal(12, Polygons.Count);
         Assert.Equal(2, Polygons.Count(p => Near(p.Plane.Normal, Vector3.up) && Mathf.Abs(p.GetCenter().y - 1) < 0.01f));
     }
+
+    [Fact]
+    public void ClipKeepsWhatLiesAboveTheCutterPolygonsPlane()
+    {
+        Begin();
+        Box(Vector3.zero, new Vector3(2, 0, 1), 1);
+        Box(new Vector3(3, 0, 0), new Vector3(4, 0, 1), 0.5f);
+        Click(Top);
+        Use<IsolatedSelectTool>();
+        Use<ClipTool>();
+        Click(new Vector3(3.5f, 0.5f, 0.5f));
+
+        List<SimplePolygon> clipped = Polygons.Where(p => p.GetCenter().x < 2.5f).ToList();
+        Assert.Equal(5, clipped.Count);
+        Assert.Equal(0.5f, clipped.SelectMany(Positions).Min(v => v.y), 3);
+        Assert.Equal(4, clipped.Count(p => Mathf.Abs(p.Plane.Normal.y) < 0.001f && Mathf.Abs(p.GetCenter().y - 0.75f) < 0.001f));
+    }
+
+    [Fact]
+    public void CutAlongADraggedLineKeepsOneHalfClosed()
+    {
+        Begin();
+        Box(Vector3.zero, new Vector3(2, 0, 1), 1);
+        Look(new Vector3(1, 0.5f, -5), new Vector3(1, 0.5f, 0.5f));
+        Use<CutTool>();
+        Drag(new Vector3(1, -1, 0), new Vector3(1, 2, 0));
+
+        Assert.Equal(6, Polygons.Count);
+        Assert.Equal(1, Extent.size.x, 3);
+        Assert.Contains(Polygons, p => Mathf.Abs(p.GetCenter().x - 1) < 0.001f && Mathf.Abs(p.Plane.Normal.x) > 0.999f);
+    }
+
+    [Fact]
+    public void CollapseMergesASelectedEdgeIntoItsCentre()
+    {
+        Begin();
+        Box(Vector3.zero, new Vector3(2, 0, 1), 1);
+        Key(KeyCode.Alpha2);
+        Click(new Vector3(1, 1, 0));
+        Use<CollapseTool>();
+
+        List<Vector3> corners = Polygons.SelectMany(Positions).ToList();
+        Assert.Contains(corners, v => Near(v, new Vector3(1, 1, 0)));
+        Assert.DoesNotContain(corners, v => Near(v, new Vector3(0, 1, 0)) || Near(v, new Vector3(2, 1, 0)));
+        Assert.Equal(7, corners.Select(v => v.ToString()).Distinct().Count());
+    }
+
+    [Fact]
+    public void RemoveDoublesMergesSelectedVerticesWithinTheDistance()
+    {
+        Begin();
+        Box(Vector3.zero, new Vector3(2, 0, 1), 0.5f);
+        Click(new Vector3(1, 0.25f, 0));
+        Use<RemoveDoublesTool>();
+
+        Assert.Equal(5, Polygons.Count);
+        Assert.All(Polygons.SelectMany(Positions).Where(v => v.z < 0.001f), v => Assert.Equal(0, v.y, 3));
+    }
+
+    [Fact]
+    public void BooleanSubtractCutsTheSecondObjectOutOfTheFirst()
+    {
+        Begin();
+        Box(Vector3.zero, new Vector3(2, 0, 1), 1);
+        EditablePoly first = EditablePoly.ActiveObj;
+        Box(new Vector3(4, 0, 0), new Vector3(5, 0, 1), 1);
+        Click(new Vector3(4.5f, 1, 0.5f));
+        Use<IsolatedSelectTool>();
+        Use<DetachTool>();
+        EditablePoly second = EditablePoly.ActiveObj;
+        Assert.NotSame(first, second);
+        second.transform.position += new Vector3(-2.5f, 0, 0.5f);
+
+        Key(KeyCode.Alpha4);
+        Click(new Vector3(2.2f, 1, 1.3f));
+        CtrlClick(Front);
+        Assert.Equal(2, EditPolyEx.SelectedObjects.Count);
+        Use<BooleanTool>();
+        Press("Subtract");
+
+        Assert.Single(Object.FindObjectsOfType<EditablePoly>());
+        Assert.Same(first, EditablePoly.ActiveObj);
+        List<Vector3> corners = Polygons.SelectMany(Positions).ToList();
+        Assert.Contains(corners, v => Near(v, new Vector3(1.5f, 1, 0.5f)));
+        Assert.DoesNotContain(corners, v => Near(v, new Vector3(2, 1, 1)));
+        Assert.True(Near(Extent.max, new Vector3(2, 1, 1)));
+    }
 }
