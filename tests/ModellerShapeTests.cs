@@ -111,6 +111,7 @@ public class ModellerShapeTests
         properties.cornerSegment = 3;
         properties.OnValidate();
         Key(KeyCode.Space);
+        properties.cornerLength = 0;
 
         SimplePolygon rectangle = Polygons.Single();
         Assert.Equal(16, rectangle.GetVertexCount());
