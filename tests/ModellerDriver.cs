@@ -13,7 +13,7 @@ using Zenrovik.EditPloy;
 /// </summary>
 public static class Modeller
 {
-    public static Camera Camera;
+    public static Camera View;
 
     static Modeller()
     {
@@ -26,8 +26,8 @@ public static class Modeller
             child.transform.SetParent(parent);
             parent = child.transform;
         }
-        Camera = new GameObject("Main Camera", typeof(Camera)).GetComponent<Camera>();
-        Camera.tag = "MainCamera";
+        View = new GameObject("Main Camera", typeof(Camera)).GetComponent<Camera>();
+        View.tag = "MainCamera";
         new GameObject("SystemEvt", typeof(SystemEvt));
         EngineLoop.RunFrame();
     }
@@ -48,8 +48,8 @@ public static class Modeller
 
     public static void Look(Vector3 from, Vector3 at)
     {
-        Camera.transform.position = from;
-        Camera.transform.rotation = Quaternion.LookRotation(at - from);
+        View.transform.position = from;
+        View.transform.rotation = Quaternion.LookRotation(at - from);
     }
 
     public static void Frame() { EngineLoop.RunFrame(); }
@@ -62,7 +62,7 @@ public static class Modeller
 
     public static void Move(Vector3 world)
     {
-        Input.MoveMouse(Camera.WorldToScreenPoint(world));
+        Input.MoveMouse(View.WorldToScreenPoint(world));
         Frame();
     }
 
@@ -134,14 +134,14 @@ public static class Modeller
         Key(KeyCode.Return);
     }
 
-    public static EditableMesh Mesh { get { return EditablePoly.ActiveObj.EditableMesh; } }
+    public static EditableMesh Model { get { return EditablePoly.ActiveObj.EditableMesh; } }
 
     /// <summary>The polygons of the model (not the shelf of what is being drawn).</summary>
     public static List<SimplePolygon> Polygons
     {
         get
         {
-            EditableMesh mesh = Mesh;
+            EditableMesh mesh = Model;
             int canvas = mesh.Canvas;
             mesh.Canvas = 0;
             var list = new List<SimplePolygon>();

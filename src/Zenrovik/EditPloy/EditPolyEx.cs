@@ -223,6 +223,8 @@ namespace Zenrovik.EditPloy
         {
             if (currentTool_ == null || Context == null)
                 return;
+            if (!draggingGizmo_)
+                GizmoHandler.OnMouseMove(LocalRay);
             currentTool_.OnMouseMove();
         }
 
@@ -243,7 +245,8 @@ namespace Zenrovik.EditPloy
 
         /// <summary>
         /// Keys pressed this frame: Control+Z / Control+Y undo and redo, Enter sends the typed
-        /// values, anything else goes to the tool and then to the tool shortcuts.
+        /// values, W / E / R pick the gizmo, anything else goes to the tool and then to the tool
+        /// shortcuts.
         /// </summary>
         public static void ProcessKeys()
         {
@@ -272,6 +275,13 @@ namespace Zenrovik.EditPloy
                     if (key == KeyCode.Return || key == KeyCode.KeypadEnter)
                     {
                         UInput.OnEnter();
+                        continue;
+                    }
+                    // W, E and R pick the translation, rotation or scale gizmo of a transform tool.
+                    if (!control && !EditorUtil.IsAltDown() && currentTool_ is TransformTool && (key == KeyCode.W || key == KeyCode.E || key == KeyCode.R))
+                    {
+                        UModelerSettings.gizmoType = key == KeyCode.W ? EGizmoType.Translation : key == KeyCode.E ? EGizmoType.Rotate : EGizmoType.Scale;
+                        currentTool_.UpdateGizmo();
                         continue;
                     }
                     bool handled = currentTool_ != null && currentTool_.OnKeyDown(key);

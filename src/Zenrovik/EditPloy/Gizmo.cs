@@ -250,6 +250,19 @@ namespace Zenrovik.EditPloy
             return gizmo.StartTransform(localRay);
         }
 
+        /// <summary>
+        /// While no handle is dragged, the handle under the mouse is the selected one: it is
+        /// shown lit and a press grabs it.
+        /// </summary>
+        public static void OnMouseMove(Ray localRay)
+        {
+            if (gizmo == null)
+                return;
+            Refresh();
+            GizmoHitTestResult hit = gizmo.RayHit(localRay);
+            gizmo.selectedAxis = hit != null ? hit.axis : EGizmoAxis.None;
+        }
+
         public static bool OnMouseDrag(Ray localRay)
         {
             if (gizmo == null || gizmo.selectedAxis == EGizmoAxis.None)
