@@ -165,6 +165,7 @@ namespace UnityEngine.EventSystems
                     case Button _: parts.Add("button" + disabled); break;
                     case Image i: if (i.sprite != null) parts.Add("image " + i.sprite.name); break;
                     case RawImage r: if (r.texture != null) parts.Add("rawimage " + r.texture.name); break;
+                    case MeshFilter m: if (m.sharedMesh != null) parts.Add("mesh " + m.sharedMesh.vertexCount + " vertices " + m.sharedMesh.triangles.Length / 3 + " triangles"); break;
                 }
             }
             return string.Join(", ", parts);
