@@ -17,6 +17,12 @@ namespace Zenrovik.EditPloy
 			GizmoHandler.Destroy();
 		}
 
+		public override void End()
+		{
+			UVEditorWindow.Close();
+			base.End();
+		}
+
 		protected override void Cancel()
 		{
 			// First Escape drops the selection, a second Escape returns to the polygon tool.
@@ -107,6 +113,8 @@ namespace Zenrovik.EditPloy
 				// Recorded before Unwrap so the whole unwrap can be undone as one step.
 				EditorUndo.RecordScene(UndoFlag.CompactScene);
 				Unwrap();
+				// The UV editor opens on the unwrapped UVs.
+				UVEditorWindow.Open();
 			}
 			return true;
 		}

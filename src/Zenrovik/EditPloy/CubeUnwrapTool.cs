@@ -6,6 +6,7 @@ namespace Zenrovik.EditPloy
 {
 	// A class that defines the unwrap tool with cube mapping.
 	// cpp_modeler : class CCubeUnwrapTool
+	[Tool(EToolGroup.Surface, true, "", displayName = "Cube Unwrap", desc = "Unwraps the selected polygons by projecting each onto the side of a cube it faces most, and lays the pieces out in a grid of the UV space.\n\n<b>Steps</b>\n1. Select polygons.\n2. Select Cube Unwrap Tool.\n3. Click on Unwrap button; the UV editor opens on the unwrapped UVs.", priority = 3)]
 	public class CubeUnwrapTool : BaseUnwrapTool
 	{
 		public CubeUnwrapTool() { }

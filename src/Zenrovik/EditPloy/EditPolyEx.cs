@@ -192,9 +192,11 @@ namespace Zenrovik.EditPloy
 
         #region input
 
+        // While the UV editor window is open it covers the view and takes the mouse.
+
         public static void OnLMBDown()
         {
-            if (currentTool_ == null || Context == null)
+            if (currentTool_ == null || Context == null || UVEditor.UVEditorWindow.IsOpen)
                 return;
             UModelerEditor.RememberSurfaceUnderMouse();
             if (GizmoHandler.gizmo != null && !ShareFunction.CursorOnGUI && GizmoHandler.OnLMBDown(LocalRay))
@@ -208,6 +210,8 @@ namespace Zenrovik.EditPloy
 
         public static void OnLMBUp()
         {
+            if (UVEditor.UVEditorWindow.IsOpen)
+                return;
             if (draggingGizmo_)
             {
                 draggingGizmo_ = false;
@@ -221,7 +225,7 @@ namespace Zenrovik.EditPloy
 
         public static void OnMouseMove()
         {
-            if (currentTool_ == null || Context == null)
+            if (currentTool_ == null || Context == null || UVEditor.UVEditorWindow.IsOpen)
                 return;
             if (!draggingGizmo_)
                 GizmoHandler.OnMouseMove(LocalRay);
@@ -230,7 +234,7 @@ namespace Zenrovik.EditPloy
 
         public static void OnMouseDrag()
         {
-            if (Context == null)
+            if (Context == null || UVEditor.UVEditorWindow.IsOpen)
                 return;
             if (draggingGizmo_)
             {

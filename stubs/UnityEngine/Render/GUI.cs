@@ -10,7 +10,8 @@ namespace UnityEngine
     public sealed class Event
     {
         static Event custom;
-        // Outside a GUI pass there is none in Unity; here it is built from the input of this frame unless one was set.
+        // Outside a GUI pass there is none in Unity; here it is built from the input of this frame unless one was set:
+        // a key or button pressed or released this frame, else a drag or move of the mouse.
         public static Event current
         {
             get
@@ -20,11 +21,17 @@ namespace UnityEngine
                 if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift)) e.modifiers |= EventModifiers.Shift;
                 if (Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl)) e.modifiers |= EventModifiers.Control;
                 if (Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt)) e.modifiers |= EventModifiers.Alt;
+                bool moved = Input.GetAxis("Mouse X") != 0 || Input.GetAxis("Mouse Y") != 0;
+                if (moved) e.type = EventType.MouseMove;
+                for (int b = 2; b >= 0; b--)
+                    if (moved && Input.GetMouseButton(b)) { e.type = EventType.MouseDrag; e.button = b; }
                 for (int b = 0; b < 3; b++)
                 {
                     if (Input.GetMouseButtonDown(b)) { e.type = EventType.MouseDown; e.button = b; }
                     else if (Input.GetMouseButtonUp(b)) { e.type = EventType.MouseUp; e.button = b; }
                 }
+                KeyCode key = Input.KeyDownThisFrame();
+                if (key != KeyCode.None) { e.type = EventType.KeyDown; e.keyCode = key; }
                 if (e.delta != Vector2.zero) e.type = EventType.ScrollWheel;
                 return e;
             }

@@ -43,12 +43,50 @@ internal class UVEditorWindow
 		}
 	}
 
+	static UVEditorWindow window_;
+
+	/// <summary>
+	/// True while the window is open; it then covers the screen and takes the mouse.
+	/// </summary>
+	public static bool IsOpen
+	{
+		get { return window_ != null; }
+	}
+
+	/// <summary>
+	/// Opens the window over the screen for the model being edited, on the last UV tool (the
+	/// polygon tool at first), with the UVs of the mesh selection selected.
+	/// </summary>
 	public static void Open()
 	{
 		if (EditPolyEx.Context == null)
 		{
 			return;
 		}
+		if (window_ == null)
+		{
+			window_ = new UVEditorWindow();
+			UVEditor.viewPort = new Rect(0f, 0f, Screen.width, Screen.height);
+			window_.OnEnable();
+			InputEvt.updateEvt += window_.OnGUI;
+		}
+		if (UVEditor.currentTool == null)
+		{
+			UVEditor.SwitchToPrevTool();
+		}
+		UVEditor.SyncSelection();
+	}
+
+	public static void Close()
+	{
+		if (window_ == null)
+		{
+			return;
+		}
+		InputEvt.updateEvt -= window_.OnGUI;
+		UVEditor.Leave();
+		window_.OnDisable();
+		window_ = null;
 	}
 
 	public static void RepaintAll()
@@ -122,8 +160,61 @@ internal class UVEditorWindow
 		return false;
 	}
 
+	/// <summary>
+	/// One pass a frame: the toolbar (a button for each UV tool), the keys, then the mouse in UV
+	/// space for the current tool, and the drawing.
+	/// </summary>
 	private void OnGUI()
 	{
+		for (int i = 0; i < ToolbarPanel.tools.Count; i++)
+		{
+			if (GUILayout.Button(ToolbarPanel.tools[i].displayName))
+			{
+				UVEditor.SwitchTool(ToolbarPanel.tools[i].Identifier);
+			}
+		}
+		UVBaseTool tool = UVEditor.currentTool;
+		Event current = Event.current;
+		if (tool == null || ReceiveKeyInput())
+		{
+			return;
+		}
+		Vector2 uv = UVEditor.ToWorldCoord(current.mousePosition);
+		switch (current.type)
+		{
+		case EventType.MouseDown:
+			if (current.button == 0)
+			{
+				LMBDown_ = true;
+				tool.OnLMBDown(uv);
+			}
+			break;
+		case EventType.MouseDrag:
+			if (current.button == 2)
+			{
+				OnWheelDrag();
+			}
+			else if (LMBDown_)
+			{
+				tool.OnMouseDrag(uv);
+			}
+			break;
+		case EventType.MouseUp:
+			if (current.button == 0 && LMBDown_)
+			{
+				LMBDown_ = false;
+				tool.OnLMBUp(uv);
+			}
+			break;
+		case EventType.MouseMove:
+			tool.OnMouseMove(uv);
+			break;
+		case EventType.ScrollWheel:
+			OnScrollWheel();
+			break;
+		}
+		UVGizmoHandler.Update();
+		Display();
 	}
 
 	private void Update()
