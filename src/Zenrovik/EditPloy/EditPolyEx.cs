@@ -192,9 +192,11 @@ namespace Zenrovik.EditPloy
 
         #region input
 
+        // While the UV editor window is open it covers the view and takes the mouse.
+
         public static void OnLMBDown()
         {
-            if (currentTool_ == null || Context == null)
+            if (currentTool_ == null || Context == null || UVEditor.UVEditorWindow.IsOpen)
                 return;
             UModelerEditor.RememberSurfaceUnderMouse();
             if (GizmoHandler.gizmo != null && !ShareFunction.CursorOnGUI && GizmoHandler.OnLMBDown(LocalRay))
@@ -208,6 +210,8 @@ namespace Zenrovik.EditPloy
 
         public static void OnLMBUp()
         {
+            if (UVEditor.UVEditorWindow.IsOpen)
+                return;
             if (draggingGizmo_)
             {
                 draggingGizmo_ = false;
@@ -221,14 +225,16 @@ namespace Zenrovik.EditPloy
 
         public static void OnMouseMove()
         {
-            if (currentTool_ == null || Context == null || InputEvt.Draging)
+            if (currentTool_ == null || Context == null || UVEditor.UVEditorWindow.IsOpen)
                 return;
+            if (!draggingGizmo_)
+                GizmoHandler.OnMouseMove(LocalRay);
             currentTool_.OnMouseMove();
         }
 
         public static void OnMouseDrag()
         {
-            if (Context == null)
+            if (Context == null || UVEditor.UVEditorWindow.IsOpen)
                 return;
             if (draggingGizmo_)
             {
@@ -243,7 +249,8 @@ namespace Zenrovik.EditPloy
 
         /// <summary>
         /// Keys pressed this frame: Control+Z / Control+Y undo and redo, Enter sends the typed
-        /// values, anything else goes to the tool and then to the tool shortcuts.
+        /// values, W / E / R pick the gizmo, anything else goes to the tool and then to the tool
+        /// shortcuts.
         /// </summary>
         public static void ProcessKeys()
         {
@@ -272,6 +279,13 @@ namespace Zenrovik.EditPloy
                     if (key == KeyCode.Return || key == KeyCode.KeypadEnter)
                     {
                         UInput.OnEnter();
+                        continue;
+                    }
+                    // W, E and R pick the translation, rotation or scale gizmo of a transform tool.
+                    if (!control && !EditorUtil.IsAltDown() && currentTool_ is TransformTool && (key == KeyCode.W || key == KeyCode.E || key == KeyCode.R))
+                    {
+                        UModelerSettings.gizmoType = key == KeyCode.W ? EGizmoType.Translation : key == KeyCode.E ? EGizmoType.Rotate : EGizmoType.Scale;
+                        currentTool_.UpdateGizmo();
                         continue;
                     }
                     bool handled = currentTool_ != null && currentTool_.OnKeyDown(key);
