@@ -60,6 +60,12 @@ public partial class ShopServer
             Send(ctx, File.Exists(file) ? File.ReadAllBytes(file) : null, "image/png");
             return;
         }
+        byte[] asset = Asset(path);
+        if (asset != null)
+        {
+            Send(ctx, asset, "application/octet-stream");
+            return;
+        }
         NameValueCollection query = ctx.Request.QueryString;
         NameValueCollection form = new NameValueCollection();
         if (ctx.Request.HttpMethod == "POST")

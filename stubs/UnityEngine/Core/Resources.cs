@@ -84,6 +84,8 @@ namespace UnityEngine
         /// <summary>Missing art: a blank asset of the asked type, named after its path.</summary>
         internal static Object Placeholder(string path, Type type)
         {
+            Object builtin = GetBuiltinResource(type, path);
+            if (builtin != null) return builtin;
             if (type.IsAbstract) type = typeof(Texture2D);
             var asset = (Object)Activator.CreateInstance(type, true);
             asset.name = Path.GetFileName(path);
