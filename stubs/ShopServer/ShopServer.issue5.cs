@@ -1,6 +1,6 @@
 // The shop server's catalogue: goods lists by category, keyword, colour, brand and recommendation, brands, goods details,
-// template rooms and their plans, a user's saved plans and favourites, thumbnails and the goods' model bundles.
-// Goods (data/goods.json), brands (data/brands.json) and template rooms (data/templates.json) are its own data; a
+// the plans of template rooms and saved orders, a user's favourites, thumbnails and the goods' model bundles.
+// Goods (data/goods.json), brands (data/brands.json) and the plans of template rooms (data/templates.json) are its own data; a
 // good's model is a plain view (data/models/<model>.json, the format of the program's Resources) that is encrypted
 // when served, with AES (ECB, PKCS7) under the key text of data/bundle_key.txt, the key the program holds in CommData.key.
 // Paged lists answer with an object: the items under "0", "1", ... and, last, the paging member.
@@ -15,7 +15,7 @@ using Newtonsoft.Json.Linq;
 
 public partial class ShopServer
 {
-    const int GoodsPerPage = 8, BrandsPerPage = 6, PlansPerPage = 4, FavoritesPerPage = 6;
+    const int GoodsPerPage = 8, BrandsPerPage = 6, FavoritesPerPage = 6;
 
     /// <summary>Fields of a goods row that are the server's own (how it files the good), not part of what it answers.</summary>
     static readonly string[] ServerFields = { "cid", "bid", "color", "commend", "model" };
@@ -103,39 +103,14 @@ public partial class ShopServer
         return Ok(info);
     }
 
+    /// <summary>Brands, by brand category (cid, the ids of getBrandCategory) and keyword.</summary>
     [Action("brand_list")]
     JObject BrandList(NameValueCollection query, NameValueCollection form)
     {
-        string cid = Last(query, "cid"), keywords = Last(query, "search[keywords]");
-        HashSet<string> inCategory = new HashSet<string>(Data("goods").Where(g => (string)g["cid"] == cid).Select(g => (string)g["bid"]));
-        var rows = Data("brands").Where(b => (string.IsNullOrEmpty(cid) || inCategory.Contains((string)b["id"])) && NameHas(b, keywords))
+        string keywords = Last(query, "search[keywords]");
+        var rows = Data("brands").Where(b => Has(b, "category", Last(query, "cid")) && NameHas(b, keywords))
             .Select(b => new JObject { ["id"] = b["id"], ["name"] = b["name"], ["logo"] = Thumb((string)b["id"]) });
         return Paged(rows, PageOf(query), BrandsPerPage, true);
-    }
-
-    JObject PlanRow(JToken plan)
-    {
-        return new JObject { ["id"] = plan["id"], ["name"] = plan["name"], ["order_img"] = Thumb((string)plan["id"]), ["create_time"] = plan["create_time"] };
-    }
-
-    /// <summary>Template rooms, by room type and style, and by keyword.</summary>
-    [Action("getOrderSeller")]
-    JObject Templates(NameValueCollection query, NameValueCollection form)
-    {
-        string keywords = Last(query, "search[keywords]");
-        var rows = Data("templates").Where(t => Has(t, "room_type_id", Last(query, "room_type_id")) && Has(t, "room_style_id", Last(query, "room_style_id")) && NameHas(t, keywords));
-        return Paged(rows.Select(PlanRow), 1, 1000, true);
-    }
-
-    /// <summary>A user's saved plans (the orders kept in the state folder), by keyword.</summary>
-    [Action("getOrderAll")]
-    JObject SavedPlans(NameValueCollection query, NameValueCollection form)
-    {
-        string uid = UidOf(Last(query, "token"));
-        if (uid == null) return Fail("请先登录");
-        string keywords = Last(query, "search[keywords]");
-        var rows = State("orders").Where(o => (string)o["uid"] == uid && NameHas(o, keywords)).Reverse();
-        return Paged(rows.Select(PlanRow), PageOf(query), PlansPerPage, true);
     }
 
     /// <summary>The plan of a saved order or of a template room: its detail and the goods placed in it.</summary>
