@@ -91,6 +91,14 @@ public static class Player
             case "type":
                 UIDriver.Type(Need(words[1]), words.Length > 2 ? words[2] : "");
                 break;
+            case "set":
+                UIDriver.SetValue(Need(words[1]), words.Length > 2 ? words[2] : "");
+                break;
+            case "info":
+                GameObject target = Need(words[1]);
+                output.AppendLine(target.name + "  layer " + LayerMask.LayerToName(target.layer) + ", position " + target.transform.position
+                    + ", components " + string.Join(", ", target.GetComponents<Component>().Select(c => c.GetType().Name)));
+                return true;
             case "key":
                 var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
                 Input.PressKey(key);

@@ -263,6 +263,8 @@ public class FunctionInterFace
                 Transform frame = btn.transform.Find("BackImage");
                 frame.gameObject.GetComponent<RawImage>().texture = tex;
                 btn.transform.Find("UserName").gameObject.GetComponent<Text>().text = m_name;
+                // Cells are filled again on every list load, so the old listener goes first.
+                btn.GetComponent<Button>().onClick.RemoveAllListeners();
                 btn.GetComponent<Button>().onClick.AddListener(() => { mBackYanBanHouse(m_name, m_id); });
             }
         }

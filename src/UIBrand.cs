@@ -69,6 +69,14 @@ public class UIBrand : MonoBehaviour
         // One entry of the received data is left out of the count, so an empty reply gives -1 and
         // shows the empty-popup state.
         int dataCount = arg.arg_jsonData.Count - 1;
+        // The cells show the brands found, as the brand list shows its brands.
+        var found = new System.Collections.Generic.List<script.common.GoodsListData>();
+        for (int i = 0; i < dataCount; i++)
+        {
+            found.Add(new script.common.GoodsListData { _goodsId = arg.arg_jsonData[i]["id"].ToString(), _img = arg.arg_jsonData[i]["logo"].ToString() });
+        }
+        FunctionInterFace.list = found;
+        EnumList._branBtnLoadMode = EnumList.BranBtnLoadMode.Brand;
         content.viewCount = dataCount;
         content.setDataCount(dataCount);
         MessageInterface<MessageDef.IsPopupNull>.Dispatch(new MessageDef.IsPopupNull { arg_ison = (dataCount <= 0) ? true : false });

@@ -517,7 +517,7 @@ public class UICommSliderPanel : UIBase
         // The format takes brand id, colour name and page in that order; an empty colour or brand
         // is passed as an empty string.
         string url = string.Format(script.common.IUrl.NewGoods, m_NewPingPai, m_NewColor, m_currpage);
-        SystemEvt.StartCoroutineAction(FunctionInterFace.RefreshSpeciesList(url, null, EnumList.OnGoodsClass.none));
+        SystemEvt.StartCoroutineAction(FunctionInterFace.RefreshSpeciesList(url, null, EnumList.OnGoodsClass.getPipai, url));
     }
 
     void OnIsData(MessageDef.IsData arg)

@@ -40,6 +40,7 @@ public class UIWrapContent : MonoBehaviour
     private int dataCount;
     private int firstLine = -1;
     private readonly List<UIWarpContentItem> items = new List<UIWarpContentItem>();
+    private GameObject madeFrom;
 
     void Awake()
     {
@@ -108,8 +109,8 @@ public class UIWrapContent : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the list from its start with count data rows: makes or drops item objects to the
-    /// number needed and gives them the first indexes.
+    /// Shows the list from its start with count data rows: makes or drops item objects (clones of
+    /// the current goItemPrefab) to the number needed and gives them the first indexes.
     /// </summary>
     public void Init(int count)
     {
@@ -118,8 +119,18 @@ public class UIWrapContent : MonoBehaviour
         {
             return;
         }
-        // Items that others destroyed (a panel clearing the content) are forgotten.
+        // Items that others destroyed (a panel clearing the content) are forgotten, and items made
+        // from another template (a list that switched its cells) are dropped.
         items.RemoveAll(item => item == null);
+        if (madeFrom != goItemPrefab)
+        {
+            foreach (UIWarpContentItem item in items)
+            {
+                Destroy(item.gameObject);
+            }
+            items.Clear();
+            madeFrom = goItemPrefab;
+        }
         int needed = Mathf.Min(dataCount, ItemsWanted());
         while (items.Count > needed)
         {

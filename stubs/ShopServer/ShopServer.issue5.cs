@@ -73,12 +73,13 @@ public partial class ShopServer
         return Paged(Data("goods").Where(g => (string)g["cid"] == cid).Select(GoodsRow), PageOf(query), GoodsPerPage, false);
     }
 
-    /// <summary>Goods by keyword (search[keywords]), colour, brand (bid), category (cid) and recommendation (commend_id).</summary>
+    /// <summary>Goods by keyword (search[keywords]), colour, brand (bid), category (cid) and recommendation (commend_id). The
+    /// list panel sends the category it shows as bid until a brand is chosen, so bid takes a brand or a category.</summary>
     [Action("getGoodsList")]
     JObject GoodsList(NameValueCollection query, NameValueCollection form)
     {
-        string keywords = Last(query, "search[keywords]");
-        var rows = Data("goods").Where(g => NameHas(g, keywords) && Has(g, "color", Last(query, "color")) && Has(g, "bid", Last(query, "bid"))
+        string keywords = Last(query, "search[keywords]"), bid = Last(query, "bid");
+        var rows = Data("goods").Where(g => NameHas(g, keywords) && Has(g, "color", Last(query, "color")) && (Has(g, "bid", bid) || Has(g, "cid", bid))
             && Has(g, "cid", Last(query, "cid")) && Has(g, "commend", Last(query, "commend_id")));
         return Paged(rows.Select(GoodsRow), PageOf(query), GoodsPerPage, true);
     }
