@@ -56,16 +56,6 @@ public partial class ShopServer
         return row;
     }
 
-    static bool Has(JToken row, string field, string wanted)
-    {
-        return string.IsNullOrEmpty(wanted) || (string)row[field] == wanted;
-    }
-
-    static bool NameHas(JToken row, string keywords)
-    {
-        return string.IsNullOrEmpty(keywords) || ((string)row["name"] ?? "").Contains(keywords);
-    }
-
     [Action("getGoodsByCate")]
     JObject GoodsByCate(NameValueCollection query, NameValueCollection form)
     {
@@ -79,8 +69,8 @@ public partial class ShopServer
     JObject GoodsList(NameValueCollection query, NameValueCollection form)
     {
         string keywords = Last(query, "search[keywords]"), bid = Last(query, "bid");
-        var rows = Data("goods").Where(g => NameHas(g, keywords) && Has(g, "color", Last(query, "color")) && (Has(g, "bid", bid) || Has(g, "cid", bid))
-            && Has(g, "cid", Last(query, "cid")) && Has(g, "commend", Last(query, "commend_id")));
+        var rows = Data("goods").Where(g => Named(g, keywords) && Matches(g, "color", Last(query, "color")) && (Matches(g, "bid", bid) || Matches(g, "cid", bid))
+            && Matches(g, "cid", Last(query, "cid")) && Matches(g, "commend", Last(query, "commend_id")));
         return Paged(rows.Select(GoodsRow), PageOf(query), GoodsPerPage, true);
     }
 
@@ -109,7 +99,7 @@ public partial class ShopServer
     JObject BrandList(NameValueCollection query, NameValueCollection form)
     {
         string keywords = Last(query, "search[keywords]");
-        var rows = Data("brands").Where(b => Has(b, "category", Last(query, "cid")) && NameHas(b, keywords))
+        var rows = Data("brands").Where(b => Matches(b, "category", Last(query, "cid")) && Named(b, keywords))
             .Select(b => new JObject { ["id"] = b["id"], ["name"] = b["name"], ["logo"] = Thumb((string)b["id"]) });
         return Paged(rows, PageOf(query), BrandsPerPage, true);
     }
