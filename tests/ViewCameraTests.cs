@@ -1,0 +1,60 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// Issue 6: the views of a house with placed models (floor plan, ceiling plan, 3D, walk-through) switched with the
+/// ViewMode bar, and walking with the keys.
+/// </summary>
+public class ViewCameraTests
+{
+    const string Bar = "Canvas/UIComm/GongJu/ViewMode/";
+
+    /// <summary>Logs in and opens template room 901 (a 5 m by 4 m room with a sofa and a tea table).</summary>
+    static PlayerSession InATemplateRoom(ShopProcess shop)
+    {
+        PlayerSession player = MainSceneTests.LogIn(shop);
+        player.Send("click Canvas/UIMain/bg/tags/Toggle1");
+        player.WaitForTree("Canvas/UIMain/bg/panel/panel_1/list", "现代客厅");
+        player.Send("click Canvas/UIMain/bg/panel/panel_1/list/content/901");
+        player.WaitForTree("Model", "&1003");
+        player.Send("frames 10");
+        return player;
+    }
+
+    static string Camera(PlayerSession player)
+    {
+        int start = player.Output.Length;
+        player.Send("where Main Camera");
+        string marker = "--where " + System.Guid.NewGuid().ToString("N");
+        player.Send("echo " + marker);
+        player.WaitFor(marker);
+        return Regex.Match(player.Output.Substring(start), @"Main Camera at .*culling mask \d+").Value;
+    }
+
+    [Fact]
+    public void TheViewBarSwitchesCameraAndMasksAndTheWalkThroughWalksWithTheKeys()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InATemplateRoom(shop))
+        {
+            Assert.Equal("Main Camera at (2.5, 10, 2) rotation (90, 0, 0) scale (1, 1, 1) culling mask 8362753", Camera(player));
+            player.Send("click " + Bar + "3D");
+            player.Send("frames 30");
+            Assert.Matches(@"at \(2\.5, 12\.3\d+, -1\.7\d+\) rotation \(70, 0, 0\) .* culling mask 4168449$", Camera(player));
+            player.Send("click " + Bar + "MY");
+            player.Send("frames 30");
+            Assert.Matches(@"at \(2\.5, 1\.5, 2\) rotation \(12, 30, 0\) .* culling mask 4177665$", Camera(player));
+            player.Send("key W");
+            Assert.Matches(@"at \(2\.5\d+, 1\.5, 2\.1\d+\) rotation \(12, 30, 0\)", Camera(player));
+            player.Send("hover " + Bar + "2D");
+            player.Send("click " + Bar + "2D/Pnl/dingmian");
+            player.Send("frames 30");
+            Assert.Matches(@"at \(2\.5, 10, 2\) rotation \(90, 0, 0\) .* culling mask 5350657$", Camera(player));
+            Assert.Contains("text \"顶面图\"", player.Tree(Bar + "2D/Text"));
+            player.Send("click " + Bar + "2D/Pnl/pingmian");
+            player.Send("frames 30");
+            Assert.EndsWith("culling mask 8362753", Camera(player));
+            Assert.DoesNotContain("Exception", player.Output.Substring(player.Output.IndexOf("主界面_3D模式")));
+        }
+    }
+}
