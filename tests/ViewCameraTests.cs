@@ -57,4 +57,28 @@ public class ViewCameraTests
             Assert.DoesNotContain("Exception", player.Output.Substring(player.Output.IndexOf("主界面_3D模式")));
         }
     }
+
+    [Fact]
+    public void AClickedModelIsSelectedWithItsSizeAndDeleteRemovesIt()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InATemplateRoom(shop))
+        {
+            // The plan view looks down on the room's middle, where the tea table stands.
+            player.Send("mouse 960 540");
+            player.Send("down 0");
+            player.Send("frames 2");
+            player.Send("up 0");
+            string product = player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
+            Assert.Contains("m_name  text \"实木茶几\"", product);
+            Assert.Contains("InputField  input \"1200\"", product);
+            Assert.Contains("InputField  input \"600\"", product);
+            Assert.Contains("InputField  input \"450\"", product);
+            player.Send("key Delete");
+            player.Send("frames 5");
+            Assert.DoesNotContain("&1003", player.Tree("Model"));
+            Assert.Contains("&1001", player.Tree("Model"));
+            Assert.Contains("error: no object at Canvas/UIProduct", player.Tree("Canvas/UIProduct"));
+        }
+    }
 }
