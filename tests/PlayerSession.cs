@@ -53,8 +53,8 @@ public sealed class PlayerSession : IDisposable
     /// <summary>Prints the tree below <paramref name="path"/> and returns what it printed.</summary>
     public string Tree(string path = "") { return Ask("tree " + path); }
 
-    /// <summary>Prints the object's position, scale and material (the Player's inspect) and returns what it printed.</summary>
-    public string Inspect(string path) { return Ask("inspect " + path); }
+    /// <summary>Prints where the object is (the Player's where) and returns what it printed.</summary>
+    public string Where(string path) { return Ask("where " + path); }
 
     string Ask(string command)
     {

@@ -44,26 +44,28 @@ public class TracingImageTests
             Assert.Contains("rawimage", player.WaitForTree("Canvas/UILMTBtnPanel", "rawimage"));
             player.Send("click " + Panel + "ManualDrawingBtn");
             Assert.DoesNotContain("UILMTBtnPanel", player.Tree("Canvas"));
-            Assert.Contains("copyCAD position (0, -0.1, 0) scale (0.4, 1, 0.3) color (1, 1, 1, 1) texture 400x300", player.Inspect("copyCAD"));
-            Assert.Contains("scale position (0, 4, 0) scale (1, 1, 1)", player.Inspect("Scale(Clone)/scale"));
+            string sheet = player.Where("copyCAD");
+            Assert.Contains("copyCAD at (0, -0.1, 0) rotation (0, 180, 0) scale (0.4, 1, 0.3)", sheet);
+            Assert.Contains("color RGBA(1, 1, 1, 1) texture 400x300", sheet);
+            Assert.Contains("scale at (0, 4, 0) rotation (0, 0, 0) scale (1, 1, 1)", player.Where("Scale(Clone)/scale"));
 
             player.Send("type " + Lmt + "rulerInput 2000");
             player.Send("click " + Lmt + "proportPanel/OnsureBtn");
-            Assert.Contains("scale (0.8, 2, 0.6)", player.Inspect("copyCAD"));
+            Assert.Contains("scale (0.8, 2, 0.6)", player.Where("copyCAD"));
             Assert.Contains("proportPanel (inactive)", player.Tree(Lmt));
 
             player.Send("click " + Lmt + "settingPanel/isShowLinMotu");
             player.Send("frames 2");
-            Assert.Contains("copyCAD (inactive)", player.Inspect("copyCAD"));
+            Assert.Contains("copyCAD (inactive)", player.Tree("copyCAD"));
             player.Send("click " + Lmt + "settingPanel/lmtSettingBtn");
             player.Send("frames 2");
-            Assert.DoesNotContain("inactive", player.Inspect("copyCAD"));
+            Assert.DoesNotContain("inactive", player.Tree("copyCAD"));
             Assert.DoesNotContain("proportPanel (inactive)", player.Tree(Lmt));
 
             player.Send("click " + Lmt + "settingPanel/delBtn");
             Assert.Contains("linmotu (inactive)", player.Tree("Canvas/UIComm"));
-            Assert.Contains("no object at copyCAD", player.Inspect("copyCAD"));
-            Assert.Contains("no object at Scale(Clone)", player.Inspect("Scale(Clone)"));
+            Assert.Contains("no object at copyCAD", player.Where("copyCAD"));
+            Assert.Contains("no object at Scale(Clone)", player.Where("Scale(Clone)"));
         }
     }
 
@@ -92,9 +94,9 @@ public class TracingImageTests
             string house = player.Tree("ROOT");
             Assert.Contains("Room1_Floor", house);
             Assert.DoesNotContain("Room2", house);
-            Assert.Contains("color (0.784, 0.784, 0.784, 0.5)", player.Inspect("ROOT/HouseFloor/Room0_Floor"));
+            Assert.Contains("color RGBA(0.784, 0.784, 0.784, 0.5)", player.Where("ROOT/HouseFloor/Room0_Floor"));
             player.Send("set " + Lmt + "settingPanel/alphaSlider 0.3");
-            Assert.Contains("color (0.784, 0.784, 0.784, 0.3)", player.Inspect("ROOT/HouseFloor/Room1_Floor"));
+            Assert.Contains("color RGBA(0.784, 0.784, 0.784, 0.3)", player.Where("ROOT/HouseFloor/Room1_Floor"));
         }
     }
 
@@ -113,7 +115,7 @@ public class TracingImageTests
                 Assert.Contains("套内面积:5.64m²", window);
                 Assert.Contains("uiArea  input \"5.64\"", window);
                 player.Send("click Canvas/UICeramicTilePlans_New/largeBtn");
-                Assert.Contains("scale (1.1, 1.1, 1.1)", player.Inspect("Canvas/UICeramicTilePlans_New/ScaleRT"));
+                Assert.Contains("scale (1.1, 1.1, 1.1)", player.Where("Canvas/UICeramicTilePlans_New/ScaleRT"));
                 player.Send("click Canvas/UICeramicTilePlans_New/WholeHouseBtn");
                 player.Tree("Canvas");
                 var drawing = new Texture2D(2, 2);
@@ -143,7 +145,7 @@ public class TracingImageTests
             player.Send("type " + Lmt + "rulerInput 0");
             player.Send("click " + Lmt + "proportPanel/OnsureBtn");
             Assert.Contains("proportPanel (inactive)", player.Tree(Lmt));
-            Assert.Contains("scale (0.4, 1, 0.3)", player.Inspect("copyCAD"));
+            Assert.Contains("scale (0.4, 1, 0.3)", player.Where("copyCAD"));
             Assert.DoesNotContain("Wall0", player.Tree());
         }
     }
