@@ -123,9 +123,6 @@ public static class Player
             case "up":
                 Input.ReleaseKey(KeyCode.Mouse0 + int.Parse(words[1]));
                 break;
-            case "set":
-                UIDriver.SetValue(Need(words[1]), words.Length > 2 ? words[2] : "");
-                break;
             case "pick":
                 SimpleFileBrowser.FileBrowser.PickedPath = line.Trim().Substring(4).Trim();
                 break;
