@@ -275,7 +275,8 @@ namespace Zenrovik.EditPloy
                 List<SimplePolygon> pieces = changed.SplitIntoPieces();
                 for (int i = 0; i < pieces.Count; i++)
                 {
-                    if (pieces[i].IsEmpty())
+                    // A piece that is already a face of the mesh is not doubled.
+                    if (pieces[i].IsEmpty() || FindEquivalentPolygon(pieces[i]) != null)
                         continue;
                     if (index >= 0)
                         Current.Insert(Mathf.Min(index++, Current.Count), pieces[i]);
@@ -334,6 +335,15 @@ namespace Zenrovik.EditPloy
                 SimplePolygon rest = q.Clone();
                 rest.instanceID = q.instanceID;
                 rest.Subtract(polygon);
+                if (rest.IsEmpty())
+                {
+                    // A face lying inside the new one stays; the new one goes around it.
+                    polygon = polygon.Clone();
+                    polygon.Subtract(q);
+                    if (polygon.IsEmpty())
+                        return;
+                    continue;
+                }
                 ReplaceByPieces(q, rest);
             }
             AddPolygon(polygon);
@@ -692,7 +702,7 @@ namespace Zenrovik.EditPloy
             List<SimplePolygon> result = null;
             for (int i = 0; edge != null && i < Current.Count; i++)
             {
-                if (Current[i].ContainsEdge(edge))
+                if (Current[i].HasEdge(edge))
                 {
                     if (result == null)
                         result = new List<SimplePolygon>();

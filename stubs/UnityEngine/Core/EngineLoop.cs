@@ -122,7 +122,7 @@ namespace UnityEngine
 
         static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
 
-        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, the cameras' render callbacks, end-of-frame coroutines, then deferred destroys.</summary>
+        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, the cameras' render callbacks, OnGUI, end-of-frame coroutines, then deferred destroys.</summary>
         public static void RunFrame()
         {
             Time.Advance();
@@ -144,6 +144,8 @@ namespace UnityEngine
             foreach (Camera cam in Camera.allCameras)
                 foreach (MonoBehaviour mb in cam.GetComponents<MonoBehaviour>())
                     if (Live(mb) && started.Contains(mb)) { Call(mb, "OnPreRender"); Call(mb, "OnPostRender"); }
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+                if (Live(mb) && started.Contains(mb)) Call(mb, "OnGUI");
             StepCoroutines(true);
             foreach (var pair in destroyQueue.ToArray())
             {
