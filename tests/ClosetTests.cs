@@ -97,10 +97,13 @@ public class ClosetTests
         return Enumerable.Range(1, 3).Select(i => float.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray();
     }
 
-    /// <summary>The items of a goods list (named by their goods id).</summary>
-    static string[] Items(string tree)
+    /// <summary>Runs frames until the goods list shows these items (named by their goods id); returns the items it shows.</summary>
+    static string[] Items(PlayerSession p, params string[] expected)
     {
-        return Regex.Matches(tree, @"\n  (\d+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        string[] items = null;
+        for (var watch = Stopwatch.StartNew(); (items == null || !items.SequenceEqual(expected)) && watch.Elapsed.TotalSeconds < 20; p.Send("frames 3"))
+            items = Regex.Matches(p.Tree(Goods), @"\n  (\d+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        return items;
     }
 
     [Fact]
@@ -113,17 +116,18 @@ public class ClosetTests
             Assert.Contains("1381  toggle on", menu);
             Assert.Contains("text \"配件\"", menu);
             Assert.Contains("dropdown 0 \"单元柜\"", p.Tree(Window + "DingZhi_UI/YiGui_GoodsPanel/sanjiBg"));
-            Assert.Equal(new[] { "11001", "12001", "13001" }, Items(p.Tree(Goods)));
+            Assert.Equal(new[] { "11001", "12001", "13001" }, Items(p, "11001", "12001", "13001"));
             Assert.Contains("单元柜600", p.WaitForTree(Goods + "/11001", "单元柜600"));
             p.Send("click " + Window + "DingZhi_UI/YiGui_Menu/Viewport/Content/1382");
-            Assert.Equal(new[] { "14001", "15001" }, Items(p.WaitForTree(Goods, "14001")));
+            Assert.Equal(new[] { "14001", "15001" }, Items(p, "14001", "15001"));
             Assert.Contains("text \"层板\"", p.Tree(Goods + "/14001"));
             p.Send("type " + Window + "DingZhi_UI/Search 门");
             p.Send("click " + Window + "DingZhi_UI/SearchBtn");
-            Assert.Equal(new[] { "15001" }, Items(p.WaitForTree(Goods, "1/1页")));
+            Assert.Equal(new[] { "15001" }, Items(p, "15001"));
             p.Send("click " + Window + "DingZhi_UI/YiGui_Menu/Viewport/Content/1381");
             Assert.Contains("input \"\"", p.Tree(Window + "DingZhi_UI/Search"));
-            p.WaitForTree(Goods, "11001");
+            Items(p, "11001", "12001", "13001");
+            p.WaitForTree(Goods + "/11001", "单元柜600");
             p.Send("click " + Goods + "/11001/goodDrop/Viewport/Content/单元柜600");
             string item = p.WaitForTree(Goods, "11002");
             Assert.Contains("text \"单元柜600\"", item);

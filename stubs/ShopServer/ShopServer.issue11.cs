@@ -1,8 +1,9 @@
-// The closet and kitchen-cabinet catalogue of the shop server: its category trees (data/closet/categories.json), the goods'
-// cabinet packages (data/closet/<package_file>.json: the boards of a cabinet, sent as the JSON text of a good's "package"),
-// the sections of countertop edges and trim lines (a good's "profile", sent the same way as a list of points) and the
-// variants of a catalogue item (goods rows whose "item" names the first of them, listed as one row of comma lists), and
-// the closets of saved plans (state "designs": the JSON text that orderDesign posts for an order).
+// The closet and kitchen-cabinet catalogue of the shop server: its category trees (data/closet/categories.json); its goods
+// are rows of data/goods.json, with the closet fields the client reads (layer, Placementmethod, Adaptationobject, variable,
+// Sizeinterval) and, as the server's own, the cabinet's package (data/closet/<package_file>.json: its boards, sent as the
+// JSON text of the good's "package"), a section's profile (a trim line's or countertop edge's points, sent the same way)
+// and the item a variant belongs to ("item": the first variant's id; a list shows an item's variants as one row of comma
+// lists). The closets of saved plans are kept in state "designs" (the JSON text that orderDesign posts for an order).
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;

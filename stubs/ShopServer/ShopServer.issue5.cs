@@ -18,7 +18,7 @@ public partial class ShopServer
     const int GoodsPerPage = 8, BrandsPerPage = 6, FavoritesPerPage = 6;
 
     /// <summary>Fields of a goods row that are the server's own (how it files the good), not part of what it answers.</summary>
-    static readonly string[] ServerFields = { "cid", "bid", "color", "commend", "model" };
+    static readonly string[] ServerFields = { "cid", "bid", "color", "commend", "model", "item", "package_file", "profile" };
 
     /// <summary>The last value of a query parameter (a url may carry curpage twice), or null.</summary>
     static string Last(NameValueCollection query, string name)
@@ -60,7 +60,7 @@ public partial class ShopServer
     JObject GoodsByCate(NameValueCollection query, NameValueCollection form)
     {
         string cid = Last(query, "cid");
-        return Paged(Data("goods").Where(g => (string)g["cid"] == cid).Select(GoodsRow), PageOf(query), GoodsPerPage, false);
+        return Paged(Variants(Data("goods").Where(g => InCategory(g, cid)).Select(GoodsRow), Data("goods")), PageOf(query), GoodsPerPage, false);
     }
 
     /// <summary>Goods by keyword (search[keywords]), colour, brand (bid), category (cid) and recommendation (commend_id). The
@@ -70,8 +70,8 @@ public partial class ShopServer
     {
         string keywords = Last(query, "search[keywords]"), bid = Last(query, "bid");
         var rows = Data("goods").Where(g => Named(g, keywords) && Matches(g, "color", Last(query, "color")) && (Matches(g, "bid", bid) || Matches(g, "cid", bid))
-            && Matches(g, "cid", Last(query, "cid")) && Matches(g, "commend", Last(query, "commend_id")));
-        return Paged(rows.Select(GoodsRow), PageOf(query), GoodsPerPage, true);
+            && (Last(query, "cid") == null || InCategory(g, Last(query, "cid"))) && Matches(g, "commend", Last(query, "commend_id")));
+        return Paged(Variants(rows.Select(GoodsRow), Data("goods")), PageOf(query), GoodsPerPage, true);
     }
 
     /// <summary>A good's details: its own fields, its thumbnail and, for a good with a model, the url of its bundle (pc).</summary>
@@ -85,7 +85,7 @@ public partial class ShopServer
         foreach (JProperty p in ((JObject)good).Properties().Where(p => !ServerFields.Contains(p.Name))) info[p.Name] = p.Value;
         info["id"] = id;
         info["img"] = Thumb(id);
-        if (info["package"] == null) info["package"] = "";
+        info["package"] = Package(good);
         if (good["model"] != null)
         {
             info["pc"] = BaseUrl + "bundles/" + id;
@@ -124,6 +124,7 @@ public partial class ShopServer
                 ["goods_id"] = g["goods_id"],
                 ["goods_detail"] = g["goods_detail"].Type == JTokenType.String ? g["goods_detail"] : g["goods_detail"].ToString(Newtonsoft.Json.Formatting.None),
             })),
+            ["design_info"] = Designs(oid, plan),
         });
     }
 
