@@ -1,4 +1,6 @@
+using System.Collections.Specialized;
 using System.Diagnostics;
+using System.Net;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -211,6 +213,13 @@ public class ClosetTests
             p.Send("click " + Tools + "OpenDoor");
             Assert.Equal(0f, Vec(Where(p, unit + "/pingbanmen"), "rotation")[1], 1);
             Assert.Equal(drawer, Vec(Where(p, unit + "/chouti_1"), "at")[2], 3);
+            p.Send("click " + Tools + "Board");
+            Click(p, Num(Vec(Where(p, unit), "at")[0]) + " 1.4 0.647");   // the door
+            p.Send("set " + Attr + "openMode/Dropdown 右开");
+            p.Send("click " + Tools + "OpenDoor");
+            Assert.Equal(90f, Vec(Where(p, unit + "/pingbanmen"), "rotation")[1], 1);   // about its right edge now
+            p.Send("click " + Tools + "OpenDoor");
+            p.Send("click " + Tools + "Closet");
             p.Send("click " + Tools + "ShowState/Cabinets");
             Assert.Contains("pingbanmen (inactive)", p.Tree(unit));
             p.Send("click " + Tools + "ShowState/Cabinets");
@@ -338,6 +347,26 @@ public class ClosetTests
             string boards = p.Tree(units[0]);
             foreach (string board in new[] { "youceban", "zuoceban", "dingban", "beiban", "cengban", "chouti_1", "pingbanmen" })
                 Assert.Contains(board, boards);
+        }
+    }
+
+    [Fact]
+    public void APlanKeepsOnlyTheClosetsLastSavedForItAndOnlyForALoggedInUser()
+    {
+        using (var shop = new ShopProcess())
+        using (var web = new WebClient { Encoding = System.Text.Encoding.UTF8 })
+        {
+            var user = new NameValueCollection { { "username", "dora" }, { "password", "pw" }, { "password_confirm", "pw" } };
+            web.UploadValues(shop.Root + "controller=sapi&action=register", user);
+            string token = Regex.Match(System.Text.Encoding.UTF8.GetString(web.UploadValues(shop.Root + "controller=sapi&action=login", user)), "\"data\":\"(\\w+)\"").Groups[1].Value;
+            System.Func<string, string, string> save = (t, json) => System.Text.Encoding.UTF8.GetString(web.UploadValues(shop.Root + "controller=sapis&action=orderDesign",
+                new NameValueCollection { { "token", t }, { "orderId", "901" }, { "json", json } }));
+            Assert.Contains("\"code\":\"100\"", save("", "[{\"name\":\"a\"}]"));
+            save(token, "[{\"name\":\"a\"}]");
+            save(token, "[{\"name\":\"b\"}]");
+            string detail = web.DownloadString(shop.Root + "controller=sapi&action=getOrderDetail&token=" + token + "&oid=901");
+            Assert.Single(Regex.Matches(detail, "\\\\\"name\\\\\""));
+            Assert.Contains("\\\"b\\\"", detail);
         }
     }
 }
