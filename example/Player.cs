@@ -35,8 +35,11 @@ public static class Player
         }
         else if (name == "Main")
         {
-            var cam = new GameObject("Main Camera", typeof(Camera));
+            var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour));
             cam.tag = "MainCamera";
+            // The plan view: looking straight down on the floor from above.
+            cam.transform.position = new Vector3(0, 10, 0);
+            cam.transform.eulerAngles = new Vector3(90, 0, 0);
             new GameObject("Directional Light", typeof(Light));
             new GameObject("MainInit", typeof(MainInit));
         }

@@ -74,14 +74,14 @@ namespace UnityEngine
             }
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                if (!File.Exists(file + ".json")) return type == typeof(Object) ? Placeholder(path, typeof(Texture2D)) : null;
+                if (!File.Exists(file + ".json")) return type == typeof(Object) ? Placeholder(path, path.Contains("Materials/") ? typeof(Material) : typeof(Texture2D)) : null;
                 GameObject prefab = ViewLoader.Build(JObject.Parse(File.ReadAllText(file + ".json")));
                 return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
             }
             return Placeholder(path, type);
         }
 
-        /// <summary>Missing art: a blank asset of the asked type, named after its path.</summary>
+        /// <summary>Missing art: a blank asset of the asked type (asked for no type: a material in a Materials folder, else a texture), named after its path.</summary>
         internal static Object Placeholder(string path, Type type)
         {
             if (type.IsAbstract) type = typeof(Texture2D);
