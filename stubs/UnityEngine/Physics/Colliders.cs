@@ -277,6 +277,9 @@ namespace UnityEngine
         }
         public bool convex { get { return convexFlag; } set { convexFlag = value; } }
 
+        // A ray through the edge that two triangles share hits them (a hair of slack, so that rounding lets it through neither).
+        const float Edge = 1e-5f;
+
         // Triangles are one-sided (Physics.queriesHitBackfaces is off by default); front faces wind clockwise, as Unity's do.
         internal override bool Intersect(Ray ray, out RaycastHit hit)
         {
@@ -302,10 +305,10 @@ namespace UnityEngine
                 float inv = 1f / det;
                 Vector3 s = o - a;
                 float u = Vector3.Dot(s, p) * inv;
-                if (u < 0 || u > 1) continue;
+                if (u < -Edge || u > 1 + Edge) continue;
                 Vector3 q = Vector3.Cross(s, e1);
                 float w = Vector3.Dot(d, q) * inv;
-                if (w < 0 || u + w > 1) continue;
+                if (w < -Edge || u + w > 1 + Edge) continue;
                 float t = Vector3.Dot(e2, q) * inv;
                 if (t < 0 || t >= best) continue;
                 best = t; bestTri = i / 3; bu = u; bv = w; bestN = n;
