@@ -88,6 +88,9 @@ public static class Player
                 foreach (GameObject root in words.Length > 1 ? new[] { Need(words[1]) } : SceneManager.GetActiveScene().GetRootGameObjects())
                     Tree(root.transform, "", output);
                 return true;
+            case "where":
+                output.AppendLine(Where(Need(line.Substring(6).Trim())));
+                return true;
             case "click":
                 UIDriver.Click(Need(line.Substring(6).Trim()));
                 break;
@@ -120,6 +123,20 @@ public static class Player
     static GameObject Need(string path)
     {
         return FindPath(path) ?? throw new ArgumentException("no object at " + path);
+    }
+
+    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size and a camera's culling mask.</summary>
+    static string Where(GameObject go)
+    {
+        Transform t = go.transform;
+        string s = go.name + " at " + t.position.ToString("0.###") + " rotation " + t.eulerAngles.ToString("0.#") + " scale " + t.localScale.ToString("0.###");
+        MeshFilter mf = go.GetComponent<MeshFilter>();
+        if (mf != null && mf.sharedMesh != null) s += " mesh " + mf.sharedMesh.vertexCount + " vertices";
+        BoxCollider box = go.GetComponent<BoxCollider>();
+        if (box != null) s += " box " + box.size.ToString("0.###");
+        Camera cam = go.GetComponent<Camera>();
+        if (cam != null) s += " culling mask " + cam.cullingMask;
+        return s;
     }
 
     static void Tree(Transform t, string indent, StringBuilder output)

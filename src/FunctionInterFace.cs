@@ -73,11 +73,11 @@ public class FunctionInterFace
 
     private static IEnumerator TurnModel()
     {
-        // Placing a structure switches to the 2D view unless the free 3D view is on, and freezes
+        // Placing a structure switches to the 3D view unless the free 3D view is on, and freezes
         // the camera in both cases.
         if (EnumList.viewMode != Enums.ViewType.Free)
         {
-            Mess.OnViewState(Enums.ViewType.TwoD);
+            Mess.OnViewState(Enums.ViewType.ThreeD);
         }
         Cam.freezeCam = true;
         yield return null;
