@@ -11,7 +11,8 @@ public class HouseDrawingTests
     static PlayerSession StartDrawing(ShopProcess shop)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
-        player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图"); // the start has loaded; the loading window is gone
+        player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
+        for (int i = 0; i < 200 && player.Tree("TopCanvas").Contains("UIProgress"); i++) player.Send("frames 3"); // the start has loaded
         player.Send("click Canvas/UIWelcomePanel/btns/draw");
         player.Send("frames 20");
         return player;
