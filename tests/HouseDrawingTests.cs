@@ -70,6 +70,7 @@ public class HouseDrawingTests
             string labels = player.Tree("Canvas/ImportObj");
             Assert.Contains("area  text \"14.05m²\"", labels);
             Assert.Contains("text \"5000\"", labels);
+            Assert.Contains("Room0_Floor", player.Tree("ROOT/HouseFloor"));
             player.Send("key Escape");
             Assert.DoesNotContain("UIWallAttr", player.Tree("Canvas"));
         }
