@@ -12,7 +12,15 @@ public class HouseDrawingTests
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
         player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
-        for (int i = 0; i < 200 && player.Tree("TopCanvas").Contains("UIProgress"); i++) player.Send("frames 3"); // the start has loaded
+        // The catalogue's loading opens the welcome panel again as each of its trees ends: it has ended when the side
+        // bar stays the same for 60 frames and the loading window is gone.
+        string before;
+        do
+        {
+            before = player.Tree("Canvas/UIMain");
+            player.Send("frames 60");
+        }
+        while (player.Tree("Canvas/UIMain") != before || player.Tree("TopCanvas").Contains("UIProgress"));
         player.Send("click Canvas/UIWelcomePanel/btns/draw");
         player.Send("frames 20");
         return player;
@@ -182,7 +190,7 @@ public class HouseDrawingTests
         {
             DrawRoom(player);
             Click(player, 1140, 675);
-            player.WaitForTree("Canvas/UIRoomPanel", "卧室_2");
+            player.WaitForTree("Canvas/UIRoomPanel", "卧室_2", 60);
             player.Send("click Canvas/UIRoomPanel/m_bg/dropDown/grid/卧室_2");
             Assert.Contains("name  text \"卧室\"", player.Tree("Canvas/ImportObj"));
             Assert.Contains("setText  text \"卧室\"", player.Tree("Canvas/UIRoomPanel"));
