@@ -123,6 +123,9 @@ public static class Player
             case "up":
                 Input.ReleaseKey(KeyCode.Mouse0 + int.Parse(words[1]));
                 break;
+            case "pick":
+                SimpleFileBrowser.FileBrowser.PickedPath = line.Trim().Substring(4).Trim();
+                break;
             default:
                 output.AppendLine("unknown command: " + words[0]);
                 return true;
@@ -136,7 +139,7 @@ public static class Player
         return FindPath(path) ?? throw new ArgumentException("no object at " + path);
     }
 
-    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size and a camera's culling mask.</summary>
+    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size, a camera's culling mask, a renderer's colour and texture size.</summary>
     static string Where(GameObject go)
     {
         Transform t = go.transform;
@@ -147,6 +150,9 @@ public static class Player
         if (box != null) s += " box " + box.size.ToString("0.###");
         Camera cam = go.GetComponent<Camera>();
         if (cam != null) s += " culling mask " + cam.cullingMask;
+        Renderer r = go.GetComponent<Renderer>();
+        if (r != null && r.sharedMaterial != null) s += " color " + r.sharedMaterial.color.ToString("0.###");
+        if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null) s += " texture " + r.sharedMaterial.mainTexture.width + "x" + r.sharedMaterial.mainTexture.height;
         return s;
     }
 
