@@ -335,12 +335,12 @@ namespace Zenrovik.EditPloy
 
         /// <summary>
         /// The active model as JSON-ready data: its polygons (model canvas) with positions,
-        /// texture coordinates, colours, edges, material and flags.
+        /// texture coordinates, colours, edges, material and flags. Plain lists and dictionaries,
+        /// since LitJson cannot write a JsonData nested in the order's dictionaries.
         /// </summary>
-        public static JsonData SaveData()
+        public static object SaveData()
         {
-            JsonData list = new JsonData();
-            list.SetJsonType(JsonType.Array);
+            var list = new List<object>();
             EditablePoly poly = EditablePoly.ActiveObj;
             if (poly == null)
                 return list;
@@ -350,8 +350,9 @@ namespace Zenrovik.EditPloy
                 SimplePolygon p = polygons[i];
                 if (MirrorHelper.IsMirrored(p) || p.IsEmpty())
                     continue;
-                JsonData item = new JsonData();
-                JsonData v = NewArray(), uv = NewArray(), c = NewArray(), e = NewArray();
+                var item = new Dictionary<string, object>();
+                List<double> v = new List<double>(), uv = new List<double>(), c = new List<double>();
+                List<int> e = new List<int>();
                 for (int k = 0; k < p.GetVertexCount(); k++)
                 {
                     Vertex vertex = p.GetVertex(k);
@@ -372,20 +373,11 @@ namespace Zenrovik.EditPloy
                 item["f"] = (int)p.Flags;
                 if (p.Plane != null)
                 {
-                    JsonData n = NewArray();
-                    n.Add((double)p.Plane.Normal.x); n.Add((double)p.Plane.Normal.y); n.Add((double)p.Plane.Normal.z); n.Add((double)p.Plane.Distance);
-                    item["p"] = n;
+                    item["p"] = new List<double> { p.Plane.Normal.x, p.Plane.Normal.y, p.Plane.Normal.z, p.Plane.Distance };
                 }
                 list.Add(item);
             }
             return list;
-        }
-
-        static JsonData NewArray()
-        {
-            JsonData d = new JsonData();
-            d.SetJsonType(JsonType.Array);
-            return d;
         }
 
         static float F(JsonData d)
