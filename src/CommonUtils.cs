@@ -306,27 +306,23 @@ public class CommonUtils
     #endregion
 
     #region 删除/编辑按钮
-    private static Button delButton;
     private static Button editorButton;
 
     /// <summary>
-    /// Shows the delete button, which runs del when pressed, or hides it; the kind of object it
-    /// deletes is kept in EnumList.m_isDel.
+    /// Opens the delete popup (UIDel), which runs del when pressed, or closes it; the kind of object
+    /// it deletes is kept in EnumList.m_isDel.
     /// </summary>
     public static void SetDel(bool show, Action del, EnumList.IsDel type)
     {
         EnumList.m_isDel = type;
-        Button btn = CanvasButton(ref delButton, "DelBtn", "删除", new Vector2(0f, 80f));
-        if (btn == null)
-        {
-            return;
-        }
-        btn.onClick.RemoveAllListeners();
         if (show && del != null)
         {
-            btn.onClick.AddListener(() => del());
+            CommInter.OnOpenWindow(PanelName.UIDel, new UIDelData(ShareFunction.TurnToUGUI(Input.mousePosition), () => del()));
         }
-        btn.gameObject.SetActive(show && del != null);
+        else
+        {
+            CommInter.OnCloseWindow(PanelName.UIDel, true);
+        }
     }
 
     /// <summary>

@@ -44,6 +44,20 @@ public class DownAssetManager : MonoBehaviour, IPointerClickHandler
         {
             return;
         }
+        // In hard decoration a surface good (tile, floor, wallpaper, paint, trim line) is not placed:
+        // HouseDeco takes it and lays it on the surface clicked next.
+        if (EnumList.payProject == EnumList.PayProjec.YingZhuang && IsSurfaceGood(EnumList.m_commType))
+        {
+            Transform frame = transform.Find("frame");
+            MessageInterface<MessageDef.IsCommTexture>.Dispatch(new MessageDef.IsCommTexture
+            {
+                arg_Type = EnumList.m_commType,
+                arg_texture = frame != null ? frame.GetComponent<UnityEngine.UI.RawImage>().texture : null,
+                arg_id = gameObject.name,
+                arg_jsondata = jsonData
+            });
+            return;
+        }
         string layer = type;
         if (string.IsNullOrEmpty(layer) && jsonData != null && ReadJSON.ContainsKey(jsonData, "layer"))
         {
@@ -113,6 +127,29 @@ public class DownAssetManager : MonoBehaviour, IPointerClickHandler
         {
             m_ison = false;
         }
+    }
+
+    private static bool IsSurfaceGood(CommIngType type)
+    {
+        switch (type)
+        {
+            case CommIngType.yz_ceramicTile:
+            case CommIngType.yz_Carpet:
+            case CommIngType.yz_Floor:
+            case CommIngType.yz_wallpaper:
+            case CommIngType.yz_WallCloth:
+            case CommIngType.yz_KickingLine:
+            case CommIngType.yz_grindingKnife:
+            case CommIngType.yz_DecoratingLine:
+            case CommIngType.yz_Bodaxian:
+            case CommIngType.cell_dingjiaoxian:
+            case CommIngType.cell_tuliao:
+            case CommIngType.cell_youqi:
+            case CommIngType.cell_koubian:
+            case CommIngType.cell_DecoratingLine:
+                return true;
+        }
+        return false;
     }
 
     /// <summary>

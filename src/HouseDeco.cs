@@ -281,6 +281,7 @@ public class HouseDeco
         flag = true;
         selecFlag = true;
         tmpTex = arg.arg_texture;
+        json = arg.arg_jsondata;
         SystemEvt.TexCorou.StopAllCoroutines();
 
         Ids.Clear();
