@@ -56,10 +56,25 @@ public static class Player
         foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
         {
             if (root.name != parts[0]) continue;
-            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+            Transform t = parts.Length == 1 ? root.transform : Find(root.transform, parts[1]);
             if (t != null) return t.gameObject;
         }
         return null;
+    }
+
+    /// <summary>Transform.Find, where a part "name#n" names the n-th (from 0) of the children so named.</summary>
+    static Transform Find(Transform t, string path)
+    {
+        foreach (string part in path.Split('/'))
+        {
+            int hash = part.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(part.Substring(hash + 1), out int n))
+                t = t.Cast<Transform>().Where(c => c.name == part.Substring(0, hash)).ElementAtOrDefault(n);
+            else
+                t = t.Find(part);
+            if (t == null) return null;
+        }
+        return t;
     }
 
     /// <summary>Runs one command; returns false on quit. What it prints goes to <paramref name="output"/>.</summary>

@@ -114,14 +114,21 @@ public class FloorTop : MonoBehaviour
         // Each tool handler first sends a usage event with its own type, then switches the editor
         // tool.
         MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.Y_StraightLine , arg_commInyType  = CommIngType.none});
-        UModelerEditor.Instance.OnToggFreeDraw();
+        // While a surface is being split into regions, the line tool draws the region's lines.
+        if (EditRegion.curEditRg != null)
+            EditRegion.ToggFreeDraw();
+        else
+            UModelerEditor.Instance.OnToggFreeDraw();
     }
 
     //矩形
     private void OnRectangleching()
     {
         MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.Y_Rectangle, arg_commInyType = CommIngType.none });
-        UModelerEditor.Instance.OnBtnRect();
+        if (EditRegion.curEditRg != null)
+            EditRegion.ToggRect();
+        else
+            UModelerEditor.Instance.OnBtnRect();
     }
     //圆形
     private void OnCircle()

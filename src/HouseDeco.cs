@@ -1148,6 +1148,13 @@ public class HouseDeco
                             true);
                 break;
             default:
+                // A wall papered seamlessly (wallpaper, wall cloth, paint) opens the wallpaper's
+                // attributes; tiled surfaces open the tile settings.
+                if (info.obj.CompareTag("WALL") && info.matUVInfo.programMapType == Enums.ProgramMapType.WuFengZhiPu)
+                {
+                    ModelAttribute_WallPaper.GetAttributevalue(info, info.MainTex);
+                    break;
+                }
                 CommInter.OnOpenWindow(PanelName.UIRegionalSetting,
                     new UIRegionalSettingData(info),
                         true);

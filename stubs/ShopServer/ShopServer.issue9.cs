@@ -1,6 +1,6 @@
-// The shop-server actions of the hard-decoration mode: the goods of its categories (tiles, floors, wallpapers, trim lines with their
-// section profiles ...), the goods the paving patterns take their tile pictures from, and the material library (categories, a page of
-// a category, one material's picture). Pictures are the blank placeholder, served under the good's or material's id.
+// The shop-server actions of the hard-decoration mode: a page of a category's goods (data/goods.json rows with a "cid": tiles, floors,
+// wallpapers, trim lines with their section profiles ...; the pattern tiles have none), and the material library (categories, a page
+// of a category, one material's picture). Pictures are the blank placeholder, served under the good's or material's id.
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -12,36 +12,19 @@ public partial class ShopServer
 
     string Picture(string id) { return BaseUrl + "files/" + id + ".png"; }
 
-    JObject HardGood(JToken row)
-    {
-        var good = (JObject)row.DeepClone();
-        good.Remove("cid");
-        good["img"] = Picture((string)row["goods_id"]);
-        return good;
-    }
-
     /// <summary>One page of a category's goods: rows keyed "0", "1" ... and the page count last, as the lists read them.</summary>
     [Action("getGoodsByCate")]
     JObject GoodsByCate(NameValueCollection query, NameValueCollection form)
     {
         string cid = query["cid"];
         int.TryParse(query["curpage"], out int page);
-        var goods = Data("hardgoods").Where(g => (string)g["cid"] == cid).ToList();
+        var goods = Data("goods").Where(g => (string)g["cid"] == cid).ToList();
         var data = new JObject();
         int i = 0;
         foreach (JToken g in goods.Skip((System.Math.Max(page, 1) - 1) * HardGoodsPerPage).Take(HardGoodsPerPage))
-            data[(i++).ToString()] = HardGood(g);
+            data[(i++).ToString()] = WithImageUrl("img")(g);
         data["page_count"] = (goods.Count + HardGoodsPerPage - 1) / HardGoodsPerPage;
         return Ok(data);
-    }
-
-    [Action("getGoodsInfo")]
-    JObject GoodsInfo(NameValueCollection query, NameValueCollection form)
-    {
-        string id = query["goods_id"];
-        JToken row = Data("hardgoods").Concat(Data("tiletextures")).FirstOrDefault(g => (string)g["goods_id"] == id);
-        if (row == null) return Fail("商品不存在");
-        return Ok(HardGood(row));
     }
 
     JObject Materials() { return JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "materials.json"))); }

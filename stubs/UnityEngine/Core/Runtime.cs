@@ -156,7 +156,7 @@ namespace UnityEngine
         static readonly string[] names = {
             "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
             "WallLayer", "FloorLayer", "RoofLayer", "Jiaju_wall", "Jiaju_floor", "Jiaju_roof", "Tihuan_material", "Auxiliary",
-            "Tool", "Closet", "Frame", "Board", "Tile", "JieGou", "Point", "EditRegion", "tuzhi" };
+            "Tool", "Closet", "Frame", "Board", "Tile", "JieGou", "Point", "", "tuzhi", "", "", "", "", "", "", "EditRegion" };
         int mask;
         public int value { get { return mask; } set { mask = value; } }
         public static implicit operator int(LayerMask m) { return m.mask; }
