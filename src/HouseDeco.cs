@@ -306,7 +306,14 @@ public class HouseDeco
             case CommIngType.yz_ceramicTile:    //瓷砖
             case CommIngType.yz_grindingKnife:  //马赛克
             case CommIngType.cell_koubian:      //砖缝; 扣边胶
-                if (Tile.Active)
+                // A water-jet medallion picked while a surface's regions are edited is laid as a
+                // medallion where the surface is clicked next.
+                if (arg.arg_Type == CommIngType.yz_grindingKnife && EditRegion.curEditRg != null)
+                {
+                    SystemEvt.TexCorou.StartCoroutine(DownTexByUrl(arg.arg_jsondata, arg.arg_texture, false));
+                    clickType = Enums.LMClickType.GrindingKnife;
+                }
+                else if (Tile.Active)
                 {
                     SystemEvt.TexCorou.StartCoroutine(DownTexByUrl(arg.arg_jsondata, arg.arg_texture, true));
                 }
@@ -1071,6 +1078,11 @@ public class HouseDeco
             case Enums.LMClickType.DecoratingLine://装饰线
                 Vector2[] profile = GetProfile(json, 2);
                 DecoratingLine(obj, hit.normal, profile);
+                break;
+            case Enums.LMClickType.GrindingKnife:
+                PinHuaMgr.Create(hit.point, textures[0] as Texture2D, size);
+                CursorCtr.Apply((Texture2D)null, 0f, 0f);
+                clickType = Enums.LMClickType.None;
                 break;
             // This click type builds nothing when clicked.
             case Enums.LMClickType.cell_DecoratingLine:     //ui界面选择地面后点击了 地面 不会生成任何的物体
