@@ -182,6 +182,8 @@ public class FloorTop : MonoBehaviour
     private void OnMaterialBrush()
     {
         MessageInterface<MessageDef.WriteInCountly>.Dispatch(new MessageDef.WriteInCountly() { arg_type = CommData.CountlyType.Y_Materialbrush, arg_commInyType = CommIngType.none });
+        // The eyedropper and brush of the house's surfaces; the modeller's brush paints its polygons.
+        MatsUtil.Brush();
         UModelerEditor.Instance.OnBrush();
     }
     //下载
