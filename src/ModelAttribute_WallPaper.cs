@@ -45,11 +45,16 @@ public class ModelAttribute_WallPaper
             MessageInterface<MessageDef.OnAttr>.msgHandler -= OnAttr_Mess;
             return;
         }
-        if (arg.arg_type != AttrNameType.wallpaper && arg.arg_type != AttrNameType.none)
+        // Only the paper still on the wall is re-laid (a brush may have laid another since), and
+        // only when a value changed: the panel echoes its values when it opens.
+        if (arg.arg_type != AttrNameType.wallpaper && arg.arg_type != AttrNameType.none || MatsUtil.Get(curInfo.obj.name, curInfo.MatID) != curInfo)
             return;
-        curInfo.matUVInfo.width = arg.arg_AttrData[0].arg_value / 1000f;
-        curInfo.matUVInfo.height = arg.arg_AttrData[1].arg_value / 1000f;
-        curInfo.matUVInfo.angle = arg.arg_AttrData[2].arg_value;
+        float width = arg.arg_AttrData[0].arg_value / 1000f, height = arg.arg_AttrData[1].arg_value / 1000f, angle = arg.arg_AttrData[2].arg_value;
+        if (Mathf.Approximately(width, curInfo.matUVInfo.width) && Mathf.Approximately(height, curInfo.matUVInfo.height) && Mathf.Approximately(angle, curInfo.matUVInfo.angle))
+            return;
+        curInfo.matUVInfo.width = width;
+        curInfo.matUVInfo.height = height;
+        curInfo.matUVInfo.angle = angle;
         MatsUtil.SetMat(curInfo);
     }
 }

@@ -1,0 +1,140 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// Issue 9: hard decoration (硬装) of a drawn 4 m by 3 m room: surface materials from the catalogue, paving patterns and
+/// their settings, tiles, medallions, wallpaper, material replacement and the tile tables. After entering, the 3D view
+/// looks at the room from the south: screen (960, 492) is the floor's middle (2, 1.5), (960, 540) the floor at (2, 2.2),
+/// (960, 600) the north wall.
+/// </summary>
+public class HardDecorationTests
+{
+    public const string Bar = "Canvas/UIHardFitting/panel/grid/", Goods = "Canvas/UISliderPanel/Scroll/Viewport/Content/";
+    public const string Patterns = "Canvas/UIHardFitting/UIProgramme/panel/Scroll/content/", Tiles = "Canvas/UIRegionalSetting/panel/bg/";
+
+    /// <summary>Logs in, draws the room from the welcome panel and enters hard decoration from the tool menu.</summary>
+    public static PlayerSession InHardDecoration(ShopProcess shop)
+    {
+        PlayerSession player = MainSceneTests.LogIn(shop);
+        player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
+        player.Send("click Canvas/UIWelcomePanel/btns/draw");
+        player.Send("frames 20");
+        foreach (int[] p in new[] { new[] { 960, 540 }, new[] { 1320, 540 }, new[] { 1320, 810 }, new[] { 960, 810 }, new[] { 960, 540 } })
+            Click(player, p[0], p[1]);
+        player.Send("key Escape");
+        player.Send("key Escape");
+        player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
+        player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/YingZhuang");
+        player.WaitForTree("Canvas/UIHardFitting", "退出硬装");
+        return player;
+    }
+
+    /// <summary>A click on the scene; the frames after it keep the next click from making a double click.</summary>
+    public static void Click(PlayerSession player, int x, int y, int button = 0)
+    {
+        player.Send("mouse " + x + " " + y);
+        player.Send("down " + button);
+        player.Send("up " + button);
+        player.Send("frames 10");
+    }
+
+    public static string Where(PlayerSession player, string path)
+    {
+        string marker = "--where " + Guid.NewGuid().ToString("N");
+        int start = player.Output.Length;
+        player.Send("where " + path);
+        player.Send("echo " + marker);
+        player.WaitFor(marker);
+        string all = player.Output;
+        return all.Substring(start, all.IndexOf(marker, start) - start);
+    }
+
+    /// <summary>Picks a category of the bar and one of its goods; the frames let its picture come.</summary>
+    public static void PickGood(PlayerSession player, int category, string good)
+    {
+        player.Send("click " + Bar + "Toggle" + category);
+        player.WaitForTree("Canvas/UISliderPanel", good);
+        player.Send("click " + Goods + good);
+        player.Send("frames 30");
+    }
+
+    [Fact]
+    public void EnteringShowsTheCategoriesAndToolbarAndClosingEndsTheMode()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InHardDecoration(shop))
+        {
+            string canvas = player.Tree("Canvas");
+            Assert.Contains("单砖铺法", player.Tree("Canvas/UIHardFitting/UIProgramme"));
+            Assert.Matches(@"\n    FloorTile\n", canvas);
+            Assert.Matches(@"\n    GongJu \(inactive\)\n", canvas);
+            Assert.Contains("Toggle7 (inactive)", player.Tree("Canvas/UIHardFitting/panel/grid"));
+            player.Send("click " + Bar + "Toggle1");
+            Assert.Contains("70002  button", player.WaitForTree("Canvas/UISliderPanel", "70002"));
+            Assert.DoesNotContain("UIProgramme", player.Tree("Canvas/UIHardFitting"));
+            player.Send("click Canvas/UIHardFitting/panel/closeBtn");
+            canvas = player.Tree("Canvas");
+            Assert.DoesNotContain("UIHardFitting", canvas);
+            Assert.DoesNotContain("UISliderPanel", canvas);
+            Assert.Matches(@"\n    FloorTile \(inactive\)\n", canvas);
+            Assert.Matches(@"\n    GongJu\n", canvas);
+        }
+    }
+
+    const string Floor = "ROOT/HouseFloor/Room0_Floor", NorthWall = "ROOT/House3D/House0/Room0/walls/Room0wall3";
+
+    [Fact]
+    public void CatalogueMaterialsGoOnTheClickedFloorAndWallAndTheBrushCopiesThem()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InHardDecoration(shop))
+        {
+            PickGood(player, 1, "70002"); // an 800 mm tile: laid straight (直铺) at its size
+            Click(player, 960, 540);
+            Assert.Contains("texture \"Room0_Floor_ZhiPu\"", Where(player, Floor));
+            Click(player, 960, 492);
+            string settings = player.Tree(Tiles);
+            Assert.Contains("rawimage Room0_Floor_ZhiPu", settings);
+            Assert.Contains("原砖尺寸0.8m*0.8m", settings);
+            PickGood(player, 4, "70031"); // a wallpaper: laid seamless, its settings are the wallpaper's
+            Click(player, 960, 600);
+            Click(player, 960, 600);
+            Assert.Contains("text \"墙纸\"", player.Tree("Canvas/UIAttrWallpaper"));
+            player.Send("click Canvas/UIAttrWallpaper/panel/closeBtn");
+            player.Send("click Canvas/UIComm/FloorTile/tools/m_materialbrushBgBtn");
+            Click(player, 960, 540); // the eyedropper takes the floor's tiles ...
+            Click(player, 960, 600); // ... and the brush lays them on the wall
+            player.Send("key Escape");
+            Assert.Contains("texture \"Room0wall3_ZhiPu\"", Where(player, NorthWall));
+        }
+    }
+
+    [Fact]
+    public void APavingPatternIsComposedOnTheFloorAndItsSettingsReLayIt()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InHardDecoration(shop))
+        {
+            player.WaitForTree(Patterns + "doubleGrid", "交错铺");
+            player.Send("click " + Patterns + "doubleGrid/brickItem(Clone)#5"); // 交错铺: two tiles
+            player.Send("frames 30");
+            Click(player, 960, 540);
+            string laid = Where(player, Floor);
+            Assert.Contains("texture \"Room0_Floor_JiaoCuoPu\"", laid);
+            Click(player, 960, 492);
+            Assert.Equal(2, Regex.Matches(player.Tree(Tiles + "tiles"), "item\\(Clone\\)").Count);
+            player.Send("set " + Tiles + "topBg/widthSlider 6"); // wider grout: the same pattern composed again
+            string grout = Where(player, Floor);
+            Assert.NotEqual(Regex.Match(laid, "#\\w+").Value, Regex.Match(grout, "#\\w+").Value);
+            player.Send("set " + Tiles + "offsetX/Slider 300");
+            player.Send("set " + Tiles + "angle/Slider 45");
+            Assert.NotEqual(Regex.Match(grout, "uv0 \\S+ \\S+").Value, Regex.Match(Where(player, Floor), "uv0 \\S+ \\S+").Value);
+            player.Send("click " + Tiles + "tiles/item(Clone)#0/Btn"); // the first tile's own picture, from the material library
+            player.WaitForTree("Canvas/UIStyleMaterial/panel/items", "80001");
+            player.Send("click Canvas/UIStyleMaterial/panel/items/80001");
+            Assert.Contains("text \"橡木\\n", player.Tree(Tiles + "tiles"));
+            Assert.DoesNotContain("UIStyleMaterial", player.Tree("Canvas"));
+        }
+    }
+}
