@@ -35,7 +35,7 @@ public static class Player
         }
         else if (name == "Main")
         {
-            var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour));
+            var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour), typeof(Alchemy.UFrame));
             cam.tag = "MainCamera";
             new GameObject("Directional Light", typeof(Light));
             new GameObject("MainInit", typeof(MainInit));

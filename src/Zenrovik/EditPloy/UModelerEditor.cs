@@ -73,13 +73,11 @@ namespace Zenrovik.EditPloy
         }
 
         /// <summary>
-        /// After a click selection: tells the listeners, and closes the tools menu when the
-        /// selection became empty.
+        /// After a click selection: tells the listeners. (The tools menu is closed by the press
+        /// itself, SelectTool.OnLMBDown; the release may open the menu of a house surface.)
         /// </summary>
         public static void SetSelecteUI()
         {
-            if (EditPolyEx.SelectedElements.Count == 0)
-                CommInter.OnCloseWindow(PanelName.UITools, true);
             SendMessage(UModelerMessage.SelectedElements);
         }
 
