@@ -572,7 +572,16 @@ public class HouseDeco
                 });
             }
 
-          
+            // The tips button opens the surface's edit/clear/help strip (UICommTips): its edit
+            // splits the surface into regions.
+            if (!Camera.main.orthographic && EditRegion.curEditRg == null)
+            {
+                d.Add(ToolTypes.Tips, delegate
+                {
+                    CommInter.OnCloseWindow(PanelName.UITools, true);
+                    OpenTips(hit.collider.gameObject);
+                });
+            }
             // The tool panel opens 100 px right and 30 px above the cursor.
             CommInter.OnOpenWindow(PanelName.UITools, 
                 new UIToolsData(d, ShareFunction.TurnToUGUI(Input.mousePosition + new Vector3(100f, 30f, 0f))),
@@ -596,22 +605,26 @@ public class HouseDeco
                 case "EditRegion_Edge":
                 case "EditRegion_PL":
                 case "roof"://生成屋顶材质
-                    Vector2 p = (Vector2)ShareFunction.TurnToUGUI(Input.mousePosition);
-                    // The tips popup opens 180 px right and 40 px below the cursor in UI space.
-                    p += new Vector2(180f, -40f);
-                    CommInter.OnOpenWindow(PanelName.UICommTips, new UICommTipsData(p, null, null,
-                        //编辑
-                        delegate { EditeBtn(hit.collider.gameObject); },
-                        //清除
-                        delegate { ClearBtn(hit.collider.gameObject); },
-                        //帮助
-                        delegate { HelpBtn(hit.collider.gameObject); }),
-                        true);
+                    OpenTips(hit.collider.gameObject);
                     break;
                 default:
                     break;
             }
         }
+    }
+    private static void OpenTips(GameObject obj)
+    {
+        Vector2 p = (Vector2)ShareFunction.TurnToUGUI(Input.mousePosition);
+        // The tips popup opens 180 px right and 40 px below the cursor in UI space.
+        p += new Vector2(180f, -40f);
+        CommInter.OnOpenWindow(PanelName.UICommTips, new UICommTipsData(p, null, null,
+            //编辑
+            delegate { EditeBtn(obj); },
+            //清除
+            delegate { ClearBtn(obj); },
+            //帮助
+            delegate { HelpBtn(obj); }),
+            true);
     }
     /// <summary>
     /// 瓷砖属性变更

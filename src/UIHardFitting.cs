@@ -44,7 +44,7 @@ public class UIHardFitting : UITagBase
 
     private void OnCutting_Mess(MessageDef.OnCutting arg)
     {
-
+        InitState(arg.arg_ison);
     }
 
     void InitState(bool m_falg)

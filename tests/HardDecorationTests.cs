@@ -50,6 +50,18 @@ public class HardDecorationTests
         return all.Substring(start, all.IndexOf(marker, start) - start);
     }
 
+    /// <summary>Runs frames until the object at path exists; returns where it is.</summary>
+    public static string WaitForObject(PlayerSession player, string path)
+    {
+        string where = Where(player, path);
+        for (int i = 0; i < 60 && where.Contains("no object at"); i++)
+        {
+            player.Send("frames 3");
+            where = Where(player, path);
+        }
+        return where;
+    }
+
     /// <summary>Picks a category of the bar and one of its goods; the frames let its picture come.</summary>
     public static void PickGood(PlayerSession player, int category, string good)
     {
@@ -135,6 +147,82 @@ public class HardDecorationTests
             player.Send("click Canvas/UIStyleMaterial/panel/items/80001");
             Assert.Contains("text \"橡木\\n", player.Tree(Tiles + "tiles"));
             Assert.DoesNotContain("UIStyleMaterial", player.Tree("Canvas"));
+        }
+    }
+
+    [Fact]
+    public void TilesAreLaidFreelySnapToEachOtherAndPadAndTheBorderAndWaistBandsAreCut()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InHardDecoration(shop))
+        {
+            player.Send("frames 60");
+            Click(player, 960, 600); // the wall's menu: 材质替换 lays tiles on it (its view turns flat); its menu there cuts the waist band
+            player.WaitForTree("Canvas/UITools", "材质替换");
+            player.Send("click Canvas/UITools/Bg/tools_ImgText(Clone)");
+            Assert.Contains("Toggle0 (inactive)", player.Tree(Bar));
+            player.Send("frames 40"); // the view turns
+            Click(player, 960, 650);
+            player.WaitForTree("Canvas/UITools", "m_move");
+            player.Send("click Canvas/UITools/Bg/tools_img(Clone)#1");
+            Assert.Contains("mesh 12 vertices", Where(player, "EditPoly")); // below 0.8 m, the band to 0.95 m, above
+            player.Send("click Canvas/EditorBtn");
+            player.Send("frames 30");
+            Click(player, 960, 492); // the floor's tiles
+            player.WaitForTree("Canvas/UITools", "材质替换");
+            player.Send("click Canvas/UITools/Bg/tools_ImgText(Clone)");
+            PickGood(player, 1, "70001"); // a 600 mm tile follows the mouse
+            player.Send("mouse 960 540");
+            WaitForObject(player, "Tile0");
+            Click(player, 960, 540);
+            Assert.Contains("Tile0 at (2, 0, 2.228)", Where(player, "Tile0"));
+            player.Send("click " + Goods + "70001");
+            player.Send("mouse 1018 543"); // about 5 cm off the first tile's side: it snaps against it
+            WaitForObject(player, "Tile1");
+            player.Send("frames 5");
+            Assert.Contains("Tile1 at (2.6, 0, 2.228)", Where(player, "Tile1"));
+            Click(player, 1018, 543);
+            Click(player, 960, 492); // the floor's menu in the flat view cuts a 15 cm border strip off the floor
+            player.WaitForTree("Canvas/UITools", "m_copy");
+            player.Send("click Canvas/UITools/Bg/tools_img(Clone)#0");
+            Assert.Contains("mesh 20 vertices", Where(player, "EditPoly"));
+            player.Send("click " + Goods + "70001"); // a new tile dragged out from where it is put down pads copies of it
+            player.Send("mouse 960 470");
+            WaitForObject(player, "Tile2");
+            player.Send("down 0");
+            player.Send("mouse 1140 470");
+            player.Send("frames 5");
+            player.Send("up 0");
+            Assert.Contains("box (0.6, 0.01, 0.6)", WaitForObject(player, "Tile4")); // Tile2 made way for its copies
+        }
+    }
+
+    [Fact]
+    public void AMedallionIsLaidInAnEditedFloorResizedByItsHandlesResetAndDeleted()
+    {
+        const string PinHua = "ROOT/HouseFloor/Room0_Floor/EditRegion_Room0_Floor/PinHuaParent/PinHua0";
+        using (var shop = new ShopProcess())
+        using (var player = InHardDecoration(shop))
+        {
+            player.Send("frames 60");
+            HardDecorationPart2Tests.EditFloorRegions(player); // the flattened floor: (x, z) is (960 + 108x, 540 + 108z)
+            PickGood(player, 7, "70061"); // an 800 mm water-jet medallion
+            Click(player, 1014, 594);
+            Assert.Contains("PinHua0 at (0.5, 0.012, 0.5)", Where(player, PinHua));
+            Assert.Contains("deleteBtn", player.Tree("Canvas/UIMedallionReset"));
+            player.Send("mouse 1057 637"); // its corner handle, dragged out along the diagonal
+            player.Send("down 0");
+            player.Send("mouse 1084 664");
+            player.Send("frames 3");
+            player.Send("mouse 1111 691");
+            player.Send("frames 3");
+            player.Send("up 0");
+            Assert.Matches(@"scale \(1\.[3-9]\d*, 1, 1\.[3-9]", Where(player, PinHua));
+            player.Send("click Canvas/UIMedallionReset/grid/resetBtn");
+            Assert.Contains("PinHua0 at (0.5, 0.012, 0.5) rotation (0, 0, 0) scale (1, 1, 1)", Where(player, PinHua));
+            player.Send("click Canvas/UIMedallionReset/grid/deleteBtn");
+            Assert.Contains("no object at", Where(player, PinHua));
+            Assert.DoesNotContain("UIMedallionReset", player.Tree("Canvas"));
         }
     }
 }
