@@ -37,6 +37,9 @@ public static class Player
         {
             var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour), typeof(Alchemy.UFrame));
             cam.tag = "MainCamera";
+            // The plan view: looking straight down on the floor from above.
+            cam.transform.position = new Vector3(0, 10, 0);
+            cam.transform.eulerAngles = new Vector3(90, 0, 0);
             new GameObject("Directional Light", typeof(Light));
             new GameObject("MainInit", typeof(MainInit));
         }
@@ -100,12 +103,26 @@ public static class Player
                 foreach (GameObject root in words.Length > 1 ? new[] { Need(words[1]) } : SceneManager.GetActiveScene().GetRootGameObjects())
                     Tree(root.transform, "", output);
                 return true;
+            case "where":
+                output.AppendLine(Where(Need(line.Substring(6).Trim())));
+                return true;
             case "click":
                 UIDriver.Click(Need(line.Substring(6).Trim()));
+                break;
+            case "hover":
+                UIDriver.Enter(Need(line.Substring(6).Trim()));
                 break;
             case "type":
                 UIDriver.Type(Need(words[1]), words.Length > 2 ? words[2] : "");
                 break;
+            case "set":
+                UIDriver.SetValue(Need(words[1]), words.Length > 2 ? words[2] : "");
+                break;
+            case "info":
+                GameObject target = Need(words[1]);
+                output.AppendLine(target.name + "  layer " + LayerMask.LayerToName(target.layer) + ", position " + target.transform.position
+                    + ", components " + string.Join(", ", target.GetComponents<Component>().Select(c => c.GetType().Name)));
+                return true;
             case "key":
                 var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
                 Input.PressKey(key);
@@ -121,6 +138,9 @@ public static class Player
             case "up":
                 Input.ReleaseKey(KeyCode.Mouse0 + int.Parse(words[1]));
                 break;
+            case "pick":
+                SimpleFileBrowser.FileBrowser.PickedPath = line.Trim().Substring(4).Trim();
+                break;
             default:
                 output.AppendLine("unknown command: " + words[0]);
                 return true;
@@ -132,6 +152,31 @@ public static class Player
     static GameObject Need(string path)
     {
         return FindPath(path) ?? throw new ArgumentException("no object at " + path);
+    }
+
+    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size, a camera's culling mask, a renderer's colour and texture size.</summary>
+    static string Where(GameObject go)
+    {
+        Transform t = go.transform;
+        string s = go.name + " at " + t.position.ToString("0.###") + " rotation " + t.eulerAngles.ToString("0.#") + " scale " + t.localScale.ToString("0.###");
+        MeshFilter mf = go.GetComponent<MeshFilter>();
+        if (mf != null && mf.sharedMesh != null) s += " mesh " + mf.sharedMesh.vertexCount + " vertices";
+        BoxCollider box = go.GetComponent<BoxCollider>();
+        if (box != null) s += " box " + box.size.ToString("0.###");
+        Camera cam = go.GetComponent<Camera>();
+        if (cam != null) s += " culling mask " + cam.cullingMask;
+        Renderer r = go.GetComponent<Renderer>();
+        if (r != null && r.sharedMaterial != null) s += " color " + r.sharedMaterial.color.ToString("0.###");
+        if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null) s += " texture " + r.sharedMaterial.mainTexture.width + "x" + r.sharedMaterial.mainTexture.height;
+        if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture is Texture2D tex)
+        {
+            // The picture's name and a digest of its pixels, so that a re-laid picture shows.
+            int digest = 17;
+            foreach (Color32 c in tex.GetPixels32()) digest = digest * 31 + (c.r | c.g << 8 | c.b << 16);
+            s += " picture \"" + tex.name + "\" #" + (digest & 0xffffff).ToString("x6");
+        }
+        if (mf != null && mf.sharedMesh != null && mf.sharedMesh.uv.Length > 0) s += " uv0 " + mf.sharedMesh.uv[0].ToString("0.###");
+        return s;
     }
 
     static void Tree(Transform t, string indent, StringBuilder output)

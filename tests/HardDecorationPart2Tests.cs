@@ -43,9 +43,9 @@ public class HardDecorationPart2Tests
             player.Send("frames 60");
             EditFloorRegions(player);
             Assert.Contains("Toggle7  toggle", player.Tree(Bar)); // medallions may be laid while regions are edited
-            Draw(player, "m_rectangleBtn", -1, -0.5f, 1, 0.5f);
+            Draw(player, "rectangle", -1, -0.5f, 1, 0.5f);
             Assert.Equal(2, Count(player, Region, "Room0_Floor_ER_Plane"));
-            Draw(player, "m_straightLineBtn", 1.2f, -1, 1.7f, -1, 1.5f, -0.6f, 1.2f, -1); // a closed line: a third region
+            Draw(player, "straightLine", 1.2f, -1, 1.7f, -1, 1.5f, -0.6f, 1.2f, -1); // a closed line: a third region
             Assert.Equal(3, Count(player, Region, "Room0_Floor_ER_Plane"));
             Click(player, 1000, 580); // the rectangle's menu: a border strip round its inside
             player.Send("click Canvas/CommOneTips/bg/btn2");
@@ -57,7 +57,7 @@ public class HardDecorationPart2Tests
             player.Send("frames 30");
             Assert.Contains("EditRegion_Room0_Floor at (2, 0.005, 1.5)", Where(player, Region));
             EditFloorRegions(player); // editing again, its clear restores the whole floor
-            player.Send("click Canvas/UIComm/FloorTile/edit/m_cleanBtn");
+            player.Send("click Canvas/UIComm/FloorTile/bar/clean");
             Assert.Equal(1, Count(player, Region, "Room0_Floor_ER_Plane"));
             Assert.Equal(4, Count(player, Region, "edges"));
         }

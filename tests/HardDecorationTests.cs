@@ -104,7 +104,7 @@ public class HardDecorationTests
         {
             PickGood(player, 1, "70002"); // an 800 mm tile: laid straight (直铺) at its size
             Click(player, 960, 540);
-            Assert.Contains("texture \"Room0_Floor_ZhiPu\"", Where(player, Floor));
+            Assert.Contains("picture \"Room0_Floor_ZhiPu\"", Where(player, Floor));
             Click(player, 960, 492);
             string settings = player.Tree(Tiles);
             Assert.Contains("rawimage Room0_Floor_ZhiPu", settings);
@@ -114,11 +114,11 @@ public class HardDecorationTests
             Click(player, 960, 600);
             Assert.Contains("text \"墙纸\"", player.Tree("Canvas/UIAttrWallpaper"));
             player.Send("click Canvas/UIAttrWallpaper/panel/closeBtn");
-            player.Send("click Canvas/UIComm/FloorTile/tools/m_materialbrushBgBtn");
+            player.Send("click Canvas/UIComm/FloorTile/tools/materialbrushBg");
             Click(player, 960, 540); // the eyedropper takes the floor's tiles ...
             Click(player, 960, 600); // ... and the brush lays them on the wall
             player.Send("key Escape");
-            Assert.Contains("texture \"Room0wall3_ZhiPu\"", Where(player, NorthWall));
+            Assert.Contains("picture \"Room0wall3_ZhiPu\"", Where(player, NorthWall));
         }
     }
 
@@ -133,7 +133,7 @@ public class HardDecorationTests
             player.Send("frames 30");
             Click(player, 960, 540);
             string laid = Where(player, Floor);
-            Assert.Contains("texture \"Room0_Floor_JiaoCuoPu\"", laid);
+            Assert.Contains("picture \"Room0_Floor_JiaoCuoPu\"", laid);
             Click(player, 960, 492);
             Assert.Equal(2, Regex.Matches(player.Tree(Tiles + "tiles"), "item\\(Clone\\)").Count);
             player.Send("set " + Tiles + "topBg/widthSlider 6"); // wider grout: the same pattern composed again

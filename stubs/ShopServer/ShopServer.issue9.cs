@@ -1,6 +1,6 @@
-// The shop-server actions of the hard-decoration mode: a page of a category's goods (data/goods.json rows with a "cid": tiles, floors,
-// wallpapers, trim lines with their section profiles ...; the pattern tiles have none), and the material library (categories, a page
-// of a category, one material's picture). Pictures are the blank placeholder, served under the good's or material's id.
+// The shop-server actions of the hard-decoration mode's material library: categories, a page of a category, one material's picture.
+// (Its goods, the tiles, floors, wallpapers and trim lines with their sizes and section profiles, and the pattern tiles, are rows of
+// data/goods.json.) Pictures are the blank placeholder, served under the material's id.
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
@@ -11,21 +11,6 @@ public partial class ShopServer
     const int HardGoodsPerPage = 12;
 
     string Picture(string id) { return BaseUrl + "files/" + id + ".png"; }
-
-    /// <summary>One page of a category's goods: rows keyed "0", "1" ... and the page count last, as the lists read them.</summary>
-    [Action("getGoodsByCate")]
-    JObject GoodsByCate(NameValueCollection query, NameValueCollection form)
-    {
-        string cid = query["cid"];
-        int.TryParse(query["curpage"], out int page);
-        var goods = Data("goods").Where(g => (string)g["cid"] == cid).ToList();
-        var data = new JObject();
-        int i = 0;
-        foreach (JToken g in goods.Skip((System.Math.Max(page, 1) - 1) * HardGoodsPerPage).Take(HardGoodsPerPage))
-            data[(i++).ToString()] = WithImageUrl("img")(g);
-        data["page_count"] = (goods.Count + HardGoodsPerPage - 1) / HardGoodsPerPage;
-        return Ok(data);
-    }
 
     JObject Materials() { return JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "materials.json"))); }
 

@@ -84,6 +84,8 @@ namespace UnityEngine
         /// <summary>Missing art: a blank asset of the asked type, named after its path.</summary>
         internal static Object Placeholder(string path, Type type)
         {
+            Object builtin = GetBuiltinResource(type, path);
+            if (builtin != null) return builtin;
             if (type.IsAbstract) type = typeof(Texture2D);
             var asset = (Object)Activator.CreateInstance(type, true);
             asset.name = Path.GetFileName(path);
@@ -161,6 +163,7 @@ namespace UnityEngine
         {
             if (value.Type == JTokenType.Null) return null;
             if (typeof(Object).IsAssignableFrom(type)) return Resolve((string)value, type, root);
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(type) && value is JArray calls) return PersistentCalls(calls, type, root);
             if (type.IsArray && value is JArray arr)
             {
                 Type e = type.GetElementType();
