@@ -35,7 +35,7 @@ public static class Player
         }
         else if (name == "Main")
         {
-            var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour));
+            var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour), typeof(Alchemy.UFrame));
             cam.tag = "MainCamera";
             // The plan view: looking straight down on the floor from above.
             cam.transform.position = new Vector3(0, 10, 0);
@@ -59,10 +59,25 @@ public static class Player
         foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
         {
             if (root.name != parts[0]) continue;
-            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+            Transform t = parts.Length == 1 ? root.transform : Find(root.transform, parts[1]);
             if (t != null) return t.gameObject;
         }
         return null;
+    }
+
+    /// <summary>Transform.Find, where a part "name#n" names the n-th (from 0) of the children so named.</summary>
+    static Transform Find(Transform t, string path)
+    {
+        foreach (string part in path.Split('/'))
+        {
+            int hash = part.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(part.Substring(hash + 1), out int n))
+                t = t.Cast<Transform>().Where(c => c.name == part.Substring(0, hash)).ElementAtOrDefault(n);
+            else
+                t = t.Find(part);
+            if (t == null) return null;
+        }
+        return t;
     }
 
     /// <summary>Runs one command; returns false on quit. What it prints goes to <paramref name="output"/>.</summary>
@@ -153,6 +168,14 @@ public static class Player
         Renderer r = go.GetComponent<Renderer>();
         if (r != null && r.sharedMaterial != null) s += " color " + r.sharedMaterial.color.ToString("0.###");
         if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null) s += " texture " + r.sharedMaterial.mainTexture.width + "x" + r.sharedMaterial.mainTexture.height;
+        if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture is Texture2D tex)
+        {
+            // The picture's name and a digest of its pixels, so that a re-laid picture shows.
+            int digest = 17;
+            foreach (Color32 c in tex.GetPixels32()) digest = digest * 31 + (c.r | c.g << 8 | c.b << 16);
+            s += " picture \"" + tex.name + "\" #" + (digest & 0xffffff).ToString("x6");
+        }
+        if (mf != null && mf.sharedMesh != null && mf.sharedMesh.uv.Length > 0) s += " uv0 " + mf.sharedMesh.uv[0].ToString("0.###");
         return s;
     }
 

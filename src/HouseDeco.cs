@@ -281,6 +281,7 @@ public class HouseDeco
         flag = true;
         selecFlag = true;
         tmpTex = arg.arg_texture;
+        json = arg.arg_jsondata;
         SystemEvt.TexCorou.StopAllCoroutines();
 
         Ids.Clear();
@@ -305,7 +306,14 @@ public class HouseDeco
             case CommIngType.yz_ceramicTile:    //瓷砖
             case CommIngType.yz_grindingKnife:  //马赛克
             case CommIngType.cell_koubian:      //砖缝; 扣边胶
-                if (Tile.Active)
+                // A water-jet medallion picked while a surface's regions are edited is laid as a
+                // medallion where the surface is clicked next.
+                if (arg.arg_Type == CommIngType.yz_grindingKnife && EditRegion.curEditRg != null)
+                {
+                    SystemEvt.TexCorou.StartCoroutine(DownTexByUrl(arg.arg_jsondata, arg.arg_texture, false));
+                    clickType = Enums.LMClickType.GrindingKnife;
+                }
+                else if (Tile.Active)
                 {
                     SystemEvt.TexCorou.StartCoroutine(DownTexByUrl(arg.arg_jsondata, arg.arg_texture, true));
                 }
@@ -564,7 +572,16 @@ public class HouseDeco
                 });
             }
 
-          
+            // The tips button opens the surface's edit/clear/help strip (UICommTips): its edit
+            // splits the surface into regions.
+            if (!Camera.main.orthographic && EditRegion.curEditRg == null)
+            {
+                d.Add(ToolTypes.Tips, delegate
+                {
+                    CommInter.OnCloseWindow(PanelName.UITools, true);
+                    OpenTips(hit.collider.gameObject);
+                });
+            }
             // The tool panel opens 100 px right and 30 px above the cursor.
             CommInter.OnOpenWindow(PanelName.UITools, 
                 new UIToolsData(d, ShareFunction.TurnToUGUI(Input.mousePosition + new Vector3(100f, 30f, 0f))),
@@ -588,22 +605,26 @@ public class HouseDeco
                 case "EditRegion_Edge":
                 case "EditRegion_PL":
                 case "roof"://生成屋顶材质
-                    Vector2 p = (Vector2)ShareFunction.TurnToUGUI(Input.mousePosition);
-                    // The tips popup opens 180 px right and 40 px below the cursor in UI space.
-                    p += new Vector2(180f, -40f);
-                    CommInter.OnOpenWindow(PanelName.UICommTips, new UICommTipsData(p, null, null,
-                        //编辑
-                        delegate { EditeBtn(hit.collider.gameObject); },
-                        //清除
-                        delegate { ClearBtn(hit.collider.gameObject); },
-                        //帮助
-                        delegate { HelpBtn(hit.collider.gameObject); }),
-                        true);
+                    OpenTips(hit.collider.gameObject);
                     break;
                 default:
                     break;
             }
         }
+    }
+    private static void OpenTips(GameObject obj)
+    {
+        Vector2 p = (Vector2)ShareFunction.TurnToUGUI(Input.mousePosition);
+        // The tips popup opens 180 px right and 40 px below the cursor in UI space.
+        p += new Vector2(180f, -40f);
+        CommInter.OnOpenWindow(PanelName.UICommTips, new UICommTipsData(p, null, null,
+            //编辑
+            delegate { EditeBtn(obj); },
+            //清除
+            delegate { ClearBtn(obj); },
+            //帮助
+            delegate { HelpBtn(obj); }),
+            true);
     }
     /// <summary>
     /// 瓷砖属性变更
@@ -1071,6 +1092,11 @@ public class HouseDeco
                 Vector2[] profile = GetProfile(json, 2);
                 DecoratingLine(obj, hit.normal, profile);
                 break;
+            case Enums.LMClickType.GrindingKnife:
+                PinHuaMgr.Create(hit.point, textures[0] as Texture2D, size);
+                CursorCtr.Apply((Texture2D)null, 0f, 0f);
+                clickType = Enums.LMClickType.None;
+                break;
             // This click type builds nothing when clicked.
             case Enums.LMClickType.cell_DecoratingLine:     //ui界面选择地面后点击了 地面 不会生成任何的物体
                 break;
@@ -1147,6 +1173,13 @@ public class HouseDeco
                             true);
                 break;
             default:
+                // A wall papered seamlessly (wallpaper, wall cloth, paint) opens the wallpaper's
+                // attributes; tiled surfaces open the tile settings.
+                if (info.obj.CompareTag("WALL") && info.matUVInfo.programMapType == Enums.ProgramMapType.WuFengZhiPu)
+                {
+                    ModelAttribute_WallPaper.GetAttributevalue(info, info.MainTex);
+                    break;
+                }
                 CommInter.OnOpenWindow(PanelName.UIRegionalSetting,
                     new UIRegionalSettingData(info),
                         true);

@@ -52,6 +52,8 @@ public partial class ShopServer
     {
         var row = new JObject();
         foreach (string f in new[] { "goods_id", "name", "goods_no", "sale", "grade", "sell_price", "layer" }) row[f] = g[f];
+        // A hard-decoration good's list row carries its size (a tile's) and section profile (a trim line's).
+        foreach (string f in new[] { "size", "package" }) if (g[f] != null) row[f] = g[f];
         row["img"] = Thumb((string)g["goods_id"]);
         return row;
     }
