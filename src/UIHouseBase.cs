@@ -116,9 +116,9 @@ public class UIHouseBase : UIBase
         text.text = m_name;
         go.name = m_id;
         var button = go.GetComponent<Button>();
-        // Adds a listener every time an item is initialized. If a row is recycled, its button
-        // keeps earlier listeners and one click can run several of them. After AreaData the level
-        // stays at AreaData.
+        // A recycled row drops the listener of the region it showed before. After AreaData the
+        // level stays at AreaData.
+        button.onClick.RemoveAllListeners();
         button.onClick.AddListener(() =>
         {
             if (m_regionType == OnDataInterface.ProvinceData)

@@ -119,10 +119,12 @@ public class UITitle : UIBase {
 
     void OnLanguageOne()
     {
+        LanguageType(EnumList.Language.Chinese);
     }
 
     void OnLanguageTwo()
     {
+        LanguageType(EnumList.Language.English);
     }
     /// <summary>
     /// Anything other than English falls back to Chinese; sets the localisation file and broadcasts

@@ -58,14 +58,14 @@ public partial class ShopServer
     }
 
     /// <summary>A list page as the client reads it: an object of the page's rows ("0", "1" ...) and, last, extend_data.page_total.</summary>
-    static JObject Paged(System.Collections.Generic.IEnumerable<JToken> rows, int page)
+    static JObject Paged(System.Collections.Generic.IEnumerable<JToken> rows, int page, int size = PageSize)
     {
         var all = rows.ToList();
-        int total = (all.Count + PageSize - 1) / PageSize;
+        int total = (all.Count + size - 1) / size;
         page = System.Math.Max(1, page);
         var data = new JObject();
         int i = 0;
-        foreach (JToken row in all.Skip((page - 1) * PageSize).Take(PageSize)) data[(i++).ToString()] = row;
+        foreach (JToken row in all.Skip((page - 1) * size).Take(size)) data[(i++).ToString()] = row;
         data["extend_data"] = new JObject { ["page_total"] = total };
         return data;
     }
