@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The Main scene's start: the window manager on this scene's canvases, the main window, its tool
-/// overlay and title bar, the mode handlers, the managers, and the tile tables.
+/// overlay and title bar, the follow-camera window and the joystick (their camera shows or hides
+/// them by view), the mode handlers, the managers, and the tile tables.
 /// </summary>
 public class MainInit : MonoBehaviour
 {
@@ -12,6 +13,8 @@ public class MainInit : MonoBehaviour
         CommInter.OnOpenWindow(PanelName.UIMain);
         CommInter.OnOpenWindow(PanelName.UIComm);
         CommInter.OnOpenWindow(PanelName.UITitle);
+        CommInter.OnOpenWindow(PanelName.TouchWindow);
+        CommInter.OnOpenWindow(PanelName.TouchUi);
         new Message_Deal();
         SystemEvt.InitManager();
         Singleton<LoadDataManager>.Instance.LoadAllData();

@@ -39,6 +39,7 @@ public class TouchJoy : UIBase, IDragHandler, IPointerDownHandler, IPointerUpHan
         base.Start();
         axisX = new ETCAxis();
         axisY = new ETCAxis();
+        SetSizeAndPosition();
     }
     /// <summary>
     /// Places the stick beside the panel: x = panel width + 20, y = 20.
