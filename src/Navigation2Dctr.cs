@@ -33,7 +33,7 @@ public class Navigation2Dctr : MonoBehaviour {
                 if (type == Navigation2DView.NavigationType.CLOSE)
                     return;
 
-                if (hit.collider.gameObject.name.Contains("floor"))
+                if (hit.collider.gameObject.name.Contains("Floor"))
                 {
                     // When the mouse moves to a different floor piece, the previous piece gets its
                     // saved colour back before the new one is tinted.
@@ -71,7 +71,7 @@ public class Navigation2Dctr : MonoBehaviour {
                 // 恢复原先状态
                 if (current )
                 {
-                    if(current.name.Contains("floor")) {
+                    if(current.name.Contains("Floor")) {
                         current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color);
                         color = new Color32(0, 0, 0, 0);
                         current = null;
