@@ -74,6 +74,11 @@ public static class Player
             case "echo":
                 output.AppendLine(line.Substring(4).Trim());
                 return true;
+            case "color": // color PATH PROPERTY [N]: the colour PROPERTY of the object's renderer's N-th material
+                string[] c = words[2].Split(' ');
+                Color col = Need(words[1]).GetComponent<Renderer>().sharedMaterials[c.Length > 1 ? int.Parse(c[1]) : 0].GetColor(c[0]);
+                output.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.###} {2:0.###} {3:0.###} {4:0.###}", c[0], col.r, col.g, col.b, col.a));
+                return true;
             case "frames":
                 for (int i = int.Parse(words[1]); i > 0; i--)
                 {
