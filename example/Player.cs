@@ -20,7 +20,9 @@ public static class Player
             foreach (string canvas in new[] { "Canvas", "TopCanvas" })
             {
                 var c = new GameObject(canvas, typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
-                c.renderMode = RenderMode.ScreenSpaceOverlay;
+                // The windows' canvas is drawn by the UI Camera (the code turns its points to the screen through it); the top
+                // canvas (tips, progress) overlays it.
+                c.renderMode = canvas == "Canvas" ? RenderMode.ScreenSpaceCamera : RenderMode.ScreenSpaceOverlay;
                 c.worldCamera = uiCamera;
             }
         }
