@@ -7,10 +7,9 @@ using UnityEngine;
 public class Navigation2Dctr : MonoBehaviour {
     GameObject current;
     /// <summary>
-    /// An alpha of 0 marks "no saved colour", so a real colour with zero alpha would be read again
-    /// on the next frame.
+    /// The hovered floor's own colour, while one is saved.
     /// </summary>
-    Color32 color = new Color32(0, 0, 0, 0);
+    Color32? color = null;
   
 	// Use this for initialization
 	void Start ()
@@ -40,12 +39,12 @@ public class Navigation2Dctr : MonoBehaviour {
                     if (current 
                         && current.name!= hit.collider.name)
                     { 
-                        current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color);
-                        color = new Color32(0, 0, 0, 0);
+                        current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color.Value);
+                        color = null;
                         current = null;
                     }
                     current = hit.collider.gameObject;
-                    if (color.a == 0)
+                    if (color == null)
                     {
                         color = current.GetComponent<MeshRenderer>().material.GetColor("_SpecColor0");
                     }
@@ -58,7 +57,7 @@ public class Navigation2Dctr : MonoBehaviour {
                         if (current)
                         {   
                             {
-                                current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color);
+                                current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color.Value);
                             }
                         }
                         CommonUtils.SetErrorLog("点击选中区域，切换相机只显示此区域");
@@ -72,8 +71,8 @@ public class Navigation2Dctr : MonoBehaviour {
                 if (current )
                 {
                     if(current.name.Contains("Floor")) {
-                        current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color);
-                        color = new Color32(0, 0, 0, 0);
+                        current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color.Value);
+                        color = null;
                         current = null;
                     }
                 }
