@@ -1,5 +1,5 @@
-// The shop server's catalogue trees, brand categories, room types and styles, the seller's template rooms, the user's
-// saved plans (the orders kept in the state folder) and goods details, as the Main scene's start reads them.
+// The shop server's catalogue trees, brand categories, room types and styles, the seller's template rooms and the user's
+// saved plans (the orders kept in the state folder), as the Main scene's start reads them.
 using System.Collections.Specialized;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -32,14 +32,6 @@ public partial class ShopServer
         var rows = State("orders").Where(o => (string)o["uid"] == uid && Named(o, query["search[keywords]"])).Reverse();
         int.TryParse(query["curpage"], out int page);
         return Ok(Paged(rows.Select(WithImageUrl("order_img")), page));
-    }
-
-    [Action("getGoodsInfo")]
-    JObject GoodsInfo(NameValueCollection query, NameValueCollection form)
-    {
-        JToken goods = Data("goods").FirstOrDefault(g => (string)g["goods_id"] == query["goods_id"]);
-        if (goods == null) return Fail("商品不存在");
-        return Ok(WithImageUrl("img")(goods));
     }
 
     static bool Matches(JToken row, string key, string wanted) { return string.IsNullOrEmpty(wanted) || (string)row[key] == wanted; }
