@@ -20,7 +20,9 @@ public static class Player
             foreach (string canvas in new[] { "Canvas", "TopCanvas" })
             {
                 var c = new GameObject(canvas, typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
-                c.renderMode = RenderMode.ScreenSpaceOverlay;
+                // The windows' canvas is drawn by the UI Camera (the code turns its points to the screen through it); the top
+                // canvas (tips, progress) overlays it.
+                c.renderMode = canvas == "Canvas" ? RenderMode.ScreenSpaceCamera : RenderMode.ScreenSpaceOverlay;
                 c.worldCamera = uiCamera;
             }
         }
@@ -91,6 +93,11 @@ public static class Player
                 return false;
             case "echo":
                 output.AppendLine(line.Substring(4).Trim());
+                return true;
+            case "color": // color PATH PROPERTY [N]: the colour PROPERTY of the object's renderer's N-th material
+                string[] c = words[2].Split(' ');
+                Color col = Need(words[1]).GetComponent<Renderer>().sharedMaterials[c.Length > 1 ? int.Parse(c[1]) : 0].GetColor(c[0]);
+                output.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.###} {2:0.###} {3:0.###} {4:0.###}", c[0], col.r, col.g, col.b, col.a));
                 return true;
             case "frames":
                 for (int i = int.Parse(words[1]); i > 0; i--)
