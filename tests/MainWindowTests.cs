@@ -22,8 +22,8 @@ public class MainWindowTests
                 Assert.Contains("111  button", first);
                 Assert.DoesNotContain("暂无户型图", first);
                 player.Send("click Canvas/UIWelcomePanel/page/pageItem(Clone)/next");
-                string second = player.WaitForTree("Canvas/UIWelcomePanel", "2/2页");
-                Assert.Contains("方案1\"", second);
+                string second = player.WaitForTree("Canvas/UIWelcomePanel", "方案1\"");
+                Assert.Contains("2/2页", second);
                 Assert.DoesNotContain("方案2\"", second);
                 Assert.DoesNotContain("别人的", second);
             }
