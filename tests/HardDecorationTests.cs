@@ -68,7 +68,7 @@ public class HardDecorationTests
         player.Send("click " + Bar + "Toggle" + category);
         player.WaitForTree("Canvas/UISliderPanel", good);
         player.Send("click " + Goods + good);
-        player.Send("frames 30");
+        player.Send("frames 60");
     }
 
     [Fact]
@@ -143,7 +143,7 @@ public class HardDecorationTests
             player.Send("set " + Tiles + "angle/Slider 45");
             Assert.NotEqual(Regex.Match(grout, "uv0 \\S+ \\S+").Value, Regex.Match(Where(player, Floor), "uv0 \\S+ \\S+").Value);
             player.Send("click " + Tiles + "tiles/item(Clone)#0/Btn"); // the first tile's own picture, from the material library
-            player.WaitForTree("Canvas/UIStyleMaterial/panel/items", "80001");
+            player.WaitForTree("Canvas/UIStyleMaterial/panel/items", "80001  rawimage"); // its picture has come: it may be picked
             player.Send("click Canvas/UIStyleMaterial/panel/items/80001");
             Assert.Contains("text \"橡木\\n", player.Tree(Tiles + "tiles"));
             Assert.DoesNotContain("UIStyleMaterial", player.Tree("Canvas"));
