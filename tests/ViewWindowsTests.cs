@@ -17,4 +17,98 @@ public class ViewWindowsTests
             Assert.DoesNotContain("Floor plan", player.Tree(viewBar));
         }
     }
+
+    /// <summary>Logs in, draws a 4 m by 3 m room from plan point (0, 0) to (4, 3) (a plan point (x, z) is the pixel (960 + 90x, 540 + 90z)).</summary>
+    static PlayerSession WithARoom(ShopProcess shop)
+    {
+        PlayerSession player = MainSceneTests.LogIn(shop);
+        player.Send("frames 2");
+        player.Send("click Canvas/UIWelcomePanel/btns/draw");
+        foreach (string p in new[] { "960 540", "1320 540", "1320 810", "960 810", "960 540" })
+        {
+            player.Send("mouse " + p);
+            player.Send("down 0");
+            player.Send("up 0");
+        }
+        player.Send("key Escape");
+        player.Send("key Escape");
+        return player;
+    }
+
+    /// <summary>The line a Player command (where, color) prints.</summary>
+    static string Line(PlayerSession player, string command)
+    {
+        string marker = "--end " + System.Guid.NewGuid().ToString("N");
+        int start = player.Output.Length;
+        player.Send(command);
+        player.Send("echo " + marker);
+        player.WaitFor(marker);
+        string all = player.Output;
+        string[] lines = all.Substring(start, all.IndexOf(marker, start) - start).Trim().Split('\n');
+        return lines[lines.Length - 1].Trim();
+    }
+
+    [Fact]
+    public void TheNavigatorShowsTheHouseFromAboveTintsTheHoveredFloorAndAClickClosesIt()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = WithARoom(shop))
+        {
+            Assert.Contains("UnitNav (inactive)", player.Tree("Canvas/UIComm"));
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
+            player.Send("click Canvas/UIComm/UnitNav/UnitNavBtn");
+            player.Send("frames 30");
+            // The map sits at (1782, 810) once slid in; the top camera looks down on the room's centre through it.
+            Assert.StartsWith("TopCamera at (2, 10, 1.5) rotation (90, 0, 0)", Line(player, "where TopCamera"));
+            const string floor = "color ROOT/HouseFloor/Room0_Floor _SpecColor0";
+            player.Send("mouse 1782 810");
+            player.Send("frames 2");
+            Assert.Equal("_SpecColor0 0.318 0.659 1 0.502", Line(player, floor));
+            player.Send("mouse 1500 900");
+            player.Send("frames 2");
+            Assert.Equal("_SpecColor0 0 0 0 0", Line(player, floor));
+            player.Send("mouse 1790 815");
+            player.Send("down 0");
+            player.Send("up 0");
+            player.Send("frames 2");
+            Assert.Equal("_SpecColor0 0 0 0 0", Line(player, floor));
+            player.Send("click Canvas/UIComm/UnitNav/nav/close");
+            player.Send("frames 20");
+            Assert.StartsWith("nav at (2056.5, 810", Line(player, "where Canvas/UIComm/UnitNav/nav"));
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/2D");
+            Assert.Contains("UnitNav (inactive)", player.Tree("Canvas/UIComm"));
+        }
+    }
+
+    [Fact]
+    public void TheFollowCameraWindowFollowsTheCursorOnThePlanAndTheJoystickShowsInTheWalkThrough()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = WithARoom(shop))
+        {
+            Assert.Contains("drawLine  button\n    Text  text \"开始画线\"", player.Tree("Canvas/TouchWindow").Replace("\r", ""));
+            player.Send("mouse 1300 800");
+            player.Send("frames 2");
+            Assert.StartsWith("touchRangeCam at (3.778, 4, 2.889) rotation (90, 0, 0)", Line(player, "where touchRangeCam"));
+            player.Send("click Canvas/TouchWindow/drawLine");
+            Assert.Contains("UIWallAttr", player.Tree("Canvas"));
+            player.Send("click Canvas/TouchWindow/setPoint");
+            Assert.DoesNotContain("UIWallAttr", player.Tree("Canvas"));
+            Assert.Contains("TouchUi (inactive)", player.Tree("Canvas"));
+
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/MY");
+            player.Send("frames 30");
+            string tree = player.Tree("Canvas");
+            Assert.Contains("TouchWindow (inactive)", tree);
+            Assert.DoesNotContain("TouchUi (inactive)", tree);
+            // The stick stands beside the side bar (340 wide), 250 square: its centre is (485, 145); the thumb keeps within 125 of it.
+            player.Send("mouse 485 145");
+            player.Send("down 0");
+            player.Send("mouse 785 145");
+            player.Send("frames 2");
+            Assert.StartsWith("thumb at (610, 145, 0)", Line(player, "where Canvas/TouchUi/thumb"));
+            player.Send("up 0");
+            Assert.StartsWith("thumb at (485, 145, 0)", Line(player, "where Canvas/TouchUi/thumb"));
+        }
+    }
 }
