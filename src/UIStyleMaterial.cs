@@ -1,34 +1,48 @@
 using System.Collections;
-using System.Collections.Generic;
 using LitJson;
-using script.common;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The style and material picker of the closet panels: for a handle, the handle styles (the goods
-/// of the handle category); otherwise the closet materials (IUrl.yigui_material), a page at a time.
-/// A pick shows its picture on the caller's image and its name on the caller's label; a handle
-/// style replaces the handles of the selected doors and drawers. A click beside the list closes it.
+/// Style and material picker: lists the server's material categories and the materials of the chosen
+/// one; a pick shows the material on the caller's thumbnail and name label and tells the caller by
+/// the kind of attribute it was opened for: a floor tile's texture (OnFloorMaterial), a trim line's
+/// or board's material (OnMatModif), or a part's style or material (PartAttrStruct). Opened for a
+/// handle, it lists the handle styles (the goods of the handle category) instead, and a pick puts
+/// that handle on the selected doors and drawers.
 /// </summary>
 public class UIStyleMaterial : UIBase
 {
+    public Button m_closeBtn;
+    public Transform m_typeGrid;
+    public Transform m_itemGrid;
     public GameObject m_pageObj;
-    public UIWrapContent m_wrapContent;
 
     /// <summary>
     /// The category of the handle styles, as the attribute panel's handle style opens it.
     /// </summary>
     const int HandleCategory = 199;
 
-    private GameObject pageItemObj;
-    private List<JsonData> items = new List<JsonData>();
     private UIStyleTypeData mMyData;
+    private GameObject m_pageItemObj;
+    private int m_typeID;
 
     public override bool Init(UIData data)
     {
         mMyData = data as UIStyleTypeData;
-        return mMyData != null;
+        return true;
+    }
+
+    protected override void Start()
+    {
+        base.Start();
+        m_closeBtn.onClick.AddListener(OnClose);
+        m_pageItemObj = Singleton<UIManager>.Instance.AddPrefabs(m_pageObj.transform, "pageItem", Vector3.zero);
+        CommonUtils.SetPageData(m_pageItemObj, 1, 1, (int m_page) =>
+        {
+            StartCoroutine(IsHandle ? LoadHandles(m_page) : LoadMaterials(m_typeID, m_page));
+        });
+        StartCoroutine(IsHandle ? LoadHandles(1) : LoadTypes());
     }
 
     bool IsHandle
@@ -36,24 +50,15 @@ public class UIStyleMaterial : UIBase
         get { return mMyData.m_attrType == AttrType.handle || mMyData.m_attrType == AttrType.handleStyle; }
     }
 
-    protected override void Start()
+    /// <summary>
+    /// 把手样式的一页
+    /// </summary>
+    IEnumerator LoadHandles(int page)
     {
-        base.Start();
-        pageItemObj = Singleton<UIManager>.Instance.AddPrefabs(m_pageObj.transform, "pageItem", Vector3.zero);
-        CommonUtils.SetPageData(pageItemObj, 1, 1, (int page) => { SystemEvt.StartCoroutineAction(Load(page)); });
-        m_wrapContent.onInitializeItem = OnInitItem;
-        UIEventTriggerListener.Get(gameObject).onClick = OnClose;
-        SystemEvt.StartCoroutineAction(Load(1));
-    }
-
-    IEnumerator Load(int page)
-    {
-        string url = IsHandle ? string.Format(IUrl.GoodsByCate, HandleCategory, page) : IUrl.yigui_material + page;
-        WWW www = new WWW(url);
+        WWW www = new WWW(string.Format(script.common.IUrl.GoodsByCate, HandleCategory, page));
         yield return www;
-        if (!(www.isDone && www.error == null))
+        if (www.error != null)
         {
-            CommonUtils.SetErrorLog("style list: " + www.error);
             yield break;
         }
         JsonData json = JsonMapper.ToObject(www.text);
@@ -63,61 +68,133 @@ public class UIStyleMaterial : UIBase
             yield break;
         }
         JsonData data = json["data"];
-        int pages = 0;
-        if (ReadJSON.ContainsKey(data, "page_count"))
+        CommonUtils.SetPageCount(m_pageItemObj, int.Parse(data["page_count"].ToString()));
+        for (int i = m_itemGrid.childCount - 1; i >= 0; i--)
         {
-            pages = int.Parse(data["page_count"].ToString());
+            Destroy(m_itemGrid.GetChild(i).gameObject);
         }
-        else if (ReadJSON.ContainsKey(data, "extend_data"))
+        // The last entry of data is page_count.
+        for (int i = 0; i < data.Count - 1; i++)
         {
-            pages = int.Parse(data["extend_data"]["page_total"].ToString());
+            AddItem(data[i]["goods_id"].ToString(), data[i]["name"].ToString(), data[i]["img"].ToString());
         }
-        items.Clear();
-        for (int i = 0; i < data.Count; i++)
+    }
+
+    /// <summary>
+    /// 材质大类
+    /// </summary>
+    IEnumerator LoadTypes()
+    {
+        WWW www = new WWW(script.common.IUrl.Material_Type);
+        yield return www;
+        if (www.error != null)
         {
-            if (data[i] != null && data[i].IsObject && (ReadJSON.ContainsKey(data[i], "goods_id") || ReadJSON.ContainsKey(data[i], "id")))
+            yield break;
+        }
+        JsonData json = JsonMapper.ToObject(www.text);
+        if (json["code"].ToString() != "200")
+        {
+            CommonUtils.SetTips(true, json["data"].ToString());
+            yield break;
+        }
+        for (int i = 0; i < json["data"].Count; i++)
+        {
+            int id = int.Parse(json["data"][i]["id"].ToString());
+            GameObject btn = Instantiate(Resources.Load<GameObject>("MaterialChange/Tihuan_Prefab/materialType"), m_typeGrid);
+            btn.name = id.ToString();
+            btn.transform.Find("Text").GetComponent<Text>().text = json["data"][i]["name"].ToString();
+            btn.GetComponent<Button>().onClick.AddListener(() =>
             {
-                items.Add(data[i]);
-            }
+                m_typeID = id;
+                StartCoroutine(LoadMaterials(id, 1));
+            });
         }
-        if (!this) yield break;
-        CommonUtils.SetPageCount(pageItemObj, pages);
-        m_wrapContent.viewCount = items.Count;
-        m_wrapContent.setDataCount(items.Count);
-        m_wrapContent.Init(items.Count);
+        yield return LoadMaterials(0, 1);
     }
 
-    void OnInitItem(GameObject go, int dataIndex)
+    /// <summary>
+    /// 某类材质的一页
+    /// </summary>
+    IEnumerator LoadMaterials(int typeID, int page)
     {
-        go.SetActive(true);
-        JsonData item = items[dataIndex];
-        go.name = (ReadJSON.ContainsKey(item, "goods_id") ? item["goods_id"] : item["id"]).ToString();
-        go.transform.Find("Text").GetComponent<Text>().text = item["name"].ToString();
-        string image = ReadJSON.ContainsKey(item, "img") ? item["img"].ToString() : ReadJSON.ContainsKey(item, "image") ? item["image"].ToString() : null;
-        SystemEvt.StartCoroutineAction(FunctionInterFace.LoadTexture(image, go.transform.Find("Image").GetComponent<RawImage>()));
-        UIEventTriggerListener.Get(go).onClick = OnPick;
+        WWW www = new WWW(string.Format(script.common.IUrl.Material_Class, typeID, page));
+        yield return www;
+        if (www.error != null)
+        {
+            yield break;
+        }
+        JsonData json = JsonMapper.ToObject(www.text);
+        if (json["code"].ToString() != "200")
+        {
+            CommonUtils.SetTips(true, json["data"].ToString());
+            yield break;
+        }
+        JsonData data = json["data"];
+        CommonUtils.SetPageCount(m_pageItemObj, int.Parse(data["extend_data"]["page_total"].ToString()));
+        for (int i = m_itemGrid.childCount - 1; i >= 0; i--)
+        {
+            Destroy(m_itemGrid.GetChild(i).gameObject);
+        }
+        // The last entry of data is extend_data, the page count.
+        for (int i = 0; i < data.Count - 1; i++)
+        {
+            AddItem(data[i]["id"].ToString(), data[i]["name"].ToString(), data[i]["image"].ToString());
+        }
     }
 
-    void OnPick(GameObject go)
+    private void AddItem(string id, string name, string image)
     {
-        Texture picture = go.transform.Find("Image").GetComponent<RawImage>().texture;
-        if (mMyData.m_img && picture)
+        GameObject go = Singleton<UIManager>.Instance.AddPrefabs(m_itemGrid, "UIMaterialItem", Vector3.one);
+        UIMaterialItem item = go.GetComponent<UIMaterialItem>();
+        item.id = id;
+        item.nameLab.text = name;
+        go.name = item.id;
+        SystemEvt.StartCoroutineAction(FunctionInterFace.LoadTexture(image, item.img));
+        go.GetComponent<Button>().onClick.AddListener(() => OnPick(item));
+    }
+
+    private void OnPick(UIMaterialItem item)
+    {
+        // A material whose picture has not come yet cannot be picked.
+        Texture tex = item.img.texture;
+        if (tex == null)
         {
-            mMyData.m_img.texture = picture;
+            return;
         }
-        if (mMyData.m_nameLab)
+        if (mMyData.m_img != null)
         {
-            mMyData.m_nameLab.text = go.transform.Find("Text").GetComponent<Text>().text;
+            mMyData.m_img.texture = tex;
+        }
+        if (mMyData.m_nameLab != null)
+        {
+            mMyData.m_nameLab.text = item.nameLab.text;
         }
         if (IsHandle)
         {
             ClosetHandleMgr.UpdateHandleData(mMyData.m_partType);
-            ClosetHandleMgr.LoadHanldeModelAll(IUrl.goods_info + go.name, ClosetHandleMgr.handleParentList, mMyData.m_attrType);
+            ClosetHandleMgr.LoadHanldeModelAll(script.common.IUrl.goods_info + item.id, ClosetHandleMgr.handleParentList, mMyData.m_attrType);
+        }
+        else if (mMyData.m_attrType == AttrType.floorTileMaterial)
+        {
+            MessageInterface<MessageDef.OnFloorMaterial>.Dispatch(new MessageDef.OnFloorMaterial { arg_RawImg = item.img, name = item.nameLab.text });
+        }
+        else if (mMyData.m_partType != PartType.none)
+        {
+            MessageInterface<MessageDef.PartAttrStruct>.Dispatch(new MessageDef.PartAttrStruct
+            {
+                arg_attr = new AttrData { id = item.id, texture2D = tex as Texture2D, name = item.nameLab.text, index = mMyData.m_index, obj = mMyData.m_obj },
+                arg_partType = mMyData.m_partType,
+                arg_attrType = mMyData.m_attrType
+            });
+        }
+        else
+        {
+            MessageInterface<MessageDef.OnMatModif>.Dispatch(new MessageDef.OnMatModif { arg_texture = tex, arg_matID = mMyData.m_index });
         }
         OnClose();
     }
 
-    void OnClose(GameObject go = null)
+    private void OnClose()
     {
         CommInter.OnCloseWindow(PanelName.UIStyleMaterial, true);
     }

@@ -1,18 +1,18 @@
-using Alchemy;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The confirm bar that the cabinet toolbar's placement buttons open (countertop, top line,
-/// skirting, sliding door, sink, stove; EnumList.OnIsXian says which). While it is open, clicks
-/// pick several cabinets (the selection model of Message_Deal) and no cabinet is dragged. Sure
-/// opens the placement's panel over the picked cabinets; when that panel closes, or on Cancel,
-/// single selection and dragging come back.
+/// Confirm bar that the closet toolbar opens after it has picked what to build (EnumList.OnIsXian)
+/// and stopped the closets from being dragged: sure opens the builder window of that kind
+/// (countertop, skirting or crown line, sliding door, sink or cooking bench); cancel, and the closing
+/// of that window, let the closets be dragged again. While it is open, clicks pick several cabinets
+/// (the selection model of Message_Deal), which the builders work on.
 /// </summary>
 public class UISureAndCancle : UIBase
 {
-    public Button sureBtn;
-    public Button cancelBtn;
+    public Text m_tipText;
+    public Button m_sureBtn;
+    public Button m_cancelBtn;
 
     public override bool Init(UIData data)
     {
@@ -22,46 +22,72 @@ public class UISureAndCancle : UIBase
     protected override void Start()
     {
         base.Start();
-        UFrame.SelectModelEvt?.Invoke(true);
-        sureBtn.onClick.AddListener(OnSure);
-        cancelBtn.onClick.AddListener(OnCancel);
+        m_sureBtn.onClick.AddListener(OnSure);
+        m_cancelBtn.onClick.AddListener(OnCancel);
+        Alchemy.UFrame.SelectModelEvt?.Invoke(true);
+    }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        m_tipText.text = TipOf(EnumList.OnIsXian);
+    }
+
+    static string TipOf(EnumList.IsXian xian)
+    {
+        switch (xian)
+        {
+            case EnumList.IsXian.TaiMian:
+                return "生成台面";
+            case EnumList.IsXian.dingxian:
+                return "生成顶线";
+            case EnumList.IsXian.jiaoxian:
+                return "生成脚线";
+            case EnumList.IsXian.YiMen:
+                return "生成移门";
+            case EnumList.IsXian.waterTank:
+                return "生成水槽";
+            case EnumList.IsXian.cookingBench:
+                return "生成灶台";
+            default:
+                return string.Empty;
+        }
     }
 
     void OnSure()
     {
+        CommInter.OnCloseWindow(PanelName.UISureAndCancle, true);
         switch (EnumList.OnIsXian)
         {
             case EnumList.IsXian.TaiMian:
-                CommInter.OnOpenWindow(PanelName.UITaiMian, new UITaiMianData(OnEnd));
+                CommInter.OnOpenWindow(PanelName.UITaiMian, new UITaiMianData(AllowDrag));
                 break;
             case EnumList.IsXian.dingxian:
             case EnumList.IsXian.jiaoxian:
-                CommInter.OnOpenWindow(PanelName.UIDingXian, new UIXianData(EnumList.OnIsXian, OnEnd));
+                CommInter.OnOpenWindow(PanelName.UIDingXian, new UIXianData(EnumList.OnIsXian, AllowDrag));
                 break;
             case EnumList.IsXian.YiMen:
-                CommInter.OnOpenWindow(PanelName.UIYiMen, new YiMenData(OnEnd));
+                CommInter.OnOpenWindow(PanelName.UIYiMen, new YiMenData(AllowDrag));
                 break;
             case EnumList.IsXian.waterTank:
             case EnumList.IsXian.cookingBench:
-                CommInter.OnOpenWindow(PanelName.UIWaterTank, new UIWaterTankData(EnumList.OnIsXian, OnEnd));
+                CommInter.OnOpenWindow(PanelName.UIWaterTank, new UIWaterTankData(EnumList.OnIsXian, AllowDrag));
                 break;
             default:
-                OnEnd();
+                AllowDrag();
                 break;
         }
-        CommInter.OnCloseWindow(PanelName.UISureAndCancle, true);
     }
 
     void OnCancel()
     {
-        OnEnd();
+        AllowDrag();
         CommInter.OnCloseWindow(PanelName.UISureAndCancle, true);
     }
 
-    static void OnEnd()
+    static void AllowDrag()
     {
-        EnumList.OnIsXian = EnumList.IsXian.none;
-        ClosetTools.isCouldDrag = true;
-        UFrame.SelectModelEvt?.Invoke(false);
+        Alchemy.ClosetTools.isCouldDrag = true;
+        Alchemy.UFrame.SelectModelEvt?.Invoke(false);
     }
 }

@@ -13,7 +13,7 @@ using Xunit;
 public class ClosetTests
 {
     const string Window = "Canvas/UIYiGUI/", Goods = Window + "DingZhi_UI/YiGui_GoodsPanel/Scroll/Viewport/Content",
-        Tools = Window + "Tools/", Attr = "Canvas/UICommonAttribute/bg/Scroll/Viewport/Content/default/";
+        Tools = Window + "Tools/", WaterTank = "Canvas/UIWaterTank/bg/sure", Trim = "Canvas/UIDingXian/panel/bg/sureBtn", Attr = "Canvas/UICommonAttribute/panel/scroll/content/";
 
     /// <summary>Logs in, draws the room (or not), opens a closet module (yigui: wardrobes, chugui: kitchen cabinets) and turns to the south wall.</summary>
     static PlayerSession Open(ShopProcess shop, string module, bool room = true)
@@ -175,10 +175,10 @@ public class ClosetTests
             string unit = Drop(p, "11001", "单元柜", "1.6 0.5 0.01");
             float x = Vec(Where(p, unit), "at")[0];
             Click(p, Num(x) + " 0.04 0.64");                   // the plinth: the cabinet itself
-            Assert.Contains("input \"800\"", p.WaitForTree(Attr + "parameter/width", "800"));
-            p.Send("type " + Attr + "parameter/width/InputField 1000");
+            Assert.Contains("input \"800\"", p.WaitForTree(Attr + "parameter/default/row0", "800"));
+            p.Send("type " + Attr + "parameter/default/row0/InputField 1000");
             p.Send("key Return");
-            p.Send("type " + Attr + "parameter/offground/InputField 100");
+            p.Send("type " + Attr + "parameter/default/row4/InputField 100");
             p.Send("key Return");
             string where = Where(p, unit);
             Assert.Equal(1.25f, Vec(where, "scale")[0], 3);
@@ -187,12 +187,13 @@ public class ClosetTests
             p.Send("click " + Tools + "Board");
             float right = Vec(Where(p, unit), "at")[0] + 0.5f;
             Click(p, Num(right) + " 1.2 0.35");                // its right side board
-            Assert.Contains("input \"18\"", p.WaitForTree(Attr + "parameter/width", "\"18\""));
+            Assert.Contains("input \"18\"", p.WaitForTree(Attr + "parameter/default/row0", "\"18\""));
             p.Send("click " + Tools + "Closet");
             string frame = Drop(p, "12001", "框架", "4.3 0.5 0.01");
             Click(p, "4.3 1.2 0.2");                           // through its open front onto its back
-            p.WaitForTree(Attr + "canshu/senior", "侧边状态");
-            p.Send("set " + Attr + "canshu/senior/1/Dropdown 左侧板");
+            p.Send("click " + Attr + "parameter/jzTogg");
+            p.WaitForTree(Attr + "parameter/jz/senior", "侧边状态");
+            p.Send("set " + Attr + "parameter/jz/senior/1/Dropdown 左侧板");
             string boards = p.WaitForTree(frame, "zuoceban (inactive)");
             Assert.Contains("zuoceban (inactive)", boards);
             Assert.DoesNotContain("youceban (inactive)", boards);
@@ -238,15 +239,15 @@ public class ClosetTests
     }
 
     /// <summary>Runs a placement button of the toolbar: the confirm bar, the cabinets picked (their tops), then its window's sure button.</summary>
-    static void Place(PlayerSession p, string button, string window, params string[] picks)
+    static void Place(PlayerSession p, string button, string sure, params string[] picks)
     {
         p.Send("click " + Tools + "dropDownList");
         p.Send("click " + Tools + "dropDownList/Pnl/" + button);
-        p.WaitForTree("Canvas/UISureAndCancle", "Sure");
+        p.WaitForTree("Canvas/UISureAndCancle", "sureBtn");
         foreach (string pick in picks) Click(p, pick);
-        p.Send("click Canvas/UISureAndCancle/Bar/Sure");
-        p.WaitForTree("Canvas/" + window, "sure");
-        p.Send("click Canvas/" + window + "/bg/sure");
+        p.Send("click Canvas/UISureAndCancle/panel/sureBtn");
+        p.WaitForTree(sure, "button");
+        p.Send("click " + sure);
     }
 
     static string[] TwoBaseCabinets(PlayerSession p)
@@ -264,17 +265,17 @@ public class ClosetTests
         {
             string[] c = TwoBaseCabinets(p);
             Click(p, c[2]);
-            Place(p, "IsWaterTank", "UIWaterTank");
+            Place(p, "IsWaterTank", WaterTank);
             p.WaitForTree(c[0], "chutai36");
-            Place(p, "taimianBtn", "UITaiMian", c[2], c[3]);
+            Place(p, "taimianBtn", "Canvas/UITaiMian/bg/sure", c[2], c[3]);
             p.WaitForTree("", "qiandang");
             Assert.Single(Parts(p, "taimian"));                   // one slab over both cabinets
             string top = Where(p, "taimian");
             Assert.Equal(0.82f, Vec(top, "at")[1], 3);           // on their tops: 100 mm legs and 720 mm
             Assert.True(int.Parse(Regex.Match(top, @"mesh (\d+) vertices").Groups[1].Value) > 24, top); // not a plain box: the sink's hole
-            Place(p, "dingxianBtn", "UIDingXian", c[2], c[3]);
+            Place(p, "dingxianBtn", Trim, c[2], c[3]);
             p.WaitForTree("", "t_mesh");
-            Place(p, "jiaoxianBtn", "UIDingXian", c[2], c[3]);
+            Place(p, "jiaoxianBtn", Trim, c[2], c[3]);
             for (int i = 0; i < 20 && Parts(p, "t_mesh").Length < 2; i++) p.Send("frames 3");
             Assert.Equal(2, Parts(p, "t_mesh").Length);
         }
@@ -288,10 +289,10 @@ public class ClosetTests
         {
             string[] c = TwoBaseCabinets(p);
             Click(p, c[2]);
-            Place(p, "IsWaterTank", "UIWaterTank");
+            Place(p, "IsWaterTank", WaterTank);
             Assert.Contains("chutai36", p.WaitForTree(c[0], "chutai36"));
             Click(p, c[3]);
-            Place(p, "IsCookingBench", "UIWaterTank");
+            Place(p, "IsCookingBench", WaterTank);
             Assert.Contains("zaotai", p.WaitForTree(c[1], "zaotai"));
             p.Send("click " + Window + "closeBtn");
             Module(p, "yigui");
@@ -299,7 +300,7 @@ public class ClosetTests
             Click(p, "4.3 1.2 0.2");
             p.Send("click " + Tools + "dropDownList");
             p.Send("click " + Tools + "dropDownList/Pnl/yimenBtn");
-            p.Send("click Canvas/UISureAndCancle/Bar/Sure");
+            p.Send("click Canvas/UISureAndCancle/panel/sureBtn");
             p.Send("click Canvas/UIYiMen/bg/material");
             p.WaitForTree("Canvas/UICommMaterial", "6297");
             p.WaitForTree("Canvas/UICommMaterial/bg/List/Viewport/Content/6297", "rawimage http");
@@ -322,8 +323,8 @@ public class ClosetTests
             p.Send("click " + row + "Delete");
             Assert.DoesNotContain("handle_bar", p.Tree(unit + "/pingbanmen"));
             p.Send("click " + Attr + "styleReplacement/UIStyleBashou(Clone)/Title/Add");
-            p.WaitForTree("Canvas/UIStyleMaterial/bg/List/Viewport/Content/6686", "rawimage http");
-            p.Send("click Canvas/UIStyleMaterial/bg/List/Viewport/Content/6686");
+            p.WaitForTree("Canvas/UIStyleMaterial/panel/items/6686", "rawimage http");
+            p.Send("click Canvas/UIStyleMaterial/panel/items/6686");
             Assert.Contains("handle_long", p.WaitForTree(unit + "/pingbanmen", "handle_long"));
         }
     }

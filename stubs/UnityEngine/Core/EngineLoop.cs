@@ -140,10 +140,7 @@ namespace UnityEngine
             StepCoroutines(false);
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Contains(mb)) Call(mb, "LateUpdate");
-            // Rendering: each enabled camera, by depth, calls OnPreRender and OnPostRender on the behaviours of its object.
-            foreach (Camera cam in Camera.allCameras)
-                foreach (MonoBehaviour mb in cam.GetComponents<MonoBehaviour>())
-                    if (Live(mb) && started.Contains(mb)) { Call(mb, "OnPreRender"); Call(mb, "OnPostRender"); }
+            Render();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Contains(mb)) Call(mb, "OnGUI");
             StepCoroutines(true);
