@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 11: closets and kitchen cabinets, in a 6 m by 5 m room drawn from (0, 0) to (6, 5). The closet modes' walk-through
+/// Issue 11: closets and kitchen cabinets, in a 6 m by 4 m room drawn from (0, 0) to (6, 4). The closet modes' walk-through
 /// camera stands in the room's middle; a drag over the floor turns it round to the south wall (z = 0), where the parts go.
 /// </summary>
 public class ClosetTests
@@ -20,11 +20,20 @@ public class ClosetTests
     {
         PlayerSession p = MainSceneTests.LogIn(shop);
         p.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
+        // The catalogue's loading opens the welcome panel again as each of its trees ends: it has ended when the side
+        // bar stays the same for 60 frames and the loading window is gone.
+        string before;
+        do
+        {
+            before = p.Tree("Canvas/UIMain");
+            p.Send("frames 60");
+        }
+        while (p.Tree("Canvas/UIMain") != before || p.Tree("TopCanvas").Contains("UIProgress"));
         if (room)
         {
             p.Send("click Canvas/UIWelcomePanel/btns/draw");
             p.Send("frames 20");
-            foreach (string corner in new[] { "960 540", "1500 540", "1500 990", "960 990", "960 540" })
+            foreach (string corner in new[] { "960 540", "1500 540", "1500 900", "960 900", "960 540" })
                 Click(p, corner);
             p.Send("key Escape");
             p.Send("key Escape");
