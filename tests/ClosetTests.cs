@@ -85,6 +85,8 @@ public class ClosetTests
         p.Send("frames 2");
         p.Send("up 0");
         p.Send("frames 2");
+        // A part is named after the second it came in: the next comes in a later one.
+        System.Threading.Thread.Sleep(1050 - System.DateTime.Now.Millisecond);
         Assert.NotNull(made);
         return made;
     }
