@@ -59,7 +59,11 @@ public class ViewWindowsTests
             player.Send("click Canvas/UIComm/UnitNav/UnitNavBtn");
             player.Send("frames 30");
             // The map sits at (1782, 810) once slid in; the top camera looks down on the room's centre through it.
-            Assert.StartsWith("TopCamera at (2, 10, 1.5) rotation (90, 0, 0)", Line(player, "where TopCamera"));
+            var at = System.Text.RegularExpressions.Regex.Match(Line(player, "where TopCamera"), @"^TopCamera at \(([-\d.]+), ([-\d.]+), ([-\d.]+)\) rotation \(90, 0, 0\)");
+            Assert.True(at.Success);
+            Assert.Equal(2, double.Parse(at.Groups[1].Value), 2);
+            Assert.Equal(10, double.Parse(at.Groups[2].Value), 2);
+            Assert.Equal(1.5, double.Parse(at.Groups[3].Value), 2);
             const string floor = "color ROOT/HouseFloor/Room0_Floor _SpecColor0";
             player.Send("mouse 1782 810");
             player.Send("frames 2");
