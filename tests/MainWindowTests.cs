@@ -5,6 +5,39 @@ using Xunit;
 /// <summary>Issue 4: the welcome panel, the main window's tabs, the title bar and the toolbar, as a logged-in user works them.</summary>
 public class MainWindowTests
 {
+    const string Main = "Canvas/UIMain/bg/", Frame = "Canvas/UIComm/GongJu/mainFrame/";
+
+    [Fact]
+    public void TheTabsSwitchPanelsAndShowTheServersCategoriesOnceThereIsAHouse()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = MainSceneTests.LogIn(shop))
+        {
+            player.Send("click " + Main + "tags/Toggle2");
+            Assert.Contains("请先绘制户型", player.Tree("TopCanvas"));
+            Assert.Contains("panel_2 (inactive)", player.Tree(Main + "panel"));
+
+            OpenTemplateRoom(player);
+            Assert.Contains("panel_0 (inactive)", player.Tree(Main + "panel"));
+            player.Send("click " + Main + "tags/Toggle2");
+            string models = player.Tree(Main);
+            Assert.Contains("panel_1 (inactive)", models);
+            Assert.DoesNotContain("panel_2 (inactive)", models);
+            Assert.Contains("布艺沙发", player.Tree(Main + "modelGrid"));
+            Assert.Contains("UICommSliderPanel", models);
+            player.Send("click " + Main + "tags/Toggle3");
+            Assert.Contains("modelGrid (inactive)", player.Tree(Main));
+            Assert.Contains("沙发组合", player.Tree(Main + "combinationGrid"));
+            player.Send("click " + Main + "tags/Toggle4");
+            Assert.Contains("地板", player.Tree(Main + "panel/panel_4/panel_0"));
+            Assert.Contains("combinationGrid (inactive)", player.Tree(Main));
+            player.Send("click " + Main + "tags/Toggle5");
+            string mine = player.Tree(Main + "panel");
+            Assert.Contains("panel_4 (inactive)", mine);
+            Assert.DoesNotContain("panel_5 (inactive)", mine);
+        }
+    }
+
     [Fact]
     public void TheWelcomePanelPagesTheUsersSavedPlansNewestFirst()
     {
@@ -55,6 +88,52 @@ public class MainWindowTests
             player.Send("click Canvas/UITitle/bg/grid/talk_btn");
             Assert.Contains("HelpPnl (inactive)", player.Tree("Canvas/UITitle/bg/grid/help"));
             Assert.Contains("submit  button", player.Tree("Canvas/UIFeedback"));
+        }
+    }
+
+    /// <summary>Opens the server's template room 901: a 5 m by 4 m room with a sofa (1001) and a tea table (1003).</summary>
+    static void OpenTemplateRoom(PlayerSession player)
+    {
+        if (!player.Tree(Main + "tags").Contains("Toggle1  toggle on")) player.Send("click " + Main + "tags/Toggle1"); // a click reloads the list
+        player.WaitForTree(Main + "panel/panel_1/list", "901  button");
+        player.Send("click " + Main + "panel/panel_1/list/content/901");
+        player.WaitForTree("Model", "&1003");
+        player.Send("frames 10"); // the camera's move onto the room ends
+    }
+
+    [Fact]
+    public void TheToolbarHidesWallsClearsFurnitureAndTheSceneAndStartsANewScene()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = MainSceneTests.LogIn(shop))
+        {
+            OpenTemplateRoom(player);
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
+            player.WaitForTree("ROOT", "House3D");
+            player.Send("click " + Frame + "showBtn");
+            player.Send("click " + Frame + "showBtn/Pnl/isWall");
+            Assert.Contains("House3D (inactive)", player.Tree("ROOT"));
+            player.Send("click " + Frame + "showBtn/Pnl/isWall");
+            Assert.DoesNotContain("House3D (inactive)", player.Tree("ROOT"));
+
+            player.Send("click " + Frame + "cleans");
+            player.Send("click " + Frame + "cleans/Pnl/furnitureBtn");
+            Assert.Contains("是否确认清空家具？", player.Tree("Canvas/UICommonTips"));
+            player.Send("click Canvas/UICommonTips/bg/btns/btn1");
+            Assert.DoesNotContain("&100", player.Tree("Model"));
+            Assert.Contains("17.90m²", player.Tree("Canvas/ImportObj"));
+            player.Send("click " + Frame + "cleans");
+            player.Send("click " + Frame + "cleans/Pnl/canvasBtn");
+            player.Send("click Canvas/UICommonTips/bg/btns/btn1");
+            Assert.DoesNotContain("RoomInfo", player.Tree("Canvas/ImportObj"));
+            player.Send("click " + Frame + "cleans");
+            player.Send("click " + Frame + "cleans/Pnl/canvasBtn");
+            Assert.Contains("当前场景为空!", player.Tree("TopCanvas"));
+
+            OpenTemplateRoom(player);
+            player.Send("click " + Frame + "newApartment");
+            Assert.Contains("新建场景", player.WaitForTree("TopCanvas", "新建场景"));
+            Assert.DoesNotContain("RoomInfo", player.Tree("Canvas/ImportObj"));
         }
     }
 }
