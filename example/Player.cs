@@ -20,7 +20,9 @@ public static class Player
             foreach (string canvas in new[] { "Canvas", "TopCanvas" })
             {
                 var c = new GameObject(canvas, typeof(RectTransform), typeof(Canvas)).GetComponent<Canvas>();
-                c.renderMode = RenderMode.ScreenSpaceOverlay;
+                // The windows' canvas is drawn by the UI Camera (the code turns its points to the screen through it); the top
+                // canvas (tips, progress) overlays it.
+                c.renderMode = canvas == "Canvas" ? RenderMode.ScreenSpaceCamera : RenderMode.ScreenSpaceOverlay;
                 c.worldCamera = uiCamera;
             }
         }
@@ -35,7 +37,7 @@ public static class Player
         }
         else if (name == "Main")
         {
-            var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour));
+            var cam = new GameObject("Main Camera", typeof(Camera), typeof(UnityEngine.PostProcessing.PostProcessingBehaviour), typeof(Alchemy.UFrame));
             cam.tag = "MainCamera";
             // The plan view: looking straight down on the floor from above.
             cam.transform.position = new Vector3(0, 10, 0);
@@ -59,10 +61,25 @@ public static class Player
         foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
         {
             if (root.name != parts[0]) continue;
-            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+            Transform t = parts.Length == 1 ? root.transform : Find(root.transform, parts[1]);
             if (t != null) return t.gameObject;
         }
         return null;
+    }
+
+    /// <summary>Transform.Find, where a part "name#n" names the n-th (from 0) of the children so named.</summary>
+    static Transform Find(Transform t, string path)
+    {
+        foreach (string part in path.Split('/'))
+        {
+            int hash = part.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(part.Substring(hash + 1), out int n))
+                t = t.Cast<Transform>().Where(c => c.name == part.Substring(0, hash)).ElementAtOrDefault(n);
+            else
+                t = t.Find(part);
+            if (t == null) return null;
+        }
+        return t;
     }
 
     /// <summary>Runs one command; returns false on quit. What it prints goes to <paramref name="output"/>.</summary>
@@ -76,6 +93,11 @@ public static class Player
                 return false;
             case "echo":
                 output.AppendLine(line.Substring(4).Trim());
+                return true;
+            case "color": // color PATH PROPERTY [N]: the colour PROPERTY of the object's renderer's N-th material
+                string[] c = words[2].Split(' ');
+                Color col = Need(words[1]).GetComponent<Renderer>().sharedMaterials[c.Length > 1 ? int.Parse(c[1]) : 0].GetColor(c[0]);
+                output.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1:0.###} {2:0.###} {3:0.###} {4:0.###}", c[0], col.r, col.g, col.b, col.a));
                 return true;
             case "frames":
                 for (int i = int.Parse(words[1]); i > 0; i--)
@@ -123,6 +145,9 @@ public static class Player
             case "up":
                 Input.ReleaseKey(KeyCode.Mouse0 + int.Parse(words[1]));
                 break;
+            case "pick":
+                SimpleFileBrowser.FileBrowser.PickedPath = line.Trim().Substring(4).Trim();
+                break;
             default:
                 output.AppendLine("unknown command: " + words[0]);
                 return true;
@@ -136,7 +161,7 @@ public static class Player
         return FindPath(path) ?? throw new ArgumentException("no object at " + path);
     }
 
-    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size and a camera's culling mask.</summary>
+    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size, a camera's culling mask, a renderer's colour and texture size.</summary>
     static string Where(GameObject go)
     {
         Transform t = go.transform;
@@ -147,6 +172,17 @@ public static class Player
         if (box != null) s += " box " + box.size.ToString("0.###");
         Camera cam = go.GetComponent<Camera>();
         if (cam != null) s += " culling mask " + cam.cullingMask;
+        Renderer r = go.GetComponent<Renderer>();
+        if (r != null && r.sharedMaterial != null) s += " color " + r.sharedMaterial.color.ToString("0.###");
+        if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null) s += " texture " + r.sharedMaterial.mainTexture.width + "x" + r.sharedMaterial.mainTexture.height;
+        if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture is Texture2D tex)
+        {
+            // The picture's name and a digest of its pixels, so that a re-laid picture shows.
+            int digest = 17;
+            foreach (Color32 c in tex.GetPixels32()) digest = digest * 31 + (c.r | c.g << 8 | c.b << 16);
+            s += " picture \"" + tex.name + "\" #" + (digest & 0xffffff).ToString("x6");
+        }
+        if (mf != null && mf.sharedMesh != null && mf.sharedMesh.uv.Length > 0) s += " uv0 " + mf.sharedMesh.uv[0].ToString("0.###");
         return s;
     }
 

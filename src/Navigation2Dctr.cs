@@ -7,10 +7,9 @@ using UnityEngine;
 public class Navigation2Dctr : MonoBehaviour {
     GameObject current;
     /// <summary>
-    /// An alpha of 0 marks "no saved colour", so a real colour with zero alpha would be read again
-    /// on the next frame.
+    /// The hovered floor's own colour, while one is saved.
     /// </summary>
-    Color32 color = new Color32(0, 0, 0, 0);
+    Color32? color = null;
   
 	// Use this for initialization
 	void Start ()
@@ -33,19 +32,19 @@ public class Navigation2Dctr : MonoBehaviour {
                 if (type == Navigation2DView.NavigationType.CLOSE)
                     return;
 
-                if (hit.collider.gameObject.name.Contains("floor"))
+                if (hit.collider.gameObject.name.Contains("Floor"))
                 {
                     // When the mouse moves to a different floor piece, the previous piece gets its
                     // saved colour back before the new one is tinted.
                     if (current 
                         && current.name!= hit.collider.name)
                     { 
-                        current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color);
-                        color = new Color32(0, 0, 0, 0);
+                        current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color.Value);
+                        color = null;
                         current = null;
                     }
                     current = hit.collider.gameObject;
-                    if (color.a == 0)
+                    if (color == null)
                     {
                         color = current.GetComponent<MeshRenderer>().material.GetColor("_SpecColor0");
                     }
@@ -58,7 +57,7 @@ public class Navigation2Dctr : MonoBehaviour {
                         if (current)
                         {   
                             {
-                                current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color);
+                                current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color.Value);
                             }
                         }
                         CommonUtils.SetErrorLog("点击选中区域，切换相机只显示此区域");
@@ -71,9 +70,9 @@ public class Navigation2Dctr : MonoBehaviour {
                 // 恢复原先状态
                 if (current )
                 {
-                    if(current.name.Contains("floor")) {
-                        current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color);
-                        color = new Color32(0, 0, 0, 0);
+                    if(current.name.Contains("Floor")) {
+                        current.GetComponent<MeshRenderer>().material.SetColor("_SpecColor0", color.Value);
+                        color = null;
                         current = null;
                     }
                 }
