@@ -38,6 +38,27 @@ public class MainWindowTests
         }
     }
 
+    /// <summary>Help and video open the site's pages; import CAD closes the panel and lays the picked image as a tracing sheet.
+    /// (Draw, search and trace are the first steps of the house-drawing, floor-plan library and tracing-image tests.)</summary>
+    [Fact]
+    public void TheWelcomePanelsButtonsOpenHelpVideoAndTheImageImport()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = MainSceneTests.LogIn(shop))
+        {
+            player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图"); // the panel has started: its buttons listen
+            player.Send("click Canvas/UIWelcomePanel/btns/help");
+            Assert.True(player.WaitFor("OpenURL: http://www.mall.example/index.php?controller=site&action=help_list"));
+            player.Send("click Canvas/UIWelcomePanel/btns/video");
+            Assert.True(player.WaitFor("OpenURL: http://www.mall.example/index.php?controller=site&action=video"));
+            Assert.Contains("UIWelcomePanel", player.Tree("Canvas"));
+            player.Send("click Canvas/UIWelcomePanel/btns/cad");
+            Assert.DoesNotContain("UIWelcomePanel", player.Tree("Canvas"));
+            player.Send("pick " + Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "files", "blank.png"));
+            Assert.Contains("rawimage", player.WaitForTree("Canvas/UILMTBtnPanel", "rawimage"));
+        }
+    }
+
     [Fact]
     public void TheWelcomePanelPagesTheUsersSavedPlansNewestFirst()
     {
@@ -134,6 +155,26 @@ public class MainWindowTests
             player.Send("click " + Frame + "newApartment");
             Assert.Contains("新建场景", player.WaitForTree("TopCanvas", "新建场景"));
             Assert.DoesNotContain("RoomInfo", player.Tree("Canvas/ImportObj"));
+        }
+    }
+
+    /// <summary>The tool menu's ceiling and plumbing buttons open their modules' windows (hard decoration's is the
+    /// hard-decoration tests' first step; the closets' and VR's windows are not built yet).</summary>
+    [Fact]
+    public void TheToolMenusModuleButtonsOpenTheirWindows()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = MainSceneTests.LogIn(shop))
+        {
+            OpenTemplateRoom(player);
+            player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
+            player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/ceilingBtn");
+            Assert.Contains("closeBtn  button", player.WaitForTree("Canvas/UICeiling", "closeBtn"));
+            Assert.Contains("GongJu (inactive)", player.Tree("Canvas/UIComm"));
+            player.Send("click Canvas/UICeiling/panel/closeBtn");
+            player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
+            player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/HydroelectricModule");
+            Assert.Contains("UIHydroelectricModule", player.Tree("Canvas"));
         }
     }
 }
