@@ -8,7 +8,7 @@ public partial class ShopServer
 {
     const int PageSize = 10;
 
-    [Action("getGoodsCategory")] JObject GoodsCategory(NameValueCollection query, NameValueCollection form) { return Ok(Data("goods_category")); }
+    [Action("getGoodsCategory")] JObject GoodsCategory(NameValueCollection query, NameValueCollection form) { return Ok(Data(query["category_id"] == "8" ? "hydro_category" : "goods_category")); }
     [Action("model_package_category_list")] JObject PackageCategory(NameValueCollection query, NameValueCollection form) { return Ok(Data("model_package_category")); }
     [Action("getBrandCategory")] JObject BrandCategory(NameValueCollection query, NameValueCollection form) { return Ok(Data("brand_category")); }
     [Action("getRoomType")] JObject RoomType(NameValueCollection query, NameValueCollection form) { return Ok(Data("room_types")); }
