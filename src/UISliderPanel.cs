@@ -148,12 +148,12 @@ public class UISliderPanel : UIBase {
 
         SystemEvt.StartCoroutineAction(SetTempletBtn(jsonData[_i]["img"].ToString(), go, m_id, m_layer, jsonData[_i]));
 
-        // The download component is attached only once, so a recycled item keeps the data from its
-        // first binding.
+        // The download component is attached once; a recycled item takes the good it now shows.
         if (!go.GetComponent<DownAssetManager>()) {
-            go.AddComponent<DownAssetManager>().jsonData = _json;
-            go.GetComponent<DownAssetManager>().type = m_layer;
+            go.AddComponent<DownAssetManager>();
         }
+        go.GetComponent<DownAssetManager>().jsonData = _json;
+        go.GetComponent<DownAssetManager>().type = m_layer;
     }
 
     /// <summary>

@@ -62,4 +62,114 @@ public class HardDecorationPart2Tests
             Assert.Equal(4, Count(player, Region, "edges"));
         }
     }
+
+    static PlayerSession InARoom(ShopProcess shop, string module)
+    {
+        PlayerSession player = MainSceneTests.LogIn(shop);
+        player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
+        player.Send("click Canvas/UIWelcomePanel/btns/draw");
+        player.Send("frames 20");
+        foreach (int[] p in new[] { new[] { 960, 540 }, new[] { 1320, 540 }, new[] { 1320, 810 }, new[] { 960, 810 }, new[] { 960, 540 } })
+            Click(player, p[0], p[1]);
+        player.Send("key Escape");
+        player.Send("key Escape");
+        player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
+        player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/" + module);
+        player.Send("frames 60");
+        return player;
+    }
+
+    static string Info(PlayerSession player, string model)
+    {
+        string marker = "--info " + System.Guid.NewGuid().ToString("N");
+        int start = player.Output.Length;
+        player.Send("info Model/" + model);
+        player.Send("echo " + marker);
+        player.WaitFor(marker);
+        string all = player.Output;
+        return all.Substring(start, all.IndexOf(marker, start) - start);
+    }
+
+    static string Placed(PlayerSession player, string good)
+    {
+        string model = Regex.Match(player.WaitForTree("Model", "&" + good), @"\S+&" + good).Value;
+        return Where(player, "Model/" + model);
+    }
+
+    [Fact]
+    public void TheCeilingModeListsItsCategoriesPlacesACeilingGoodAndLaysACorniceAndEnds()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InARoom(shop, "ceilingBtn"))
+        {
+            Assert.Contains("70091", player.WaitForTree(Goods, "70091")); // 吊顶, the first category, listed at once
+            player.Send("click Canvas/UIComm/FloorTile/pattern/2D"); // the ceiling plan: the roof seen from below, lowered to be in reach
+            player.Send("frames 40");
+            player.Send("mouse 960 540");
+            player.Send("click " + Goods + "70091");
+            Assert.Matches(@"at \(2, 0\.9\d*, 1\.5\)", Placed(player, "70091")); // on the roof where the mouse points
+            Assert.Contains("TuoDongRoof", Info(player, Regex.Match(player.Tree("Model"), @"\S+&70091").Value));
+            player.Send("click Canvas/UIComm/FloorTile/pattern/3D");
+            player.Send("frames 40");
+            player.Send("click Canvas/UICeiling/panel/grid/Toggle1"); // 顶角线: its section lofted round the room under the ceiling
+            player.WaitForTree(Goods, "70101");
+            player.Send("click " + Goods + "70101");
+            player.Send("frames 60");
+            Click(player, 960, 540);
+            Assert.Contains("mesh 64 vertices", Where(player, Floor + "/CeilingLine_00")); // hung on the clicked floor, at the walls' top
+            player.Send("click Canvas/UICeiling/panel/closeBtn");
+            string canvas = player.Tree("Canvas");
+            Assert.DoesNotContain("UICeiling", canvas);
+            Assert.Matches(@"\n    GongJu\n", canvas);
+        }
+    }
+
+    [Fact]
+    public void SkirtingAndDecorativeLinesAreLoftedAlongTheRoomAndEditedAndDeleted()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InHardDecoration(shop))
+        {
+            player.Send("frames 60");
+            PickGood(player, 6, "70051"); // 踢脚线, its section from the server
+            Click(player, 960, 492);
+            const string Skirting = "ROOT/HouseFloor/Room0_Floor/KickingLine_0";
+            string laid = Where(player, Skirting);
+            Assert.Contains("mesh 64 vertices", laid); // along the four walls
+            Click(player, 960, 586); // the skirting at the north wall: its section settings and the delete button
+            player.Send("set Canvas/UILineSection/panel/offsetX/Slider 500");
+            Assert.NotEqual(Regex.Match(laid, "uv0 .*").Value, Regex.Match(Where(player, Skirting), "uv0 .*").Value);
+            player.Send("click Canvas/UIDel/m_bg/delBtn");
+            Assert.Contains("no object at", Where(player, Skirting));
+            Assert.DoesNotContain("UILineSection", player.Tree("Canvas"));
+            PickGood(player, 8, "70071"); // 装饰线 round the clicked wall
+            Click(player, 960, 600);
+            Assert.Contains("mesh", Where(player, NorthWall + "/DecoratingLine_Room0wall3"));
+        }
+    }
+
+    [Fact]
+    public void TheHydroAndElectricCategoriesListTheirGoodsAndPlaceThem()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InARoom(shop, "HydroelectricModule"))
+        {
+            const string Left = "Canvas/UIHydroelectricModule/left/", List = Left + "parentPanel/UISliderPanel/Scroll/Viewport/Content/";
+            player.WaitForTree(Left + "lampGrid", "水晶吊灯"); // lamps: the lamp categories
+            player.Send("click " + Left + "lampGrid/81");
+            player.Send("click " + Left + "lampGrid/81/panel/811/grid/8111");
+            player.WaitForTree(Left + "parentPanel", "70191");
+            player.Send("mouse 960 540");
+            player.Send("click " + List + "70191");
+            Assert.Contains("at (", Placed(player, "70191"));
+            player.Send("click " + Left + "ToggObj/Toggle1"); // switches
+            player.WaitForTree(Left + "parentPanel", "70151");
+            Assert.Contains("Toggle1  toggle on", player.Tree(Left + "ToggObj"));
+            player.Send("click " + List + "70151");
+            Assert.Contains("at (", Placed(player, "70151"));
+            player.Send("click Canvas/UIHydroelectricModule/top/TopHyState/m_DistributionBtn");
+            player.Send("click Canvas/UIHydroelectricModule/top/closeBtn");
+            Assert.DoesNotContain("UIHydroelectricModule", player.Tree("Canvas"));
+        }
+    }
 }

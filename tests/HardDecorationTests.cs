@@ -94,7 +94,7 @@ public class HardDecorationTests
         }
     }
 
-    const string Floor = "ROOT/HouseFloor/Room0_Floor", NorthWall = "ROOT/House3D/House0/Room0/walls/Room0wall3";
+    public const string Floor = "ROOT/HouseFloor/Room0_Floor", NorthWall = "ROOT/House3D/House0/Room0/walls/Room0wall3";
 
     [Fact]
     public void CatalogueMaterialsGoOnTheClickedFloorAndWallAndTheBrushCopiesThem()
