@@ -63,7 +63,7 @@ public class HardDecorationPart2Tests
         }
     }
 
-    static PlayerSession InARoom(ShopProcess shop, string module)
+    public static PlayerSession InARoom(ShopProcess shop, string module)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
         player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");

@@ -225,4 +225,36 @@ public class HardDecorationTests
             Assert.DoesNotContain("UIMedallionReset", player.Tree("Canvas"));
         }
     }
+
+    [Fact]
+    public void APlacedCombinedModelsPartsTakeLibraryMaterialsOneByOneAndAreReset()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = HardDecorationPart2Tests.InARoom(shop, "ceilingBtn"))
+        {
+            const string Tihuan = "Canvas/UITihuanMaterial/", Parts = Tihuan + "Bg/leftBg/Scroll View/Viewport/Content/";
+            player.Send("click Canvas/UIComm/FloorTile/pattern/2D"); // the ceiling plan
+            player.Send("frames 40");
+            player.Send("mouse 960 540");
+            player.WaitForTree(Goods, "70091");
+            player.Send("click " + Goods + "70091"); // a gypsum ceiling of three parts: frame, panel, lamp
+            string model = Regex.Match(player.WaitForTree("Model", "&70091"), @"\S+&70091").Value;
+            player.Send("frames 30");
+            Click(player, 960, 540); // put down
+            Click(player, 960, 540); // selected: the product toolbar
+            player.Send("click Canvas/UIComm/ProductTool/TiHuanMaterial");
+            player.WaitForTree(Tihuan + "rightPanel/allmaterial", "80001  rawimage"); // the library's pictures have come
+            Assert.Contains("text \"部位3\"", player.Tree("Canvas/UITihuanMaterial/Bg"));
+            string part = "Model/" + model + "/Combine/ceiling_panel";
+            Assert.DoesNotContain("texture", Where(player, part));
+            player.Send("click " + Parts + "ceiling_panel");
+            player.Send("click " + Tihuan + "rightPanel/allmaterial/Scroll/content/80001");
+            Assert.Contains("texture 64x64", Where(player, part));
+            Assert.DoesNotContain("texture", Where(player, "Model/" + model + "/Combine/ceiling_frame"));
+            player.Send("click " + Tihuan + "rightPanel/resetBtn");
+            Assert.DoesNotContain("texture", Where(player, part));
+            player.Send("click " + Tihuan + "rightPanel/sureBtn");
+            Assert.DoesNotContain("UITihuanMaterial", player.Tree("Canvas"));
+        }
+    }
 }

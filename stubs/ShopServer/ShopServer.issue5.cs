@@ -86,6 +86,7 @@ public partial class ShopServer
         var info = new JObject();
         foreach (JProperty p in ((JObject)good).Properties().Where(p => !ServerFields.Contains(p.Name))) info[p.Name] = p.Value;
         info["id"] = id;
+        info["category_id"] = good["cid"] ?? "";
         info["img"] = Thumb(id);
         if (info["package"] == null) info["package"] = "";
         if (good["model"] != null)
