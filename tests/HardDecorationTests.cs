@@ -257,4 +257,37 @@ public class HardDecorationTests
             Assert.DoesNotContain("UITihuanMaterial", player.Tree("Canvas"));
         }
     }
+
+    [Fact]
+    public void AWallpapersAttributesReLayItOnItsWall()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InHardDecoration(shop))
+        {
+            player.Send("frames 60");
+            PickGood(player, 4, "70031");
+            Click(player, 960, 600);
+            string papered = Where(player, NorthWall);
+            Click(player, 960, 600); // the papered wall: its width, height and turn (mm, degrees)
+            const string Rows = "Canvas/UIAttrWallpaper/panel/";
+            Assert.Contains("input \"600\"", player.Tree(Rows + "row0"));
+            player.Send("set " + Rows + "row0/Slider 1200"); // a repeat twice as wide
+            string wider = Where(player, NorthWall);
+            Assert.NotEqual(Regex.Match(papered, "uv0 .*").Value, Regex.Match(wider, "uv0 .*").Value);
+            player.Send("type " + Rows + "row2/InputField 90"); // typed: a quarter turn
+            player.Send("key Return");
+            Assert.NotEqual(Regex.Match(wider, "uv0 .*").Value, Regex.Match(Where(player, NorthWall), "uv0 .*").Value);
+        }
+    }
+
+    [Fact]
+    public void TheBrickTablesLoadFromTheirDataFilesOneEntryPerPatternInTheProgrammeOrder()
+    {
+        var tables = new LoadDataManager();
+        tables.LoadAllData(); // StreamingAssets/Data/item_{single,double,multi}brick.data, protobuf
+        Assert.Equal(new[] { 5, 24, 62 }, new[] { tables.ItemSingleConfig.items.Count, tables.ItemDoublekConfig.items.Count, tables.ItemMultiConfig.items.Count });
+        Assert.Equal("m_singleBrick_4", tables.GetSingleConfig(4).item_icon);
+        Assert.Equal(23u, tables.GetDoubleConfig(23).item_id);
+        Assert.Equal("m_multiBrick_61", tables.GetMultiConfig(61).item_icon);
+    }
 }
