@@ -63,7 +63,7 @@ public class HardDecorationPart2Tests
         }
     }
 
-    public static PlayerSession InARoom(ShopProcess shop, string module)
+    public static PlayerSession InARoom(ShopProcess shop, string module = null)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
         player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
@@ -73,8 +73,11 @@ public class HardDecorationPart2Tests
             Click(player, p[0], p[1]);
         player.Send("key Escape");
         player.Send("key Escape");
-        player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
-        player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/" + module);
+        if (module != null)
+        {
+            player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
+            player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/" + module);
+        }
         player.Send("frames 60");
         return player;
     }
@@ -170,6 +173,49 @@ public class HardDecorationPart2Tests
             player.Send("click Canvas/UIHydroelectricModule/top/TopHyState/m_DistributionBtn");
             player.Send("click Canvas/UIHydroelectricModule/top/closeBtn");
             Assert.DoesNotContain("UIHydroelectricModule", player.Tree("Canvas"));
+        }
+    }
+
+    [Fact]
+    public void AColumnFollowsTheMouseIsPutDownInThePlanResizedDraggedAndAHoleIsCut()
+    {
+        const string Column = "ROOT/JieGouParent/zhuzi0", Structure = "Canvas/UIMain/bg/panel/panel_0/structure/";
+        using (var shop = new ShopProcess())
+        using (var player = InARoom(shop))
+        {
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/3D"); // structures are made in 3D
+            player.Send("frames 40");
+            player.Send("click " + Structure + "zhuzi");
+            player.Send("mouse 1100 600");
+            player.Send("frames 10");
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/2D"); // it follows the mouse on the plan too; a click puts it down
+            player.Send("frames 40");
+            player.Send("mouse 1000 600");
+            player.Send("frames 10");
+            Click(player, 1000, 600);
+            string sizes = player.Tree("Canvas/UIAttrParts/panel");
+            Assert.Contains("text \"柱子\"", sizes);
+            Assert.Contains("input \"2900\"", sizes); // the wall height
+            Assert.Contains("at (2.37, 0, 2.056)", Where(player, Column));
+            player.Send("set Canvas/UIAttrParts/panel/width/Slider 600");
+            Assert.Contains("scale (0.6, 2.9, 1)", Where(player, Column));
+            Assert.Contains("    7\n", player.WaitForTree("ROOT/JieGouParent", "PointsParent")); // its eight handles
+            player.Send("mouse 1000 600"); // dragged on the plan
+            player.Send("down 0");
+            player.Send("mouse 1050 600");
+            player.Send("frames 3");
+            player.Send("mouse 1130 600");
+            player.Send("frames 3");
+            player.Send("up 0");
+            Assert.Contains("at (2.833, 0, 2.056)", Where(player, Column));
+            player.Send("key Escape");
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
+            player.Send("frames 40");
+            player.Send("click " + Structure + "dongkou"); // a hole follows the mouse onto a wall, where a click cuts it
+            player.Send("mouse 960 600");
+            player.WaitForTree("ROOT/Door&Window", "wallHole(Clone)");
+            Click(player, 960, 600);
+            Assert.Contains("holeFrame", player.WaitForTree("ROOT/Door&Window", "holeFrame"));
         }
     }
 }
