@@ -152,6 +152,23 @@ public class HardDecorationPart2Tests
     }
 
     [Fact]
+    public void TheLampBeltButtonOpensItsSettingsWhichOnlyCancelCloses()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InHardDecoration(shop))
+        {
+            player.Send("click Canvas/UIComm/FloorTile/tools/lightBelt");
+            player.WaitForTree("Canvas/UILampBeltSetting", "灯带设置");
+            player.Send("click Canvas/UILampBeltSetting/panel/sureBtn"); // confirm only logs
+            player.Send("frames 3");
+            Assert.Contains("UILampBeltSetting", player.Tree("Canvas"));
+            player.Send("click Canvas/UILampBeltSetting/panel/cancelBtn");
+            player.Send("frames 3");
+            Assert.DoesNotContain("UILampBeltSetting", player.Tree("Canvas"));
+        }
+    }
+
+    [Fact]
     public void TheHydroAndElectricCategoriesListTheirGoodsAndPlaceThem()
     {
         using (var shop = new ShopProcess())
