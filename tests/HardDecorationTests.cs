@@ -94,7 +94,7 @@ public class HardDecorationTests
         }
     }
 
-    const string Floor = "ROOT/HouseFloor/Room0_Floor", NorthWall = "ROOT/House3D/House0/Room0/walls/Room0wall3";
+    public const string Floor = "ROOT/HouseFloor/Room0_Floor", NorthWall = "ROOT/House3D/House0/Room0/walls/Room0wall3";
 
     [Fact]
     public void CatalogueMaterialsGoOnTheClickedFloorAndWallAndTheBrushCopiesThem()
@@ -224,5 +224,70 @@ public class HardDecorationTests
             Assert.Contains("no object at", Where(player, PinHua));
             Assert.DoesNotContain("UIMedallionReset", player.Tree("Canvas"));
         }
+    }
+
+    [Fact]
+    public void APlacedCombinedModelsPartsTakeLibraryMaterialsOneByOneAndAreReset()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = HardDecorationPart2Tests.InARoom(shop, "ceilingBtn"))
+        {
+            const string Tihuan = "Canvas/UITihuanMaterial/", Parts = Tihuan + "Bg/leftBg/Scroll View/Viewport/Content/";
+            player.Send("click Canvas/UIComm/FloorTile/pattern/2D"); // the ceiling plan
+            player.Send("frames 40");
+            player.Send("mouse 960 540");
+            player.WaitForTree(Goods, "70091");
+            player.Send("click " + Goods + "70091"); // a gypsum ceiling of three parts: frame, panel, lamp
+            string model = Regex.Match(player.WaitForTree("Model", "&70091"), @"\S+&70091").Value;
+            player.Send("frames 30");
+            Click(player, 960, 540); // put down
+            Click(player, 960, 540); // selected: the product toolbar
+            player.Send("click Canvas/UIComm/ProductTool/TiHuanMaterial");
+            player.WaitForTree(Tihuan + "rightPanel/allmaterial", "80001  rawimage"); // the library's pictures have come
+            Assert.Contains("text \"部位3\"", player.Tree("Canvas/UITihuanMaterial/Bg"));
+            string part = "Model/" + model + "/Combine/ceiling_panel";
+            Assert.DoesNotContain("texture", Where(player, part));
+            player.Send("click " + Parts + "ceiling_panel");
+            player.Send("click " + Tihuan + "rightPanel/allmaterial/Scroll/content/80001");
+            Assert.Contains("texture 64x64", Where(player, part));
+            Assert.DoesNotContain("texture", Where(player, "Model/" + model + "/Combine/ceiling_frame"));
+            player.Send("click " + Tihuan + "rightPanel/resetBtn");
+            Assert.DoesNotContain("texture", Where(player, part));
+            player.Send("click " + Tihuan + "rightPanel/sureBtn");
+            Assert.DoesNotContain("UITihuanMaterial", player.Tree("Canvas"));
+        }
+    }
+
+    [Fact]
+    public void AWallpapersAttributesReLayItOnItsWall()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InHardDecoration(shop))
+        {
+            player.Send("frames 60");
+            PickGood(player, 4, "70031");
+            Click(player, 960, 600);
+            string papered = Where(player, NorthWall);
+            Click(player, 960, 600); // the papered wall: its width, height and turn (mm, degrees)
+            const string Rows = "Canvas/UIAttrWallpaper/panel/";
+            Assert.Contains("input \"600\"", player.Tree(Rows + "row0"));
+            player.Send("set " + Rows + "row0/Slider 1200"); // a repeat twice as wide
+            string wider = Where(player, NorthWall);
+            Assert.NotEqual(Regex.Match(papered, "uv0 .*").Value, Regex.Match(wider, "uv0 .*").Value);
+            player.Send("type " + Rows + "row2/InputField 90"); // typed: a quarter turn
+            player.Send("key Return");
+            Assert.NotEqual(Regex.Match(wider, "uv0 .*").Value, Regex.Match(Where(player, NorthWall), "uv0 .*").Value);
+        }
+    }
+
+    [Fact]
+    public void TheBrickTablesLoadFromTheirDataFilesOneEntryPerPatternInTheProgrammeOrder()
+    {
+        var tables = new LoadDataManager();
+        tables.LoadAllData(); // StreamingAssets/Data/item_{single,double,multi}brick.data, protobuf
+        Assert.Equal(new[] { 5, 24, 62 }, new[] { tables.ItemSingleConfig.items.Count, tables.ItemDoublekConfig.items.Count, tables.ItemMultiConfig.items.Count });
+        Assert.Equal("m_singleBrick_4", tables.GetSingleConfig(4).item_icon);
+        Assert.Equal(23u, tables.GetDoubleConfig(23).item_id);
+        Assert.Equal("m_multiBrick_61", tables.GetMultiConfig(61).item_icon);
     }
 }
