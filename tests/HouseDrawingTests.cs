@@ -8,7 +8,7 @@ using Xunit;
 /// </summary>
 public class HouseDrawingTests
 {
-    static PlayerSession StartDrawing(ShopProcess shop)
+    internal static PlayerSession StartDrawing(ShopProcess shop)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
         player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
@@ -35,7 +35,7 @@ public class HouseDrawingTests
     }
 
     /// <summary>A 4 m by 3 m room from (0, 0) to (4, 3), closed on its first corner; Esc ends the chain, Esc again leaves drawing.</summary>
-    static void DrawRoom(PlayerSession player)
+    internal static void DrawRoom(PlayerSession player)
     {
         foreach (int[] p in new[] { new[] { 960, 540 }, new[] { 1320, 540 }, new[] { 1320, 810 }, new[] { 960, 810 }, new[] { 960, 540 } })
             Click(player, p[0], p[1]);

@@ -18,20 +18,11 @@ public class ViewWindowsTests
         }
     }
 
-    /// <summary>Logs in, draws a 4 m by 3 m room from plan point (0, 0) to (4, 3) (a plan point (x, z) is the pixel (960 + 90x, 540 + 90z)).</summary>
+    /// <summary>Logs in and draws a 4 m by 3 m room from plan point (0, 0) to (4, 3) (the pixel (960 + 90x, 540 + 90z)).</summary>
     static PlayerSession WithARoom(ShopProcess shop)
     {
-        PlayerSession player = MainSceneTests.LogIn(shop);
-        player.Send("frames 2");
-        player.Send("click Canvas/UIWelcomePanel/btns/draw");
-        foreach (string p in new[] { "960 540", "1320 540", "1320 810", "960 810", "960 540" })
-        {
-            player.Send("mouse " + p);
-            player.Send("down 0");
-            player.Send("up 0");
-        }
-        player.Send("key Escape");
-        player.Send("key Escape");
+        PlayerSession player = HouseDrawingTests.StartDrawing(shop);
+        HouseDrawingTests.DrawRoom(player);
         return player;
     }
 
