@@ -42,7 +42,7 @@ public static class Player
             // The plan view: looking straight down on the floor from above.
             cam.transform.position = new Vector3(0, 10, 0);
             cam.transform.eulerAngles = new Vector3(90, 0, 0);
-            new GameObject("Directional Light", typeof(Light));
+            new GameObject("Directional Light", typeof(Light)).tag = "LightDirectional";
             new GameObject("MainInit", typeof(MainInit));
         }
         Canvas.ForceUpdateCanvases();
@@ -144,6 +144,20 @@ public static class Player
                 break;
             case "up":
                 Input.ReleaseKey(KeyCode.Mouse0 + int.Parse(words[1]));
+                break;
+            case "controller": // controller X Y Z RX RY RZ: the right VR controller's world position and rotation (degrees)
+                float[] pose = line.Substring(10).Trim().Split(' ').Select(f => float.Parse(f, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                Transform hand = VRTK.VRTK_SDKManager.instance.scriptAliasRightController.transform;
+                hand.position = new Vector3(pose[0], pose[1], pose[2]);
+                hand.eulerAngles = new Vector3(pose[3], pose[4], pose[5]);
+                break;
+            case "button": // button trigger|two down|up: presses or releases a button of the right VR controller
+                var events = VRTK.VRTK_SDKManager.instance.scriptAliasRightController.GetComponent<VRTK.VRTK_ControllerEvents>();
+                var press = new VRTK.ControllerInteractionEventArgs();
+                string[] b = words[2].Split(' ');
+                if (words[1] == "trigger") { if (b[0] == "down") events.OnTriggerPressed(press); else events.OnTriggerReleased(press); }
+                else if (b[0] == "down") events.OnButtonTwoPressed(press);
+                else events.OnButtonTwoReleased(press);
                 break;
             case "pick":
                 SimpleFileBrowser.FileBrowser.PickedPath = line.Trim().Substring(4).Trim();

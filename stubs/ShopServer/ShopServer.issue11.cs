@@ -13,8 +13,8 @@ using Newtonsoft.Json.Linq;
 
 public partial class ShopServer
 {
-    /// <summary>The catalogue trees: the main one and the closet ones.</summary>
-    IEnumerable<JToken> CategoryTrees() { return Data("goods_category").Concat(Data("closet/categories")); }
+    /// <summary>The catalogue trees: the main one, the closet ones and the hard decoration's (its goods are materials).</summary>
+    IEnumerable<JToken> CategoryTrees() { return Data("goods_category").Concat(Data("closet/categories")).Concat(Data("hard_category")); }
 
     /// <summary>The tree under a top-level category as a one-entry list, or null when no tree has that root.</summary>
     JArray CategoryTree(string id)

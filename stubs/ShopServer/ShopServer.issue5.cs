@@ -76,7 +76,7 @@ public partial class ShopServer
         return Paged(Variants(rows.Select(GoodsRow), Data("goods")), PageOf(query), GoodsPerPage, true);
     }
 
-    /// <summary>A good's details: its own fields, its thumbnail and, for a good with a model, the url of its bundle (pc).</summary>
+    /// <summary>A good's details: its own fields, its thumbnail and, for a good with a model, the url of its bundle (pc; a material's: its picture).</summary>
     [Action("getGoodsInfo")]
     JObject GoodsInfo(NameValueCollection query, NameValueCollection form)
     {
@@ -93,6 +93,12 @@ public partial class ShopServer
         {
             info["pc"] = BaseUrl + "bundles/" + id;
             info["may"] = "1";
+        }
+        else if ((string)good["layer"] == "0")
+        {
+            // A material (a tile, floor or wallpaper): pc is its picture, and may "0" says it is no model.
+            info["pc"] = BaseUrl + (string)good["img"];
+            info["may"] = "0";
         }
         return Ok(info);
     }
