@@ -154,9 +154,9 @@ public static class Player
             case "button": // button trigger|two down|up: presses or releases a button of the right VR controller
                 var events = VRTK.VRTK_SDKManager.instance.scriptAliasRightController.GetComponent<VRTK.VRTK_ControllerEvents>();
                 var press = new VRTK.ControllerInteractionEventArgs();
-                string[] b = words[2].Split(' ');
-                if (words[1] == "trigger") { if (b[0] == "down") events.OnTriggerPressed(press); else events.OnTriggerReleased(press); }
-                else if (b[0] == "down") events.OnButtonTwoPressed(press);
+                bool down = words[2] == "down";
+                if (words[1] == "trigger") { if (down) events.OnTriggerPressed(press); else events.OnTriggerReleased(press); }
+                else if (down) events.OnButtonTwoPressed(press);
                 else events.OnButtonTwoReleased(press);
                 break;
             case "pick":

@@ -88,7 +88,8 @@ public class UIVRScroll : MonoBehaviour {
         go.name = jsonData[m_index]["goods_id"] +"";
 
         go.SetActive(true);
-        // A listener is added each time an item is filled.
+        // An item is filled again each time the list shows: it loads only the good it now shows, once.
+        go.GetComponent<Button>().onClick.RemoveAllListeners();
         go.GetComponent<Button>().onClick.AddListener(() =>
         {
             VRUiModelBridge.LoadModelOrTexture(int.Parse(go.name));

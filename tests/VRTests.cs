@@ -86,4 +86,107 @@ public class VRTests
             Assert.Contains("MainCanvas (inactive)", player.Tree("VR"));
         }
     }
+
+    [Fact]
+    public void ADownloadedWallpaperGoesOnTheWallThatTheRayPointsAtWhenTheTriggerIsLetGo()
+    {
+        const string walls = "ROOT/House3D/House0/Room0/walls/";
+        using (var shop = new ShopProcess())
+        using (var player = EnterVr(shop))
+        {
+            OpenGoods(player, "hard", "1601", "13", "70031");
+            player.Send("click " + Goods + "/70031");
+            player.WaitForTree("pBarCubeGo", "pBarCubeGo");
+            player.Send("frames 10");
+            string side = player.Where(walls + "Room0wall0");
+            player.Send("button trigger down");
+            player.Send("controller 2 1.2 1.5 0 90 0"); // along +x: the wall at x = 4
+            player.Send("frames 2");
+            player.Send("button trigger up");
+            // The pointed wall's picture is laid anew (its uv change); the others keep theirs.
+            Assert.Contains("texture 64x64 picture \"\" #9d0011 uv0 (4.8, -4.833)", player.Where(walls + "Room0wall2"));
+            Assert.Equal(Regex.Match(side, @"uv0 .*").Value, Regex.Match(player.Where(walls + "Room0wall0"), @"uv0 .*").Value);
+            Assert.DoesNotContain("pBarCubeGo", player.Tree());
+        }
+    }
+
+    /// <summary>Turns the controller up, off the room's objects, then to <paramref name="pose"/>: the ray enters what it points at.</summary>
+    static void PointAt(PlayerSession player, string pose)
+    {
+        player.Send("controller 2 1.2 0.5 -80 0 0");
+        player.Send("frames 2");
+        player.Send("controller " + pose);
+        player.Send("frames 2");
+    }
+
+    [Fact]
+    public void TheProductPanelOfAPointedGoodShowsItsSizeAndTurnsFlipsCopiesReplacesAndDeletesIt()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = EnterVr(shop))
+        {
+            string sofa = PlaceSofa(player);
+            PointAt(player, "2 1.2 0.5 45 0 0");
+            player.Send("button trigger down");
+            player.Send("button trigger up");
+            string panel = player.Tree(Panel);
+            // Width, depth and height in whole millimetres (0.85 m gives 849).
+            foreach (string size in new[] { "2000", "900", "849" }) Assert.Contains("slider " + size + "\n    InputField  input \"" + size + "\"", panel.Replace("\r", ""));
+            player.Send("click " + Panel + "Rotate");
+            player.Send("click " + Panel + "Flip");
+            Assert.Contains("rotation (0, 45, 0) scale (1, 1, -1)", player.Where("Model/" + sofa));
+            player.Send("click " + Panel + "Copy");
+            Assert.Equal(2, Regex.Matches(player.Tree("Model"), @"&1014 ").Count);
+            player.Send("click " + Panel + "Delete");
+            Assert.Equal(1, Regex.Matches(player.Tree("Model"), @"&1014 ").Count);
+            Assert.DoesNotContain(sofa, player.Tree("Model"));
+            Assert.Contains("ProductCanvas (inactive)", player.Tree("VR"));
+            // The copy stands beside where the sofa stood: pointed at from above, it is replaced by sofa 1015 in its pose.
+            string copy = Regex.Match(player.Tree("Model"), @"\S+&1014").Value;
+            Match at = Regex.Match(player.Where("Model/" + copy), @"at \((\S+), \S+, (\S+)\)");
+            PointAt(player, at.Groups[1].Value + " 1.5 " + at.Groups[2].Value + " 90 0 0");
+            player.Send("button trigger down");
+            player.Send("button trigger up");
+            player.Send("click " + Panel + "Replace");
+            Assert.Contains("MainCanvas\n", player.Tree("VR").Replace("\r", ""));
+            player.WaitForTree(Goods, "1015");
+            player.Send("click " + Goods + "/1015");
+            string models = player.WaitForTree("Model", "&1015");
+            Assert.DoesNotContain("&1014", models);
+            Assert.Contains(at.Value + " rotation (0, 45, 0) scale (1, 1, -1)", player.Where("Model/" + Regex.Match(models, @"\S+&1015").Value));
+        }
+    }
+
+    [Fact]
+    public void AGoodHeldByTheTriggerIsDraggedAlongTheFloorWithTheRay()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = EnterVr(shop))
+        {
+            string sofa = PlaceSofa(player);
+            PointAt(player, "2.3 1.2 0.5 45 0 0"); // the sofa, 0.3 m right of its middle
+            player.Send("button trigger down");
+            player.Send("controller 2.8 1.2 0.5 45 0 0");
+            player.Send("frames 2");
+            player.Send("button trigger up");
+            player.Send("controller 1 1.2 0.5 45 0 0");
+            player.Send("frames 2");
+            Assert.Contains("at (2.5, 0, 1.7)", player.Where("Model/" + sofa));
+        }
+    }
+
+    [Fact]
+    public void ButtonTwoShowsAndHidesTheMainMenu()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = EnterVr(shop))
+        {
+            Assert.Contains("MainCanvas (inactive)", player.Tree("VR"));
+            player.Send("button two down");
+            player.Send("button two up");
+            Assert.Contains("MainCanvas\n    UIVRPanel\n", player.Tree("VR").Replace("\r", ""));
+            player.Send("button two down");
+            Assert.Contains("MainCanvas (inactive)", player.Tree("VR"));
+        }
+    }
 }
