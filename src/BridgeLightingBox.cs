@@ -161,8 +161,7 @@ public class BridgeLightingBox
         LightingBoxValueManager.CloseAllLights();
         floors.Clear();
         floorsMat.Clear();
-        // Clearing the volume layer turns off post-processing on the render camera;
-        // SetLightingBoxMainCam must have set renderCamera.
+        // Clearing the volume layer turns off post-processing on the render camera.
         SetLightingBoxLayer(LyMgr.Mask_Null);
         LightingBoxValueManager.ReMatValue();
     }

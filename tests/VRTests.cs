@@ -69,7 +69,7 @@ public class VRTests
             Assert.Contains("1014  button", goods);
             Assert.DoesNotContain("1001", goods);
             player.Send("click " + Menu + "UIVRScroll/close");
-            string tags = player.Tree(Menu + "UIVRTagPanel");
+            string tags = player.WaitForTree(Menu + "UIVRTagPanel", "121  button"); // the sub-categories, loaded again
             Assert.Contains("12  text \"茶几\"", tags);
             Assert.Contains("121  button", tags);
         }
@@ -98,14 +98,12 @@ public class VRTests
             player.Send("click " + Goods + "/70031");
             player.WaitForTree("pBarCubeGo", "pBarCubeGo");
             player.Send("frames 10");
-            string side = player.Where(walls + "Room0wall0");
             player.Send("button trigger down");
             player.Send("controller 2 1.2 1.5 0 90 0"); // along +x: the wall at x = 4
             player.Send("frames 2");
             player.Send("button trigger up");
-            // The pointed wall's picture is laid anew (its uv change); the others keep theirs.
             Assert.Contains("texture 64x64 picture \"\" #9d0011 uv0 (4.8, -4.833)", player.Where(walls + "Room0wall2"));
-            Assert.Equal(Regex.Match(side, @"uv0 .*").Value, Regex.Match(player.Where(walls + "Room0wall0"), @"uv0 .*").Value);
+            Assert.DoesNotContain("texture", player.Where(walls + "Room0wall0"));
             Assert.DoesNotContain("pBarCubeGo", player.Tree());
         }
     }

@@ -65,7 +65,8 @@ namespace UnityEngine
             get { return (Material[])mats.Clone(); }
             set { mats = value == null ? new Material[0] : (Material[])value.Clone(); owned = new bool[mats.Length]; }
         }
-        // Like Unity: the first read makes this renderer's own copy of the material, named "... (Instance)".
+        // Like Unity: the first read makes this renderer's own copy of the material, named "... (Instance)"; a material that is
+        // set here may be shared by other renderers, so it is copied too when first read.
         public Material material
         {
             get
@@ -73,7 +74,7 @@ namespace UnityEngine
                 if (mats.Length == 0) SetMaterial(new Material(Shader.Find("Standard")) { name = "Default-Material (Instance)" }, true);
                 return Own(0);
             }
-            set { SetMaterial(value, true); }
+            set { SetMaterial(value, false); }
         }
         public Material[] materials
         {
