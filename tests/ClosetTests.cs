@@ -12,11 +12,11 @@ using Xunit;
 /// </summary>
 public class ClosetTests
 {
-    const string Window = "Canvas/UIYiGUI/", Goods = Window + "DingZhi_UI/YiGui_GoodsPanel/Scroll/Viewport/Content",
+    internal const string Window = "Canvas/UIYiGUI/", Goods = Window + "DingZhi_UI/YiGui_GoodsPanel/Scroll/Viewport/Content",
         Tools = Window + "Tools/", WaterTank = "Canvas/UIWaterTank/bg/sure", Trim = "Canvas/UIDingXian/panel/bg/sureBtn", Attr = "Canvas/UICommonAttribute/panel/scroll/content/";
 
     /// <summary>Logs in, draws the room (or not), opens a closet module (yigui: wardrobes, chugui: kitchen cabinets) and turns to the south wall.</summary>
-    static PlayerSession Open(ShopProcess shop, string module, bool room = true)
+    internal static PlayerSession Open(ShopProcess shop, string module, bool room = true)
     {
         PlayerSession p = MainSceneTests.LogIn(shop);
         p.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
@@ -57,7 +57,7 @@ public class ClosetTests
         }
     }
 
-    static void Click(PlayerSession p, string point)
+    internal static void Click(PlayerSession p, string point)
     {
         p.Send("mouse " + point);
         p.Send("down 0");
@@ -72,7 +72,7 @@ public class ClosetTests
     }
 
     /// <summary>Drags a catalogue item to a point of the room and lets it go there once it has come; returns the new part.</summary>
-    static string Drop(PlayerSession p, string item, string kind, string point)
+    internal static string Drop(PlayerSession p, string item, string kind, string point)
     {
         string[] before = Parts(p, kind);
         p.Send("mouse " + Goods + "/" + item);
@@ -92,7 +92,7 @@ public class ClosetTests
     }
 
     /// <summary>The Player's line about an object: its position, rotation and scale, its mesh, its box.</summary>
-    static string Where(PlayerSession p, string path)
+    internal static string Where(PlayerSession p, string path)
     {
         string marker = "--where " + System.Guid.NewGuid().ToString("N");
         int start = p.Output.Length;
@@ -103,7 +103,7 @@ public class ClosetTests
     }
 
     /// <summary>The three numbers after a label of a where line ("at", "rotation", "scale", "box").</summary>
-    static float[] Vec(string where, string label)
+    internal static float[] Vec(string where, string label)
     {
         Match m = Regex.Match(where, label + @" \(([-\d.]+), ([-\d.]+), ([-\d.]+)\)");
         Assert.True(m.Success, where);
@@ -175,7 +175,7 @@ public class ClosetTests
         }
     }
 
-    static string Num(float f) { return f.ToString(CultureInfo.InvariantCulture); }
+    internal static string Num(float f) { return f.ToString(CultureInfo.InvariantCulture); }
 
     [Fact]
     public void ACabinetResizesWithItsBoardsKeptThickAndAFrameTakesItsAdvancedParameters()

@@ -235,4 +235,26 @@ public class HardDecorationPart2Tests
             Assert.Contains("holeFrame", player.WaitForTree("ROOT/Door&Window", "holeFrame"));
         }
     }
+
+    [Fact]
+    public void TheAttributePanelShowsTheSelectedCabinetsAngleAndItsSliderResizesIt()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = ClosetTests.Open(shop, "yigui"))
+        {
+            string unit = ClosetTests.Drop(player, "11001", "单元柜", "1.6 0.5 0.01");
+            ClosetTests.Click(player, ClosetTests.Num(ClosetTests.Vec(ClosetTests.Where(player, unit), "at")[0]) + " 0.04 0.64");
+            const string Rows = ClosetTests.Attr + "parameter/default/";
+            player.WaitForTree(Rows + "row2", "2000");
+            Assert.Contains("input \"0\"", player.Tree(Rows + "row3")); // it stands square to the south wall
+            player.Send("mouse " + Rows + "row2/Slider"); // the height's slider, dragged
+            player.Send("down 0");
+            player.Send("set " + Rows + "row2/Slider 2200");
+            player.Send("up 0");
+            Assert.Contains("input \"2200\"", player.Tree(Rows + "row2"));
+            float[] scale = ClosetTests.Vec(ClosetTests.Where(player, unit), "scale");
+            Assert.Equal(1.1f, scale[1], 3);
+            Assert.Equal(1.1f, ClosetTests.Vec(ClosetTests.Where(player, unit), "at")[1], 3); // still on the floor
+        }
+    }
 }
