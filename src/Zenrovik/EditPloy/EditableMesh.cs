@@ -677,21 +677,20 @@ namespace Zenrovik.EditPloy
         }
 
         /// <summary>
+        /// The polygons of the list that pass the test; null when there are none.
+        /// </summary>
+        static List<SimplePolygon> Where(List<SimplePolygon> polygons, Predicate<SimplePolygon> test)
+        {
+            List<SimplePolygon> result = polygons.FindAll(test);
+            return result.Count > 0 ? result : null;
+        }
+
+        /// <summary>
         /// Polygons having this edge in this direction; null when there are none.
         /// </summary>
         public List<SimplePolygon> FindPolygonsHavingEdge(Edge edge)
         {
-            List<SimplePolygon> result = null;
-            for (int i = 0; edge != null && i < Current.Count; i++)
-            {
-                if (Current[i].FindEdgeIndex(edge) >= 0)
-                {
-                    if (result == null)
-                        result = new List<SimplePolygon>();
-                    result.Add(Current[i]);
-                }
-            }
-            return result;
+            return edge == null ? null : Where(Current, p => p.FindEdgeIndex(edge) >= 0);
         }
 
         /// <summary>
@@ -699,17 +698,7 @@ namespace Zenrovik.EditPloy
         /// </summary>
         public List<SimplePolygon> FindPolygonsSharingEdge(Edge edge)
         {
-            List<SimplePolygon> result = null;
-            for (int i = 0; edge != null && i < Current.Count; i++)
-            {
-                if (Current[i].HasEdge(edge))
-                {
-                    if (result == null)
-                        result = new List<SimplePolygon>();
-                    result.Add(Current[i]);
-                }
-            }
-            return result;
+            return edge == null ? null : Where(Current, p => p.HasEdge(edge));
         }
 
         /// <summary>
@@ -717,17 +706,7 @@ namespace Zenrovik.EditPloy
         /// </summary>
         public List<SimplePolygon> FindPolygonsHavingPos(Vector3 pos)
         {
-            List<SimplePolygon> result = null;
-            for (int i = 0; i < Current.Count; i++)
-            {
-                if (Current[i].FindVertexIndex(pos) >= 0)
-                {
-                    if (result == null)
-                        result = new List<SimplePolygon>();
-                    result.Add(Current[i]);
-                }
-            }
-            return result;
+            return Where(Current, p => p.FindVertexIndex(pos) >= 0);
         }
 
         /// <summary>
@@ -735,17 +714,7 @@ namespace Zenrovik.EditPloy
         /// </summary>
         public List<SimplePolygon> FindAdjacentPolygons(SimplePolygon polygon)
         {
-            List<SimplePolygon> result = null;
-            for (int i = 0; polygon != null && i < Current.Count; i++)
-            {
-                if (Current[i] != polygon && polygon.IsAdjacent(Current[i]))
-                {
-                    if (result == null)
-                        result = new List<SimplePolygon>();
-                    result.Add(Current[i]);
-                }
-            }
-            return result;
+            return polygon == null ? null : Where(Current, p => p != polygon && polygon.IsAdjacent(p));
         }
 
         /// <summary>
@@ -756,17 +725,7 @@ namespace Zenrovik.EditPloy
             List<SimplePolygon> adjacent = FindAdjacentPolygons(polygon);
             if (adjacent == null || polygon.Plane == null)
                 return null;
-            List<SimplePolygon> result = null;
-            for (int i = 0; i < adjacent.Count; i++)
-            {
-                if (adjacent[i].Plane != null && adjacent[i].Plane.IsPerpendicular(polygon.Plane))
-                {
-                    if (result == null)
-                        result = new List<SimplePolygon>();
-                    result.Add(adjacent[i]);
-                }
-            }
-            return result;
+            return Where(adjacent, p => p.Plane != null && p.Plane.IsPerpendicular(polygon.Plane));
         }
 
         /// <summary>

@@ -136,46 +136,37 @@ namespace Zenrovik.EditPloy
             return CountOf(type) > 0;
         }
 
-        public List<SimplePolygon> GetPolygonList()
+        /// <summary>
+        /// What the pick takes from each element of the type that it gives; null when there is none.
+        /// </summary>
+        List<T> ListOf<T>(EElementType type, System.Func<Element, T> pick) where T : class
         {
-            List<SimplePolygon> list = null;
+            List<T> list = null;
             for (int i = 0; i < elements_.Count; i++)
             {
-                if (elements_[i].type != EElementType.Polygon || elements_[i].Polygon == null)
+                T item = elements_[i].type == type ? pick(elements_[i]) : null;
+                if (item == null)
                     continue;
                 if (list == null)
-                    list = new List<SimplePolygon>();
-                list.Add(elements_[i].Polygon);
+                    list = new List<T>();
+                list.Add(item);
             }
             return list;
+        }
+
+        public List<SimplePolygon> GetPolygonList()
+        {
+            return ListOf(EElementType.Polygon, e => e.Polygon);
         }
 
         public List<Edge> GetEdgeList()
         {
-            List<Edge> list = null;
-            for (int i = 0; i < elements_.Count; i++)
-            {
-                if (elements_[i].type != EElementType.Edge)
-                    continue;
-                if (list == null)
-                    list = new List<Edge>();
-                list.Add(elements_[i].Edge);
-            }
-            return list;
+            return ListOf(EElementType.Edge, e => e.Edge);
         }
 
         public List<Vertex> GetVertexList()
         {
-            List<Vertex> list = null;
-            for (int i = 0; i < elements_.Count; i++)
-            {
-                if (elements_[i].type != EElementType.Vertex)
-                    continue;
-                if (list == null)
-                    list = new List<Vertex>();
-                list.Add(elements_[i].Vertex);
-            }
-            return list;
+            return ListOf(EElementType.Vertex, e => e.Vertex);
         }
 
         /// <summary>

@@ -9,38 +9,13 @@ namespace Zenrovik.EditPloy
     /// smooth across their edges.
     /// </summary>
     [Serializable]
-    public class SmoothingGroup
+    public class SmoothingGroup : PolygonGroup
     {
         public string name;
-        public ulong instanceID;
-        List<SimplePolygon> polygons_ = new List<SimplePolygon>();
-
-        static ulong nextInstanceID_ = 1;
 
         public SmoothingGroup(string _name)
         {
             name = _name;
-            AssignInstanceID();
-        }
-
-        public void AssignInstanceID()
-        {
-            instanceID = nextInstanceID_++;
-        }
-
-        public int GetPolygonCount()
-        {
-            return polygons_.Count;
-        }
-
-        public SimplePolygon GetPolygon(int index)
-        {
-            return polygons_[index];
-        }
-
-        public bool Contains(SimplePolygon polygon)
-        {
-            return polygons_.Contains(polygon);
         }
 
         public void AddPolygon(SimplePolygon polygon)
@@ -61,15 +36,7 @@ namespace Zenrovik.EditPloy
 
         internal SmoothingGroup CloneFor(Dictionary<SimplePolygon, SimplePolygon> map)
         {
-            SmoothingGroup group = new SmoothingGroup(name);
-            group.instanceID = instanceID;
-            for (int i = 0; i < polygons_.Count; i++)
-            {
-                SimplePolygon p;
-                if (map.TryGetValue(polygons_[i], out p))
-                    group.polygons_.Add(p);
-            }
-            return group;
+            return CopyInto(new SmoothingGroup(name), map);
         }
     }
 

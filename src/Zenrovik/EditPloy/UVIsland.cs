@@ -9,39 +9,10 @@ namespace Zenrovik.EditPloy
     /// moved and scaled together in the UV editor.
     /// </summary>
     [Serializable]
-    public class UVIsland
+    public class UVIsland : PolygonGroup
     {
-        List<SimplePolygon> polygons_ = new List<SimplePolygon>();
         [NonSerialized] AABB aabb_;
-        public ulong instanceID;
         public bool selected;
-
-        static ulong nextInstanceID_ = 1;
-
-        public UVIsland()
-        {
-            AssignInstanceID();
-        }
-
-        public void AssignInstanceID()
-        {
-            instanceID = nextInstanceID_++;
-        }
-
-        public int GetPolygonCount()
-        {
-            return polygons_.Count;
-        }
-
-        public SimplePolygon GetPolygon(int index)
-        {
-            return polygons_[index];
-        }
-
-        public bool Contains(SimplePolygon polygon)
-        {
-            return polygons_.Contains(polygon);
-        }
 
         public void AddPolygon(SimplePolygon polygon)
         {
@@ -172,15 +143,8 @@ namespace Zenrovik.EditPloy
 
         internal UVIsland CloneFor(Dictionary<SimplePolygon, SimplePolygon> map)
         {
-            UVIsland island = new UVIsland();
-            island.instanceID = instanceID;
+            UVIsland island = CopyInto(new UVIsland(), map);
             island.selected = selected;
-            for (int i = 0; i < polygons_.Count; i++)
-            {
-                SimplePolygon p;
-                if (map.TryGetValue(polygons_[i], out p))
-                    island.polygons_.Add(p);
-            }
             return island;
         }
     }
