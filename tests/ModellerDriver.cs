@@ -134,6 +134,17 @@ public static class Modeller
         Key(KeyCode.Return);
     }
 
+    /// <summary>The offset tool on the polygon edge at (x, 0, 0.02), the pointer pulled to z and the distance typed in mm.</summary>
+    public static void Offset(float x, float z, string mm)
+    {
+        UModelerEditor.Instance.OnOffset();
+        Click(new Vector3(x, 0, 0.02f));
+        Move(new Vector3(x, 0, z));
+        Click(new Vector3(x, 0, z));
+        Type(mm);
+        Key(KeyCode.Space);
+    }
+
     public static EditableMesh Model { get { return EditablePoly.ActiveObj.EditableMesh; } }
 
     /// <summary>The polygons of the model (not the shelf of what is being drawn).</summary>

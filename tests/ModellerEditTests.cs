@@ -33,6 +33,15 @@ public class ModellerEditTests
         EditPolyEx.SwitchToolToDefault();
     }
 
+    /// <summary>A new session's 2 x 1 x 1 box with its front top edge selected.</summary>
+    internal static void BoxWithFrontTopEdgePicked()
+    {
+        Begin();
+        Box(Vector3.zero, new Vector3(2, 0, 1), 1);
+        Key(KeyCode.Alpha2);
+        Click(new Vector3(1, 1, 0));
+    }
+
     static SimplePolygon At(Vector3 centre) { return Polygons.Single(p => Near(p.GetCenter(), centre)); }
 
     static T Props<T>() { return EditPolyEx.CurrentTool.Properties<T>(); }
@@ -40,10 +49,7 @@ public class ModellerEditTests
     [Fact]
     public void BevelCutsASelectedEdgeIntoAChamfer()
     {
-        Begin();
-        Box(Vector3.zero, new Vector3(2, 0, 1), 1);
-        Key(KeyCode.Alpha2);
-        Click(new Vector3(1, 1, 0));
+        BoxWithFrontTopEdgePicked();
         Use<BevelTool>();
         var bevel = Props<BevelToolProperties>();
         bevel.OnValidate();
@@ -125,12 +131,7 @@ public class ModellerEditTests
         Rectangle(Vector3.zero, new Vector3(3, 0, 2));
         Rectangle(new Vector3(1, 0, 0.5f), new Vector3(2, 0, 1.5f));
         SimplePolygon ring = Polygons.Single(p => p.HasHoles());
-        UModelerEditor.Instance.OnOffset();
-        Click(new Vector3(1.5f, 0, 0.02f));
-        Move(new Vector3(1.5f, 0, 0.1f));
-        Click(new Vector3(1.5f, 0, 0.1f));
-        Type("250");
-        Key(KeyCode.Space);
+        Offset(1.5f, 0.1f, "250");
 
         Assert.Equal(3, Polygons.Count);
         SimplePolygon inset = Polygons.Single(p => p.HasHoles() && !Positions(p).Any(v => Near(v, Vector3.zero)));
@@ -190,10 +191,7 @@ public class ModellerEditTests
     [Fact]
     public void CollapseMergesASelectedEdgeIntoItsCentre()
     {
-        Begin();
-        Box(Vector3.zero, new Vector3(2, 0, 1), 1);
-        Key(KeyCode.Alpha2);
-        Click(new Vector3(1, 1, 0));
+        BoxWithFrontTopEdgePicked();
         Use<CollapseTool>();
 
         List<Vector3> corners = Polygons.SelectMany(Positions).ToList();

@@ -115,12 +115,7 @@ public class ModellerToolbarTests
     {
         Begin();
         Rectangle(O, Far);
-        UModelerEditor.Instance.OnOffset();
-        Click(new Vector3(1, 0, 0.02f));
-        Move(new Vector3(1, 0, 0.1f));
-        Click(new Vector3(1, 0, 0.1f));
-        Type("200");
-        Key(KeyCode.Space);
+        Offset(1, 0.1f, "200");
 
         Assert.Equal(2, Polygons.Count);
         SimplePolygon inner = Polygons.Single(p => !p.HasHoles());
@@ -129,12 +124,7 @@ public class ModellerToolbarTests
 
         Begin();
         Rectangle(O, Far);
-        UModelerEditor.Instance.OnOffset();
-        Click(new Vector3(1, 0, 0.02f));
-        Move(new Vector3(1, 0, -0.1f));
-        Click(new Vector3(1, 0, -0.1f));
-        Type("-200");
-        Key(KeyCode.Space);
+        Offset(1, -0.1f, "-200");
 
         Assert.Equal(2, Polygons.Count);
         AssertCorners(Polygons.Single(p => !p.HasHoles()), O, new Vector3(0, 0, 1), Far, new Vector3(2, 0, 0));

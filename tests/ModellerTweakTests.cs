@@ -156,10 +156,7 @@ public class ModellerTweakTests
     [Fact]
     public void RingSelectsTheEdgesAcrossTheQuads()
     {
-        Begin();
-        Box(Vector3.zero, new Vector3(2, 0, 1), 1);
-        Key(KeyCode.Alpha2);
-        Click(new Vector3(1, 1, 0));
+        BoxWithFrontTopEdgePicked();
         Use<RingSelectTool>();
         List<Edge> ring = EditPolyEx.SelectedElements.GetEdgeList();
         Assert.Equal(4, ring.Select(e => e.GetCenter().ToString()).Distinct().Count());
