@@ -97,7 +97,7 @@ public class VRTests
             OpenGoods(player, "hard", "1601", "13", "70031");
             player.Send("click " + Goods + "/70031");
             player.WaitForTree("pBarCubeGo", "pBarCubeGo");
-            player.Send("frames 10");
+            for (int i = 0; i < 100 && !player.Where("pBarCubeGo").Contains("texture"); i++) player.Send("frames 3"); // the picture is in
             player.Send("button trigger down");
             player.Send("controller 2 1.2 1.5 0 90 0"); // along +x: the wall at x = 4
             player.Send("frames 2");
