@@ -42,7 +42,7 @@ public static class Player
             // The plan view: looking straight down on the floor from above.
             cam.transform.position = new Vector3(0, 10, 0);
             cam.transform.eulerAngles = new Vector3(90, 0, 0);
-            new GameObject("Directional Light", typeof(Light));
+            new GameObject("Directional Light", typeof(Light)).tag = "LightDirectional";
             new GameObject("MainInit", typeof(MainInit));
         }
         Canvas.ForceUpdateCanvases();

@@ -9,6 +9,7 @@ namespace script.loginRegister
         public static string tokens;
         public static string uid;
         public static string OrderID;
-        public static bool Saved;
+        /// <summary>The plan is saved when it has an order on the server: set by a save or a restore, cleared by a new scene.</summary>
+        public static bool Saved { get { return !string.IsNullOrEmpty(OrderID); } }
     }
 }
