@@ -176,7 +176,7 @@ public static class Player
         return FindPath(path) ?? throw new ArgumentException("no object at " + path);
     }
 
-    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size, a camera's culling mask, a renderer's colour and texture size.</summary>
+    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size, a camera's culling mask and field of view, a light's type, intensity, range and colour, a renderer's colour and texture size.</summary>
     static string Where(GameObject go)
     {
         Transform t = go.transform;
@@ -186,7 +186,9 @@ public static class Player
         BoxCollider box = go.GetComponent<BoxCollider>();
         if (box != null) s += " box " + box.size.ToString("0.###");
         Camera cam = go.GetComponent<Camera>();
-        if (cam != null) s += " culling mask " + cam.cullingMask;
+        if (cam != null) s += " culling mask " + cam.cullingMask + " fov " + cam.fieldOfView.ToString("0.##");
+        Light light = go.GetComponent<Light>();
+        if (light != null) s += " light " + light.type + (light.enabled ? "" : " off") + " intensity " + light.intensity.ToString("0.##") + " range " + light.range.ToString("0.##") + " color " + light.color.ToString("0.##");
         Renderer r = go.GetComponent<Renderer>();
         if (r != null && r.sharedMaterial != null) s += " color " + r.sharedMaterial.color.ToString("0.###");
         if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null) s += " texture " + r.sharedMaterial.mainTexture.width + "x" + r.sharedMaterial.mainTexture.height;

@@ -149,8 +149,7 @@ public class BridgeLightingBox
         }
 
         // floors and floorsMat line up by index because SetFloorsMat appends to both in the same
-        // loop; this throws if RefValue runs without a prior SetFloorsMat, since floors is then
-        // null.
+        // loop.
         for (int i = 0; i < floors.Count; i++)
         {
             GameObject g = floors[i];
@@ -178,7 +177,7 @@ public class BridgeLightingBox
         sunLight.transform.localEulerAngles = lightRota;
     }
 
-    static List<GameObject> floors;
+    static List<GameObject> floors = new List<GameObject>();
 
     //设置材质
     private static void SetFloorsMat()
