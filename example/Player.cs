@@ -67,14 +67,15 @@ public static class Player
         return null;
     }
 
-    /// <summary>Transform.Find, where a part "name#n" names the n-th (from 0) of the children so named.</summary>
+    /// <summary>Transform.Find, where a part "name#n" names the n-th (from 0) of the children so named, and "#n" the n-th child
+    /// (for names that hold a '/', like the render list's addresses).</summary>
     static Transform Find(Transform t, string path)
     {
         foreach (string part in path.Split('/'))
         {
             int hash = part.LastIndexOf('#');
-            if (hash > 0 && int.TryParse(part.Substring(hash + 1), out int n))
-                t = t.Cast<Transform>().Where(c => c.name == part.Substring(0, hash)).ElementAtOrDefault(n);
+            if (hash >= 0 && int.TryParse(part.Substring(hash + 1), out int n))
+                t = t.Cast<Transform>().Where(c => hash == 0 || c.name == part.Substring(0, hash)).ElementAtOrDefault(n);
             else
                 t = t.Find(part);
             if (t == null) return null;

@@ -381,6 +381,8 @@ public class BridgeLightingBox
 
     private static void SetLightingBoxLayer(int layer)
     {
+        // In VR (the MVR project) RenderCtrl.InitialCamera sets no render camera: only the lighting is set.
+        if (renderCamera == null) return;
         renderCamera.GetComponent<PostProcessLayer>().volumeLayer = layer;
     }
 

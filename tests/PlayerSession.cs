@@ -56,7 +56,7 @@ public sealed class PlayerSession : IDisposable
     /// <summary>Prints where the object is (the Player's where) and returns what it printed.</summary>
     public string Where(string path) { return Ask("where " + path); }
 
-    string Ask(string command)
+    public string Ask(string command)
     {
         string marker = "--end " + Guid.NewGuid().ToString("N");
         int start = Output.Length;

@@ -100,4 +100,172 @@ public class RenderTests
             Assert.DoesNotContain("Exception", player.Output);
         }
     }
+
+    [Fact]
+    public void TheGalleryListsTheOrdersRendersFromTheServerAndShowsOneLarge()
+    {
+        using (var shop = new ShopProcess())
+        {
+            File.WriteAllText(shop.StateFile("renders"), "[{\"id\":\"1\",\"order_id\":\"801\",\"type\":\"1\",\"image\":\"files/render1.png\"},"
+                + "{\"id\":\"2\",\"order_id\":\"801\",\"type\":\"0\",\"image\":\"files/render2.png\"},{\"id\":\"3\",\"order_id\":\"900\",\"type\":\"1\",\"image\":\"files/other.png\"}]");
+            using (var player = InASavedPlan(shop))
+            {
+                player.Send("click Canvas/UIComm/xuanran/xuanran_Btn/Image");
+                string list = player.WaitForTree(Grid, "render1.png  rawimage");
+                Assert.Matches(@"render2\.png  rawimage .*\n(.*\n)*.*render1\.png  rawimage", list.Replace("\r", ""));
+                Assert.DoesNotContain("other.png", list);
+                string item = Regex.Match(list, @"http\S+render1\.png").Value;
+                player.Send("click " + Grid + "/#1");
+                Assert.Contains("RawImage  rawimage " + item, player.Tree("Canvas/bigTex(Clone)"));
+                player.Send("click Canvas/bigTex(Clone)/RawImage/Button");
+                Assert.Contains("bigTex(Clone) (inactive)", player.WaitForTree("Canvas", "bigTex(Clone) (inactive)"));
+                player.Send("click " + Grid + "/#0");
+                Assert.True(player.WaitFor("OpenURL: http://www.mall.example/index.php?controller=site&action=panorama&id=2&order=801"));
+            }
+        }
+    }
+
+    [Fact]
+    public void A360RenderLightsItsRoomWithTheRenderLightsAndClearsThemAfter()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InASavedPlan(shop))
+        {
+            OpenSettings(player);
+            player.Send("click " + Settings + "xuanran/view/360");
+            player.Send("click " + Settings + "xuanran/light/2");
+            player.Send("click " + Settings + "xuanran/render");
+            Assert.Matches(@"DefualtLight at .* rotation \(90, 0, 0\) .* light Directional intensity 0\.6", player.Where("Lights/LRenderSolution/DefualtLight"));
+            Assert.Matches(@"PointLight at \(2\.5, 2\.85, 2\) .* light Point intensity 1\.6 range \S+ color RGBA\(0\.98, 0\.88, 0\.63, 1\)", player.Where("Lights/LRenderSolution/PointLight"));
+            Assert.Contains("light Point off", player.Where("Directional Light"));
+
+            player.WaitForTree(Grid, "renders/1.jpg", 60);
+            Assert.DoesNotContain("LRenderSolution", Until(player, "Lights", t => !t.Contains("LRenderSolution")));
+            Assert.DoesNotContain(" off ", player.Where("Directional Light"));
+            Assert.Contains("\"type\": \"0\"", File.ReadAllText(shop.StateFile("renders")));
+            Assert.Equal("4096x2048", JpegSize(File.ReadAllBytes(Path.Combine(shop.StateFolder, "renders", "1.jpg"))));
+        }
+    }
+
+    [Fact]
+    public void LampsFromTheCatalogueGetLightsThatARenderTurnsOnAndOff()
+    {
+        const string Goods = "Canvas/UIMain/bg/panel/UICommSliderPanel/Scroll/Viewport/Content";
+        using (var shop = new ShopProcess())
+        using (var player = InASavedPlan(shop))
+        {
+            player.Send("click Canvas/UIMain/bg/tags/Toggle2");
+            player.WaitForTree(Goods, "1008");
+            player.Send("mouse 960 540");
+            player.Send("click " + Goods + "/1006");
+            string model = Until(player, "Model", t => Regex.Matches(t, "TheLight").Count == 2);
+            MatchCollection lamps = Regex.Matches(model, @"\S+&1006");
+            string placed = lamps[lamps.Count - 1].Value; // the restored lamp comes first
+            string lamp = "Model/" + placed + "/TheLight", glow = "Model/" + placed + "/floorlamp(Clone)(Clone)/lightglow_shijia";
+            Assert.Matches(@"TheLight at \(\S+, 1, \S+\) .* light Point intensity 0 range 0 color RGBA\(0, 0, 0, 1\)", player.Where(lamp));
+
+            OpenSettings(player);
+            player.Send("click " + Settings + "xuanran/render");
+            Assert.Matches(@"light Point intensity 0\.8 range 3 color RGBA\(1, 0\.9, 0\.75, 1\)", player.Where(lamp));
+            Assert.Contains("_EmissionColor 1.2 1.08 0.9 1", player.Ask("color " + glow + " _EmissionColor"));
+            player.WaitForTree(Grid, "renders/1.jpg");
+            Assert.Matches(@"light Point intensity 0 range 0 color RGBA\(0, 0, 0, 1\)", player.Where(lamp));
+            Assert.Contains("_EmissionColor 0 0 0 1", player.Ask("color " + glow + " _EmissionColor"));
+        }
+    }
+
+    [Fact]
+    public void RenderModeSetsProbesRoofShellAndSunAndRestoresThem()
+    {
+        const string House = "ROOT/House3D";
+        using (var shop = new ShopProcess())
+        using (var player = InASavedPlan(shop))
+        {
+            OpenSettings(player);
+            player.Send("click " + Settings + "xuanran/render");
+            Assert.Contains("rotation (40, 0, 0) scale (1, 1, 1) light Point intensity 1 ", player.Where("Directional Light"));
+            string house = player.Tree(House);
+            Assert.Contains("  ReflectionParent\n    reflection(Clone)", house.Replace("\r", ""));
+            Assert.Contains("  OutDevObjParent\n    outDevObj  mesh", house.Replace("\r", ""));
+            Assert.Matches(@"roomAreaLight at \(2\.5, 1\.4, 2\) .* light Directional intensity 0\.1", player.Where(House + "/AreaLightParent/roomAreaLight"));
+            Assert.Matches(@"outDevObj at \(2\.5, 2\.9, 2\)", player.Where(House + "/OutDevObjParent/outDevObj"));
+
+            player.WaitForTree(Grid, "renders/1.jpg");
+            house = Until(player, House, t => !t.Contains("reflection(Clone)"));
+            Assert.DoesNotContain("outDevObj", house);
+            Assert.DoesNotContain("roomAreaLight", house);
+            Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Point intensity 0.5 ", player.Where("Directional Light"));
+        }
+    }
+
+    /// <summary>Starts the VR render (the toolbar's vr module) and checks that it set the sun for the render.</summary>
+    static void StartVRRender(PlayerSession player)
+    {
+        player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
+        player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/vr");
+        Assert.Contains("rotation (40, 0, 0) scale (1, 1, 1) light Point intensity 1 ", player.Where("Directional Light"));
+    }
+
+    [Fact]
+    public void ATripleClickOnTheHiddenControlAbortsARender()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InASavedPlan(shop))
+        {
+            StartVRRender(player);
+            player.Send("click Canvas/UIComm/renderTest/abort");
+            player.Send("click Canvas/UIComm/renderTest/abort");
+            Assert.Contains("intensity 1 ", player.Where("Directional Light"));
+            player.Send("click Canvas/UIComm/renderTest/abort");
+            Assert.Contains("renderTest (inactive)", player.Tree("Canvas/UIComm/renderTest"));
+            Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Point intensity 0.5 ", player.Where("Directional Light"));
+        }
+    }
+
+    [Fact]
+    public void EscClosesTheLargeRenderAndEndsAVRRender()
+    {
+        using (var shop = new ShopProcess())
+        {
+            File.WriteAllText(shop.StateFile("renders"), "[{\"id\":\"1\",\"order_id\":\"801\",\"type\":\"1\",\"image\":\"files/render1.png\"}]");
+            using (var player = InASavedPlan(shop))
+            {
+                player.Send("click Canvas/UIComm/xuanran/xuanran_Btn/Image");
+                player.WaitForTree(Grid, "render1.png  rawimage");
+                player.Send("click " + Grid + "/#0");
+                Assert.Contains("bigTex(Clone)\n", player.Tree("Canvas").Replace("\r", ""));
+                player.Send("key Escape");
+                player.WaitForTree("Canvas", "bigTex(Clone) (inactive)");
+
+                StartVRRender(player);
+                player.Send("key Escape");
+                Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Point intensity 0.5 ", player.Where("Directional Light"));
+            }
+        }
+    }
+
+    [Fact]
+    public void TheRenderSettingsOpenTheLightingAndCustomLightSourcePanels()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InASavedPlan(shop))
+        {
+            OpenSettings(player);
+            player.Send("click " + Settings + "xuanran/light/5");
+            Assert.Contains("closeBtn  button", player.Tree("Canvas/UILlighting"));
+            player.Send("click Canvas/UILlighting/panel/closeBtn");
+            Assert.DoesNotContain("UILlighting", Until(player, "Canvas", t => !t.Contains("UILlighting")));
+
+            player.Send("click " + Settings + "xuanran/customLighting");
+            const string Custom = "Canvas/UICustomLightSource/panel/";
+            player.Send("click " + Custom + "template/Toggle1");
+            player.Send("click " + Custom + "base/Toggle1");
+            player.Send("click " + Custom + "ies/Toggle6");
+            player.Send("click " + Custom + "sunTogg");
+            Assert.True(player.WaitFor("暖光1") && player.WaitFor("点光源") && player.WaitFor("筒灯1") && player.WaitFor("阳光是开启还是关闭的状态True"));
+            player.Send("click " + Custom + "closeBtn");
+            Assert.DoesNotContain("UICustomLightSource", Until(player, "Canvas", t => !t.Contains("UICustomLightSource")));
+            Assert.Contains("UIRender", player.Tree("Canvas"));
+        }
+    }
 }

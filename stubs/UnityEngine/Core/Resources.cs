@@ -74,7 +74,7 @@ namespace UnityEngine
             }
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                if (!File.Exists(file + ".json")) return type == typeof(Object) ? Placeholder(path, path.Split('/').Contains("Materials") ? typeof(Material) : typeof(Texture2D)) : null;
+                if (!File.Exists(file + ".json")) return type == typeof(Object) ? Load(path, path.Split('/').Contains("Materials") ? typeof(Material) : typeof(Texture2D)) : null; // the same asset as a typed load
                 GameObject prefab = ViewLoader.Build(JObject.Parse(File.ReadAllText(file + ".json")));
                 return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
             }

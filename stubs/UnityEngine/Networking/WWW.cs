@@ -25,10 +25,24 @@ namespace UnityEngine
                 foreach (var f in fields)
                 {
                     if (sb.Length > 0) sb.Append('&');
-                    sb.Append(Uri.EscapeDataString(f.Key)).Append('=').Append(Uri.EscapeDataString(f.Value));
+                    sb.Append(Escape(f.Key)).Append('=').Append(Escape(f.Value));
                 }
                 return Encoding.UTF8.GetBytes(sb.ToString());
             }
+        }
+
+        /// <summary>Percent-encodes a value of any length (Uri.EscapeDataString takes at most 32766 characters at a time).</summary>
+        static string Escape(string s)
+        {
+            var sb = new StringBuilder();
+            for (int i = 0; i < s.Length;)
+            {
+                int n = Math.Min(32000, s.Length - i);
+                if (i + n < s.Length && char.IsHighSurrogate(s[i + n - 1])) n--;
+                sb.Append(Uri.EscapeDataString(s.Substring(i, n)));
+                i += n;
+            }
+            return sb.ToString();
         }
     }
 
