@@ -263,6 +263,10 @@ public class RenderTests
             player.Send("click " + Custom + "ies/Toggle6");
             player.Send("click " + Custom + "sunTogg");
             Assert.True(player.WaitFor("暖光1") && player.WaitFor("点光源") && player.WaitFor("筒灯1") && player.WaitFor("阳光是开启还是关闭的状态True"));
+            player.Send("click " + Custom + "sunSettingBtn");
+            Assert.Contains("阳光设置", player.Tree("Canvas/UISunSetting"));
+            player.Send("click Canvas/UISunSetting/panel/closeBtn");
+            Assert.DoesNotContain("UISunSetting", Until(player, "Canvas", t => !t.Contains("UISunSetting")));
             player.Send("click " + Custom + "closeBtn");
             Assert.DoesNotContain("UICustomLightSource", Until(player, "Canvas", t => !t.Contains("UICustomLightSource")));
             Assert.Contains("UIRender", player.Tree("Canvas"));
