@@ -28,8 +28,17 @@ public class RenderTests
         File.WriteAllText(shop.StateFile("orders"), Plan);
         PlayerSession player = MainSceneTests.LogIn(shop);
         player.WaitForTree("Canvas/UIWelcomePanel", "801  button");
-        // The catalogue's loading opens the welcome panel again as each of its trees ends: it has ended when the side bar
-        // stays the same for 60 frames and the loading window is gone.
+        Settle(player);
+        player.Send("click Canvas/UIWelcomePanel/list/content/801");
+        player.WaitForTree("Model", "TheLight");
+        player.WaitForTree("ROOT", "Room0_Floor");
+        return player;
+    }
+
+    /// <summary>The catalogue's loading opens the welcome panel again as each of its trees ends: it has ended when the side bar
+    /// stays the same for 60 frames and the loading window is gone.</summary>
+    static void Settle(PlayerSession player)
+    {
         string before;
         do
         {
@@ -37,10 +46,6 @@ public class RenderTests
             player.Send("frames 60");
         }
         while (player.Tree("Canvas/UIMain") != before || player.Tree("TopCanvas").Contains("UIProgress"));
-        player.Send("click Canvas/UIWelcomePanel/list/content/801");
-        player.WaitForTree("Model", "TheLight");
-        player.WaitForTree("ROOT", "Room0_Floor");
-        return player;
     }
 
     /// <summary>Opens the render side panel and, from it, the render settings.</summary>
@@ -98,6 +103,24 @@ public class RenderTests
             Assert.Contains("\"type\": \"1\"", renders);
             Assert.Equal("1600x1200", JpegSize(File.ReadAllBytes(Path.Combine(shop.StateFolder, "renders", "1.jpg"))));
             Assert.DoesNotContain("Exception", player.Output);
+        }
+    }
+
+    [Fact]
+    public void AnUnsavedPlanIsNotRenderedButAskedToBeSavedFirst()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = MainSceneTests.LogIn(shop))
+        {
+            Settle(player);
+            player.Send("click Canvas/UIMain/bg/tags/Toggle1");
+            player.WaitForTree("Canvas/UIMain/bg/panel/panel_1/list", "901  button");
+            player.Send("click Canvas/UIMain/bg/panel/panel_1/list/content/901"); // a template room: a plan, but no order of the user's
+            player.WaitForTree("ROOT", "Room0_Floor");
+            player.Send("click Canvas/UIComm/xuanran/xuanran_Btn/Image");
+            player.Send("click " + Panel + "RenderEffectTexture");
+            Assert.Contains("未保存场景无法渲染", player.Tree("Canvas/UICommonTips"));
+            Assert.DoesNotContain("UIRender", player.Tree("Canvas"));
         }
     }
 
