@@ -5,8 +5,9 @@ using Xunit;
 /// <summary>Issue 4: the Main scene's start after logging in, its windows and toolbars, against the shop-server replacement.</summary>
 public class MainSceneTests
 {
-    /// <summary>Registers the user with the server, logs in through the login window and waits for the welcome panel.</summary>
-    public static PlayerSession LogIn(ShopProcess shop, string user = "erin")
+    /// <summary>Registers the user with the server, logs in through the login window (then sends <paramref name="then"/>)
+    /// and waits for the welcome panel.</summary>
+    public static PlayerSession LogIn(ShopProcess shop, string user = "erin", string then = null)
     {
         using (var web = new WebClient())
             web.UploadValues(shop.Root + "controller=sapi&action=register", new NameValueCollection { { "username", user }, { "password", "pw" }, { "password_confirm", "pw" } });
@@ -14,6 +15,7 @@ public class MainSceneTests
         player.Send("type Canvas/UILogin/Login/User " + user);
         player.Send("type Canvas/UILogin/Login/Pass pw");
         player.Send("click Canvas/UILogin/Login/Login");
+        if (then != null) player.Send(then);
         player.WaitForTree("Canvas", "UIWelcomePanel");
         return player;
     }

@@ -7,6 +7,22 @@ public class MainWindowTests
 {
     const string Main = "Canvas/UIMain/bg/", Frame = "Canvas/UIComm/GongJu/mainFrame/";
 
+    /// <summary>The commands for 150 frames after logging in go in one write, so no frame runs between a frame and its tree.</summary>
+    [Fact]
+    public void TheProgressWindowShowsWhileTheCatalogueLoadsThenGivesWayToTheWelcomePanel()
+    {
+        string frames = string.Concat(Enumerable.Repeat("frames 1\ntree TopCanvas\n", 150));
+        using (var shop = new ShopProcess())
+        using (var player = MainSceneTests.LogIn(shop, then: frames))
+        {
+            string output = player.Output;
+            int progress = output.IndexOf("UIProgress");
+            Assert.True(progress > 0, "the progress window never showed");
+            Assert.Contains("label  text \"0%\"", output.Substring(progress));
+            Assert.DoesNotContain("UIProgress", player.Tree("TopCanvas"));
+        }
+    }
+
     [Fact]
     public void TheTabsSwitchPanelsAndShowTheServersCategoriesOnceThereIsAHouse()
     {
