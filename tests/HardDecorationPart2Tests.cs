@@ -231,6 +231,7 @@ public class HardDecorationPart2Tests
             player.Send("click " + Structure + "dongkou"); // a hole follows the mouse onto a wall, where a click cuts it
             player.Send("mouse 960 600");
             player.WaitForTree("ROOT/Door&Window", "wallHole(Clone)");
+            player.Send("frames 10"); // it has followed the mouse onto the wall
             Click(player, 960, 600);
             Assert.Contains("holeFrame", player.WaitForTree("ROOT/Door&Window", "holeFrame"));
         }
