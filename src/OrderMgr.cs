@@ -56,7 +56,7 @@ public class OrderMgr
     }
 
     /// <summary>
-    /// Only clears the flag, and only outside the top view when models exist.
+    /// Saves once the timer has set the flag, and only outside the top view when models exist.
     /// </summary>
     public static void SaveAutoOrder()
     {
@@ -67,6 +67,7 @@ public class OrderMgr
                 if (DataMgr.AllModelInfoList.Count != 0)
                 {
                     autoSO = false;
+                    SystemEvt.StartCoroutineAction(SaveOrder());
                 }
             }
         }

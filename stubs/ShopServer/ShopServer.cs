@@ -57,6 +57,7 @@ public partial class ShopServer
         if (path.StartsWith("files/"))
         {
             string file = Path.Combine(dataDir, "files", Path.GetFileName(path));
+            if (!File.Exists(file)) file = Path.Combine(stateDir, "files", Path.GetFileName(path));
             if (!File.Exists(file) && file.EndsWith(".png")) file = Path.Combine(dataDir, "files", "blank.png");
             Send(ctx, File.Exists(file) ? File.ReadAllBytes(file) : null, "image/png");
             return;

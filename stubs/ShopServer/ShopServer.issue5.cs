@@ -128,6 +128,7 @@ public partial class ShopServer
                 ["goods_detail"] = g["goods_detail"].Type == JTokenType.String ? g["goods_detail"] : g["goods_detail"].ToString(Newtonsoft.Json.Formatting.None),
             })),
             ["design_info"] = Designs(oid, plan),
+            ["floor_info"] = Floors(oid),
         });
     }
 
