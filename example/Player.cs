@@ -152,6 +152,7 @@ public static class Player
                 output.AppendLine("unknown command: " + words[0]);
                 return true;
         }
+        EngineLoop.DestroyDue();
         EngineLoop.RunFrame();
         return true;
     }

@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public class CatalogueTests
 {
-    const string Main = "Canvas/UIMain/bg/", List = Main + "panel/UICommSliderPanel/", Goods = List + "Scroll/Viewport/Content";
+    internal const string Main = "Canvas/UIMain/bg/", List = Main + "panel/UICommSliderPanel/", Goods = List + "Scroll/Viewport/Content";
 
     /// <summary>Runs frames until the tree below <paramref name="path"/> passes <paramref name="test"/>; returns that tree (or the last one).</summary>
     static string Until(PlayerSession player, string path, Func<string, bool> test)
@@ -36,7 +36,7 @@ public class CatalogueTests
         return player;
     }
 
-    static string OpenModelLibrary(PlayerSession player)
+    internal static string OpenModelLibrary(PlayerSession player)
     {
         player.Send("click " + Main + "tags/Toggle2");
         return player.WaitForTree(Goods, "1008");

@@ -11,7 +11,16 @@ public class HouseDrawingTests
     internal static PlayerSession StartDrawing(ShopProcess shop)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
-        player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
+        Settle(player, "暂无户型图");
+        player.Send("click Canvas/UIWelcomePanel/btns/draw");
+        player.Send("frames 20");
+        return player;
+    }
+
+    /// <summary>Waits for the welcome panel to show <paramref name="plans"/> and for the catalogue's loading to end.</summary>
+    internal static void Settle(PlayerSession player, string plans)
+    {
+        player.WaitForTree("Canvas/UIWelcomePanel", plans);
         // The catalogue's loading opens the welcome panel again as each of its trees ends: it has ended when the side
         // bar stays the same for 60 frames and the loading window is gone.
         string before;
@@ -21,12 +30,9 @@ public class HouseDrawingTests
             player.Send("frames 60");
         }
         while (player.Tree("Canvas/UIMain") != before || player.Tree("TopCanvas").Contains("UIProgress"));
-        player.Send("click Canvas/UIWelcomePanel/btns/draw");
-        player.Send("frames 20");
-        return player;
     }
 
-    static void Click(PlayerSession player, int x, int y, int button = 0)
+    internal static void Click(PlayerSession player, int x, int y, int button = 0)
     {
         player.Send("mouse " + x + " " + y);
         player.Send("down " + button);

@@ -144,14 +144,21 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Contains(mb)) Call(mb, "OnGUI");
             StepCoroutines(true);
+            DestroyDue();
+            EndOfFrame?.Invoke();
+            SceneManagement.SceneManager.LoadPending();
+        }
+
+        /// <summary>Destroys the objects whose deferred destroy is due, as the end of a frame does (the host calls it after an
+        /// input it hands in between frames, which in Unity comes within a frame).</summary>
+        public static void DestroyDue()
+        {
             foreach (var pair in destroyQueue.ToArray())
             {
                 if (pair.Value > Time.time) continue;
                 destroyQueue.Remove(pair);
                 pair.Key.DestroyNow();
             }
-            EndOfFrame?.Invoke();
-            SceneManagement.SceneManager.LoadPending();
         }
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }

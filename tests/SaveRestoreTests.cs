@@ -1,0 +1,242 @@
+using System.Collections.Specialized;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+/// <summary>
+/// Issue 8: plans saved to the shop server through the toolbar's save button and the save window, listed on the welcome
+/// panel and in my records, restored from them, saved again by the timer, and the new scene after a save. The plan is
+/// the house-drawing tests' 4 m by 3 m room (plan point (x, z) at pixel (960 + 90x, 540 + 90z)).
+/// </summary>
+public class SaveRestoreTests
+{
+    const string Save = "Canvas/UISave/bg/", Frame = "Canvas/UIComm/GongJu/mainFrame/", Doors = "Canvas/UIMain/bg/panel/panel_0/";
+
+    /// <summary>Two rooms (the room split by a wall at x = 2), a door in the south wall and a window in the east wall.</summary>
+    static void DrawTwoRoomsWithADoorAndAWindow(PlayerSession player)
+    {
+        HouseDrawingTests.DrawRoom(player);
+        player.Send("click " + Doors + "draw/huaqiang");
+        HouseDrawingTests.Click(player, 1140, 542);
+        HouseDrawingTests.Click(player, 1141, 808);
+        player.Send("key Escape");
+        player.Send("key Escape");
+        foreach (var dw in new[] { new { button = "dankaimen", x = 1060, y = 565 }, new { button = "juxingchuang", x = 1322, y = 675 } })
+        {
+            player.Send("click " + Doors + "doorsAndwindows/" + dw.button);
+            player.Send("mouse " + (dw.x - 10) + " " + (dw.y - 5));
+            player.Send("frames 3");
+            player.Send("mouse " + dw.x + " " + dw.y);
+            player.Send("frames 3");
+            HouseDrawingTests.Click(player, dw.x, dw.y);
+        }
+    }
+
+    /// <summary>Places good <paramref name="id"/> from the model library where the mouse points on the floor.</summary>
+    static void PlaceModel(PlayerSession player, int x, int y, string id = "1006")
+    {
+        int before = Regex.Matches(player.Tree("Model"), "&" + id).Count;
+        CatalogueTests.OpenModelLibrary(player);
+        player.Send("mouse " + x + " " + y);
+        player.Send("click " + CatalogueTests.Goods + "/" + id);
+        for (var watch = Stopwatch.StartNew(); Regex.Matches(player.Tree("Model"), "&" + id).Count == before && watch.Elapsed.TotalSeconds < 20;) player.Send("frames 3");
+    }
+
+    /// <summary>Saves through the toolbar's save button and the save window under <paramref name="name"/>.</summary>
+    static void SaveAs(PlayerSession player, string name)
+    {
+        player.Send("click " + Frame + "save_as_btn");
+        player.Send("type " + Save + "jibenPanel/InputField " + name);
+        player.Send("click " + Save + "sure");
+        player.WaitForTree("TopCanvas", "保存成功");
+    }
+
+    /// <summary>The orders the server keeps (read again while the server is writing them).</summary>
+    static JArray Orders(ShopProcess shop)
+    {
+        for (int i = 0; ; i++)
+            try { return JArray.Parse(File.ReadAllText(shop.StateFile("orders"))); }
+            catch (Newtonsoft.Json.JsonReaderException) when (i < 20) { System.Threading.Thread.Sleep(50); }
+    }
+
+    [Fact]
+    public void APlanIsSavedThroughTheSaveWindowWhichWantsAName()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = HouseDrawingTests.StartDrawing(shop))
+        {
+            DrawTwoRoomsWithADoorAndAWindow(player);
+            PlaceModel(player, 1040, 675);
+            player.Send("click " + Frame + "save_as_btn");
+            player.Send("click " + Save + "sure");
+            Assert.Contains("请输入户型名称", player.Tree("TopCanvas"));
+            Assert.Contains("UISave", player.Tree("Canvas"));
+            Assert.False(File.Exists(shop.StateFile("orders")));
+            player.Send("type " + Save + "jibenPanel/InputField 我的家");
+            player.Send("click " + Save + "sure");
+            Assert.Contains("保存成功", player.WaitForTree("TopCanvas", "保存成功"));
+            Assert.DoesNotContain("UISave", player.Tree("Canvas"));
+            JToken order = Orders(shop).Single();
+            Assert.Equal("我的家", (string)order["name"]);
+            Assert.Equal(7, JObject.Parse((string)order["order_detail"])["FloorLayer1"]["walls"].Count());
+            Assert.Equal(new[] { "1006", "397", "6154" }, order["goods_info"].Select(g => (string)g["goods_id"]).OrderBy(g => g));
+        }
+    }
+
+    [Fact]
+    public void ASavedPlanIsListedInMyRecordsAndOnTheWelcomePanel()
+    {
+        using (var shop = new ShopProcess())
+        {
+            using (var player = HouseDrawingTests.StartDrawing(shop))
+            {
+                HouseDrawingTests.DrawRoom(player);
+                SaveAs(player, "小家");
+                player.Send("click " + CatalogueTests.Main + "tags/Toggle5");
+                Assert.Contains("UserName  text \"小家\"", player.WaitForTree(CatalogueTests.Main + "panel/panel_5/list", "小家"));
+            }
+            using (var player = MainSceneTests.LogIn(shop))
+                Assert.Contains("lab  text \"小家\"", player.WaitForTree("Canvas/UIWelcomePanel/list", "小家"));
+        }
+    }
+
+    /// <summary>Where the first room's wall and floor, the door, the window, the hole and the lamp are, and how they look
+    /// (names that count the doors and models made are left out).</summary>
+    static string[] Snapshot(PlayerSession player)
+    {
+        string doors = player.Tree("ROOT/Door&Window"), models = player.Tree("Model");
+        return new[] { "House3D/House0/Room0/walls/Room0wall0", "HouseFloor/Room0_Floor" }.Select(p => "ROOT/" + p)
+            .Concat(new[] { "397", "6154", "0" }.Select(id => "ROOT/Door&Window/" + Regex.Match(doors, @"\n  (" + id + @"-\d+)").Groups[1].Value))
+            .Concat(new[] { "Model/" + Regex.Match(models, @"\S+&1006").Value })
+            .Select(p => Regex.Replace(HardDecorationTests.Where(player, p), @"^\S+", "")).ToArray();
+    }
+
+    [Fact]
+    public void APlanRestoredFromTheWelcomePanelComesBackAsItWasSaved()
+    {
+        using (var shop = new ShopProcess())
+        {
+            string[] before;
+            using (var player = HouseDrawingTests.StartDrawing(shop))
+            {
+                DrawTwoRoomsWithADoorAndAWindow(player);
+                HouseDrawingTests.Click(player, 1050, 675); // the first click unselects the window
+                HouseDrawingTests.Click(player, 1050, 675);
+                player.WaitForTree("Canvas/UIRoomPanel", "卧室_2", 60);
+                player.Send("click Canvas/UIRoomPanel/m_bg/dropDown/grid/卧室_2");
+                player.Send("click Canvas/UITitle/bg/floorSetting");
+                player.Send("type Canvas/UIFloorSetting/panel/height 3200");
+                player.Send("key Return");
+                player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
+                player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/YingZhuang");
+                player.WaitForTree("Canvas/UIHardFitting", "退出硬装");
+                HardDecorationTests.PickGood(player, 1, "70002"); // an 800 mm tile on the first room's floor
+                HardDecorationTests.Click(player, 900, 540);
+                player.Send("click Canvas/UIHardFitting/panel/closeBtn");
+                player.Send("click Canvas/UIComm/GongJu/ViewMode/3D"); // a hole is placed on the plan seen in 3D
+                player.Send("frames 20");
+                player.Send("click " + Doors + "structure/dongkou");
+                player.Send("frames 20");
+                player.Send("mouse 746 560");
+                player.Send("frames 3");
+                player.Send("mouse 745 560");
+                player.Send("frames 3");
+                HouseDrawingTests.Click(player, 745, 560);
+                player.Send("click Canvas/UIComm/GongJu/ViewMode/2D");
+                player.Send("frames 20");
+                PlaceModel(player, 1040, 675);
+                SaveAs(player, "我的家");
+                before = Snapshot(player);
+            }
+            Assert.Contains(" at (0.06, 1.6, 1.5)", before[0]);
+            Assert.Contains("picture \"Room0_Floor_ZhiPu\"", before[1]);
+            Assert.DoesNotContain("no object", string.Join("", before));
+            // The walk-in wardrobe of the seller's template 904, saved for the plan as the closet module posts it.
+            using (var web = new WebClient { Encoding = System.Text.Encoding.UTF8 })
+            {
+                var user = new NameValueCollection { { "username", "erin" }, { "password", "pw" } };
+                string token = Regex.Match(System.Text.Encoding.UTF8.GetString(web.UploadValues(shop.Root + "controller=sapi&action=login", user)), "\"data\":\"(\\w+)\"").Groups[1].Value;
+                string closets = (string)JArray.Parse(File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "templates.json")))
+                    .Single(t => (string)t["id"] == "904")["design_info"][0]["json"];
+                web.UploadValues(shop.Root + "controller=sapis&action=orderDesign", new NameValueCollection { { "token", token }, { "orderId", "1" }, { "json", closets } });
+            }
+            using (var player = MainSceneTests.LogIn(shop))
+            {
+                HouseDrawingTests.Settle(player, "我的家");
+                player.Send("click Canvas/UIWelcomePanel/list/content/1");
+                Assert.Matches(@"count  text ""\d+/\d+""", player.Tree("TopCanvas/UIWaitFor"));
+                // The wait window closes once the house is built; the models and the floor's tiles may still be coming.
+                for (var watch = Stopwatch.StartNew(); (player.Tree("TopCanvas").Contains("UIWaitFor") || !Snapshot(player).SequenceEqual(before)) && watch.Elapsed.TotalSeconds < 30;)
+                    player.Send("frames 3");
+                Assert.Equal(string.Join("|", before), string.Join("|", Snapshot(player)));
+                Assert.Contains("name  text \"卧室\"", player.Tree("Canvas/ImportObj"));
+                Assert.Contains("单元柜", player.Tree());
+            }
+        }
+    }
+
+    /// <summary>Opens plan 1, kept by the server as the seller's template room 901 (a 5 m by 4 m room with a sofa and a tea
+    /// table), from the welcome panel; the plan view looks down on the room's middle.</summary>
+    static PlayerSession OpenSavedTemplateRoom(ShopProcess shop, string name)
+    {
+        var room = (JObject)JArray.Parse(File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "templates.json"))).Single(t => (string)t["id"] == "901");
+        room["id"] = "1";
+        room["uid"] = "1";
+        room["name"] = name;
+        room["order_detail"] = room["order_detail"].ToString();
+        File.WriteAllText(shop.StateFile("orders"), new JArray(room).ToString());
+        PlayerSession player = MainSceneTests.LogIn(shop);
+        HouseDrawingTests.Settle(player, name);
+        player.Send("click Canvas/UIWelcomePanel/list/content/1");
+        player.WaitForTree("Model", "&1003");
+        return player;
+    }
+
+    static JToken Plan(ShopProcess shop) { return JObject.Parse((string)Orders(shop).Single()["order_detail"])["FloorLayer1"]; }
+
+    [Fact]
+    public void TheTimerSavesAnOpenedPlanAfterAChange()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = OpenSavedTemplateRoom(shop, "老家"))
+        {
+            player.Send("click " + Doors + "structure/dongkou"); // a hole in the south wall
+            player.Send("frames 30");
+            player.Send("mouse 900 330");
+            player.Send("frames 3");
+            player.Send("mouse 901 330");
+            player.Send("frames 3");
+            HouseDrawingTests.Click(player, 901, 330);
+            Assert.Contains("0-0holeFrame", player.Tree("ROOT/Door&Window"));
+            Assert.Null(Plan(shop)["wallHole"]);
+            // The timer ticks each minute from the start; the next frame after a tick saves.
+            for (var watch = Stopwatch.StartNew(); Plan(shop)["wallHole"] == null && watch.Elapsed.TotalSeconds < 90;) player.Send("frames 30");
+            Assert.Equal("0", (string)Plan(shop)["wallHole"].Single()["goodID"]);
+            Assert.Equal("老家", (string)Orders(shop).Single()["name"]);
+        }
+    }
+
+    [Fact]
+    public void ANewSceneSavesTheOpenedPlanThenStartsEmptyAndMyRecordsReopenIt()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = OpenSavedTemplateRoom(shop, "新家"))
+        {
+            PlaceModel(player, 960, 540);
+            player.Send("click " + Frame + "newApartment");
+            player.WaitForTree("TopCanvas", "新建场景");
+            Assert.DoesNotContain("RoomInfo", player.Tree("Canvas/ImportObj"));
+            Assert.DoesNotContain("&100", player.Tree("Model"));
+            Assert.Contains("1006", Orders(shop).Single()["goods_info"].Select(g => (string)g["goods_id"])); // saved with the lamp before it was cleared
+            player.Send("click " + CatalogueTests.Main + "tags/Toggle5");
+            player.WaitForTree(CatalogueTests.Main + "panel/panel_5/list", "新家");
+            player.Send("click " + CatalogueTests.Main + "panel/panel_5/list/content/1/btn");
+            Assert.Contains("&1006", player.WaitForTree("Model", "&1006"));
+            Assert.Contains("area", player.Tree("Canvas/ImportObj"));
+        }
+    }
+}
