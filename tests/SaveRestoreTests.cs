@@ -168,10 +168,14 @@ public class SaveRestoreTests
             {
                 HouseDrawingTests.Settle(player, "我的家");
                 player.Send("click Canvas/UIWelcomePanel/list/content/1");
-                Assert.Matches(@"count  text ""\d+/\d+""", player.Tree("TopCanvas/UIWaitFor"));
-                // The wait window closes once the house is built; the models and the floor's tiles may still be coming.
-                for (var watch = Stopwatch.StartNew(); (player.Tree("TopCanvas").Contains("UIWaitFor") || !Snapshot(player).SequenceEqual(before)) && watch.Elapsed.TotalSeconds < 30;)
+                // The wait window shows the progress and closes once the house is built; the models and the floor's tiles may still be coming.
+                string shown = "", wait = "UIWaitFor";
+                for (var watch = Stopwatch.StartNew(); (wait.Contains("UIWaitFor") || !Snapshot(player).SequenceEqual(before)) && watch.Elapsed.TotalSeconds < 30; shown += wait)
+                {
+                    wait = player.Tree("TopCanvas");
                     player.Send("frames 3");
+                }
+                Assert.Matches(@"count  text ""\d+/\d+""", shown);
                 Assert.Equal(string.Join("|", before), string.Join("|", Snapshot(player)));
                 Assert.Contains("name  text \"卧室\"", player.Tree("Canvas/ImportObj"));
                 Assert.Contains("单元柜", player.Tree());
