@@ -56,6 +56,13 @@ public class SaveRestoreTests
     }
 
     /// <summary>The orders the server keeps (read again while the server is writing them).</summary>
+    /// <summary>Picks an option of a dropdown once the server's list has filled it.</summary>
+    static void Pick(PlayerSession player, string dropdown, string option)
+    {
+        for (var watch = Stopwatch.StartNew(); !player.Tree(dropdown).Contains("\"" + option + "\"") && watch.Elapsed.TotalSeconds < 20; player.Send("frames 3"))
+            player.Send("set " + dropdown + " " + option);
+    }
+
     static JArray Orders(ShopProcess shop)
     {
         for (int i = 0; ; i++)
@@ -77,11 +84,18 @@ public class SaveRestoreTests
             Assert.Contains("UISave", player.Tree("Canvas"));
             Assert.False(File.Exists(shop.StateFile("orders")));
             player.Send("type " + Save + "jibenPanel/InputField 我的家");
+            player.Send("type " + Save + "jibenPanel/number 13800000000");
+            // The plan tab: style, province and estate from the server's lists.
+            player.Send("click " + Save + "tabs/fangan");
+            Pick(player, Save + "fanganPanel/roomStyle", "现代");
+            player.Send("click " + Save + "fanganPanel/city/provinces/1");
+            player.WaitForTree(Save + "fanganPanel/city/sub", "广州市");
+            Pick(player, Save + "fanganPanel/choiceEstateBtn", "珠江花园");
             player.Send("click " + Save + "sure");
             Assert.Contains("保存成功", player.WaitForTree("TopCanvas", "保存成功"));
             Assert.DoesNotContain("UISave", player.Tree("Canvas"));
             JToken order = Orders(shop).Single();
-            Assert.Equal("我的家", (string)order["name"]);
+            Assert.Equal(new[] { "我的家", "1", "302" }, new[] { "name", "room_style_id", "village_id" }.Select(k => (string)order[k]));
             Assert.Equal(7, JObject.Parse((string)order["order_detail"])["FloorLayer1"]["walls"].Count());
             Assert.Equal(new[] { "1006", "397", "6154" }, order["goods_info"].Select(g => (string)g["goods_id"]).OrderBy(g => g));
         }
@@ -241,6 +255,35 @@ public class SaveRestoreTests
             player.Send("click " + CatalogueTests.Main + "panel/panel_5/list/content/1/btn");
             Assert.Contains("&1006", player.WaitForTree("Model", "&1006"));
             Assert.Contains("area", player.Tree("Canvas/ImportObj"));
+        }
+    }
+
+    [Fact]
+    public void TheServerKeepsAPlanPerUserReplacesItWhenSavedAgainAndHandsBackItsMaterials()
+    {
+        using (var shop = new ShopProcess())
+        using (var web = new WebClient { Encoding = System.Text.Encoding.UTF8 })
+        {
+            System.Func<string, string> token = user =>
+            {
+                var form = new NameValueCollection { { "username", user }, { "password", "pw" }, { "password_confirm", "pw" } };
+                web.UploadValues(shop.Root + "controller=sapi&action=register", form);
+                return (string)JObject.Parse(System.Text.Encoding.UTF8.GetString(web.UploadValues(shop.Root + "controller=sapi&action=login", form)))["data"];
+            };
+            string erin = token("erin"), dora = token("dora");
+            System.Func<string, string, string, string, JObject> save = (t, id, name, goods) => JObject.Parse(System.Text.Encoding.UTF8.GetString(web.UploadValues(shop.Root + "controller=sapi&action=createOrder",
+                new NameValueCollection { { "token", t }, { "id", id }, { "name", name }, { "order_detail", "{}" }, { "buy_info", goods }, { "order_img", "" } })));
+            Assert.Equal("100", (string)save("", "", "a", "")["code"]);
+            Assert.Equal("100", (string)save(erin, "", "", "")["code"]);
+            string first = (string)save(erin, "", "a", "1006|1|[{\"px\":\"1\"}];397|1|[{\"isDW\":\"\"}]")["id"];
+            Assert.Equal(first, (string)save(erin, first, "b", "1006|2|[{\"px\":\"1\"},{\"px\":\"2\"}]")["id"]);
+            Assert.NotEqual(first, (string)save(dora, first, "c", "")["id"]); // another user's plan is not theirs to replace
+            web.UploadValues(shop.Root + "controller=sapis&action=orderFloor", new NameValueCollection { { "token", erin }, { "orderId", first }, { "json", "[{\"objName\":[\"Room0_Floor\"]}]" } });
+            JToken detail = JObject.Parse(web.DownloadString(shop.Root + "controller=sapi&action=getOrderDetail&token=" + erin + "&oid=" + first))["data"];
+            Assert.Equal("1006", (string)detail["goods_info"].Single()["goods_id"]);
+            Assert.Equal(2, JArray.Parse((string)detail["goods_info"][0]["goods_detail"]).Count);
+            Assert.Contains("Room0_Floor", (string)detail["floor_info"].Single()["json"]);
+            Assert.Equal(new[] { "b", "c" }, Orders(shop).Select(o => (string)o["name"]));
         }
     }
 }

@@ -13,10 +13,12 @@ public partial class ShopServer
         return Ok(new JArray(Data("areas").Where(a => (string)a["pid"] == query["pid"])));
     }
 
-    /// <summary>The estates whose name holds key, pagesize a page.</summary>
+    /// <summary>The estates whose name holds key, pagesize a page; asked by region (province, city, area: the last one
+    /// chosen, "0" for none), all the estates of that region.</summary>
     [Action("getVillageList")]
     JObject Villages(NameValueCollection query, NameValueCollection form)
     {
+        if (query["province"] != null) return Ok(VillagesIn(query["area"] != "0" ? query["area"] : query["city"] != "0" ? query["city"] : query["province"]));
         var rows = Data("villages").Where(v => ((string)v["village"]).Contains(query["key"] ?? ""));
         int.TryParse(query["curpage"], out int page);
         if (!int.TryParse(query["pagesize"], out int size) || size < 1) size = PageSize;

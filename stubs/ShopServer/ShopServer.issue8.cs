@@ -1,7 +1,8 @@
 // Saved plans: createOrder keeps the plan a client posts (its layout, its goods, its top-view picture) as an order of the
 // user (state "orders", the rows that getOrderAll lists and getOrderDetail hands back), a new one or, with the id of one of
 // the user's orders, in its place; orderFloor keeps the plan's surface materials (state "floors"), handed back as the
-// detail's floor_info. The picture is kept as a file of the state folder (files/order_<id>.jpg).
+// detail's floor_info. The picture is kept as a file of the state folder (files/order_<id>.jpg). The save window's
+// estate list asks for the estates of a region.
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -31,7 +32,7 @@ public partial class ShopServer
                 .Select(p => new JObject { ["goods_id"] = p[0], ["goods_nums"] = p[1], ["goods_detail"] = JArray.Parse(p[2]) })),
         };
         foreach (string key in new[] { "mobile", "accept_name", "room_style_id", "room_type_id", "house_type", "built_area", "village_id" })
-            if (form[key] != null) order[key] = form[key];
+            if (form[key] != null) order[key] = Last(form, key); // room_type_id comes twice: the plan's type last
         if (row != null) row.Replace(order); else rows.Add(order);
         Save("orders", rows);
         JObject reply = Ok("保存成功");
@@ -56,5 +57,13 @@ public partial class ShopServer
     JArray Floors(string orderId)
     {
         return new JArray(State("floors").Where(d => (string)d["orderId"] == orderId).Select(d => new JObject { ["json"] = d["json"] }));
+    }
+
+    /// <summary>The estates of a region: those whose area lies in it.</summary>
+    JArray VillagesIn(string region)
+    {
+        var parent = Data("areas").ToDictionary(a => (string)a["area_id"], a => (string)a["pid"]);
+        System.Func<string, bool> inRegion = area => { for (; area != null && area != "0"; parent.TryGetValue(area, out area)) if (area == region) return true; return false; };
+        return new JArray(Data("villages").Where(v => inRegion((string)v["area"])));
     }
 }
