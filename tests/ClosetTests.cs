@@ -43,7 +43,7 @@ public class ClosetTests
     }
 
     /// <summary>Opens a closet module from the toolbar; in a room, turns the view round to the south wall.</summary>
-    static void Module(PlayerSession p, string module, bool room = true)
+    internal static void Module(PlayerSession p, string module, bool room = true)
     {
         p.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
         p.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/" + module);
@@ -66,7 +66,7 @@ public class ClosetTests
     }
 
     /// <summary>The scene's parts whose names start so (a part is named after its package and the time it came).</summary>
-    static string[] Parts(PlayerSession p, string kind)
+    internal static string[] Parts(PlayerSession p, string kind)
     {
         return p.Tree().Split('\n').Where(l => l.StartsWith(kind)).Select(l => l.Split(' ')[0].Trim()).ToArray();
     }

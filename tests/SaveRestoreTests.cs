@@ -52,7 +52,7 @@ public class SaveRestoreTests
         player.Send("click " + Frame + "save_as_btn");
         player.Send("type " + Save + "jibenPanel/InputField " + name);
         player.Send("click " + Save + "sure");
-        player.WaitForTree("TopCanvas", "保存成功");
+        Assert.Contains("保存成功", player.WaitForTree("TopCanvas", "保存成功"));
     }
 
     /// <summary>The orders the server keeps (read again while the server is writing them).</summary>
@@ -125,7 +125,7 @@ public class SaveRestoreTests
         string doors = player.Tree("ROOT/Door&Window"), models = player.Tree("Model");
         return new[] { "House3D/House0/Room0/walls/Room0wall0", "HouseFloor/Room0_Floor" }.Select(p => "ROOT/" + p)
             .Concat(new[] { "397", "6154", "0" }.Select(id => "ROOT/Door&Window/" + Regex.Match(doors, @"\n  (" + id + @"-\d+)").Groups[1].Value))
-            .Concat(new[] { "Model/" + Regex.Match(models, @"\S+&1006").Value })
+            .Concat(new[] { "Model/" + Regex.Match(models, @"\S+&1006").Value, ClosetTests.Parts(player, "单元柜").FirstOrDefault() })
             .Select(p => Regex.Replace(HardDecorationTests.Where(player, p), @"^\S+", "")).ToArray();
     }
 
@@ -163,21 +163,17 @@ public class SaveRestoreTests
                 player.Send("click Canvas/UIComm/GongJu/ViewMode/2D");
                 player.Send("frames 20");
                 PlaceModel(player, 1040, 675);
+                ClosetTests.Module(player, "yigui");
+                string unit = ClosetTests.Drop(player, "11001", "单元柜", "3 0.5 0.01"); // a wardrobe against the second room's south wall
+                for (var watch = Stopwatch.StartNew(); !HardDecorationTests.Where(player, unit + "/youceban").Contains("texture") && watch.Elapsed.TotalSeconds < 20;)
+                    player.Send("frames 3"); // its boards' material has come (saving reads it)
+                player.Send("click Canvas/UIYiGUI/closeBtn");
                 SaveAs(player, "我的家");
                 before = Snapshot(player);
             }
             Assert.Contains(" at (0.06, 1.6, 1.5)", before[0]);
             Assert.Contains("picture \"Room0_Floor_ZhiPu\"", before[1]);
             Assert.DoesNotContain("no object", string.Join("", before));
-            // The walk-in wardrobe of the seller's template 904, saved for the plan as the closet module posts it.
-            using (var web = new WebClient { Encoding = System.Text.Encoding.UTF8 })
-            {
-                var user = new NameValueCollection { { "username", "erin" }, { "password", "pw" } };
-                string token = Regex.Match(System.Text.Encoding.UTF8.GetString(web.UploadValues(shop.Root + "controller=sapi&action=login", user)), "\"data\":\"(\\w+)\"").Groups[1].Value;
-                string closets = (string)JArray.Parse(File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "templates.json")))
-                    .Single(t => (string)t["id"] == "904")["design_info"][0]["json"];
-                web.UploadValues(shop.Root + "controller=sapis&action=orderDesign", new NameValueCollection { { "token", token }, { "orderId", "1" }, { "json", closets } });
-            }
             using (var player = MainSceneTests.LogIn(shop))
             {
                 HouseDrawingTests.Settle(player, "我的家");
@@ -192,7 +188,6 @@ public class SaveRestoreTests
                 Assert.Matches(@"count  text ""\d+/\d+""", shown);
                 Assert.Equal(string.Join("|", before), string.Join("|", Snapshot(player)));
                 Assert.Contains("name  text \"卧室\"", player.Tree("Canvas/ImportObj"));
-                Assert.Contains("单元柜", player.Tree());
             }
         }
     }
