@@ -42,7 +42,7 @@ public static class Player
             // The plan view: looking straight down on the floor from above.
             cam.transform.position = new Vector3(0, 10, 0);
             cam.transform.eulerAngles = new Vector3(90, 0, 0);
-            new GameObject("Directional Light", typeof(Light));
+            new GameObject("Directional Light", typeof(Light)).tag = "LightDirectional";
             new GameObject("MainInit", typeof(MainInit));
         }
         Canvas.ForceUpdateCanvases();
@@ -67,14 +67,15 @@ public static class Player
         return null;
     }
 
-    /// <summary>Transform.Find, where a part "name#n" names the n-th (from 0) of the children so named.</summary>
+    /// <summary>Transform.Find, where a part "name#n" names the n-th (from 0) of the children so named, and "#n" the n-th child
+    /// (for names that hold a '/', like the render list's addresses).</summary>
     static Transform Find(Transform t, string path)
     {
         foreach (string part in path.Split('/'))
         {
             int hash = part.LastIndexOf('#');
-            if (hash > 0 && int.TryParse(part.Substring(hash + 1), out int n))
-                t = t.Cast<Transform>().Where(c => c.name == part.Substring(0, hash)).ElementAtOrDefault(n);
+            if (hash >= 0 && int.TryParse(part.Substring(hash + 1), out int n))
+                t = t.Cast<Transform>().Where(c => hash == 0 || c.name == part.Substring(0, hash)).ElementAtOrDefault(n);
             else
                 t = t.Find(part);
             if (t == null) return null;
@@ -152,7 +153,6 @@ public static class Player
                 output.AppendLine("unknown command: " + words[0]);
                 return true;
         }
-        EngineLoop.DestroyDue();
         EngineLoop.RunFrame();
         return true;
     }
@@ -177,7 +177,7 @@ public static class Player
         return FindPath(path) ?? throw new ArgumentException("no object at " + path);
     }
 
-    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size, a camera's culling mask, a renderer's colour and texture size.</summary>
+    /// <summary>An object's place in the world: position, rotation and scale, its mesh's vertex count, its box collider's size, a camera's culling mask and field of view, a light's type, intensity, range and colour, a renderer's colour and texture size.</summary>
     static string Where(GameObject go)
     {
         Transform t = go.transform;
@@ -187,7 +187,9 @@ public static class Player
         BoxCollider box = go.GetComponent<BoxCollider>();
         if (box != null) s += " box " + box.size.ToString("0.###");
         Camera cam = go.GetComponent<Camera>();
-        if (cam != null) s += " culling mask " + cam.cullingMask;
+        if (cam != null) s += " culling mask " + cam.cullingMask + " fov " + cam.fieldOfView.ToString("0.##");
+        Light light = go.GetComponent<Light>();
+        if (light != null) s += " light " + light.type + (light.enabled ? "" : " off") + " intensity " + light.intensity.ToString("0.##") + " range " + light.range.ToString("0.##") + " color " + light.color.ToString("0.##");
         Renderer r = go.GetComponent<Renderer>();
         if (r != null && r.sharedMaterial != null) s += " color " + r.sharedMaterial.color.ToString("0.###");
         if (r != null && r.sharedMaterial != null && r.sharedMaterial.mainTexture != null) s += " texture " + r.sharedMaterial.mainTexture.width + "x" + r.sharedMaterial.mainTexture.height;

@@ -125,6 +125,9 @@ namespace UnityEngine
         /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, the cameras' render callbacks, OnGUI, end-of-frame coroutines, then deferred destroys.</summary>
         public static void RunFrame()
         {
+            // What the host destroyed between frames (a command's clicks) is gone before the next frame runs, as in Unity,
+            // where it would have been destroyed at the end of the frame that handled the input.
+            DestroyDue();
             Time.Advance();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && awoken.Contains(mb) && started.Add(mb)) Call(mb, "Start");
@@ -149,9 +152,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.LoadPending();
         }
 
-        /// <summary>Destroys the objects whose deferred destroy is due, as the end of a frame does (the host calls it after an
-        /// input it hands in between frames, which in Unity comes within a frame).</summary>
-        public static void DestroyDue()
+        static void DestroyDue()
         {
             foreach (var pair in destroyQueue.ToArray())
             {
