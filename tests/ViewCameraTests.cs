@@ -10,7 +10,7 @@ public class ViewCameraTests
     const string Bar = "Canvas/UIComm/GongJu/ViewMode/";
 
     /// <summary>Logs in and opens template room 901 (a 5 m by 4 m room with a sofa and a tea table).</summary>
-    static PlayerSession InATemplateRoom(ShopProcess shop)
+    internal static PlayerSession InATemplateRoom(ShopProcess shop)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
         player.Send("click Canvas/UIMain/bg/tags/Toggle1");
@@ -21,7 +21,7 @@ public class ViewCameraTests
         return player;
     }
 
-    static string Camera(PlayerSession player)
+    internal static string Camera(PlayerSession player)
     {
         int start = player.Output.Length;
         player.Send("where Main Camera");

@@ -125,6 +125,9 @@ namespace UnityEngine
         /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, the cameras' render callbacks, OnGUI, end-of-frame coroutines, then deferred destroys.</summary>
         public static void RunFrame()
         {
+            // What a command destroyed between frames (a click's handlers) is gone before the next frame, as in Unity,
+            // where input is handled inside a frame whose end destroys it.
+            DestroyDue();
             Time.Advance();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && awoken.Contains(mb) && started.Add(mb)) Call(mb, "Start");
@@ -144,14 +147,19 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (Live(mb) && started.Contains(mb)) Call(mb, "OnGUI");
             StepCoroutines(true);
+            DestroyDue();
+            EndOfFrame?.Invoke();
+            SceneManagement.SceneManager.LoadPending();
+        }
+
+        static void DestroyDue()
+        {
             foreach (var pair in destroyQueue.ToArray())
             {
                 if (pair.Value > Time.time) continue;
                 destroyQueue.Remove(pair);
                 pair.Key.DestroyNow();
             }
-            EndOfFrame?.Invoke();
-            SceneManagement.SceneManager.LoadPending();
         }
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) RunFrame(); }

@@ -1,0 +1,50 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>
+/// Issue 6: moving, turning and resizing the placed models of template room 901 (a sofa at (2.5, 1), a 1200 x 600 x 450
+/// tea table at (2.5, 2), walls 240 thick around 5 m by 4 m), seen from the 3D view.
+/// </summary>
+public class ModelEditTests
+{
+    /// <summary>The room in the 3D view with the welcome panel closed; the tea table is under (960, 495).</summary>
+    static PlayerSession In3D(ShopProcess shop, out string table)
+    {
+        PlayerSession player = ViewCameraTests.InATemplateRoom(shop);
+        table = "Model/" + Regex.Match(player.Tree("Model"), @"\S+&1003").Value;
+        player.Send("click Canvas/UIWelcomePanel/close");
+        player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
+        player.Send("frames 30");
+        return player;
+    }
+
+    static void Drag(PlayerSession player, int x, int y, int toX, int toY)
+    {
+        player.Send("mouse " + x + " " + y);
+        player.Send("down 0");
+        player.Send("frames 2");
+        player.Send("mouse " + (x + toX) / 2 + " " + (y + toY) / 2);
+        player.Send("frames 2");
+        player.Send("mouse " + toX + " " + toY);
+        player.Send("frames 2");
+        player.Send("up 0");
+        player.Send("frames 2");
+    }
+
+    [Fact]
+    public void ASelectedModelIsDraggedOnTheFloorAndSnapsOneCentimetreOffAWall()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = In3D(shop, out string table))
+        {
+            Drag(player, 960, 495, 960, 495);
+            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
+            player.Send("frames 10"); // the product toolbar slides down out of the way
+            Drag(player, 960, 495, 960, 540);
+            Assert.Matches(@"at \(2\.5, 0, 2\.6\d+\)", player.Where(table));
+            // Its back edge ends 13 cm short of the far wall's face (z 3.88): within reach, it is drawn to 1 cm off it.
+            Drag(player, 960, 540, 960, 592);
+            Assert.Contains("at (2.5, 0, 3.57)", player.Where(table));
+        }
+    }
+}
