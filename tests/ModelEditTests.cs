@@ -47,4 +47,32 @@ public class ModelEditTests
             Assert.Contains("at (2.5, 0, 3.57)", player.Where(table));
         }
     }
+
+    [Fact]
+    public void TheRingTurnsASelectedModelSnappingNearFortyFiveDegreesAndTheBarLiftsIt()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = In3D(shop, out string table))
+        {
+            Drag(player, 960, 495, 960, 495);
+            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
+            player.Send("frames 10");
+            // The ring's handle lies 1.2 m in front of the table, at (960, 572); (1002, 561) is 30 degrees round.
+            player.Send("mouse 960 572");
+            player.Send("frames 2");
+            Drag(player, 960, 572, 1002, 561);
+            Assert.Contains("rotation (0, 29.9, 0)", player.Where(table));
+            player.Send("frames 10");
+            player.Send("mouse 1000 560");
+            player.Send("frames 2");
+            Drag(player, 1000, 560, 1017, 551);
+            Assert.Contains("rotation (0, 45, 0)", player.Where(table));
+            // The height bar stands 1.5 m above the table, at (960, 526).
+            player.Send("frames 10");
+            player.Send("mouse 960 526");
+            player.Send("frames 2");
+            Drag(player, 960, 526, 960, 700);
+            Assert.Contains("at (2.5, 0.728, 2) rotation (0, 45, 0)", player.Where(table));
+        }
+    }
 }
