@@ -75,4 +75,32 @@ public class ModelEditTests
             Assert.Contains("at (2.5, 0.728, 2) rotation (0, 45, 0)", player.Where(table));
         }
     }
+
+    [Fact]
+    public void TheProductWindowResizesLinkedWhenLockedTurnsLiftsAndRestoresTheModel()
+    {
+        const string Attrs = "Canvas/UIProduct/bg/attrs/";
+        using (var shop = new ShopProcess())
+        using (var player = In3D(shop, out string table))
+        {
+            Drag(player, 960, 495, 960, 495);
+            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
+            // Locked, width 1800 (two thirds of its 600 to 2400 range) takes depth and height to two thirds of theirs.
+            player.Send("click Canvas/UIProduct/bg/lock");
+            player.Send("mouse 1740 600");
+            player.Send("down 0");
+            player.Send("set " + Attrs + "width/Slider 1800");
+            player.Send("up 0");
+            Assert.Contains("scale (1.5, 1.169, 1.167)", player.Where(table));
+            Assert.Contains("input \"700\"", player.Tree(Attrs + "depth"));
+            player.Send("type " + Attrs + "angle/InputField 90");
+            player.Send("key Return");
+            player.Send("type " + Attrs + "offground/InputField 300");
+            player.Send("key Return");
+            Assert.Contains("at (2.5, 0.3, 2) rotation (0, 90, 0) scale (1.5, 1.169, 1.167)", player.Where(table));
+            player.Send("click Canvas/UIProduct/bg/restore");
+            Assert.Contains("at (2.5, 0, 2) rotation (0, 0, 0) scale (1, 1, 1)", player.Where(table));
+            Assert.Contains("input \"450\"", player.Tree(Attrs + "height"));
+        }
+    }
 }
