@@ -131,10 +131,10 @@ public static class Player
                     + ", components " + string.Join(", ", target.GetComponents<Component>().Select(c => c.GetType().Name)));
                 return true;
             case "key":
-                var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
-                Input.PressKey(key);
+                var keys = words[1].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray(); // LeftControl+Z
+                foreach (KeyCode k in keys) Input.PressKey(k);
                 EngineLoop.RunFrame();
-                Input.ReleaseKey(key);
+                foreach (KeyCode k in keys) Input.ReleaseKey(k);
                 break;
             case "mouse":
                 Input.MoveMouse(ScreenPoint(line.Substring(5).Trim()));

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -101,6 +102,34 @@ public class ModelEditTests
             player.Send("click Canvas/UIProduct/bg/restore");
             Assert.Contains("at (2.5, 0, 2) rotation (0, 0, 0) scale (1, 1, 1)", player.Where(table));
             Assert.Contains("input \"450\"", player.Tree(Attrs + "height"));
+        }
+    }
+
+    [Fact]
+    public void UndoAndRedoStepBackAndForthThroughAMoveAndACopy()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = In3D(shop, out string table))
+        {
+            Drag(player, 960, 495, 960, 495);
+            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
+            player.Send("frames 10");
+            Drag(player, 960, 495, 960, 540);
+            player.Send("click Canvas/UIComm/ProductTool/Copy");
+            player.Send("frames 2");
+            string copy = "Model/" + Regex.Matches(player.Tree("Model"), @"\S+&1003").Cast<Match>().Single(m => !table.EndsWith(m.Value)).Value;
+            player.Send("key LeftControl+Z");
+            player.Send("frames 2");
+            Assert.Contains("(inactive)", player.Tree(copy));
+            player.Send("key LeftControl+Z");
+            player.Send("frames 2");
+            Assert.Contains("at (2.5, 0, 2) ", player.Where(table));
+            player.Send("click Canvas/UIComm/GongJu/mainFrame/huifu");
+            player.Send("frames 2");
+            Assert.Contains("at (2.5, 0, 2.66", player.Where(table));
+            player.Send("key LeftControl+Y");
+            player.Send("frames 2");
+            Assert.DoesNotContain("(inactive)", player.Tree(copy));
         }
     }
 }
