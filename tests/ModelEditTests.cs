@@ -132,4 +132,41 @@ public class ModelEditTests
             Assert.DoesNotContain("(inactive)", player.Tree(copy));
         }
     }
+
+    [Fact]
+    public void TheProductToolbarTurnsFlipsFavouritesShowsTheBuyLinkReplacesAndDeletes()
+    {
+        const string Tool = "Canvas/UIComm/ProductTool/";
+        using (var shop = new ShopProcess())
+        using (var player = In3D(shop, out string table))
+        {
+            Drag(player, 960, 495, 960, 495);
+            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
+            player.Send("click " + Tool + "XuanZhuan");
+            player.Send("click " + Tool + "FanZhuan");
+            Assert.Contains("rotation (0, 90, 0) scale (1, 1, -1)", player.Where(table));
+            player.Send("click " + Tool + "ShouCang");
+            Assert.Contains("收藏成功", player.WaitForTree("TopCanvas", "收藏成功"));
+            Assert.Contains("\"rid\": \"1003\"", System.IO.File.ReadAllText(shop.StateFile("favorites")));
+            player.Send("hover " + Tool + "Tip");
+            Assert.Contains("price  text \"￥1299.00/个\"", player.Tree(Tool + "Tip/infoPanel"));
+            player.Send("click " + Tool + "Tip/infoPanel/buy");
+            Assert.True(player.WaitFor("OpenURL: http://www.mall.example/index.php?controller=site&action=products&id=1003"));
+            // Replacing lists the goods of the table's category; the cabinet picked takes the table's place and pose.
+            player.Send("click " + Tool + "TiHuanModel");
+            const string Goods = "Canvas/UIMain/bg/panel/UICommSliderPanel/Scroll/Viewport/Content";
+            player.WaitForTree(Goods, "1004  button");
+            player.Send("click " + Goods + "/1004");
+            string cabinet = "Model/" + Regex.Match(player.WaitForTree("Model", "&1004"), @"\S+&1004").Value;
+            Assert.DoesNotContain(table.Substring(6), player.Tree("Model"));
+            Assert.Contains("at (2.5, 0, 2) rotation (0, 90, 0) scale (1, 1, -1)", player.Where(cabinet));
+            player.Send("frames 10");
+            Drag(player, 960, 495, 960, 495);
+            player.WaitForTree("Canvas/UIProduct", "电视柜");
+            player.Send("click " + Tool + "Del");
+            player.Send("frames 2");
+            Assert.DoesNotContain("&1004", player.Tree("Model"));
+            Assert.Contains("&1001", player.Tree("Model"));
+        }
+    }
 }

@@ -87,6 +87,7 @@ public partial class ShopServer
         foreach (JProperty p in ((JObject)good).Properties().Where(p => !ServerFields.Contains(p.Name))) info[p.Name] = p.Value;
         info["id"] = id;
         info["category_id"] = good["cid"] ?? "";
+        info["brand_id"] = good["bid"] ?? "";
         info["img"] = Thumb(id);
         info["package"] = Package(good);
         if (good["model"] != null)
