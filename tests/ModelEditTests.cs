@@ -169,4 +169,40 @@ public class ModelEditTests
             Assert.Contains("&1001", player.Tree("Model"));
         }
     }
+
+    [Fact]
+    public void AWallModelIsDraggedAlongTheWallsAndACeilingModelAcrossTheCeilingPlan()
+    {
+        const string Goods = "Canvas/UIMain/bg/panel/UICommSliderPanel/Scroll/Viewport/Content", View = "Canvas/UIComm/GongJu/ViewMode/2D";
+        using (var shop = new ShopProcess())
+        using (var player = In3D(shop, out string table))
+        {
+            player.Send("click Canvas/UIMain/bg/tags/Toggle2");
+            player.WaitForTree(Goods, "1008  button");
+            // The picture follows the mouse on the far wall (its face at z 3.88) until a click puts it up.
+            player.Send("mouse 960 663");
+            player.Send("click " + Goods + "/1008");
+            string picture = "Model/" + Regex.Match(player.WaitForTree("Model", "&1008"), @"\S+&1008").Value;
+            Drag(player, 980, 663, 980, 663);
+            player.WaitForTree("Canvas/UIProduct", "装饰挂画");
+            Drag(player, 980, 663, 1100, 663);
+            Assert.Contains("at (4.314, 1.494, 3.88) rotation (0, 180, 0)", player.Where(picture));
+            // Round the corner onto the right-hand wall (its face at x 4.88), it turns to face the room.
+            Drag(player, 1100, 663, 1148, 601);
+            Assert.Contains("at (4.88, 1.474, 3.013) rotation (0, 270, 0)", player.Where(picture));
+            player.Send("hover " + View);
+            player.Send("click " + View + "/Pnl/dingmian");
+            player.Send("frames 30");
+            player.Send("mouse 900 600");
+            player.Send("click " + Goods + "/1007");
+            string lamp = "Model/" + Regex.Match(player.WaitForTree("Model", "&1007"), @"\S+&1007").Value;
+            Drag(player, 900, 600, 900, 600);
+            player.WaitForTree("Canvas/UIProduct", "水晶吊灯");
+            // Pressed beside the height bar over its middle, it moves a metre each way and hangs at the ceiling, 2.8 m up.
+            player.Send("mouse 925 625");
+            player.Send("frames 2");
+            Drag(player, 925, 625, 1025, 525);
+            Assert.Contains("at (2.907, 2.8, 1.593)", player.Where(lamp));
+        }
+    }
 }
