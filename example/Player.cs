@@ -145,6 +145,11 @@ public static class Player
             case "up":
                 Input.ReleaseKey(KeyCode.Mouse0 + int.Parse(words[1]));
                 break;
+            case "scroll": // scroll N: turns the mouse wheel by N (Mouse ScrollWheel) for the next frame
+                float wheel = float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
+                Input.SetAxis("Mouse ScrollWheel", wheel);
+                Input.mouseScrollDelta = new Vector2(0, wheel);
+                break;
             case "pick":
                 SimpleFileBrowser.FileBrowser.PickedPath = line.Trim().Substring(4).Trim();
                 break;

@@ -81,4 +81,34 @@ public class ViewCameraTests
             Assert.Contains("error: no object at Canvas/UIProduct", player.Tree("Canvas/UIProduct"));
         }
     }
+
+    [Fact]
+    public void TheThreeDCameraOrbitsPansAndZoomsWithTheMouse()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = InATemplateRoom(shop))
+        {
+            player.Send("click Canvas/UIWelcomePanel/close");
+            player.Send("click " + Bar + "3D");
+            player.Send("frames 30");
+            // It looks at (2.5, 2, 2) from 11 m away; 25 pixels to the right with the left button turn it 10 degrees round.
+            player.Send("mouse 960 300");
+            player.Send("down 0");
+            player.Send("mouse 985 300");
+            player.Send("up 0");
+            player.Send("frames 60");
+            Assert.StartsWith("Main Camera at (1.847, 12.337, -1.705) rotation (70, 10, 0)", Camera(player));
+            // 50 pixels with the middle button take it and what it looks at 1.5 m to its left.
+            player.Send("down 2");
+            player.Send("mouse 1035 300");
+            player.Send("up 2");
+            player.Send("frames 60");
+            Assert.Contains("CamTarget3D at (1.023, 2, 2.26)", player.Where("CamTarget3D"));
+            Assert.StartsWith("Main Camera at (0.369, 12.337, -1.445) rotation (70, 10, 0)", Camera(player));
+            // A turn of the wheel takes a fifth of the distance off.
+            player.Send("scroll 0.1");
+            player.Send("frames 60");
+            Assert.StartsWith("Main Camera at (0.5, 10.269, -0.704) rotation (70, 10, 0)", Camera(player));
+        }
+    }
 }
