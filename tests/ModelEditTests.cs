@@ -32,15 +32,21 @@ public class ModelEditTests
         player.Send("frames 2");
     }
 
+    /// <summary>Clicks the tea table and waits for its product window and for the product toolbar's slide to the bottom.</summary>
+    static void SelectTable(PlayerSession player)
+    {
+        Drag(player, 960, 495, 960, 495);
+        player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
+        player.Send("frames 10");
+    }
+
     [Fact]
     public void ASelectedModelIsDraggedOnTheFloorAndSnapsOneCentimetreOffAWall()
     {
         using (var shop = new ShopProcess())
         using (var player = In3D(shop, out string table))
         {
-            Drag(player, 960, 495, 960, 495);
-            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
-            player.Send("frames 10"); // the product toolbar slides down out of the way
+            SelectTable(player);
             Drag(player, 960, 495, 960, 540);
             Assert.Matches(@"at \(2\.5, 0, 2\.6\d+\)", player.Where(table));
             // Its back edge ends 13 cm short of the far wall's face (z 3.88): within reach, it is drawn to 1 cm off it.
@@ -55,9 +61,7 @@ public class ModelEditTests
         using (var shop = new ShopProcess())
         using (var player = In3D(shop, out string table))
         {
-            Drag(player, 960, 495, 960, 495);
-            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
-            player.Send("frames 10");
+            SelectTable(player);
             // The ring's handle lies 1.2 m in front of the table, at (960, 572); (1002, 561) is 30 degrees round.
             player.Send("mouse 960 572");
             player.Send("frames 2");
@@ -84,8 +88,7 @@ public class ModelEditTests
         using (var shop = new ShopProcess())
         using (var player = In3D(shop, out string table))
         {
-            Drag(player, 960, 495, 960, 495);
-            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
+            SelectTable(player);
             // Locked, width 1800 (two thirds of its 600 to 2400 range) takes depth and height to two thirds of theirs.
             player.Send("click Canvas/UIProduct/bg/lock");
             player.Send("mouse 1740 600");
@@ -111,9 +114,7 @@ public class ModelEditTests
         using (var shop = new ShopProcess())
         using (var player = In3D(shop, out string table))
         {
-            Drag(player, 960, 495, 960, 495);
-            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
-            player.Send("frames 10");
+            SelectTable(player);
             Drag(player, 960, 495, 960, 540);
             player.Send("click Canvas/UIComm/ProductTool/Copy");
             player.Send("frames 2");
@@ -140,8 +141,7 @@ public class ModelEditTests
         using (var shop = new ShopProcess())
         using (var player = In3D(shop, out string table))
         {
-            Drag(player, 960, 495, 960, 495);
-            player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
+            SelectTable(player);
             player.Send("click " + Tool + "XuanZhuan");
             player.Send("click " + Tool + "FanZhuan");
             Assert.Contains("rotation (0, 90, 0) scale (1, 1, -1)", player.Where(table));
