@@ -122,7 +122,7 @@ namespace UnityEngine
 
         static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
 
-        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, the cameras' render callbacks, OnGUI, end-of-frame coroutines, then deferred destroys.</summary>
+        /// <summary>Runs one frame: deferred destroys queued between frames, Start, Update, coroutines, LateUpdate, the cameras' render callbacks, OnGUI, end-of-frame coroutines, then deferred destroys.</summary>
         public static void RunFrame()
         {
             // What a command destroyed between frames (a click's handlers) is gone before the next frame, as in Unity,
