@@ -122,11 +122,11 @@ namespace UnityEngine
 
         static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
 
-        /// <summary>Runs one frame: deferred destroys queued between frames, Start, Update, coroutines, LateUpdate, the cameras' render callbacks, OnGUI, end-of-frame coroutines, then deferred destroys.</summary>
+        /// <summary>Runs one frame: Start, Update, coroutines, LateUpdate, the cameras' render callbacks, OnGUI, end-of-frame coroutines, then deferred destroys.</summary>
         public static void RunFrame()
         {
-            // What a command destroyed between frames (a click's handlers) is gone before the next frame, as in Unity,
-            // where input is handled inside a frame whose end destroys it.
+            // What the host destroyed between frames (a command's clicks) is gone before the next frame runs, as in Unity,
+            // where it would have been destroyed at the end of the frame that handled the input.
             DestroyDue();
             Time.Advance();
             foreach (MonoBehaviour mb in behaviours.ToArray())
