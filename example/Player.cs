@@ -132,10 +132,10 @@ public static class Player
                     + ", components " + string.Join(", ", target.GetComponents<Component>().Select(c => c.GetType().Name)));
                 return true;
             case "key":
-                var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
-                Input.PressKey(key);
+                var keys = words[1].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray(); // LeftControl+Z
+                foreach (KeyCode k in keys) Input.PressKey(k);
                 EngineLoop.RunFrame();
-                Input.ReleaseKey(key);
+                foreach (KeyCode k in keys) Input.ReleaseKey(k);
                 break;
             case "mouse":
                 Input.MoveMouse(ScreenPoint(line.Substring(5).Trim()));
@@ -146,6 +146,7 @@ public static class Player
             case "up":
                 Input.ReleaseKey(KeyCode.Mouse0 + int.Parse(words[1]));
                 break;
+<<<<<<< HEAD
             case "controller": // controller X Y Z RX RY RZ: the right VR controller's world position and rotation (degrees)
                 float[] pose = line.Substring(10).Trim().Split(' ').Select(f => float.Parse(f, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                 Transform hand = VRTK.VRTK_SDKManager.instance.scriptAliasRightController.transform;
@@ -159,6 +160,12 @@ public static class Player
                 if (words[1] == "trigger") { if (down) events.OnTriggerPressed(press); else events.OnTriggerReleased(press); }
                 else if (down) events.OnButtonTwoPressed(press);
                 else events.OnButtonTwoReleased(press);
+=======
+            case "scroll": // scroll N: turns the mouse wheel by N (Mouse ScrollWheel) for the next frame
+                float wheel = float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
+                Input.SetAxis("Mouse ScrollWheel", wheel);
+                Input.mouseScrollDelta = new Vector2(0, wheel);
+>>>>>>> issue6
                 break;
             case "pick":
                 SimpleFileBrowser.FileBrowser.PickedPath = line.Trim().Substring(4).Trim();
