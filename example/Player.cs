@@ -146,7 +146,6 @@ public static class Player
             case "up":
                 Input.ReleaseKey(KeyCode.Mouse0 + int.Parse(words[1]));
                 break;
-<<<<<<< HEAD
             case "controller": // controller X Y Z RX RY RZ: the right VR controller's world position and rotation (degrees)
                 float[] pose = line.Substring(10).Trim().Split(' ').Select(f => float.Parse(f, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                 Transform hand = VRTK.VRTK_SDKManager.instance.scriptAliasRightController.transform;
@@ -160,12 +159,11 @@ public static class Player
                 if (words[1] == "trigger") { if (down) events.OnTriggerPressed(press); else events.OnTriggerReleased(press); }
                 else if (down) events.OnButtonTwoPressed(press);
                 else events.OnButtonTwoReleased(press);
-=======
+                break;
             case "scroll": // scroll N: turns the mouse wheel by N (Mouse ScrollWheel) for the next frame
                 float wheel = float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
                 Input.SetAxis("Mouse ScrollWheel", wheel);
                 Input.mouseScrollDelta = new Vector2(0, wheel);
->>>>>>> issue6
                 break;
             case "pick":
                 SimpleFileBrowser.FileBrowser.PickedPath = line.Trim().Substring(4).Trim();
