@@ -228,12 +228,14 @@ public class HardDecorationPart2Tests
             player.Send("key Escape");
             player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
             player.Send("frames 40");
-            player.Send("click " + Structure + "dongkou"); // a hole follows the mouse onto a wall, where a click cuts it
-            player.Send("mouse 960 600");
+            player.Send("click " + Structure + "dongkou"); // a hole follows the mouse onto a wall of the plan, where a click cuts it
             player.WaitForTree("ROOT/Door&Window", "wallHole(Clone)");
-            player.Send("frames 10"); // it has followed the mouse onto the wall
-            Click(player, 960, 600);
+            player.Send("frames 20"); // the view turns to the plan (15 frames); a click before the turn ends puts the hole where the mouse is then
+            player.Send("mouse 960 690"); // on the north wall
+            player.Send("frames 10");
+            Click(player, 960, 690);
             Assert.Contains("holeFrame", player.WaitForTree("ROOT/Door&Window", "holeFrame"));
+            Assert.Contains("at (2, 0, 3)", Where(player, "ROOT/Door&Window/0-0"));
         }
     }
 
