@@ -55,29 +55,16 @@ public class UIStyleMaterial : UIBase
     /// </summary>
     IEnumerator LoadHandles(int page)
     {
-        WWW www = new WWW(string.Format(script.common.IUrl.GoodsByCate, HandleCategory, page));
-        yield return www;
-        if (www.error != null)
+        return Fetch(string.Format(script.common.IUrl.GoodsByCate, HandleCategory, page), data =>
         {
-            yield break;
-        }
-        JsonData json = JsonMapper.ToObject(www.text);
-        if (json["code"].ToString() != "200")
-        {
-            CommonUtils.SetTips(true, json["data"].ToString());
-            yield break;
-        }
-        JsonData data = json["data"];
-        CommonUtils.SetPageCount(m_pageItemObj, int.Parse(data["page_count"].ToString()));
-        for (int i = m_itemGrid.childCount - 1; i >= 0; i--)
-        {
-            Destroy(m_itemGrid.GetChild(i).gameObject);
-        }
-        // The last entry of data is page_count.
-        for (int i = 0; i < data.Count - 1; i++)
-        {
-            AddItem(data[i]["goods_id"].ToString(), data[i]["name"].ToString(), data[i]["img"].ToString());
-        }
+            CommonUtils.SetPageCount(m_pageItemObj, int.Parse(data["page_count"].ToString()));
+            ClearItems();
+            // The last entry of data is page_count.
+            for (int i = 0; i < data.Count - 1; i++)
+            {
+                AddItem(data[i]["goods_id"].ToString(), data[i]["name"].ToString(), data[i]["img"].ToString());
+            }
+        });
     }
 
     /// <summary>
@@ -85,30 +72,21 @@ public class UIStyleMaterial : UIBase
     /// </summary>
     IEnumerator LoadTypes()
     {
-        WWW www = new WWW(script.common.IUrl.Material_Type);
-        yield return www;
-        if (www.error != null)
+        yield return Fetch(script.common.IUrl.Material_Type, data =>
         {
-            yield break;
-        }
-        JsonData json = JsonMapper.ToObject(www.text);
-        if (json["code"].ToString() != "200")
-        {
-            CommonUtils.SetTips(true, json["data"].ToString());
-            yield break;
-        }
-        for (int i = 0; i < json["data"].Count; i++)
-        {
-            int id = int.Parse(json["data"][i]["id"].ToString());
-            GameObject btn = Instantiate(Resources.Load<GameObject>("MaterialChange/Tihuan_Prefab/materialType"), m_typeGrid);
-            btn.name = id.ToString();
-            btn.transform.Find("Text").GetComponent<Text>().text = json["data"][i]["name"].ToString();
-            btn.GetComponent<Button>().onClick.AddListener(() =>
+            for (int i = 0; i < data.Count; i++)
             {
-                m_typeID = id;
-                StartCoroutine(LoadMaterials(id, 1));
-            });
-        }
+                int id = int.Parse(data[i]["id"].ToString());
+                GameObject btn = Instantiate(Resources.Load<GameObject>("MaterialChange/Tihuan_Prefab/materialType"), m_typeGrid);
+                btn.name = id.ToString();
+                btn.transform.Find("Text").GetComponent<Text>().text = data[i]["name"].ToString();
+                btn.GetComponent<Button>().onClick.AddListener(() =>
+                {
+                    m_typeID = id;
+                    StartCoroutine(LoadMaterials(id, 1));
+                });
+            }
+        });
         yield return LoadMaterials(0, 1);
     }
 
@@ -117,7 +95,24 @@ public class UIStyleMaterial : UIBase
     /// </summary>
     IEnumerator LoadMaterials(int typeID, int page)
     {
-        WWW www = new WWW(string.Format(script.common.IUrl.Material_Class, typeID, page));
+        return Fetch(string.Format(script.common.IUrl.Material_Class, typeID, page), data =>
+        {
+            CommonUtils.SetPageCount(m_pageItemObj, int.Parse(data["extend_data"]["page_total"].ToString()));
+            ClearItems();
+            // The last entry of data is extend_data, the page count.
+            for (int i = 0; i < data.Count - 1; i++)
+            {
+                AddItem(data[i]["id"].ToString(), data[i]["name"].ToString(), data[i]["image"].ToString());
+            }
+        });
+    }
+
+    /// <summary>
+    /// Asks the server and hands the answer's data on; a refusal shows its tip.
+    /// </summary>
+    IEnumerator Fetch(string url, System.Action<JsonData> onData)
+    {
+        WWW www = new WWW(url);
         yield return www;
         if (www.error != null)
         {
@@ -129,16 +124,14 @@ public class UIStyleMaterial : UIBase
             CommonUtils.SetTips(true, json["data"].ToString());
             yield break;
         }
-        JsonData data = json["data"];
-        CommonUtils.SetPageCount(m_pageItemObj, int.Parse(data["extend_data"]["page_total"].ToString()));
+        onData(json["data"]);
+    }
+
+    private void ClearItems()
+    {
         for (int i = m_itemGrid.childCount - 1; i >= 0; i--)
         {
             Destroy(m_itemGrid.GetChild(i).gameObject);
-        }
-        // The last entry of data is extend_data, the page count.
-        for (int i = 0; i < data.Count - 1; i++)
-        {
-            AddItem(data[i]["id"].ToString(), data[i]["name"].ToString(), data[i]["image"].ToString());
         }
     }
 

@@ -24,18 +24,6 @@ public class CatalogueTests
         return tree;
     }
 
-    /// <summary>Logs in and opens template room 901 (a 5 m by 4 m room with a sofa and a tea table), so that a house is drawn.</summary>
-    static PlayerSession InATemplateRoom(ShopProcess shop)
-    {
-        PlayerSession player = MainSceneTests.LogIn(shop);
-        player.Send("click " + Main + "tags/Toggle1");
-        player.WaitForTree(Main + "panel/panel_1/list", "现代客厅");
-        player.Send("click " + Main + "panel/panel_1/list/content/901");
-        player.WaitForTree("Model", "&1003");
-        player.WaitForTree("TopCanvas", "TopCanvas", 1);
-        return player;
-    }
-
     internal static string OpenModelLibrary(PlayerSession player)
     {
         player.Send("click " + Main + "tags/Toggle2");
@@ -46,7 +34,7 @@ public class CatalogueTests
     public void ACategoryListsItsGoodsWithThumbnailsPageByPage()
     {
         using (var shop = new ShopProcess())
-        using (var player = InATemplateRoom(shop))
+        using (var player = ViewCameraTests.InATemplateRoom(shop))
         {
             OpenModelLibrary(player);
             string goods = Until(player, Goods, t => Regex.Matches(t, "frame  rawimage").Count == 8);
@@ -69,7 +57,7 @@ public class CatalogueTests
     public void GoodsAreFoundByKeywordByColourAndByBrand()
     {
         using (var shop = new ShopProcess())
-        using (var player = InATemplateRoom(shop))
+        using (var player = ViewCameraTests.InATemplateRoom(shop))
         {
             OpenModelLibrary(player);
             player.Send("type " + List + "Search/Input 沙发");
@@ -98,7 +86,7 @@ public class CatalogueTests
     {
         const string Hall = Main + "panel/panel_4/";
         using (var shop = new ShopProcess())
-        using (var player = InATemplateRoom(shop))
+        using (var player = ViewCameraTests.InATemplateRoom(shop))
         {
             player.Send("click " + Main + "tags/Toggle4");
             string brands = player.WaitForTree(Hall + "list", "thumbs/6.png");
@@ -188,7 +176,7 @@ public class CatalogueTests
     public void AClickedGoodIsPlacedAtTheMouseAndASecondCopyComesFromTheCache()
     {
         using (var shop = new ShopProcess())
-        using (var player = InATemplateRoom(shop))
+        using (var player = ViewCameraTests.InATemplateRoom(shop))
         {
             OpenModelLibrary(player);
             // The plan view looks down on the room's middle, (2.5, 2): the lamp goes where the mouse points on the floor.
@@ -209,7 +197,7 @@ public class CatalogueTests
     public void ASelectedGoodsDetailShowsItsSellerAndLinkBesideRecommendedGoods()
     {
         using (var shop = new ShopProcess())
-        using (var player = InATemplateRoom(shop))
+        using (var player = ViewCameraTests.InATemplateRoom(shop))
         {
             OpenModelLibrary(player);
             player.Send("mouse 960 540");

@@ -19,16 +19,7 @@ public class ClosetTests
     internal static PlayerSession Open(ShopProcess shop, string module, bool room = true)
     {
         PlayerSession p = MainSceneTests.LogIn(shop);
-        p.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
-        // The catalogue's loading opens the welcome panel again as each of its trees ends: it has ended when the side
-        // bar stays the same for 60 frames and the loading window is gone.
-        string before;
-        do
-        {
-            before = p.Tree("Canvas/UIMain");
-            p.Send("frames 60");
-        }
-        while (p.Tree("Canvas/UIMain") != before || p.Tree("TopCanvas").Contains("UIProgress"));
+        HouseDrawingTests.Settle(p, "暂无户型图");
         if (room)
         {
             p.Send("click Canvas/UIWelcomePanel/btns/draw");

@@ -65,14 +65,8 @@ public class HardDecorationPart2Tests
 
     public static PlayerSession InARoom(ShopProcess shop, string module = null)
     {
-        PlayerSession player = MainSceneTests.LogIn(shop);
-        player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
-        player.Send("click Canvas/UIWelcomePanel/btns/draw");
-        player.Send("frames 20");
-        foreach (int[] p in new[] { new[] { 960, 540 }, new[] { 1320, 540 }, new[] { 1320, 810 }, new[] { 960, 810 }, new[] { 960, 540 } })
-            Click(player, p[0], p[1]);
-        player.Send("key Escape");
-        player.Send("key Escape");
+        PlayerSession player = HouseDrawingTests.StartDrawing(shop);
+        HouseDrawingTests.DrawRoom(player);
         if (module != null)
         {
             player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");

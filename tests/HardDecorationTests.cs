@@ -16,14 +16,8 @@ public class HardDecorationTests
     /// <summary>Logs in, draws the room from the welcome panel and enters hard decoration from the tool menu.</summary>
     public static PlayerSession InHardDecoration(ShopProcess shop)
     {
-        PlayerSession player = MainSceneTests.LogIn(shop);
-        player.WaitForTree("Canvas/UIWelcomePanel", "暂无户型图");
-        player.Send("click Canvas/UIWelcomePanel/btns/draw");
-        player.Send("frames 20");
-        foreach (int[] p in new[] { new[] { 960, 540 }, new[] { 1320, 540 }, new[] { 1320, 810 }, new[] { 960, 810 }, new[] { 960, 540 } })
-            Click(player, p[0], p[1]);
-        player.Send("key Escape");
-        player.Send("key Escape");
+        PlayerSession player = HouseDrawingTests.StartDrawing(shop);
+        HouseDrawingTests.DrawRoom(player);
         player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
         player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/YingZhuang");
         player.WaitForTree("Canvas/UIHardFitting", "退出硬装");

@@ -8,6 +8,7 @@ public class ModellerPlayerTests
     static PlayerSession HardDecoration(ShopProcess shop)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
+        HouseDrawingTests.Settle(player, "暂无户型图");
         player.Send("click Canvas/UIWelcomePanel/close");
         player.Send("frames 60");
         player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");

@@ -27,25 +27,11 @@ public class RenderTests
     {
         File.WriteAllText(shop.StateFile("orders"), Plan);
         PlayerSession player = MainSceneTests.LogIn(shop);
-        player.WaitForTree("Canvas/UIWelcomePanel", "801  button");
-        Settle(player);
+        HouseDrawingTests.Settle(player, "801  button");
         player.Send("click Canvas/UIWelcomePanel/list/content/801");
         player.WaitForTree("Model", "TheLight");
         player.WaitForTree("ROOT", "Room0_Floor");
         return player;
-    }
-
-    /// <summary>The catalogue's loading opens the welcome panel again as each of its trees ends: it has ended when the side bar
-    /// stays the same for 60 frames and the loading window is gone.</summary>
-    static void Settle(PlayerSession player)
-    {
-        string before;
-        do
-        {
-            before = player.Tree("Canvas/UIMain");
-            player.Send("frames 60");
-        }
-        while (player.Tree("Canvas/UIMain") != before || player.Tree("TopCanvas").Contains("UIProgress"));
     }
 
     /// <summary>Opens the render side panel and, from it, the render settings.</summary>
@@ -112,7 +98,7 @@ public class RenderTests
         using (var shop = new ShopProcess())
         using (var player = MainSceneTests.LogIn(shop))
         {
-            Settle(player);
+            HouseDrawingTests.Settle(player, "暂无户型图");
             player.Send("click Canvas/UIMain/bg/tags/Toggle1");
             player.WaitForTree("Canvas/UIMain/bg/panel/panel_1/list", "901  button");
             player.Send("click Canvas/UIMain/bg/panel/panel_1/list/content/901"); // a template room: a plan, but no order of the user's

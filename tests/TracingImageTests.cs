@@ -28,7 +28,7 @@ public class TracingImageTests
     static PlayerSession ImportPlan(ShopProcess shop)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
-        player.Send("frames 1");
+        HouseDrawingTests.Settle(player, "暂无户型图");
         player.Send("click Canvas/UIWelcomePanel/btns/trace");
         player.Send("pick " + MakePlan(player.PersistentFolder));
         player.Send("frames 3");

@@ -13,6 +13,7 @@ public class ViewCameraTests
     internal static PlayerSession InATemplateRoom(ShopProcess shop)
     {
         PlayerSession player = MainSceneTests.LogIn(shop);
+        HouseDrawingTests.Settle(player, "暂无户型图");
         player.Send("click Canvas/UIMain/bg/tags/Toggle1");
         player.WaitForTree("Canvas/UIMain/bg/panel/panel_1/list", "现代客厅");
         player.Send("click Canvas/UIMain/bg/panel/panel_1/list/content/901");
