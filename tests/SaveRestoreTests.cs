@@ -55,7 +55,6 @@ public class SaveRestoreTests
         Assert.Contains("保存成功", player.WaitForTree("TopCanvas", "保存成功"));
     }
 
-    /// <summary>The orders the server keeps (read again while the server is writing them).</summary>
     /// <summary>Picks an option of a dropdown once the server's list has filled it.</summary>
     static void Pick(PlayerSession player, string dropdown, string option)
     {
@@ -63,6 +62,7 @@ public class SaveRestoreTests
             player.Send("set " + dropdown + " " + option);
     }
 
+    /// <summary>The orders the server keeps (read again while the server is writing them).</summary>
     static JArray Orders(ShopProcess shop)
     {
         for (int i = 0; ; i++)
