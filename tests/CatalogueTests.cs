@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -11,18 +10,6 @@ using Xunit;
 public class CatalogueTests
 {
     internal const string Main = "Canvas/UIMain/bg/", List = Main + "panel/UICommSliderPanel/", Goods = List + "Scroll/Viewport/Content";
-
-    /// <summary>Runs frames until the tree below <paramref name="path"/> passes <paramref name="test"/>; returns that tree (or the last one).</summary>
-    static string Until(PlayerSession player, string path, Func<string, bool> test)
-    {
-        string tree = player.Tree(path);
-        for (int i = 0; i < 100 && !test(tree); i++)
-        {
-            player.Send("frames 3");
-            tree = player.Tree(path);
-        }
-        return tree;
-    }
 
     internal static string OpenModelLibrary(PlayerSession player)
     {
@@ -37,17 +24,17 @@ public class CatalogueTests
         using (var player = ViewCameraTests.InATemplateRoom(shop))
         {
             OpenModelLibrary(player);
-            string goods = Until(player, Goods, t => Regex.Matches(t, "frame  rawimage").Count == 8);
+            string goods = player.Until(Goods, t => Regex.Matches(t, "frame  rawimage").Count == 8);
             Assert.Contains("1001  button", goods);
             Assert.DoesNotContain("1009", goods);
             Assert.Contains("1/2页", player.Tree(List + "Page"));
             player.Send("click " + List + "Page/pageItem(Clone)/next");
-            goods = Until(player, Goods, t => t.Contains("1013") && !t.Contains("1001"));
+            goods = player.Until(Goods, t => t.Contains("1013") && !t.Contains("1001"));
             Assert.Contains("1009  button", goods);
             Assert.Contains("2/2页", player.Tree(List + "Page"));
             player.Send("click " + Main + "modelGrid/2");
             player.Send("click " + Main + "modelGrid/2/panel/21/grid/211");
-            goods = Until(player, Goods, t => t.Contains("1018") && !t.Contains("1013"));
+            goods = player.Until(Goods, t => t.Contains("1018") && !t.Contains("1013"));
             Assert.Contains("1011  button", goods);
             Assert.Contains("1/1页", player.Tree(List + "Page"));
         }
@@ -62,20 +49,20 @@ public class CatalogueTests
             OpenModelLibrary(player);
             player.Send("type " + List + "Search/Input 沙发");
             player.Send("click " + List + "Search/Button");
-            string goods = Until(player, Goods, t => t.Contains("1016") && !t.Contains("1003"));
+            string goods = player.Until(Goods, t => t.Contains("1016") && !t.Contains("1003"));
             Assert.True(new[] { "1001", "1002", "1014", "1015" }.All(goods.Contains), goods);
             player.Send("type " + List + "Search/Input 冰箱");
             player.Send("click " + List + "Search/Button");
             Assert.Contains("暂无商品", player.WaitForTree("TopCanvas", "暂无商品"));
-            Assert.DoesNotContain("button", Until(player, Goods, t => !t.Contains("button")));
+            Assert.DoesNotContain("button", player.Until(Goods, t => !t.Contains("button")));
             player.Send("click " + List + "Filter/Color");
             player.Send("click " + List + "Filter/Color/Template/1");
-            goods = Until(player, Goods, t => t.Contains("1006"));
+            goods = player.Until(Goods, t => t.Contains("1006"));
             Assert.Contains("1004  button", goods);
             Assert.DoesNotContain("1001", goods);
             player.Send("click " + List + "Filter/Brand");
             player.Send("click " + List + "Filter/Brand/Template/3");
-            goods = Until(player, Goods, t => t.Contains("1004") && !t.Contains("1006"));
+            goods = player.Until(Goods, t => t.Contains("1004") && !t.Contains("1006"));
             Assert.Contains("1004  button", goods);
             Assert.Contains("text \"森林物语\"", player.Tree(List + "Filter/Brand/Label"));
         }
@@ -93,14 +80,14 @@ public class CatalogueTests
             Assert.Contains("thumbs/1.png", brands);
             Assert.Contains("1/2页", player.Tree(Hall + "bottom"));
             player.Send("click " + Hall + "bottom/pageItem(Clone)/next");
-            brands = Until(player, Hall + "list", t => t.Contains("thumbs/8.png") && !t.Contains("thumbs/1.png"));
+            brands = player.Until(Hall + "list", t => t.Contains("thumbs/8.png") && !t.Contains("thumbs/1.png"));
             Assert.Contains("thumbs/7.png", brands);
             player.Send("click " + Hall + "panel_0/obj/1");
-            brands = Until(player, Hall + "list", t => t.Contains("thumbs/6.png") && !t.Contains("thumbs/8.png"));
+            brands = player.Until(Hall + "list", t => t.Contains("thumbs/6.png") && !t.Contains("thumbs/8.png"));
             Assert.DoesNotContain("thumbs/3.png", brands);
             player.Send("type " + Hall + "search 雅");
             player.Send("click " + Hall + "searchBtn");
-            brands = Until(player, Hall + "list", t => t.Contains("thumbs/7.png"));
+            brands = player.Until(Hall + "list", t => t.Contains("thumbs/7.png"));
             Assert.Contains("thumbs/2.png", brands);
             Assert.DoesNotContain("thumbs/1.png", brands);
             player.Send("click " + Hall + "list/content/7");
@@ -129,11 +116,11 @@ public class CatalogueTests
                 Assert.Contains("2020-04-22 10:00:00", plans);
                 Assert.Contains("1/2页", player.Tree(My + "bottom"));
                 player.Send("click " + My + "bottom/pageItem(Clone)/next");
-                plans = Until(player, My + "list", t => t.Contains("客厅1\"") && !t.Contains("书房12"));
+                plans = player.Until(My + "list", t => t.Contains("客厅1\"") && !t.Contains("书房12"));
                 Assert.Contains("客厅2", plans);
                 player.Send("type " + My + "search 书房");
                 player.Send("click " + My + "searchBtn");
-                plans = Until(player, My + "list", t => t.Contains("书房4") && !t.Contains("客厅"));
+                plans = player.Until(My + "list", t => t.Contains("书房4") && !t.Contains("客厅"));
                 Assert.Contains("书房8", plans);
                 player.Send("set " + My + "kind 1");
                 string favourites = player.WaitForTree(My + "list", "thumbs/1001.png");
@@ -155,7 +142,7 @@ public class CatalogueTests
             Assert.Contains("现代客厅", rooms);
             player.Send("type " + Rooms + "search 卧室");
             player.Send("click " + Rooms + "searchBtn");
-            rooms = Until(player, Rooms + "list", t => !t.Contains("现代客厅"));
+            rooms = player.Until(Rooms + "list", t => !t.Contains("现代客厅"));
             Assert.Contains("中式卧室", rooms);
             player.Send("type " + Rooms + "search 厨房");
             player.Send("click " + Rooms + "searchBtn");
@@ -185,11 +172,11 @@ public class CatalogueTests
             string lamp = Regex.Match(player.WaitForTree("Model", "&1006"), @"\S+&1006").Value;
             player.Send("click " + Goods + "/1008");
             string picture = Regex.Match(player.WaitForTree("Model", "&1008"), @"\S+&1008").Value;
-            Assert.Matches(@"layer Jiaju_floor, position \(2\.5, -?0\.\d, 2\.0\), components .*TuoDongFloor", Info(player, "Model/" + lamp));
-            Assert.Matches(@"layer Jiaju_wall, .*TuoDongQiangMian", Info(player, "Model/" + picture));
+            Assert.Matches(@"layer Jiaju_floor, position \(2\.5, -?0\.\d, 2\.0\), components .*TuoDongFloor", player.Ask("info Model/" + lamp));
+            Assert.Matches(@"layer Jiaju_wall, .*TuoDongQiangMian", player.Ask("info Model/" + picture));
             shop.Dispose();
             player.Send("click " + Goods + "/1006");
-            Assert.Equal(2, Regex.Matches(Until(player, "Model", t => Regex.Matches(t, "&1006").Count == 2), "&1006").Count);
+            Assert.Equal(2, Regex.Matches(player.Until("Model", t => Regex.Matches(t, "&1006").Count == 2), "&1006").Count);
         }
     }
 
@@ -217,14 +204,4 @@ public class CatalogueTests
         }
     }
 
-    static string Info(PlayerSession player, string path)
-    {
-        string marker = "--info " + Guid.NewGuid().ToString("N");
-        int start = player.Output.Length;
-        player.Send("info " + path);
-        player.Send("echo " + marker);
-        player.WaitFor(marker);
-        string all = player.Output;
-        return all.Substring(start, all.IndexOf(marker, start) - start);
-    }
 }

@@ -82,17 +82,6 @@ public class ClosetTests
         return made;
     }
 
-    /// <summary>The Player's line about an object: its position, rotation and scale, its mesh, its box.</summary>
-    internal static string Where(PlayerSession p, string path)
-    {
-        string marker = "--where " + System.Guid.NewGuid().ToString("N");
-        int start = p.Output.Length;
-        p.Send("where " + path);
-        p.Send("echo " + marker);
-        p.WaitFor(marker);
-        return p.Output.Substring(start, p.Output.IndexOf(marker, start) - start);
-    }
-
     /// <summary>The three numbers after a label of a where line ("at", "rotation", "scale", "box").</summary>
     internal static float[] Vec(string where, string label)
     {
@@ -149,20 +138,20 @@ public class ClosetTests
         using (var p = Open(shop, "yigui"))
         {
             string unit = Drop(p, "11001", "单元柜", "1.6 0.5 0.01");
-            float[] at = Vec(Where(p, unit), "at");
-            Assert.Equal(new float[] { 0, 0, 0 }, Vec(Where(p, unit), "rotation"));
+            float[] at = Vec(p.Where(unit), "at");
+            Assert.Equal(new float[] { 0, 0, 0 }, Vec(p.Where(unit), "rotation"));
             Assert.Equal(1f, at[1], 3);                      // on the floor: half its 2 m height up
             Assert.InRange(at[2], 0.3f, 0.4f);                // its back (0.289 behind it) on the wall
             Assert.Matches("input \"\\d+\"", p.Tree("Canvas/SizeText"));
             string next = Drop(p, "11001", "单元柜", "2.35 0.5 0.01");
-            float[] at2 = Vec(Where(p, next), "at");
+            float[] at2 = Vec(p.Where(next), "at");
             Assert.Equal(at[0] + 0.8f, at2[0], 2);            // side by side with the first
             Assert.Equal(at[2], at2[2], 3);
             p.Send("click " + Window + "DingZhi_UI/YiGui_Menu/Viewport/Content/1382");
             p.WaitForTree(Goods, "14001");
             string shelf = Drop(p, "14001", "层板", at[0].ToString(CultureInfo.InvariantCulture) + " 1.2 0.45");
             Assert.Contains(shelf, p.Tree(unit));
-            Assert.Equal(0.764f, Vec(Where(p, unit + "/" + shelf), "scale")[0], 3);   // between the sides
+            Assert.Equal(0.764f, Vec(p.Where(unit + "/" + shelf), "scale")[0], 3);   // between the sides
         }
     }
 
@@ -175,19 +164,19 @@ public class ClosetTests
         using (var p = Open(shop, "yigui"))
         {
             string unit = Drop(p, "11001", "单元柜", "1.6 0.5 0.01");
-            float x = Vec(Where(p, unit), "at")[0];
+            float x = Vec(p.Where(unit), "at")[0];
             Click(p, Num(x) + " 0.04 0.64");                   // the plinth: the cabinet itself
             Assert.Contains("input \"800\"", p.WaitForTree(Attr + "parameter/default/row0", "800"));
             p.Send("type " + Attr + "parameter/default/row0/InputField 1000");
             p.Send("key Return");
             p.Send("type " + Attr + "parameter/default/row4/InputField 100");
             p.Send("key Return");
-            string where = Where(p, unit);
+            string where = p.Where(unit);
             Assert.Equal(1.25f, Vec(where, "scale")[0], 3);
             Assert.Equal(1.1f, Vec(where, "at")[1], 3);         // 100 mm off the floor
-            Assert.Equal(0.995f, Vec(Where(p, unit + "/chouti_1"), "scale")[0] * 1.25f, 3);
+            Assert.Equal(0.995f, Vec(p.Where(unit + "/chouti_1"), "scale")[0] * 1.25f, 3);
             p.Send("click " + Tools + "Board");
-            float right = Vec(Where(p, unit), "at")[0] + 0.5f;
+            float right = Vec(p.Where(unit), "at")[0] + 0.5f;
             Click(p, Num(right) + " 1.2 0.35");                // its right side board
             Assert.Contains("input \"18\"", p.WaitForTree(Attr + "parameter/default/row0", "\"18\""));
             p.Send("click " + Tools + "Closet");
@@ -209,18 +198,18 @@ public class ClosetTests
         using (var p = Open(shop, "yigui"))
         {
             string unit = Drop(p, "11001", "单元柜", "1.6 0.5 0.01");
-            float drawer = Vec(Where(p, unit + "/chouti_1"), "at")[2];
+            float drawer = Vec(p.Where(unit + "/chouti_1"), "at")[2];
             p.Send("click " + Tools + "OpenDoor");
-            Assert.Equal(270f, Vec(Where(p, unit + "/pingbanmen"), "rotation")[1], 1);   // turned out about its left edge
-            Assert.Equal(drawer + 0.289f, Vec(Where(p, unit + "/chouti_1"), "at")[2], 3); // out by half the depth
+            Assert.Equal(270f, Vec(p.Where(unit + "/pingbanmen"), "rotation")[1], 1);   // turned out about its left edge
+            Assert.Equal(drawer + 0.289f, Vec(p.Where(unit + "/chouti_1"), "at")[2], 3); // out by half the depth
             p.Send("click " + Tools + "OpenDoor");
-            Assert.Equal(0f, Vec(Where(p, unit + "/pingbanmen"), "rotation")[1], 1);
-            Assert.Equal(drawer, Vec(Where(p, unit + "/chouti_1"), "at")[2], 3);
+            Assert.Equal(0f, Vec(p.Where(unit + "/pingbanmen"), "rotation")[1], 1);
+            Assert.Equal(drawer, Vec(p.Where(unit + "/chouti_1"), "at")[2], 3);
             p.Send("click " + Tools + "Board");
-            Click(p, Num(Vec(Where(p, unit), "at")[0]) + " 1.4 0.647");   // the door
+            Click(p, Num(Vec(p.Where(unit), "at")[0]) + " 1.4 0.647");   // the door
             p.Send("set " + Attr + "openMode/Dropdown 右开");
             p.Send("click " + Tools + "OpenDoor");
-            Assert.Equal(90f, Vec(Where(p, unit + "/pingbanmen"), "rotation")[1], 1);   // about its right edge now
+            Assert.Equal(90f, Vec(p.Where(unit + "/pingbanmen"), "rotation")[1], 1);   // about its right edge now
             p.Send("click " + Tools + "OpenDoor");
             p.Send("click " + Tools + "Closet");
             p.Send("click " + Tools + "ShowState/Cabinets");
@@ -255,8 +244,8 @@ public class ClosetTests
     static string[] TwoBaseCabinets(PlayerSession p)
     {
         string a = Drop(p, "21001", "地柜", "1.6 0.5 0.01"), b = Drop(p, "21001", "地柜", "2.38 0.5 0.01");
-        Assert.Equal(Vec(Where(p, a), "at")[0] + 0.8f, Vec(Where(p, b), "at")[0], 2);
-        return new[] { a, b, Num(Vec(Where(p, a), "at")[0]) + " 0.82 0.3", Num(Vec(Where(p, b), "at")[0]) + " 0.82 0.3" };
+        Assert.Equal(Vec(p.Where(a), "at")[0] + 0.8f, Vec(p.Where(b), "at")[0], 2);
+        return new[] { a, b, Num(Vec(p.Where(a), "at")[0]) + " 0.82 0.3", Num(Vec(p.Where(b), "at")[0]) + " 0.82 0.3" };
     }
 
     [Fact]
@@ -272,7 +261,7 @@ public class ClosetTests
             Place(p, "taimianBtn", "Canvas/UITaiMian/bg/sure", c[2], c[3]);
             p.WaitForTree("", "qiandang");
             Assert.Single(Parts(p, "taimian"));                   // one slab over both cabinets
-            string top = Where(p, "taimian");
+            string top = p.Where("taimian");
             Assert.Equal(0.82f, Vec(top, "at")[1], 3);           // on their tops: 100 mm legs and 720 mm
             Assert.True(int.Parse(Regex.Match(top, @"mesh (\d+) vertices").Groups[1].Value) > 24, top); // not a plain box: the sink's hole
             Place(p, "dingxianBtn", Trim, c[2], c[3]);
@@ -312,14 +301,14 @@ public class ClosetTests
             string unit = Drop(p, "11001", "单元柜", "1.6 0.5 0.01");
             string handle = unit + "/pingbanmen/handle_bar";
             p.WaitForTree(unit, "handle_bar");
-            float[] centre = Vec(Where(p, handle), "at");
+            float[] centre = Vec(p.Where(handle), "at");
             p.Send("click " + Tools + "Board");
             Click(p, Num(centre[0]) + " 1.4 0.647");             // the door
             string row = Attr + "styleReplacement/UIStyleBashou(Clone)/Items/UIStyleBaShouItem(Clone)/";
             p.WaitForTree(row.TrimEnd('/'), "Delete");
             p.Send("click " + row + "Position");
             p.Send("click " + row + "PositionPanel/RightDown");
-            string moved = Where(p, handle);
+            string moved = p.Where(handle);
             Assert.NotEqual(centre, Vec(moved, "at"));              // off the centre of the door
             Assert.Equal(90f, Vec(moved, "rotation")[2], 1);        // and turned as the row's angle says
             p.Send("click " + row + "Delete");
@@ -344,7 +333,7 @@ public class ClosetTests
             for (var watch = Stopwatch.StartNew(); (units == null || units.Length == 0) && watch.Elapsed.TotalSeconds < 20; p.Send("frames 3"))
                 units = Parts(p, "单元柜");
             Assert.Single(units);
-            string where = Where(p, units[0]);
+            string where = p.Where(units[0]);
             Assert.Equal(new float[] { 1.628f, 1, 0.349f }, Vec(where, "at"));
             Assert.Equal(new float[] { 0.8f, 2, 0.578f }, Vec(where, "box"));
             string boards = p.Tree(units[0]);

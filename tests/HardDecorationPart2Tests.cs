@@ -55,7 +55,7 @@ public class HardDecorationPart2Tests
             Assert.Equal(5, Count(player, Region, "Room0_Floor_ER_Plane"));
             player.Send("click Canvas/EditorBtn"); // finished: the regions lie on the floor
             player.Send("frames 30");
-            Assert.Contains("EditRegion_Room0_Floor at (2, 0.005, 1.5)", Where(player, Region));
+            Assert.Contains("EditRegion_Room0_Floor at (2, 0.005, 1.5)", player.Where(Region));
             EditFloorRegions(player); // editing again, its clear restores the whole floor
             player.Send("click Canvas/UIComm/FloorTile/bar/clean");
             Assert.Equal(1, Count(player, Region, "Room0_Floor_ER_Plane"));
@@ -76,21 +76,10 @@ public class HardDecorationPart2Tests
         return player;
     }
 
-    static string Info(PlayerSession player, string model)
-    {
-        string marker = "--info " + System.Guid.NewGuid().ToString("N");
-        int start = player.Output.Length;
-        player.Send("info Model/" + model);
-        player.Send("echo " + marker);
-        player.WaitFor(marker);
-        string all = player.Output;
-        return all.Substring(start, all.IndexOf(marker, start) - start);
-    }
-
     static string Placed(PlayerSession player, string good)
     {
         string model = Regex.Match(player.WaitForTree("Model", "&" + good), @"\S+&" + good).Value;
-        return Where(player, "Model/" + model);
+        return player.Where("Model/" + model);
     }
 
     [Fact]
@@ -105,7 +94,7 @@ public class HardDecorationPart2Tests
             player.Send("mouse 960 540");
             player.Send("click " + Goods + "70091");
             Assert.Matches(@"at \(2, 0\.9\d*, 1\.5\)", Placed(player, "70091")); // on the roof where the mouse points
-            Assert.Contains("TuoDongRoof", Info(player, Regex.Match(player.Tree("Model"), @"\S+&70091").Value));
+            Assert.Contains("TuoDongRoof", player.Ask("info Model/" + Regex.Match(player.Tree("Model"), @"\S+&70091").Value));
             player.Send("click Canvas/UIComm/FloorTile/pattern/3D");
             player.Send("frames 40");
             player.Send("click Canvas/UICeiling/panel/grid/Toggle1"); // 顶角线: its section lofted round the room under the ceiling
@@ -113,7 +102,7 @@ public class HardDecorationPart2Tests
             player.Send("click " + Goods + "70101");
             player.Send("frames 60");
             Click(player, 960, 540);
-            Assert.Contains("mesh 64 vertices", Where(player, Floor + "/CeilingLine_00")); // hung on the clicked floor, at the walls' top
+            Assert.Contains("mesh 64 vertices", player.Where(Floor + "/CeilingLine_00")); // hung on the clicked floor, at the walls' top
             player.Send("click Canvas/UICeiling/panel/closeBtn");
             string canvas = player.Tree("Canvas");
             Assert.DoesNotContain("UICeiling", canvas);
@@ -131,17 +120,17 @@ public class HardDecorationPart2Tests
             PickGood(player, 6, "70051"); // 踢脚线, its section from the server
             Click(player, 960, 492);
             const string Skirting = "ROOT/HouseFloor/Room0_Floor/KickingLine_0";
-            string laid = Where(player, Skirting);
+            string laid = player.Where(Skirting);
             Assert.Contains("mesh 64 vertices", laid); // along the four walls
             Click(player, 960, 586); // the skirting at the north wall: its section settings and the delete button
             player.Send("set Canvas/UILineSection/panel/offsetX/Slider 500");
-            Assert.NotEqual(Regex.Match(laid, "uv0 .*").Value, Regex.Match(Where(player, Skirting), "uv0 .*").Value);
+            Assert.NotEqual(Regex.Match(laid, "uv0 .*").Value, Regex.Match(player.Where(Skirting), "uv0 .*").Value);
             player.Send("click Canvas/UIDel/m_bg/delBtn");
-            Assert.Contains("no object at", Where(player, Skirting));
+            Assert.Contains("no object at", player.Where(Skirting));
             Assert.DoesNotContain("UILineSection", player.Tree("Canvas"));
             PickGood(player, 8, "70071"); // 装饰线 round the clicked wall
             Click(player, 960, 600);
-            Assert.Contains("mesh", Where(player, NorthWall + "/DecoratingLine_Room0wall3"));
+            Assert.Contains("mesh", player.Where(NorthWall + "/DecoratingLine_Room0wall3"));
         }
     }
 
@@ -207,9 +196,9 @@ public class HardDecorationPart2Tests
             string sizes = player.Tree("Canvas/UIAttrParts/panel");
             Assert.Contains("text \"柱子\"", sizes);
             Assert.Contains("input \"2900\"", sizes); // the wall height
-            Assert.Contains("at (2.37, 0, 2.056)", Where(player, Column));
+            Assert.Contains("at (2.37, 0, 2.056)", player.Where(Column));
             player.Send("set Canvas/UIAttrParts/panel/width/Slider 600");
-            Assert.Contains("scale (0.6, 2.9, 1)", Where(player, Column));
+            Assert.Contains("scale (0.6, 2.9, 1)", player.Where(Column));
             Assert.Contains("    7\n", player.WaitForTree("ROOT/JieGouParent", "PointsParent")); // its eight handles
             player.Send("mouse 1000 600"); // dragged on the plan
             player.Send("down 0");
@@ -218,7 +207,7 @@ public class HardDecorationPart2Tests
             player.Send("mouse 1130 600");
             player.Send("frames 3");
             player.Send("up 0");
-            Assert.Contains("at (2.833, 0, 2.056)", Where(player, Column));
+            Assert.Contains("at (2.833, 0, 2.056)", player.Where(Column));
             player.Send("key Escape");
             player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
             player.Send("frames 40");
@@ -229,7 +218,7 @@ public class HardDecorationPart2Tests
             player.Send("frames 10");
             Click(player, 960, 690);
             Assert.Contains("holeFrame", player.WaitForTree("ROOT/Door&Window", "holeFrame"));
-            Assert.Contains("at (2, 0, 3)", Where(player, "ROOT/Door&Window/0-0"));
+            Assert.Contains("at (2, 0, 3)", player.Where("ROOT/Door&Window/0-0"));
         }
     }
 
@@ -240,7 +229,7 @@ public class HardDecorationPart2Tests
         using (var player = ClosetTests.Open(shop, "yigui"))
         {
             string unit = ClosetTests.Drop(player, "11001", "单元柜", "1.6 0.5 0.01");
-            ClosetTests.Click(player, ClosetTests.Num(ClosetTests.Vec(ClosetTests.Where(player, unit), "at")[0]) + " 0.04 0.64");
+            ClosetTests.Click(player, ClosetTests.Num(ClosetTests.Vec(player.Where(unit), "at")[0]) + " 0.04 0.64");
             const string Rows = ClosetTests.Attr + "parameter/default/";
             player.WaitForTree(Rows + "row2", "2000");
             Assert.Contains("input \"0\"", player.Tree(Rows + "row3")); // it stands square to the south wall
@@ -249,9 +238,9 @@ public class HardDecorationPart2Tests
             player.Send("set " + Rows + "row2/Slider 2200");
             player.Send("up 0");
             Assert.Contains("input \"2200\"", player.Tree(Rows + "row2"));
-            float[] scale = ClosetTests.Vec(ClosetTests.Where(player, unit), "scale");
+            float[] scale = ClosetTests.Vec(player.Where(unit), "scale");
             Assert.Equal(1.1f, scale[1], 3);
-            Assert.Equal(1.1f, ClosetTests.Vec(ClosetTests.Where(player, unit), "at")[1], 3); // still on the floor
+            Assert.Equal(1.1f, ClosetTests.Vec(player.Where(unit), "at")[1], 3); // still on the floor
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -33,25 +32,14 @@ public class HardDecorationTests
         player.Send("frames 10");
     }
 
-    public static string Where(PlayerSession player, string path)
-    {
-        string marker = "--where " + Guid.NewGuid().ToString("N");
-        int start = player.Output.Length;
-        player.Send("where " + path);
-        player.Send("echo " + marker);
-        player.WaitFor(marker);
-        string all = player.Output;
-        return all.Substring(start, all.IndexOf(marker, start) - start);
-    }
-
     /// <summary>Runs frames until the object at path exists; returns where it is.</summary>
     public static string WaitForObject(PlayerSession player, string path)
     {
-        string where = Where(player, path);
+        string where = player.Where(path);
         for (int i = 0; i < 60 && where.Contains("no object at"); i++)
         {
             player.Send("frames 3");
-            where = Where(player, path);
+            where = player.Where(path);
         }
         return where;
     }
@@ -98,7 +86,7 @@ public class HardDecorationTests
         {
             PickGood(player, 1, "70002"); // an 800 mm tile: laid straight (直铺) at its size
             Click(player, 960, 540);
-            Assert.Contains("picture \"Room0_Floor_ZhiPu\"", Where(player, Floor));
+            Assert.Contains("picture \"Room0_Floor_ZhiPu\"", player.Where(Floor));
             Click(player, 960, 492);
             string settings = player.Tree(Tiles);
             Assert.Contains("rawimage Room0_Floor_ZhiPu", settings);
@@ -112,7 +100,7 @@ public class HardDecorationTests
             Click(player, 960, 540); // the eyedropper takes the floor's tiles ...
             Click(player, 960, 600); // ... and the brush lays them on the wall
             player.Send("key Escape");
-            Assert.Contains("picture \"Room0wall3_ZhiPu\"", Where(player, NorthWall));
+            Assert.Contains("picture \"Room0wall3_ZhiPu\"", player.Where(NorthWall));
         }
     }
 
@@ -126,16 +114,16 @@ public class HardDecorationTests
             player.Send("click " + Patterns + "doubleGrid/brickItem(Clone)#5"); // 交错铺: two tiles
             player.Send("frames 30");
             Click(player, 960, 540);
-            string laid = Where(player, Floor);
+            string laid = player.Where(Floor);
             Assert.Contains("picture \"Room0_Floor_JiaoCuoPu\"", laid);
             Click(player, 960, 492);
             Assert.Equal(2, Regex.Matches(player.Tree(Tiles + "tiles"), "item\\(Clone\\)").Count);
             player.Send("set " + Tiles + "topBg/widthSlider 6"); // wider grout: the same pattern composed again
-            string grout = Where(player, Floor);
+            string grout = player.Where(Floor);
             Assert.NotEqual(Regex.Match(laid, "#\\w+").Value, Regex.Match(grout, "#\\w+").Value);
             player.Send("set " + Tiles + "offsetX/Slider 300");
             player.Send("set " + Tiles + "angle/Slider 45");
-            Assert.NotEqual(Regex.Match(grout, "uv0 \\S+ \\S+").Value, Regex.Match(Where(player, Floor), "uv0 \\S+ \\S+").Value);
+            Assert.NotEqual(Regex.Match(grout, "uv0 \\S+ \\S+").Value, Regex.Match(player.Where(Floor), "uv0 \\S+ \\S+").Value);
             player.Send("click " + Tiles + "tiles/item(Clone)#0/Btn"); // the first tile's own picture, from the material library
             player.WaitForTree("Canvas/UIStyleMaterial/panel/items", "80001  rawimage"); // its picture has come: it may be picked
             player.Send("click Canvas/UIStyleMaterial/panel/items/80001");
@@ -159,7 +147,7 @@ public class HardDecorationTests
             Click(player, 960, 650);
             player.WaitForTree("Canvas/UITools", "m_move");
             player.Send("click Canvas/UITools/Bg/tools_img(Clone)#1");
-            Assert.Contains("mesh 12 vertices", Where(player, "EditPoly")); // below 0.8 m, the band to 0.95 m, above
+            Assert.Contains("mesh 12 vertices", player.Where("EditPoly")); // below 0.8 m, the band to 0.95 m, above
             player.Send("click Canvas/EditorBtn");
             player.Send("frames 30");
             Click(player, 960, 492); // the floor's tiles
@@ -169,17 +157,17 @@ public class HardDecorationTests
             player.Send("mouse 960 540");
             WaitForObject(player, "Tile0");
             Click(player, 960, 540);
-            Assert.Contains("Tile0 at (2, 0, 2.228)", Where(player, "Tile0"));
+            Assert.Contains("Tile0 at (2, 0, 2.228)", player.Where("Tile0"));
             player.Send("click " + Goods + "70001");
             player.Send("mouse 1018 543"); // about 5 cm off the first tile's side: it snaps against it
             WaitForObject(player, "Tile1");
             player.Send("frames 5");
-            Assert.Contains("Tile1 at (2.6, 0, 2.228)", Where(player, "Tile1"));
+            Assert.Contains("Tile1 at (2.6, 0, 2.228)", player.Where("Tile1"));
             Click(player, 1018, 543);
             Click(player, 960, 492); // the floor's menu in the flat view cuts a 15 cm border strip off the floor
             player.WaitForTree("Canvas/UITools", "m_copy");
             player.Send("click Canvas/UITools/Bg/tools_img(Clone)#0");
-            Assert.Contains("mesh 20 vertices", Where(player, "EditPoly"));
+            Assert.Contains("mesh 20 vertices", player.Where("EditPoly"));
             player.Send("click " + Goods + "70001"); // a new tile dragged out from where it is put down pads copies of it
             player.Send("mouse 960 470");
             WaitForObject(player, "Tile2");
@@ -202,7 +190,7 @@ public class HardDecorationTests
             HardDecorationPart2Tests.EditFloorRegions(player); // the flattened floor: (x, z) is (960 + 108x, 540 + 108z)
             PickGood(player, 7, "70061"); // an 800 mm water-jet medallion
             Click(player, 1014, 594);
-            Assert.Contains("PinHua0 at (0.5, 0.012, 0.5)", Where(player, PinHua));
+            Assert.Contains("PinHua0 at (0.5, 0.012, 0.5)", player.Where(PinHua));
             Assert.Contains("deleteBtn", player.Tree("Canvas/UIMedallionReset"));
             player.Send("mouse 1057 637"); // its corner handle, dragged out along the diagonal
             player.Send("down 0");
@@ -211,11 +199,11 @@ public class HardDecorationTests
             player.Send("mouse 1111 691");
             player.Send("frames 3");
             player.Send("up 0");
-            Assert.Matches(@"scale \(1\.[3-9]\d*, 1, 1\.[3-9]", Where(player, PinHua));
+            Assert.Matches(@"scale \(1\.[3-9]\d*, 1, 1\.[3-9]", player.Where(PinHua));
             player.Send("click Canvas/UIMedallionReset/grid/resetBtn");
-            Assert.Contains("PinHua0 at (0.5, 0.012, 0.5) rotation (0, 0, 0) scale (1, 1, 1)", Where(player, PinHua));
+            Assert.Contains("PinHua0 at (0.5, 0.012, 0.5) rotation (0, 0, 0) scale (1, 1, 1)", player.Where(PinHua));
             player.Send("click Canvas/UIMedallionReset/grid/deleteBtn");
-            Assert.Contains("no object at", Where(player, PinHua));
+            Assert.Contains("no object at", player.Where(PinHua));
             Assert.DoesNotContain("UIMedallionReset", player.Tree("Canvas"));
         }
     }
@@ -240,13 +228,13 @@ public class HardDecorationTests
             player.WaitForTree(Tihuan + "rightPanel/allmaterial", "80001  rawimage"); // the library's pictures have come
             Assert.Contains("text \"部位3\"", player.Tree("Canvas/UITihuanMaterial/Bg"));
             string part = "Model/" + model + "/Combine/ceiling_panel";
-            Assert.DoesNotContain("texture", Where(player, part));
+            Assert.DoesNotContain("texture", player.Where(part));
             player.Send("click " + Parts + "ceiling_panel");
             player.Send("click " + Tihuan + "rightPanel/allmaterial/Scroll/content/80001");
-            Assert.Contains("texture 64x64", Where(player, part));
-            Assert.DoesNotContain("texture", Where(player, "Model/" + model + "/Combine/ceiling_frame"));
+            Assert.Contains("texture 64x64", player.Where(part));
+            Assert.DoesNotContain("texture", player.Where("Model/" + model + "/Combine/ceiling_frame"));
             player.Send("click " + Tihuan + "rightPanel/resetBtn");
-            Assert.DoesNotContain("texture", Where(player, part));
+            Assert.DoesNotContain("texture", player.Where(part));
             player.Send("click " + Tihuan + "rightPanel/sureBtn");
             Assert.DoesNotContain("UITihuanMaterial", player.Tree("Canvas"));
         }
@@ -261,16 +249,16 @@ public class HardDecorationTests
             player.Send("frames 60");
             PickGood(player, 4, "70031");
             Click(player, 960, 600);
-            string papered = Where(player, NorthWall);
+            string papered = player.Where(NorthWall);
             Click(player, 960, 600); // the papered wall: its width, height and turn (mm, degrees)
             const string Rows = "Canvas/UIAttrWallpaper/panel/";
             Assert.Contains("input \"600\"", player.Tree(Rows + "row0"));
             player.Send("set " + Rows + "row0/Slider 1200"); // a repeat twice as wide
-            string wider = Where(player, NorthWall);
+            string wider = player.Where(NorthWall);
             Assert.NotEqual(Regex.Match(papered, "uv0 .*").Value, Regex.Match(wider, "uv0 .*").Value);
             player.Send("type " + Rows + "row2/InputField 90"); // typed: a quarter turn
             player.Send("key Return");
-            Assert.NotEqual(Regex.Match(wider, "uv0 .*").Value, Regex.Match(Where(player, NorthWall), "uv0 .*").Value);
+            Assert.NotEqual(Regex.Match(wider, "uv0 .*").Value, Regex.Match(player.Where(NorthWall), "uv0 .*").Value);
         }
     }
 

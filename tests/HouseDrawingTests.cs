@@ -49,17 +49,6 @@ public class HouseDrawingTests
         player.Send("key Escape");
     }
 
-    static string Where(PlayerSession player, string path)
-    {
-        string marker = "--where " + System.Guid.NewGuid().ToString("N");
-        int start = player.Output.Length;
-        player.Send("where " + path);
-        player.Send("echo " + marker);
-        player.WaitFor(marker);
-        string all = player.Output;
-        return all.Substring(start, all.IndexOf(marker, start) - start);
-    }
-
     [Fact]
     public void ClickedAndTypedWallsCloseIntoARoom()
     {
@@ -172,7 +161,7 @@ public class HouseDrawingTests
             string house = player.WaitForTree("ROOT", "Draft2D (inactive)");
             Assert.DoesNotContain("House3D (inactive)", house);
             foreach (string part in new[] { "House0outWall3", "House0Roof", "Room0wall3", "roof0" }) Assert.Contains(part, house);
-            Assert.Contains("Room0wall0 at (0.06, 1.45, 1.5)", Where(player, "ROOT/House3D/House0/Room0/walls/Room0wall0"));
+            Assert.Contains("Room0wall0 at (0.06, 1.45, 1.5)", player.Where("ROOT/House3D/House0/Room0/walls/Room0wall0"));
             player.Send("frames 20"); // the camera's turn to perspective ends before the next view
             player.Send("click Canvas/UIComm/GongJu/ViewMode/2D");
             Assert.Contains("House3D (inactive)", player.WaitForTree("ROOT", "House3D (inactive)"));
@@ -182,9 +171,9 @@ public class HouseDrawingTests
             string label = player.Tree("Canvas/ImportObj/RoomInfo(Clone)");
             Assert.Contains("name (inactive)", label);
             Assert.Contains("area (inactive)", label);
-            string mask = Where(player, "Main Camera");
+            string mask = player.Where("Main Camera");
             player.Send("click Canvas/UIComm/GongJu/mainFrame/showBtn/Pnl/bottpmFurniture"); // floor-standing furniture off: its layer leaves the camera
-            Assert.NotEqual(mask, Where(player, "Main Camera"));
+            Assert.NotEqual(mask, player.Where("Main Camera"));
         }
     }
 
@@ -211,14 +200,14 @@ public class HouseDrawingTests
         using (var player = StartDrawing(shop))
         {
             DrawRoom(player);
-            Assert.Contains("mesh 4 vertices", Where(player, wall));
+            Assert.Contains("mesh 4 vertices", player.Where(wall));
             player.Send("click Canvas/UIMain/bg/panel/panel_0/doorsAndwindows/dankaimen");
             player.Send("mouse 1150 560");
             player.Send("frames 3");
             player.Send("mouse 1160 565");
             player.Send("frames 3");
-            Assert.Contains("at (2.222, 0, 0)", Where(player, door)); // it follows the mouse onto the wall
-            Assert.Contains("mesh 8 vertices", Where(player, wall)); // and cuts its opening
+            Assert.Contains("at (2.222, 0, 0)", player.Where(door)); // it follows the mouse onto the wall
+            Assert.Contains("mesh 8 vertices", player.Where(wall)); // and cuts its opening
             Click(player, 1160, 565);
             Click(player, 1160, 540);
             player.WaitForTree("Canvas", "UIMenu");
@@ -228,19 +217,19 @@ public class HouseDrawingTests
             player.Send("mouse 1090 540");
             player.Send("frames 2");
             player.Send("up 0");
-            Assert.Contains("box (1.233, 0.05, 0.12)", Where(player, door + "/dkm(Clone)"));
+            Assert.Contains("box (1.233, 0.05, 0.12)", player.Where(door + "/dkm(Clone)"));
             player.Send("click Canvas/UIMenu/m_bg/rotate");
-            Assert.Contains("scale (-1, 1, 1)", Where(player, door));
+            Assert.Contains("scale (-1, 1, 1)", player.Where(door));
             player.Send("mouse 1150 540");
             player.Send("down 0");
             player.Send("mouse 1200 545");
             player.Send("mouse 1240 545");
             player.Send("frames 2");
             player.Send("up 0");
-            Assert.Contains("at (3.056, 0, 0)", Where(player, door));
+            Assert.Contains("at (3.056, 0, 0)", player.Where(door));
             player.Send("key Delete");
             Assert.DoesNotContain("397-0", player.Tree("ROOT/Door&Window"));
-            Assert.Contains("mesh 4 vertices", Where(player, wall));
+            Assert.Contains("mesh 4 vertices", player.Where(wall));
             // A window sits 1 m above the floor: it cuts a hole, not a notch.
             player.Send("click Canvas/UIMain/bg/panel/panel_0/doorsAndwindows/juxingchuang");
             player.Send("mouse 1325 680");
@@ -248,7 +237,7 @@ public class HouseDrawingTests
             player.Send("mouse 1322 675");
             player.Send("frames 3");
             Click(player, 1322, 675);
-            Assert.Contains("at (4, 0, 1.5", Where(player, "ROOT/Door&Window/6154-0"));
+            Assert.Contains("at (4, 0, 1.5", player.Where("ROOT/Door&Window/6154-0"));
         }
     }
 
@@ -269,7 +258,7 @@ public class HouseDrawingTests
             player.Send("mouse 982 379");
             player.Send("frames 3");
             Click(player, 982, 379);
-            Assert.Contains("0-0holeFrame at (2.204, 0, 0)", Where(player, "ROOT/Door&Window/0-0/0-0holeFrame"));
+            Assert.Contains("0-0holeFrame at (2.204, 0, 0)", player.Where("ROOT/Door&Window/0-0/0-0holeFrame"));
             player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
             player.Send("frames 90");
             Click(player, 977, 400); // the hole, seen in 3D
@@ -302,7 +291,7 @@ public class HouseDrawingTests
             player.Send("click Canvas/UITitle/bg/floorSetting");
             player.Send("type Canvas/UIFloorSetting/panel/height 3200");
             player.Send("key Return");
-            Assert.Contains("Room0wall0 at (0.06, 1.6, 1.5)", Where(player, "ROOT/House3D/House0/Room0/walls/Room0wall0"));
+            Assert.Contains("Room0wall0 at (0.06, 1.6, 1.5)", player.Where("ROOT/House3D/House0/Room0/walls/Room0wall0"));
         }
     }
 

@@ -82,6 +82,18 @@ public sealed class PlayerSession : IDisposable
         return tree;
     }
 
+    /// <summary>Runs frames until the tree below <paramref name="path"/> passes <paramref name="test"/>; returns that tree (or the last one).</summary>
+    public string Until(string path, Func<string, bool> test)
+    {
+        string tree = Tree(path);
+        for (int i = 0; i < 100 && !test(tree); i++)
+        {
+            Send("frames 3");
+            tree = Tree(path);
+        }
+        return tree;
+    }
+
     public void Dispose()
     {
         try

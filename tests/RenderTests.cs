@@ -42,18 +42,6 @@ public class RenderTests
         player.WaitForTree("Canvas/UIRender", "render  button");
     }
 
-    /// <summary>Runs frames until the tree below <paramref name="path"/> passes <paramref name="test"/>; returns that tree (or the last one).</summary>
-    static string Until(PlayerSession player, string path, System.Func<string, bool> test)
-    {
-        string tree = player.Tree(path);
-        for (int i = 0; i < 100 && !test(tree); i++)
-        {
-            player.Send("frames 3");
-            tree = player.Tree(path);
-        }
-        return tree;
-    }
-
     /// <summary>Width and height of a JPEG (its start-of-frame segment).</summary>
     static string JpegSize(byte[] b)
     {
@@ -83,7 +71,7 @@ public class RenderTests
 
             string list = player.WaitForTree(Grid, "renders/1.jpg");
             Assert.Matches(@"http://127\.0\.0\.1:\d+/renders/1\.jpg  rawimage .*, button", list);
-            Assert.DoesNotContain("UIRender", Until(player, "Canvas", t => !t.Contains("UIRender")));
+            Assert.DoesNotContain("UIRender", player.Until("Canvas", t => !t.Contains("UIRender")));
             string renders = File.ReadAllText(shop.StateFile("renders"));
             Assert.Contains("\"order_id\": \"801\"", renders);
             Assert.Contains("\"type\": \"1\"", renders);
@@ -149,7 +137,7 @@ public class RenderTests
             Assert.Contains("light Point off", player.Where("Directional Light"));
 
             player.WaitForTree(Grid, "renders/1.jpg", 60);
-            Assert.DoesNotContain("LRenderSolution", Until(player, "Lights", t => !t.Contains("LRenderSolution")));
+            Assert.DoesNotContain("LRenderSolution", player.Until("Lights", t => !t.Contains("LRenderSolution")));
             Assert.DoesNotContain(" off ", player.Where("Directional Light"));
             Assert.Contains("\"type\": \"0\"", File.ReadAllText(shop.StateFile("renders")));
             Assert.Equal("4096x2048", JpegSize(File.ReadAllBytes(Path.Combine(shop.StateFolder, "renders", "1.jpg"))));
@@ -167,7 +155,7 @@ public class RenderTests
             player.WaitForTree(Goods, "1008");
             player.Send("mouse 960 540");
             player.Send("click " + Goods + "/1006");
-            string model = Until(player, "Model", t => Regex.Matches(t, "TheLight").Count == 2);
+            string model = player.Until("Model", t => Regex.Matches(t, "TheLight").Count == 2);
             MatchCollection lamps = Regex.Matches(model, @"\S+&1006");
             string placed = lamps[lamps.Count - 1].Value; // the restored lamp comes first
             string lamp = "Model/" + placed + "/TheLight", glow = "Model/" + placed + "/floorlamp(Clone)(Clone)/lightglow_shijia";
@@ -200,7 +188,7 @@ public class RenderTests
             Assert.Matches(@"outDevObj at \(2\.5, 2\.9, 2\)", player.Where(House + "/OutDevObjParent/outDevObj"));
 
             player.WaitForTree(Grid, "renders/1.jpg");
-            house = Until(player, House, t => !t.Contains("reflection(Clone)"));
+            house = player.Until(House, t => !t.Contains("reflection(Clone)"));
             Assert.DoesNotContain("outDevObj", house);
             Assert.DoesNotContain("roomAreaLight", house);
             Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Point intensity 0.5 ", player.Where("Directional Light"));
@@ -263,7 +251,7 @@ public class RenderTests
             player.Send("click " + Settings + "xuanran/light/5");
             Assert.Contains("closeBtn  button", player.Tree("Canvas/UILlighting"));
             player.Send("click Canvas/UILlighting/panel/closeBtn");
-            Assert.DoesNotContain("UILlighting", Until(player, "Canvas", t => !t.Contains("UILlighting")));
+            Assert.DoesNotContain("UILlighting", player.Until("Canvas", t => !t.Contains("UILlighting")));
 
             player.Send("click " + Settings + "xuanran/customLighting");
             const string Custom = "Canvas/UICustomLightSource/panel/";
@@ -275,9 +263,9 @@ public class RenderTests
             player.Send("click " + Custom + "sunSettingBtn");
             Assert.Contains("阳光设置", player.Tree("Canvas/UISunSetting"));
             player.Send("click Canvas/UISunSetting/panel/closeBtn");
-            Assert.DoesNotContain("UISunSetting", Until(player, "Canvas", t => !t.Contains("UISunSetting")));
+            Assert.DoesNotContain("UISunSetting", player.Until("Canvas", t => !t.Contains("UISunSetting")));
             player.Send("click " + Custom + "closeBtn");
-            Assert.DoesNotContain("UICustomLightSource", Until(player, "Canvas", t => !t.Contains("UICustomLightSource")));
+            Assert.DoesNotContain("UICustomLightSource", player.Until("Canvas", t => !t.Contains("UICustomLightSource")));
             Assert.Contains("UIRender", player.Tree("Canvas"));
         }
     }

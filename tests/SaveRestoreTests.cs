@@ -126,7 +126,7 @@ public class SaveRestoreTests
         return new[] { "House3D/House0/Room0/walls/Room0wall0", "HouseFloor/Room0_Floor" }.Select(p => "ROOT/" + p)
             .Concat(new[] { "397", "6154", "0" }.Select(id => "ROOT/Door&Window/" + Regex.Match(doors, @"\n  (" + id + @"-\d+)").Groups[1].Value))
             .Concat(new[] { "Model/" + Regex.Match(models, @"\S+&1006").Value, ClosetTests.Parts(player, "单元柜").FirstOrDefault() })
-            .Select(p => Regex.Replace(HardDecorationTests.Where(player, p), @"^\S+", "")).ToArray();
+            .Select(p => Regex.Replace(player.Where(p), @"^\S+", "")).ToArray();
     }
 
     [Fact]
@@ -165,7 +165,7 @@ public class SaveRestoreTests
                 PlaceModel(player, 1040, 675);
                 ClosetTests.Module(player, "yigui");
                 string unit = ClosetTests.Drop(player, "11001", "单元柜", "3 0.5 0.01"); // a wardrobe against the second room's south wall
-                for (var watch = Stopwatch.StartNew(); !HardDecorationTests.Where(player, unit + "/youceban").Contains("texture") && watch.Elapsed.TotalSeconds < 20;)
+                for (var watch = Stopwatch.StartNew(); !player.Where(unit + "/youceban").Contains("texture") && watch.Elapsed.TotalSeconds < 20;)
                     player.Send("frames 3"); // its boards' material has come (saving reads it)
                 player.Send("click Canvas/UIYiGUI/closeBtn");
                 SaveAs(player, "我的家");
