@@ -69,13 +69,13 @@ public class RenderTests
             player.Send("click " + Settings + "xuanran/light/1");
             player.Send("click " + Settings + "xuanran/render");
 
-            string list = player.WaitForTree(Grid, "renders/1.jpg");
-            Assert.Matches(@"http://127\.0\.0\.1:\d+/renders/1\.jpg  rawimage .*, button", list);
+            string list = player.WaitForTree(Grid, "files/render_1.jpg");
+            Assert.Matches(@"http://127\.0\.0\.1:\d+/files/render_1\.jpg  rawimage .*, button", list);
             Assert.DoesNotContain("UIRender", player.Until("Canvas", t => !t.Contains("UIRender")));
             string renders = File.ReadAllText(shop.StateFile("renders"));
             Assert.Contains("\"order_id\": \"801\"", renders);
             Assert.Contains("\"type\": \"1\"", renders);
-            Assert.Equal("1600x1200", JpegSize(File.ReadAllBytes(Path.Combine(shop.StateFolder, "renders", "1.jpg"))));
+            Assert.Equal("1600x1200", JpegSize(File.ReadAllBytes(Path.Combine(shop.StateFolder, "files", "render_1.jpg"))));
             Assert.DoesNotContain("Exception", player.Output);
         }
     }
@@ -136,11 +136,11 @@ public class RenderTests
             Assert.Matches(@"PointLight at \(2\.5, 2\.85, 2\) .* light Point intensity 1\.6 range \S+ color RGBA\(0\.98, 0\.88, 0\.63, 1\)", player.Where("Lights/LRenderSolution/PointLight"));
             Assert.Contains("light Point off", player.Where("Directional Light"));
 
-            player.WaitForTree(Grid, "renders/1.jpg", 60);
+            player.WaitForTree(Grid, "files/render_1.jpg", 60);
             Assert.DoesNotContain("LRenderSolution", player.Until("Lights", t => !t.Contains("LRenderSolution")));
             Assert.DoesNotContain(" off ", player.Where("Directional Light"));
             Assert.Contains("\"type\": \"0\"", File.ReadAllText(shop.StateFile("renders")));
-            Assert.Equal("4096x2048", JpegSize(File.ReadAllBytes(Path.Combine(shop.StateFolder, "renders", "1.jpg"))));
+            Assert.Equal("4096x2048", JpegSize(File.ReadAllBytes(Path.Combine(shop.StateFolder, "files", "render_1.jpg"))));
         }
     }
 
@@ -165,7 +165,7 @@ public class RenderTests
             player.Send("click " + Settings + "xuanran/render");
             Assert.Matches(@"light Point intensity 0\.8 range 3 color RGBA\(1, 0\.9, 0\.75, 1\)", player.Where(lamp));
             Assert.Contains("_EmissionColor 1.2 1.08 0.9 1", player.Ask("color " + glow + " _EmissionColor"));
-            player.WaitForTree(Grid, "renders/1.jpg");
+            player.WaitForTree(Grid, "files/render_1.jpg");
             Assert.Matches(@"light Point intensity 0 range 0 color RGBA\(0, 0, 0, 1\)", player.Where(lamp));
             Assert.Contains("_EmissionColor 0 0 0 1", player.Ask("color " + glow + " _EmissionColor"));
         }
@@ -187,7 +187,7 @@ public class RenderTests
             Assert.Matches(@"roomAreaLight at \(2\.5, 1\.4, 2\) .* light Directional intensity 0\.1", player.Where(House + "/AreaLightParent/roomAreaLight"));
             Assert.Matches(@"outDevObj at \(2\.5, 2\.9, 2\)", player.Where(House + "/OutDevObjParent/outDevObj"));
 
-            player.WaitForTree(Grid, "renders/1.jpg");
+            player.WaitForTree(Grid, "files/render_1.jpg");
             house = player.Until(House, t => !t.Contains("reflection(Clone)"));
             Assert.DoesNotContain("outDevObj", house);
             Assert.DoesNotContain("roomAreaLight", house);

@@ -62,21 +62,30 @@ public partial class ShopServer
 
     /// <summary>Keeps the closets of a saved plan: the posted JSON replaces what the order had.</summary>
     [Action("orderDesign")]
-    JObject OrderDesign(NameValueCollection query, NameValueCollection form)
+    JObject OrderDesign(NameValueCollection query, NameValueCollection form) { return KeepForOrder("designs", form); }
+
+    /// <summary>Keeps the posted JSON of a saved plan in a state list, one entry an order, in place of what the order had.</summary>
+    JObject KeepForOrder(string state, NameValueCollection form)
     {
         if (UidOf(form["token"]) == null) return Fail("请先登录");
         if (string.IsNullOrEmpty(form["orderId"])) return Fail("方案不存在");
-        JArray rows = State("designs");
+        JArray rows = State(state);
         foreach (JToken old in rows.Where(d => (string)d["orderId"] == form["orderId"]).ToList()) old.Remove();
         rows.Add(new JObject { ["orderId"] = form["orderId"], ["json"] = form["json"] ?? "[]" });
-        Save("designs", rows);
+        Save(state, rows);
         return Ok("保存成功");
+    }
+
+    /// <summary>What a state list keeps for an order, as entries with the JSON text.</summary>
+    JArray KeptForOrder(string state, string orderId)
+    {
+        return new JArray(State(state).Where(d => (string)d["orderId"] == orderId).Select(d => new JObject { ["json"] = d["json"] }));
     }
 
     /// <summary>The closets of a plan as its detail gives them (design_info: entries with the JSON text): what was saved for the order, or the plan's own.</summary>
     JArray Designs(string orderId, JToken plan)
     {
-        var saved = State("designs").Where(d => (string)d["orderId"] == orderId).Select(d => (JToken)new JObject { ["json"] = d["json"] });
+        var saved = KeptForOrder("designs", orderId);
         var own = (plan?["design_info"] ?? new JArray()).Select(d => (JToken)new JObject { ["json"] = d["json"].Type == JTokenType.String ? d["json"] : d["json"].ToString(Formatting.None) });
         return new JArray(saved.Concat(own));
     }

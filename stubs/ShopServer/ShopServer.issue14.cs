@@ -1,5 +1,5 @@
 // The renders of a saved plan: the client uploads a render (a base64 JPEG) as the order's render, and the render gallery
-// lists the order's renders, newest first, with the address of each image (kept in the state folder, served under renders/).
+// lists the order's renders, newest first, with the address of each image (kept as files/render_ID.jpg of the state folder, served as the saved plans' pictures are).
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -19,9 +19,10 @@ public partial class ShopServer
         if (image.Length == 0) return Fail("图片不能为空");
         JArray rows = State("renders");
         string id = (rows.Count + 1).ToString();
-        Directory.CreateDirectory(Path.Combine(stateDir, "renders"));
-        File.WriteAllBytes(Path.Combine(stateDir, "renders", id + ".jpg"), image);
-        rows.Add(new JObject { ["id"] = id, ["order_id"] = order, ["name"] = form["name"], ["type"] = form["type"], ["image"] = "renders/" + id + ".jpg" });
+        string img = "files/render_" + id + ".jpg";
+        Directory.CreateDirectory(Path.Combine(stateDir, "files"));
+        File.WriteAllBytes(Path.Combine(stateDir, img), image);
+        rows.Add(new JObject { ["id"] = id, ["order_id"] = order, ["name"] = form["name"], ["type"] = form["type"], ["image"] = img });
         Save("renders", rows);
         return Ok("上传成功");
     }
@@ -31,12 +32,5 @@ public partial class ShopServer
     {
         var rows = State("renders").Where(r => (string)r["order_id"] == query["order_id"]).Reverse().Select(WithImageUrl("image"));
         return Ok(new JArray(rows));
-    }
-
-    /// <summary>An uploaded render's image (renders/ID.jpg), or null.</summary>
-    byte[] RenderImage(string path)
-    {
-        string file = Path.Combine(stateDir, "renders", Path.GetFileName(path));
-        return File.Exists(file) ? File.ReadAllBytes(file) : null;
     }
 }

@@ -135,7 +135,7 @@ public partial class ShopServer
                 ["goods_detail"] = g["goods_detail"].Type == JTokenType.String ? g["goods_detail"] : g["goods_detail"].ToString(Newtonsoft.Json.Formatting.None),
             })),
             ["design_info"] = Designs(oid, plan),
-            ["floor_info"] = Floors(oid),
+            ["floor_info"] = KeptForOrder("floors", oid),
         });
     }
 
@@ -162,10 +162,9 @@ public partial class ShopServer
         return Paged(rows, PageOf(query), FavoritesPerPage, false);
     }
 
-    /// <summary>The files that are not actions: uploaded renders, thumbnails (the blank placeholder) and goods' model bundles; null for other paths.</summary>
+    /// <summary>The files that are not actions: thumbnails (the blank placeholder) and goods' model bundles; null for other paths.</summary>
     byte[] Asset(string path)
     {
-        if (path.StartsWith("renders/")) return RenderImage(path);
         if (path.StartsWith("thumbs/")) return File.ReadAllBytes(Path.Combine(dataDir, "files", "blank.png"));
         if (!path.StartsWith("bundles/")) return null;
         string id = Path.GetFileName(path);

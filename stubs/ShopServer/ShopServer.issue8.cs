@@ -42,22 +42,7 @@ public partial class ShopServer
 
     /// <summary>Keeps the surface materials of a saved plan: the posted JSON replaces what the order had.</summary>
     [Action("orderFloor")]
-    JObject OrderFloor(NameValueCollection query, NameValueCollection form)
-    {
-        if (UidOf(form["token"]) == null) return Fail("请先登录");
-        if (string.IsNullOrEmpty(form["orderId"])) return Fail("方案不存在");
-        JArray rows = State("floors");
-        foreach (JToken old in rows.Where(d => (string)d["orderId"] == form["orderId"]).ToList()) old.Remove();
-        rows.Add(new JObject { ["orderId"] = form["orderId"], ["json"] = form["json"] ?? "[]" });
-        Save("floors", rows);
-        return Ok("保存成功");
-    }
-
-    /// <summary>The surface materials saved for an order, as its detail's floor_info gives them.</summary>
-    JArray Floors(string orderId)
-    {
-        return new JArray(State("floors").Where(d => (string)d["orderId"] == orderId).Select(d => new JObject { ["json"] = d["json"] }));
-    }
+    JObject OrderFloor(NameValueCollection query, NameValueCollection form) { return KeepForOrder("floors", form); }
 
     /// <summary>The estates of a region: those whose area lies in it.</summary>
     JArray VillagesIn(string region)
