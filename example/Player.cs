@@ -42,7 +42,9 @@ public static class Player
             // The plan view: looking straight down on the floor from above.
             cam.transform.position = new Vector3(0, 10, 0);
             cam.transform.eulerAngles = new Vector3(90, 0, 0);
-            new GameObject("Directional Light", typeof(Light)).tag = "LightDirectional";
+            var sun = new GameObject("Directional Light", typeof(Light));
+            sun.tag = "LightDirectional";
+            sun.GetComponent<Light>().type = LightType.Directional;
             new GameObject("MainInit", typeof(MainInit));
         }
         Canvas.ForceUpdateCanvases();
@@ -165,6 +167,12 @@ public static class Player
                 Input.SetAxis("Mouse ScrollWheel", wheel);
                 Input.mouseScrollDelta = new Vector2(0, wheel);
                 break;
+            case "press": // press LABEL: presses the IMGUI button or selection-grid item so labelled (the modeller's tool panels) in the next frame
+                GUI.Press(line.Trim().Substring(5).Trim());
+                break;
+            case "tool": // tool NAME: switches the modeller to the tool of this class name (the modeller's host window's tool list)
+                Zenrovik.EditPloy.EditPolyEx.SwitchTool(Zenrovik.EditPloy.ToolFactory.FindTool(words[1]) ?? throw new ArgumentException("no tool " + words[1]));
+                break;
             case "pick":
                 SimpleFileBrowser.FileBrowser.PickedPath = line.Trim().Substring(4).Trim();
                 break;
@@ -202,7 +210,7 @@ public static class Player
         Transform t = go.transform;
         string s = go.name + " at " + t.position.ToString("0.###") + " rotation " + t.eulerAngles.ToString("0.#") + " scale " + t.localScale.ToString("0.###");
         MeshFilter mf = go.GetComponent<MeshFilter>();
-        if (mf != null && mf.sharedMesh != null) s += " mesh " + mf.sharedMesh.vertexCount + " vertices";
+        if (mf != null && mf.sharedMesh != null) s += " mesh " + mf.sharedMesh.vertexCount + " vertices bounds " + mf.sharedMesh.bounds.min.ToString("0.###") + " " + mf.sharedMesh.bounds.max.ToString("0.###");
         BoxCollider box = go.GetComponent<BoxCollider>();
         if (box != null) s += " box " + box.size.ToString("0.###");
         Camera cam = go.GetComponent<Camera>();

@@ -33,7 +33,7 @@ public class CatalogueTests
             Assert.Contains("1009  button", goods);
             Assert.Contains("2/2页", player.Tree(List + "Page"));
             player.Send("click " + Main + "modelGrid/2");
-            player.Send("click " + Main + "modelGrid/2/panel/21/grid/211");
+            player.Send("click " + Main + "modelGrid/2/panel/21/grid/213");
             goods = player.Until(Goods, t => t.Contains("1018") && !t.Contains("1013"));
             Assert.Contains("1011  button", goods);
             Assert.Contains("1/1页", player.Tree(List + "Page"));

@@ -293,7 +293,7 @@ public class ClosetTests
             p.Send("click " + Tools + "dropDownList/Pnl/yimenBtn");
             p.Send("click Canvas/UISureAndCancle/panel/sureBtn");
             p.Send("click Canvas/UIYiMen/bg/material");
-            p.WaitForTree("Canvas/UICommMaterial", "6297");
+            Assert.DoesNotMatch(@"\b10(11|18)\b", p.WaitForTree("Canvas/UICommMaterial", "6297")); // no beds among the sliding doors
             p.WaitForTree("Canvas/UICommMaterial/bg/List/Viewport/Content/6297", "rawimage http");
             p.Send("click Canvas/UICommMaterial/bg/List/Viewport/Content/6297");
             p.Send("click Canvas/UIYiMen/bg/sure");
@@ -309,7 +309,7 @@ public class ClosetTests
             p.Send("click " + row + "Position");
             p.Send("click " + row + "PositionPanel/RightDown");
             string moved = p.Where(handle);
-            Assert.NotEqual(centre, Vec(moved, "at"));              // off the centre of the door
+            Assert.True(Vec(moved, "at")[0] - centre[0] > 0.3f && centre[1] - Vec(moved, "at")[1] > 0.7f, moved); // near the 0.8 x 1.65 m door's corner
             Assert.Equal(90f, Vec(moved, "rotation")[2], 1);        // and turned as the row's angle says
             p.Send("click " + row + "Delete");
             Assert.DoesNotContain("handle_bar", p.Tree(unit + "/pingbanmen"));

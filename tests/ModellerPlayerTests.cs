@@ -98,7 +98,10 @@ public class ModellerPlayerTests
         using (PlayerSession player = HardDecoration(shop))
         {
             player.Send("click Canvas/UIComm/FloorTile/tools/straightLine");
-            foreach (int[] p in new[] { new[] { 800, 500 }, new[] { 1000, 500 }, new[] { 1000, 600 }, new[] { 800, 600 }, new[] { 800, 500 } })
+            Click(player, 800, 500);
+            player.Send("mouse 1000 502");
+            Assert.Contains("Text  text \"在X轴上\"", player.Tree("Canvas/UITip(Clone)"));
+            foreach (int[] p in new[] { new[] { 1000, 500 }, new[] { 1000, 600 }, new[] { 800, 600 }, new[] { 800, 500 } })
                 Click(player, p[0], p[1]);
             player.Send("key Space");
             Assert.Contains("EditPoly  mesh 4 vertices 2 triangles", player.Tree("EditPoly"));
@@ -112,6 +115,40 @@ public class ModellerPlayerTests
             player.Send("up 0");
             player.Send("key Space");
             Assert.Contains("EditPoly  mesh 28 vertices 24 triangles", player.Tree("EditPoly"));
+            Assert.DoesNotContain("Exception", player.Output);
+        }
+    }
+
+    /// <summary>Issue 21: the tools that have no button (`tool`) and the buttons of their IMGUI panels (`press`).</summary>
+    [Fact]
+    public void ToolAndPressReachTheToolsAndTheirPanels()
+    {
+        using (var shop = new ShopProcess())
+        using (PlayerSession player = HardDecoration(shop))
+        {
+            Rectangle(player);
+            player.Send("click Canvas/UIComm/FloorTile/tools/stretching");
+            Click(player, 900, 550);
+            player.Send("mouse 900 500");
+            Click(player, 900, 450);
+            player.Send("key Space");
+            player.Send("key Alpha3");
+            player.Send("tool SelectAllTool");
+            player.Send("tool CubeUnwrapTool");
+            player.Send("press Unwrap");
+            string[] uv = player.Where("EditPoly").Split(new[] { "uv0 (" }, 2, System.StringSplitOptions.None)[1].TrimEnd().TrimEnd(')').Split(',');
+            Assert.All(uv, u => Assert.InRange(double.Parse(u, System.Globalization.CultureInfo.InvariantCulture), 0, 1));
+            Assert.Contains("New Game Object", player.Tree()); // the UV editor's camera
+            player.Send("key Escape");
+            player.Send("key Escape");
+            string box = player.Where("EditPoly");
+            player.Send("key Alpha3");
+            Click(player, 900, 500);
+            player.Send("press Move to Cursor");
+            player.Send("key Escape");
+            string moved = player.Where("EditPoly");
+            Assert.Contains("mesh 24 vertices", moved);
+            Assert.NotEqual(box.Substring(box.IndexOf("bounds")), moved.Substring(moved.IndexOf("bounds")));
         }
     }
 }

@@ -134,7 +134,7 @@ public class RenderTests
             player.Send("click " + Settings + "xuanran/render");
             Assert.Matches(@"DefualtLight at .* rotation \(90, 0, 0\) .* light Directional intensity 0\.6", player.Where("Lights/LRenderSolution/DefualtLight"));
             Assert.Matches(@"PointLight at \(2\.5, 2\.85, 2\) .* light Point intensity 1\.6 range \S+ color RGBA\(0\.98, 0\.88, 0\.63, 1\)", player.Where("Lights/LRenderSolution/PointLight"));
-            Assert.Contains("light Point off", player.Where("Directional Light"));
+            Assert.Contains("light Directional off", player.Where("Directional Light"));
 
             player.WaitForTree(Grid, "files/render_1.jpg", 60);
             Assert.DoesNotContain("LRenderSolution", player.Until("Lights", t => !t.Contains("LRenderSolution")));
@@ -180,7 +180,7 @@ public class RenderTests
         {
             OpenSettings(player);
             player.Send("click " + Settings + "xuanran/render");
-            Assert.Contains("rotation (40, 0, 0) scale (1, 1, 1) light Point intensity 1 ", player.Where("Directional Light"));
+            Assert.Contains("rotation (40, 0, 0) scale (1, 1, 1) light Directional intensity 1 ", player.Where("Directional Light"));
             string house = player.Tree(House);
             Assert.Contains("  ReflectionParent\n    reflection(Clone)", house.Replace("\r", ""));
             Assert.Contains("  OutDevObjParent\n    outDevObj  mesh", house.Replace("\r", ""));
@@ -191,7 +191,7 @@ public class RenderTests
             house = player.Until(House, t => !t.Contains("reflection(Clone)"));
             Assert.DoesNotContain("outDevObj", house);
             Assert.DoesNotContain("roomAreaLight", house);
-            Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Point intensity 0.5 ", player.Where("Directional Light"));
+            Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Directional intensity 0.5 ", player.Where("Directional Light"));
         }
     }
 
@@ -200,7 +200,7 @@ public class RenderTests
     {
         player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
         player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/vr");
-        Assert.Contains("rotation (40, 0, 0) scale (1, 1, 1) light Point intensity 1 ", player.Where("Directional Light"));
+        Assert.Contains("rotation (40, 0, 0) scale (1, 1, 1) light Directional intensity 1 ", player.Where("Directional Light"));
     }
 
     [Fact]
@@ -215,7 +215,7 @@ public class RenderTests
             Assert.Contains("intensity 1 ", player.Where("Directional Light"));
             player.Send("click Canvas/UIComm/renderTest/abort");
             Assert.Contains("renderTest (inactive)", player.Tree("Canvas/UIComm/renderTest"));
-            Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Point intensity 0.5 ", player.Where("Directional Light"));
+            Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Directional intensity 0.5 ", player.Where("Directional Light"));
         }
     }
 
@@ -236,7 +236,7 @@ public class RenderTests
 
                 StartVRRender(player);
                 player.Send("key Escape");
-                Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Point intensity 0.5 ", player.Where("Directional Light"));
+                Assert.Contains("rotation (0, 0, 0) scale (1, 1, 1) light Directional intensity 0.5 ", player.Where("Directional Light"));
             }
         }
     }

@@ -188,6 +188,7 @@ public class SaveRestoreTests
                 Assert.Matches(@"count  text ""\d+/\d+""", shown);
                 Assert.Equal(string.Join("|", before), string.Join("|", Snapshot(player)));
                 Assert.Contains("name  text \"卧室\"", player.Tree("Canvas/ImportObj"));
+                SaveAs(player, "我的家"); // saved again: a board whose picture did not come back keeps its local material
             }
         }
     }

@@ -896,9 +896,9 @@ namespace Alchemy
                     data.scale = Vec3ToVec_3(kvp.Key.transform.localScale);
                 }
 
-                // Groups other than pillars, lintels and door frames recurse. Their boards are
-                // attached to the nested data, and the group itself is added at the top level.
-                if (kvp.Key.transform.childCount != 0 && bd.type != BoxType.Pillar && bd.type != BoxType.Lintel && bd.type != BoxType.DoorFrame)
+                // Groups other than handles, pillars, lintels and door frames recurse (GetMeshData skips the children of
+                // those). Their boards are attached to the nested data, and the group itself is added at the top level.
+                if (kvp.Key.transform.childCount != 0 && bd.type != BoxType.Handle && bd.type != BoxType.Pillar && bd.type != BoxType.Lintel && bd.type != BoxType.DoorFrame)
                 {
                     //递归方法
                     Dictionary<GameObject, MeshData> md_board = GetMeshData(kvp.Key);

@@ -72,6 +72,13 @@ namespace UnityEngine
                 string f = textExtensions.Select(e => file + e).FirstOrDefault(File.Exists);
                 return f == null ? null : new TextAsset(File.ReadAllBytes(f)) { name = Path.GetFileName(path) };
             }
+            if (type == typeof(Material) && File.Exists(file + ".json"))
+            {
+                // A material asset: its members as a view's component holds them (a texture names its resource path).
+                var material = (Material)Placeholder(path, type);
+                foreach (var m in JObject.Parse(File.ReadAllText(file + ".json"))) ViewLoader.SetMember(material, m.Key, m.Value, null);
+                return material;
+            }
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (!File.Exists(file + ".json")) return type == typeof(Object) ? Load(path, path.Split('/').Contains("Materials") ? typeof(Material) : typeof(Texture2D)) : null; // the same asset as a typed load
@@ -146,7 +153,7 @@ namespace UnityEngine
             return t;
         }
 
-        static void SetMember(object target, string member, JToken value, GameObject root)
+        internal static void SetMember(object target, string member, JToken value, GameObject root)
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
