@@ -70,9 +70,11 @@ public class DowningMoveCtr : MonoBehaviour
             return;
         }
         RaycastHit hit;
-        if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, SurfaceMask()))
+        int mask = SurfaceMask();
+        if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, mask))
         {
-            obj.transform.position = hit.point;
+            // Over the roof (lowered on the ceiling plan) it stays at wall height, as TuoDongRoof keeps roof goods.
+            obj.transform.position = mask == 1 << LyMgr.L_RoofLayer ? new Vector3(hit.point.x, DHConfig.WallHeight, hit.point.z) : hit.point;
         }
     }
 
