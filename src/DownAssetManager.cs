@@ -97,6 +97,7 @@ public class DownAssetManager : MonoBehaviour, IPointerClickHandler
             goodType = layer
         };
         GameObject pBar = CommonUtils.LoadProgressbar(goodID, gameObject.name, layer);
+        pBar.transform.position = data.position;
         DowningMoveCtr.obj = pBar;
         pBar.AddComponent<DowningMoveCtr>().layer = layer;
 
