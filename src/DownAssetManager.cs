@@ -104,6 +104,7 @@ public class DownAssetManager : MonoBehaviour, IPointerClickHandler
         // The download is stepped here so that the spot where the bar stands when it ends is
         // where the model goes.
         IEnumerator down = Model.DownGood(data, pBar, false);
+        int count = DataMgr.AllModelInfoList.Count;
         while (true)
         {
             if (pBar)
@@ -115,6 +116,13 @@ public class DownAssetManager : MonoBehaviour, IPointerClickHandler
                 break;
             }
             yield return down.Current;
+        }
+        if (DataMgr.AllModelInfoList.Count > count)
+        {
+            // The step that ended the download added the placed model last; undo hides it again.
+            GameObject placed = DataMgr.AllModelInfoList[DataMgr.AllModelInfoList.Count - 1];
+            ModelInfo modelInfo = placed.GetComponent<ModelInfo>();
+            HistroyRecodMgr.RecodData(placed.name, null, modelInfo.info.json, "1", null, placed.transform.position, placed.transform.localScale, placed.transform.eulerAngles, modelInfo.info.type, HistroyRecodMgr.MgrType.build);
         }
         if (pBar)
         {
