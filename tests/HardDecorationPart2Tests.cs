@@ -93,7 +93,7 @@ public class HardDecorationPart2Tests
             player.Send("frames 40");
             player.Send("mouse 960 540");
             player.Send("click " + Goods + "70091");
-            Assert.Matches(@"at \(2, 0\.9\d*, 1\.5\)", Placed(player, "70091")); // on the roof where the mouse points
+            Assert.Contains("at (2, 2.9, 1.5)", Placed(player, "70091")); // where the mouse points, at the walls' height
             Assert.Contains("TuoDongRoof", player.Ask("info Model/" + Regex.Match(player.Tree("Model"), @"\S+&70091").Value));
             player.Send("click Canvas/UIComm/FloorTile/pattern/3D");
             player.Send("frames 40");
