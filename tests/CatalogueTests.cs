@@ -204,4 +204,58 @@ public class CatalogueTests
         }
     }
 
+    [Fact]
+    public void ACeilingLampHangsAtWallHeightFromTheCeilingPlanAndStaysUnderTheMouseOnTheFloorPlan()
+    {
+        const string View = "Canvas/UIComm/GongJu/ViewMode/2D";
+        using (var shop = new ShopProcess())
+        using (var player = HouseDrawingTests.StartDrawing(shop))
+        {
+            HouseDrawingTests.DrawRoom(player);
+            OpenModelLibrary(player);
+            player.Send("hover " + View);
+            player.Send("click " + View + "/Pnl/dingmian");
+            player.Send("frames 30");
+            // Both plans show the room's middle, (2, 1.5), at the screen's; on the ceiling plan the lamp hangs at the drawn walls' 2.9 m.
+            player.Send("mouse 960 540");
+            player.Send("click " + Goods + "/1007");
+            string lamp = Regex.Match(player.WaitForTree("Model", "&1007"), @"\S+&1007").Value;
+            Assert.Contains("at (2, 2.9, 1.5)", player.Where("Model/" + lamp));
+            HouseDrawingTests.Click(player, 960, 540);
+            Assert.Contains("水晶吊灯", player.WaitForTree("Canvas/UIProduct", "水晶吊灯"));
+            player.Send("hover " + View);
+            player.Send("click " + View + "/Pnl/pingmian");
+            player.Send("frames 30");
+            player.Send("mouse 960 540");
+            player.Send("click " + Goods + "/1007");
+            string second = Regex.Matches(player.Until("Model", t => Regex.Matches(t, "&1007").Count == 2), @"\S+&1007").Cast<Match>().Single(m => m.Value != lamp).Value;
+            Assert.Contains("at (2, 0, 1.5)", player.Where("Model/" + second));
+        }
+    }
+
+    [Fact]
+    public void UndoRightAfterAPlacementHidesThePlacedGoodAndLeavesTheOneBefore()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = HouseDrawingTests.StartDrawing(shop))
+        {
+            HouseDrawingTests.DrawRoom(player);
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
+            player.Send("frames 30");
+            OpenModelLibrary(player);
+            player.Send("mouse 1 0 1");
+            player.Send("click " + Goods + "/1006");
+            string lamp = "Model/" + Regex.Match(player.WaitForTree("Model", "&1006"), @"\S+&1006").Value;
+            player.Send("mouse 3 0 2");
+            player.Send("click " + Goods + "/1001");
+            string sofa = "Model/" + Regex.Match(player.WaitForTree("Model", "&1001"), @"\S+&1001").Value;
+            Assert.Contains("at (1, 0, 1)", player.Where(lamp));
+            player.Send("key LeftControl+Z");
+            player.Send("frames 2");
+            Assert.Contains("(inactive)", player.Tree(sofa));
+            Assert.DoesNotContain("(inactive)", player.Tree(lamp));
+            Assert.Contains("at (1, 0, 1)", player.Where(lamp));
+        }
+    }
+
 }
