@@ -307,9 +307,9 @@ public class ClosetTests
             string row = Attr + "styleReplacement/UIStyleBashou(Clone)/Items/UIStyleBaShouItem(Clone)/";
             p.WaitForTree(row.TrimEnd('/'), "Delete");
             p.Send("click " + row + "Position");
-            p.Send("click " + row + "PositionPanel/RightDown");
+            p.Send("click " + row + "PositionPanel/LeftUp");
             string moved = p.Where(handle);
-            Assert.True(Vec(moved, "at")[0] - centre[0] > 0.3f && centre[1] - Vec(moved, "at")[1] > 0.7f, moved); // near the 0.8 x 1.65 m door's corner
+            Assert.True(centre[0] - Vec(moved, "at")[0] > 0.3f && Vec(moved, "at")[1] - centre[1] > 0.7f, moved); // near the 0.8 x 1.65 m door's corner
             Assert.Equal(90f, Vec(moved, "rotation")[2], 1);        // and turned as the row's angle says
             p.Send("click " + row + "Delete");
             Assert.DoesNotContain("handle_bar", p.Tree(unit + "/pingbanmen"));
