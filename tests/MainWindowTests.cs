@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>Issue 4: the welcome panel, the main window's tabs, the title bar and the toolbar, as a logged-in user works them.</summary>
@@ -191,6 +193,42 @@ public class MainWindowTests
             player.Send("click Canvas/UIComm/GongJu/tool/toolBtn");
             player.Send("click Canvas/UIComm/GongJu/tool/toolBtn/Pnl/gridLayout/HydroelectricModule");
             Assert.Contains("UIHydroelectricModule", player.Tree("Canvas"));
+        }
+    }
+
+    /// <summary>Presses the mouse on the middle of a control, where the Player's where puts it.</summary>
+    static void Press(PlayerSession player, string path)
+    {
+        Match at = Regex.Match(player.Where(path), @" at \((-?[\d.]+), (-?[\d.]+)");
+        HouseDrawingTests.Click(player, (int)double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture), (int)double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>Each control has its own place: the pointer reaches the toolbar's 3D and save, the product window's restore,
+    /// the save window's sure and the goods list's pager.</summary>
+    [Fact]
+    public void TheToolbarProductSaveAndGoodsControlsArePressedWithThePointer()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = ViewCameraTests.InATemplateRoom(shop))
+        {
+            player.Send("click Canvas/UIWelcomePanel/close");
+            Press(player, "Canvas/UIComm/GongJu/ViewMode/3D");
+            player.Send("frames 30");
+            Assert.Contains("rotation (70, 0, 0)", ViewCameraTests.Camera(player));
+            ModelEditTests.SelectTable(player);
+            player.Send("type Canvas/UIProduct/bg/attrs/angle/InputField 90");
+            player.Send("key Return");
+            Assert.Contains("input \"90\"", player.Tree("Canvas/UIProduct/bg/attrs/angle"));
+            Press(player, "Canvas/UIProduct/bg/restore");
+            Assert.Contains("input \"0\"", player.Tree("Canvas/UIProduct/bg/attrs/angle"));
+            Press(player, Frame + "save_as_btn");
+            player.Send("type Canvas/UISave/bg/jibenPanel/InputField 我的家");
+            Press(player, "Canvas/UISave/bg/sure");
+            Assert.Contains("保存成功", player.WaitForTree("TopCanvas", "保存成功"));
+            Assert.DoesNotContain("UISave", player.Tree("Canvas"));
+            CatalogueTests.OpenModelLibrary(player);
+            Press(player, CatalogueTests.List + "Page/pageItem(Clone)/next");
+            Assert.Contains("2/2页", player.WaitForTree(CatalogueTests.List + "Page", "2/2页"));
         }
     }
 }

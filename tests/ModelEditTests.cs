@@ -33,7 +33,7 @@ public class ModelEditTests
     }
 
     /// <summary>Clicks the tea table and waits for its product window and for the product toolbar's slide to the bottom.</summary>
-    static void SelectTable(PlayerSession player)
+    internal static void SelectTable(PlayerSession player)
     {
         Drag(player, 960, 495, 960, 495);
         player.WaitForTree("Canvas/UIProduct", "input \"1200\"");
