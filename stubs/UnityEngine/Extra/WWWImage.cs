@@ -1,4 +1,4 @@
-// Stand-in for Unity written for this project: engine members that the camera, selection and VR scripts call (area g7).
+// Stand-in for Unity written for this project: engine members that the camera, selection and VR scripts call.
 namespace UnityEngine
 {
     public partial class WWW
