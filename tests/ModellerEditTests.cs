@@ -239,5 +239,24 @@ public class ModellerEditTests
         Assert.Contains(corners, v => Near(v, new Vector3(1.5f, 1, 0.5f)));
         Assert.DoesNotContain(corners, v => Near(v, new Vector3(2, 1, 1)));
         Assert.True(Near(Extent.max, new Vector3(2, 1, 1)));
+
+        // Issue 24: one undo step brings back the first whole and the second where it was; redo cuts again.
+        Undo();
+        Assert.Contains(Polygons.SelectMany(Positions), v => Near(v, new Vector3(2, 1, 1)));
+        Assert.Equal(new[] { first, second }, Object.FindObjectsOfType<EditablePoly>().OrderBy(p => p == second));
+        Assert.True(Near(second.transform.position, new Vector3(2, 0.5f, 1)));
+        Redo();
+        Assert.DoesNotContain(Polygons.SelectMany(Positions), v => Near(v, new Vector3(2, 1, 1)));
+        Assert.Single(Object.FindObjectsOfType<EditablePoly>());
+
+        // The same after a combine.
+        Undo();
+        Key(KeyCode.Alpha4);
+        Click(new Vector3(2.2f, 1, 1.3f));
+        CtrlClick(Front);
+        Use<CombineTool>();
+        Assert.Single(Object.FindObjectsOfType<EditablePoly>());
+        Undo();
+        Assert.Equal(2, Object.FindObjectsOfType<EditablePoly>().Length);
     }
 }

@@ -61,7 +61,7 @@ namespace Zenrovik.EditPloy
 
 		/// <summary>
 		/// The whole combine is wrapped in one undo step, recorded on the active editable poly
-		/// before any mesh changes.
+		/// before any mesh changes; the models that the combine removes are kept in it.
 		/// </summary>
 		public void BooleanOperation(ObjectCombinerTemplate.Combiner combiner, string undo_msg)
 		{

@@ -8,7 +8,8 @@ namespace Zenrovik.EditPloy
     /// <summary>
     /// Undo and redo of the modeller. A step is a snapshot taken before an edit: a copy of the
     /// model's polygons, its materials and the selection (or, for Record, the fields of a settings
-    /// object). Undo puts the snapshot back and keeps the current state for redo.
+    /// object), and the models that the edit removed. Undo puts the snapshot back and keeps the
+    /// current state for redo.
     /// </summary>
     public static class EditorUndo
     {
@@ -23,6 +24,7 @@ namespace Zenrovik.EditPloy
             public Dictionary<FieldInfo, object> fields;
             public Vector3 position, scale;
             public Quaternion rotation;
+            public List<EditablePoly> removed;
         }
 
         const int kMaxSteps = 100;
@@ -105,6 +107,19 @@ namespace Zenrovik.EditPloy
             Push(step);
             if (groupDepth_ > 0)
                 groupRecorded_ = true;
+        }
+
+        /// <summary>
+        /// Removes a model within the step just recorded: it is hidden and kept, so that undo shows
+        /// it again and redo hides it again.
+        /// </summary>
+        public static void Remove(EditablePoly model)
+        {
+            model.gameObject.SetActive(false);
+            Step step = undo_[undo_.Count - 1];
+            if (step.removed == null)
+                step.removed = new List<EditablePoly>();
+            step.removed.Add(model);
         }
 
         static Dictionary<FieldInfo, object> CopyFields(object obj)
@@ -196,6 +211,13 @@ namespace Zenrovik.EditPloy
                 return false;
             Step current = Snapshot(target, step.mesh != null ? UndoFlag.Scene : UndoFlag.SelectionOnly, step.name);
             to.Add(current);
+            current.removed = step.removed;
+            if (step.removed != null)
+            {
+                foreach (EditablePoly model in step.removed)
+                    model.gameObject.SetActive(!model.gameObject.activeSelf);
+                UModelerSettings.GatherUModelers();
+            }
 
             if (step.mesh != null)
             {

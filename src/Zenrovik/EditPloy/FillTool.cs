@@ -200,7 +200,8 @@ namespace Zenrovik.EditPloy
     }
 
     /// <summary>
-    /// Joins the other selected models into the active one through a combiner, then removes them.
+    /// Joins the other selected models into the active one through a combiner, then removes them
+    /// within the undo step that the caller recorded.
     /// </summary>
     public static class ObjectCombinerTemplate
     {
@@ -219,7 +220,7 @@ namespace Zenrovik.EditPloy
                     continue;
                 combiner(baseModeler, others[i]);
                 EditPolyEx.SelectedObjects.Remove(others[i]);
-                Object.Destroy(others[i].gameObject);
+                EditorUndo.Remove(others[i]);
             }
             EditablePoly.ActiveObj = baseModeler;
             EditPolyEx.SelectedElements.Clear();
