@@ -89,7 +89,7 @@ public class DownAssetManager : MonoBehaviour, IPointerClickHandler
         GoodData data = new GoodData
         {
             goodID = goodID.ToString(),
-            position = StartPosition(),
+            position = StartPosition(layer),
             angle = Vector3.zero,
             scale = Vector3.one,
             size = Vector3.one,
@@ -163,14 +163,21 @@ public class DownAssetManager : MonoBehaviour, IPointerClickHandler
 
     /// <summary>
     /// Where the mouse points on the floor, else where the middle of the view meets it, else the
-    /// origin.
+    /// origin. A roof good (by DowningMoveCtr's surface for its placement code) starts where the
+    /// mouse points on the roof, at wall height as DowningMoveCtr keeps it, while the roof is there.
     /// </summary>
-    private static Vector3 StartPosition()
+    private static Vector3 StartPosition(string layer)
     {
         Camera cam = Camera.main;
         if (cam == null)
         {
             return Vector3.zero;
+        }
+        int roof = 1 << LyMgr.L_RoofLayer;
+        RaycastHit roofHit;
+        if (DowningMoveCtr.SurfaceMask(layer) == roof && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out roofHit, Mathf.Infinity, roof))
+        {
+            return new Vector3(roofHit.point.x, DHConfig.WallHeight, roofHit.point.z);
         }
         int floor = 1 << LyMgr.L_FloorLayer;
         RaycastHit hit;

@@ -70,7 +70,7 @@ public class DowningMoveCtr : MonoBehaviour
             return;
         }
         RaycastHit hit;
-        int mask = SurfaceMask();
+        int mask = SurfaceMask(layer);
         if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, mask))
         {
             // Over the roof (lowered on the ceiling plan) it stays at wall height, as TuoDongRoof keeps roof goods.
@@ -78,7 +78,7 @@ public class DowningMoveCtr : MonoBehaviour
         }
     }
 
-    private int SurfaceMask()
+    internal static int SurfaceMask(string layer)
     {
         LayerType surface = type;
         switch (layer)

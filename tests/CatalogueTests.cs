@@ -221,6 +221,11 @@ public class CatalogueTests
             player.Send("click " + Goods + "/1007");
             string lamp = Regex.Match(player.WaitForTree("Model", "&1007"), @"\S+&1007").Value;
             Assert.Contains("at (2, 2.9, 1.5)", player.Where("Model/" + lamp));
+            // A second one comes from the cache, its download over before the bar follows the mouse: it hangs there too.
+            player.Send("mouse 3 2.9 1");
+            player.Send("click " + Goods + "/1007");
+            string cached = Regex.Matches(player.Until("Model", t => Regex.Matches(t, "&1007").Count == 2), @"\S+&1007").Cast<Match>().Single(m => m.Value != lamp).Value;
+            Assert.Contains("at (3, 2.9, 1)", player.Where("Model/" + cached));
             HouseDrawingTests.Click(player, 960, 540);
             Assert.Contains("水晶吊灯", player.WaitForTree("Canvas/UIProduct", "水晶吊灯"));
             player.Send("hover " + View);
@@ -228,7 +233,7 @@ public class CatalogueTests
             player.Send("frames 30");
             player.Send("mouse 960 540");
             player.Send("click " + Goods + "/1007");
-            string second = Regex.Matches(player.Until("Model", t => Regex.Matches(t, "&1007").Count == 2), @"\S+&1007").Cast<Match>().Single(m => m.Value != lamp).Value;
+            string second = Regex.Matches(player.Until("Model", t => Regex.Matches(t, "&1007").Count == 3), @"\S+&1007").Cast<Match>().Single(m => m.Value != lamp && m.Value != cached).Value;
             Assert.Contains("at (2, 0, 1.5)", player.Where("Model/" + second));
         }
     }
