@@ -203,14 +203,38 @@ public class MainWindowTests
         HouseDrawingTests.Click(player, (int)double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture), (int)double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture));
     }
 
+    /// <summary>Registers gina and logs her in with the pointer (the texts typed), then waits for the welcome panel.</summary>
+    static PlayerSession LogInByPointer(ShopProcess shop)
+    {
+        const string Login = "Canvas/UILogin/Login/", Register = "Canvas/UILogin/Register/";
+        var player = new PlayerSession(shop);
+        player.Send("frames 20"); // the register panel slides off the login panel
+        Press(player, Login + "Register");
+        player.Send("frames 20");
+        player.Send("type " + Register + "User gina");
+        player.Send("type " + Register + "Pass pw");
+        player.Send("type " + Register + "Rpass pw");
+        Press(player, Register + "Register");
+        player.WaitForTree("TopCanvas", "注册成功");
+        Press(player, Register + "fanhui");
+        player.Send("frames 40"); // the window itself returns to (and empties) the login panel a second after 注册成功
+        player.Send("type " + Login + "User gina");
+        player.Send("type " + Login + "Pass pw");
+        Press(player, Login + "Login");
+        player.WaitForTree("Canvas", "UIWelcomePanel");
+        return player;
+    }
+
     /// <summary>Each control has its own place: the pointer reaches the toolbar's 3D and save, the product window's restore,
     /// the save window's sure and the goods list's pager.</summary>
     [Fact]
     public void TheToolbarProductSaveAndGoodsControlsArePressedWithThePointer()
     {
         using (var shop = new ShopProcess())
-        using (var player = ViewCameraTests.InATemplateRoom(shop))
+        using (var player = LogInByPointer(shop))
         {
+            HouseDrawingTests.Settle(player, "暂无户型图");
+            OpenTemplateRoom(player);
             player.Send("click Canvas/UIWelcomePanel/close");
             Press(player, "Canvas/UIComm/GongJu/ViewMode/3D");
             player.Send("frames 30");
@@ -229,6 +253,27 @@ public class MainWindowTests
             CatalogueTests.OpenModelLibrary(player);
             Press(player, CatalogueTests.List + "Page/pageItem(Clone)/next");
             Assert.Contains("2/2页", player.WaitForTree(CatalogueTests.List + "Page", "2/2页"));
+        }
+    }
+
+    /// <summary>The pointer reaches the title bar's 提建议 and the feedback window's type and close, then the welcome panel's draw.</summary>
+    [Fact]
+    public void FeedbackFromTheTitleBarAndDrawingFromTheWelcomePanelArePressedWithThePointer()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = MainSceneTests.LogIn(shop))
+        {
+            HouseDrawingTests.Settle(player, "暂无户型图");
+            Press(player, "Canvas/UITitle/bg/grid/talk_btn");
+            Press(player, "Canvas/UIFeedback/types/other");
+            Assert.Contains("other  toggle on", player.Tree("Canvas/UIFeedback/types"));
+            Press(player, "Canvas/UIFeedback/close");
+            Assert.DoesNotContain("UIFeedback", player.Tree("Canvas"));
+            Press(player, "Canvas/UIWelcomePanel/btns/draw");
+            player.Send("frames 20");
+            string canvas = player.Tree("Canvas");
+            Assert.Contains("UIWallAttr", canvas);
+            Assert.DoesNotContain("UIWelcomePanel", canvas);
         }
     }
 }
