@@ -111,7 +111,7 @@ public class HardDecorationTests
         using (var player = InHardDecoration(shop))
         {
             player.WaitForTree(Patterns + "doubleGrid", "交错铺");
-            player.Send("click " + Patterns + "doubleGrid/brickItem(Clone)#5"); // 交错铺: two tiles
+            HouseDrawingTests.Press(player, Patterns + "doubleGrid/brickItem(Clone)#5"); // 交错铺: two tiles, with the pointer
             player.Send("frames 30");
             Click(player, 960, 540);
             string laid = player.Where(Floor);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -38,6 +39,16 @@ public class HouseDrawingTests
         player.Send("down " + button);
         player.Send("up " + button);
         player.Send("frames 1");
+    }
+
+    /// <summary>Presses the mouse on the middle of a control, where the Player's where puts it: on the 1920 x 1080 screen.</summary>
+    internal static void Press(PlayerSession player, string path)
+    {
+        Match at = Regex.Match(player.Where(path), @" at \((-?[\d.]+), (-?[\d.]+)");
+        int x = (int)double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture), y = (int)double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture);
+        Assert.InRange(x, 0, 1919);
+        Assert.InRange(y, 0, 1079);
+        Click(player, x, y);
     }
 
     /// <summary>A 4 m by 3 m room from (0, 0) to (4, 3), closed on its first corner; Esc ends the chain, Esc again leaves drawing.</summary>
@@ -332,7 +343,7 @@ public class HouseDrawingTests
             player.Send("frames 3");
             Click(player, 1005, 545); // its centre 0.5 m from the corner: no room for a 1.5 m door
             Assert.DoesNotContain("7260-", player.Tree("ROOT/Door&Window"));
-            player.Send("click " + doors + "tuilamen");
+            Press(player, doors + "tuilamen"); // with the pointer: each tool has its own place
             player.Send("mouse 1150 560");
             player.Send("frames 3");
             player.Send("mouse 1160 565");
