@@ -1,7 +1,5 @@
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>Issue 4: the welcome panel, the main window's tabs, the title bar and the toolbar, as a logged-in user works them.</summary>
@@ -197,30 +195,24 @@ public class MainWindowTests
     }
 
     /// <summary>Presses the mouse on the middle of a control, where the Player's where puts it.</summary>
-    static void Press(PlayerSession player, string path)
-    {
-        Match at = Regex.Match(player.Where(path), @" at \((-?[\d.]+), (-?[\d.]+)");
-        HouseDrawingTests.Click(player, (int)double.Parse(at.Groups[1].Value, CultureInfo.InvariantCulture), (int)double.Parse(at.Groups[2].Value, CultureInfo.InvariantCulture));
-    }
-
     /// <summary>Registers gina and logs her in with the pointer (the texts typed), then waits for the welcome panel.</summary>
     static PlayerSession LogInByPointer(ShopProcess shop)
     {
         const string Login = "Canvas/UILogin/Login/", Register = "Canvas/UILogin/Register/";
         var player = new PlayerSession(shop);
         player.Send("frames 20"); // the register panel slides off the login panel
-        Press(player, Login + "Register");
+        HouseDrawingTests.Press(player, Login + "Register");
         player.Send("frames 20");
         player.Send("type " + Register + "User gina");
         player.Send("type " + Register + "Pass pw");
         player.Send("type " + Register + "Rpass pw");
-        Press(player, Register + "Register");
+        HouseDrawingTests.Press(player, Register + "Register");
         player.WaitForTree("TopCanvas", "注册成功");
-        Press(player, Register + "fanhui");
+        HouseDrawingTests.Press(player, Register + "fanhui");
         player.Send("frames 40"); // the window itself returns to (and empties) the login panel a second after 注册成功
         player.Send("type " + Login + "User gina");
         player.Send("type " + Login + "Pass pw");
-        Press(player, Login + "Login");
+        HouseDrawingTests.Press(player, Login + "Login");
         player.WaitForTree("Canvas", "UIWelcomePanel");
         return player;
     }
@@ -236,22 +228,22 @@ public class MainWindowTests
             HouseDrawingTests.Settle(player, "暂无户型图");
             OpenTemplateRoom(player);
             player.Send("click Canvas/UIWelcomePanel/close");
-            Press(player, "Canvas/UIComm/GongJu/ViewMode/3D");
+            HouseDrawingTests.Press(player, "Canvas/UIComm/GongJu/ViewMode/3D");
             player.Send("frames 30");
             Assert.Contains("rotation (70, 0, 0)", ViewCameraTests.Camera(player));
             ModelEditTests.SelectTable(player);
             player.Send("type Canvas/UIProduct/bg/attrs/angle/InputField 90");
             player.Send("key Return");
             Assert.Contains("input \"90\"", player.Tree("Canvas/UIProduct/bg/attrs/angle"));
-            Press(player, "Canvas/UIProduct/bg/restore");
+            HouseDrawingTests.Press(player, "Canvas/UIProduct/bg/restore");
             Assert.Contains("input \"0\"", player.Tree("Canvas/UIProduct/bg/attrs/angle"));
-            Press(player, Frame + "save_as_btn");
+            HouseDrawingTests.Press(player, Frame + "save_as_btn");
             player.Send("type Canvas/UISave/bg/jibenPanel/InputField 我的家");
-            Press(player, "Canvas/UISave/bg/sure");
+            HouseDrawingTests.Press(player, "Canvas/UISave/bg/sure");
             Assert.Contains("保存成功", player.WaitForTree("TopCanvas", "保存成功"));
             Assert.DoesNotContain("UISave", player.Tree("Canvas"));
             CatalogueTests.OpenModelLibrary(player);
-            Press(player, CatalogueTests.List + "Page/pageItem(Clone)/next");
+            HouseDrawingTests.Press(player, CatalogueTests.List + "Page/pageItem(Clone)/next");
             Assert.Contains("2/2页", player.WaitForTree(CatalogueTests.List + "Page", "2/2页"));
         }
     }
@@ -264,12 +256,12 @@ public class MainWindowTests
         using (var player = MainSceneTests.LogIn(shop))
         {
             HouseDrawingTests.Settle(player, "暂无户型图");
-            Press(player, "Canvas/UITitle/bg/grid/talk_btn");
-            Press(player, "Canvas/UIFeedback/types/other");
+            HouseDrawingTests.Press(player, "Canvas/UITitle/bg/grid/talk_btn");
+            HouseDrawingTests.Press(player, "Canvas/UIFeedback/types/other");
             Assert.Contains("other  toggle on", player.Tree("Canvas/UIFeedback/types"));
-            Press(player, "Canvas/UIFeedback/close");
+            HouseDrawingTests.Press(player, "Canvas/UIFeedback/close");
             Assert.DoesNotContain("UIFeedback", player.Tree("Canvas"));
-            Press(player, "Canvas/UIWelcomePanel/btns/draw");
+            HouseDrawingTests.Press(player, "Canvas/UIWelcomePanel/btns/draw");
             player.Send("frames 20");
             string canvas = player.Tree("Canvas");
             Assert.Contains("UIWallAttr", canvas);
