@@ -173,11 +173,10 @@ public class DownAssetManager : MonoBehaviour, IPointerClickHandler
         {
             return Vector3.zero;
         }
-        int roof = 1 << LyMgr.L_RoofLayer;
-        RaycastHit roofHit;
-        if (DowningMoveCtr.SurfaceMask(layer) == roof && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out roofHit, Mathf.Infinity, roof))
+        Vector3 point;
+        if (DowningMoveCtr.SurfaceMask(layer) == 1 << LyMgr.L_RoofLayer && DowningMoveCtr.MousePoint(cam, layer, out point))
         {
-            return new Vector3(roofHit.point.x, DHConfig.WallHeight, roofHit.point.z);
+            return point;
         }
         int floor = 1 << LyMgr.L_FloorLayer;
         RaycastHit hit;

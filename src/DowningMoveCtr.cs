@@ -69,13 +69,24 @@ public class DowningMoveCtr : MonoBehaviour
         {
             return;
         }
+        Vector3 point;
+        if (MousePoint(cam, layer, out point))
+        {
+            obj.transform.position = point;
+        }
+    }
+
+    /// <summary>
+    /// Where the mouse meets the surface of the placement code, if it does. Over the roof (lowered
+    /// on the ceiling plan) a good stays at wall height, as TuoDongRoof keeps roof goods.
+    /// </summary>
+    internal static bool MousePoint(Camera cam, string layer, out Vector3 point)
+    {
         RaycastHit hit;
         int mask = SurfaceMask(layer);
-        if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, mask))
-        {
-            // Over the roof (lowered on the ceiling plan) it stays at wall height, as TuoDongRoof keeps roof goods.
-            obj.transform.position = mask == 1 << LyMgr.L_RoofLayer ? new Vector3(hit.point.x, DHConfig.WallHeight, hit.point.z) : hit.point;
-        }
+        bool over = Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, mask);
+        point = mask == 1 << LyMgr.L_RoofLayer ? new Vector3(hit.point.x, DHConfig.WallHeight, hit.point.z) : hit.point;
+        return over;
     }
 
     internal static int SurfaceMask(string layer)
