@@ -152,11 +152,10 @@ public class UIWrapContent : MonoBehaviour
             }
             items.Add(item);
         }
-        if (content != null)
+        // The list starts from its first line: the content's top (or left) edge at the view's.
+        if (scrollRect != null)
         {
-            Vector2 pos = content.anchoredPosition;
-            if (arrangement == Arrangement.Vertical) pos.y = 0; else pos.x = 0;
-            content.anchoredPosition = pos;
+            if (arrangement == Arrangement.Vertical) scrollRect.verticalNormalizedPosition = 1f; else scrollRect.horizontalNormalizedPosition = 0f;
         }
         firstLine = -1;
         Refresh(0);
@@ -171,20 +170,25 @@ public class UIWrapContent : MonoBehaviour
         int perLine = Mathf.Max(1, maxPerLine);
         int line = index / perLine;
         int cell = index % perLine;
+        Rect corner = content.rect;
         if (arrangement == Arrangement.Vertical)
         {
-            return new Vector3(cellWidth * cell + cellWidth / 2f, -(cellHeight * line + cellHeight / 2f), 0f);
+            return new Vector3(corner.xMin + cellWidth * cell + cellWidth / 2f, corner.yMax - (cellHeight * line + cellHeight / 2f), 0f);
         }
-        return new Vector3(cellWidth * line + cellWidth / 2f, -(cellHeight * cell + cellHeight / 2f), 0f);
+        return new Vector3(corner.xMin + cellWidth * line + cellWidth / 2f, corner.yMax - (cellHeight * cell + cellHeight / 2f), 0f);
     }
 
     private void OnScroll(Vector2 normalized)
     {
-        if (items.Count == 0 || content == null)
+        RectTransform viewport = Viewport;
+        if (items.Count == 0 || content == null || viewport == null)
         {
             return;
         }
-        float offset = arrangement == Arrangement.Vertical ? content.anchoredPosition.y : -content.anchoredPosition.x;
+        // How far the content has moved past the view's top (or left) edge, whatever its pivot.
+        float offset = arrangement == Arrangement.Vertical
+            ? (1f - normalized.y) * (content.rect.height - viewport.rect.height)
+            : normalized.x * (content.rect.width - viewport.rect.width);
         float lineSize = arrangement == Arrangement.Vertical ? cellHeight : cellWidth;
         int line = lineSize > 0 ? Mathf.FloorToInt(offset / lineSize) : 0;
         Refresh(line);
@@ -228,6 +232,11 @@ public class UIWrapContent : MonoBehaviour
         return (count + perLine - 1) / perLine;
     }
 
+    private RectTransform Viewport
+    {
+        get { return scrollRect != null ? (scrollRect.viewport != null ? scrollRect.viewport : scrollRect.GetComponent<RectTransform>()) : null; }
+    }
+
     /// <summary>
     /// The item objects the view needs: the lines that fit it plus one, or viewCount when that
     /// is set and smaller.
@@ -236,7 +245,7 @@ public class UIWrapContent : MonoBehaviour
     {
         int perLine = Mathf.Max(1, maxPerLine);
         int fit = int.MaxValue;
-        RectTransform viewport = scrollRect != null ? (scrollRect.viewport != null ? scrollRect.viewport : scrollRect.GetComponent<RectTransform>()) : null;
+        RectTransform viewport = Viewport;
         if (viewport != null)
         {
             float view = arrangement == Arrangement.Vertical ? viewport.rect.height : viewport.rect.width;
