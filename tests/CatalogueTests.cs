@@ -151,7 +151,7 @@ public class CatalogueTests
             player.Send("click " + Rooms + "searchBtn");
             player.WaitForTree(Rooms + "list", "现代客厅");
             Assert.DoesNotContain("UINull", player.Tree("Canvas"));
-            player.Send("click " + Rooms + "list/content/901");
+            HouseDrawingTests.Press(player, Rooms + "list/content/901");
             string models = player.WaitForTree("Model", "&1003");
             Assert.Contains("&1001", models);
             Assert.Contains("area", player.WaitForTree("Canvas/ImportObj", "area"));

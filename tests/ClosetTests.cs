@@ -117,11 +117,11 @@ public class ClosetTests
             p.Send("type " + Window + "DingZhi_UI/Search 门");
             p.Send("click " + Window + "DingZhi_UI/SearchBtn");
             Assert.Equal(new[] { "15001" }, Items(p, "15001"));
-            p.Send("click " + Window + "DingZhi_UI/YiGui_Menu/Viewport/Content/1381");
+            HouseDrawingTests.Press(p, Window + "DingZhi_UI/YiGui_Menu/Viewport/Content/1381");
             Assert.Contains("input \"\"", p.Tree(Window + "DingZhi_UI/Search"));
             Items(p, "11001", "12001", "13001");
             p.WaitForTree(Goods + "/11001", "单元柜600");
-            p.Send("click " + Goods + "/11001/goodDrop/Viewport/Content/单元柜600");
+            HouseDrawingTests.Press(p, Goods + "/11001/goodDrop/Viewport/Content/单元柜600");
             string item = p.WaitForTree(Goods, "11002");
             Assert.Contains("text \"单元柜600\"", item);
             Assert.Contains("单元柜600 YG-11002", p.Tree(Goods + "/11002/Pnl"));
@@ -328,7 +328,9 @@ public class ClosetTests
         {
             p.Send("click Canvas/UIMain/bg/tags/Toggle1");
             p.WaitForTree("Canvas/UIMain/bg/panel/panel_1/list", "衣帽间");
-            p.Send("click Canvas/UIMain/bg/panel/panel_1/list/content/904");   // the seller's walk-in wardrobe
+            p.Send("mouse Canvas/UIMain/bg/panel/panel_1/list");
+            p.Send("scroll -300");   // down to the last line
+            HouseDrawingTests.Press(p, "Canvas/UIMain/bg/panel/panel_1/list/content/904");   // the seller's walk-in wardrobe
             string[] units = null;
             for (var watch = Stopwatch.StartNew(); (units == null || units.Length == 0) && watch.Elapsed.TotalSeconds < 20; p.Send("frames 3"))
                 units = Parts(p, "单元柜");
