@@ -614,6 +614,7 @@ public class UICommonAttribute : UIBase
         {
             UIBaoShouPo(-baoshouNext);
         }
+        SetSortUI();
     }
     //把手编辑
     private void OnEditHandle(MessageDef.OnEditHandle arg)

@@ -182,12 +182,16 @@ public class ClosetTests
             p.Send("click " + Tools + "Closet");
             string frame = Drop(p, "12001", "框架", "4.3 0.5 0.01");
             Click(p, "4.3 1.2 0.2");                           // through its open front onto its back
-            p.Send("click " + Attr + "parameter/jzTogg");
+            HouseDrawingTests.Press(p, Attr + "parameter/jzTogg");
             p.WaitForTree(Attr + "parameter/jz/senior", "侧边状态");
+            HouseDrawingTests.Press(p, Attr + "parameter/jz/senior/1/Dropdown");  // the rows stand one under another: it opens
+            Assert.Contains("dropdown 2 \"双侧板\" open", p.Tree(Attr + "parameter/jz/senior/1"));
             p.Send("set " + Attr + "parameter/jz/senior/1/Dropdown 左侧板");
             string boards = p.WaitForTree(frame, "zuoceban (inactive)");
             Assert.Contains("zuoceban (inactive)", boards);
             Assert.DoesNotContain("youceban (inactive)", boards);
+            HouseDrawingTests.Press(p, "Canvas/UICommonAttribute/panel/closeBtn");
+            Assert.DoesNotContain("UICommonAttribute", p.Tree("Canvas"));
         }
     }
 
