@@ -128,6 +128,8 @@ public class OverrideGoodsCatalog
     private static void OnFirstClick(FirstLevel first)
     {
         bool open = !first.panel.gameObject.activeSelf;
+        // Placed again against the row as its grid has sized it since TypeCatelog.
+        first.panel.anchoredPosition = Vector2.zero;
         foreach (FirstLevel f in firstLevels)
         {
             if (f.item != null && f.type == first.type)
@@ -148,6 +150,9 @@ public class OverrideGoodsCatalog
         Transform container = first != null ? first.panel : (parent != null ? parent.transform : null);
         GameObject block = Singleton<UIManager>.Instance.AddPrefabs(container, "NewSortItem", Vector3.one);
         block.name = id;
+        // Its left edge on the panel's left edge (the view hangs it from the middle of its top); SortUI puts its top
+        // under the blocks above it.
+        block.transform.localPosition = new Vector3(block.GetComponent<RectTransform>().rect.width / 2f, 0f, 0f);
         SortItem sortItem = block.GetComponent<SortItem>();
         if (sortItem != null && sortItem.tagText != null)
         {

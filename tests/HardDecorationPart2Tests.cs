@@ -159,11 +159,11 @@ public class HardDecorationPart2Tests
         {
             const string Left = "Canvas/UIHydroelectricModule/left/", List = Left + "parentPanel/UISliderPanel/Scroll/Viewport/Content/";
             player.WaitForTree(Left + "lampGrid", "水晶吊灯"); // lamps: the lamp categories
-            player.Send("click " + Left + "lampGrid/81");
-            player.Send("click " + Left + "lampGrid/81/panel/811/grid/8111");
+            HouseDrawingTests.Press(player, Left + "lampGrid/81");
+            HouseDrawingTests.Press(player, Left + "lampGrid/81/panel/811/grid/8111");
             player.WaitForTree(Left + "parentPanel", "70191");
+            HouseDrawingTests.Press(player, List + "70191");
             player.Send("mouse 960 540");
-            player.Send("click " + List + "70191");
             Assert.Contains("at (", Placed(player, "70191"));
             player.Send("click " + Left + "ToggObj/Toggle1"); // switches
             player.WaitForTree(Left + "parentPanel", "70151");
