@@ -111,7 +111,7 @@ public class RenderTests
                 string list = player.WaitForTree(Grid, "render1.png  rawimage");
                 Assert.Matches(@"render2\.png  rawimage .*\n(.*\n)*.*render1\.png  rawimage", list.Replace("\r", ""));
                 Assert.DoesNotContain("other.png", list);
-                string item = Regex.Match(list, @"http\S+render1\.png").Value;
+                string item = Regex.Match(list, @"http[^\s""]+render1\.png").Value;
                 player.Send("click " + Grid + "/#1");
                 Assert.Contains("RawImage  rawimage " + item, player.Tree("Canvas/bigTex(Clone)"));
                 player.Send("click Canvas/bigTex(Clone)/RawImage/Button");
