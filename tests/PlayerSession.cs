@@ -62,7 +62,8 @@ public sealed class PlayerSession : IDisposable
         int start = Output.Length;
         Send(command);
         Send("echo " + marker);
-        WaitFor(marker);
+        // The marker comes after every command sent before it: a test's queued frames (each a frame's time and its work) count too.
+        WaitFor(marker, 120);
         string all = Output;
         return all.Substring(start, all.IndexOf(marker, start) - start);
     }
