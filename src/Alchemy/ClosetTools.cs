@@ -1109,8 +1109,8 @@ namespace Alchemy
             Vector3 bc_size = ParseJsonToV3(cbInfo["bc_size"]);
             Vector3 bc_center = ParseJsonToV3(cbInfo["bc_center"]);
             bool isAutoFixed = false;
-            // Only the exact text "true" sets the flag. Any other value leaves it false.
-            if (cbInfo["isAutoFixed"].ToString() == "true") isAutoFixed = true;
+            // Only the text "true", in any letter case, sets the flag. Any other value leaves it false.
+            if (string.Equals(cbInfo["isAutoFixed"].ToString(), "true", StringComparison.OrdinalIgnoreCase)) isAutoFixed = true;
 
 
             // A name already in the registry is left as it is, so loading the same name twice
