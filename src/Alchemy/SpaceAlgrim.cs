@@ -66,18 +66,16 @@ namespace Alchemy
                 // collider size times its local scale, so only neighbours within about one box
                 // size on each axis are found.
                 cd = RayCheck(boxSize2, layerId, cloHit.transform.rotation, cloBox.size, pScale, cloHit.transform);
+                // Turns the six hits into the free space and its centre. It also overwrites the
+                // hit points in cd with the resolved side positions that the limits below use.
+                var sasDate = GetSpaceAndCenter2(cd, cloHit, boxSize2);
+                _sas = sasDate;
                 var lHit = cd.lHit;
                 var rHit = cd.rHit;
                 var uHit = cd.uHit;
                 var dHit = cd.dHit;
                 var fHit = cd.fHit;
                 var bHit = cd.bHit;
-
-
-                // Turns the six hits into the free space and its centre. It also overwrites the
-                // hit points in cd with the resolved side positions that the limits below use.
-                var sasDate = GetSpaceAndCenter2(cd, cloHit, boxSize2);
-                _sas = sasDate;
 
                 switch (boxData.type)
                 {
@@ -794,15 +792,15 @@ namespace Alchemy
             {
                 var temp = closetHit.collider.transform.position;
                 temp.y = dragObjPos.y;
-                lDistance = RoByMtx(temp - closetHit.transform.right * size.x * 0.5f * scale.x, rotation);
+                lDistance = RoByMtx(temp - closetHit.transform.right * size.x * 0.5f * scale.x, rotation, true, false);
                 lPoint = lDistance;
 
             }
             else
             {
-                // With abs on, the points are absolute coordinates in the rotated frame, so the
-                // math below holds only where those coordinates are non-negative.
-                lPoint = RoByMtx(cd.lHit.point, rotation);
+                // The points are signed coordinates in the rotated frame, so the math below holds
+                // on either side of the origin.
+                lPoint = RoByMtx(cd.lHit.point, rotation, true, false);
 
             }
 
@@ -810,13 +808,13 @@ namespace Alchemy
             {
                 var temp2 = closetHit.collider.transform.position;
                 temp2.y = dragObjPos.y;
-                rDistance = RoByMtx(temp2 + closetHit.transform.right * size.x * 0.5f * scale.x, rotation);
+                rDistance = RoByMtx(temp2 + closetHit.transform.right * size.x * 0.5f * scale.x, rotation, true, false);
                 rPoint = rDistance;
 
             }
             else
             {
-                rPoint = RoByMtx(cd.rHit.point, rotation);
+                rPoint = RoByMtx(cd.rHit.point, rotation, true, false);
             }
 
             if (cd.uHit.collider == null)
@@ -873,7 +871,7 @@ namespace Alchemy
             }
             else
             {
-                uPoint = RoByMtx(cd.uHit.point, rotation);
+                uPoint = RoByMtx(cd.uHit.point, rotation, true, false);
 
             }
 
@@ -888,20 +886,20 @@ namespace Alchemy
             }
             else
             {
-                dPoint = RoByMtx(cd.dHit.point, rotation);
+                dPoint = RoByMtx(cd.dHit.point, rotation, true, false);
 
             }
 
             if (cd.fHit.collider == null)
             {//后柜门
                 // With nothing in front, the front face is the clicked point itself.
-                var temp = RoByMtx(closetHit.point, rotation);
+                var temp = RoByMtx(closetHit.point, rotation, true, false);
                 fPoint = temp;
 
             }
             else
             {
-                var temp = RoByMtx(cd.fHit.point, rotation);
+                var temp = RoByMtx(cd.fHit.point, rotation, true, false);
                 fPoint = temp;
 
             }
@@ -910,13 +908,13 @@ namespace Alchemy
             {
                 // With nothing behind, the back is one full scaled collider depth behind the
                 // clicked point.
-                var temp = RoByMtx(closetHit.point - closetHit.transform.forward * size.z * scale.z, rotation);
+                var temp = RoByMtx(closetHit.point - closetHit.transform.forward * size.z * scale.z, rotation, true, false);
                 bPoint = temp;
 
             }
             else
             {
-                var temp = RoByMtx(cd.bHit.point, rotation);
+                var temp = RoByMtx(cd.bHit.point, rotation, true, false);
                 bPoint = temp;
 
 
