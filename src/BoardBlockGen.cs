@@ -48,9 +48,13 @@ public class BoardBlockGen
         // Works on a copy so the texture set here never changes the shared material asset.
         Material mat = GameObject.Instantiate(material);
         mat.mainTexture = matTex;
-        SystemEvt.StartCoroutineAction(GetSectionFront(frontID));
-        // Suspends each frame until frontProfile holds a profile. The field is never cleared, so a
-        // profile from an earlier run lets this go on at once.
+        IEnumerator section = GetSectionFront(frontID);
+        while (section.MoveNext())
+        {
+            yield return section.Current;
+        }
+        // After the download ends, suspends each frame until frontProfile holds a profile. The
+        // field is never cleared, so a profile from an earlier run lets this go on at once.
         while (frontProfile == null)
         {
             yield return Message_Deal.IEwaitForEndOfFrame;
@@ -155,7 +159,15 @@ public class BoardBlockGen
 
         Material mat = GameObject.Instantiate(material);
         mat.mainTexture = matTex;
-        SystemEvt.StartCoroutineAction(GetSectionFront(frontID));
+        IEnumerator section = GetSectionFront(frontID);
+        while (section.MoveNext())
+        {
+            yield return section.Current;
+        }
+        if (dingxianProfile == null)
+        {
+            yield break;
+        }
         while (dingxianProfile == null)
         {
             yield return Message_Deal.IEwaitForEndOfFrame;
@@ -298,9 +310,12 @@ public class BoardBlockGen
         }
 
         float maxHight = 0;
+        float topHight = 0;
         bool isQJDXC = true;
         for (int j = 0; j < objs.Count; j++)
         {
+            topHight = Mathf.Max(topHight, maxHight);
+            maxHight = 0;
             float minx = float.MaxValue;
             float maxx = float.MinValue;
             float minz = float.MaxValue;
@@ -365,10 +380,10 @@ public class BoardBlockGen
                             //遍历并取出最大高度和最大Z轴坐标
                             for (int k = 0; k < verticleArr.Length; k++)
                             {
-                                Vector3 temp = objs[j].transform.GetChild(i).localToWorldMatrix * new Vector4(verticleArr[k].x, verticleArr[k].y, verticleArr[k].z, 1);
+                                Vector3 temp = objs[j].transform.GetChild(i).GetChild(x).localToWorldMatrix * new Vector4(verticleArr[k].x, verticleArr[k].y, verticleArr[k].z, 1);
                                 // Skips vertices more than 0.03 below the highest seen so far, so
-                                // only the top board shapes the box. maxHight carries over between
-                                // cabinets and only grows. Example: at 0.93, anything under 0.90
+                                // only the top board shapes the box. maxHight starts again for
+                                // each cabinet. Example: at 0.93, anything under 0.90
                                 // is ignored.
                                 if (temp.y < maxHight - 0.03f)   //老版默认高度93（0.03为顶板厚度）
                                     continue;
@@ -393,6 +408,7 @@ public class BoardBlockGen
                                 }
                             }
                         }
+                        continue;
                     }
                     else
                     {
@@ -439,6 +455,7 @@ public class BoardBlockGen
             allPointList.Add(topPoint);
         }
 
+        maxHight = Mathf.Max(topHight, maxHight);
         //拿到框框化原点
         if (allPointList.Count == 0)
         {
