@@ -20,7 +20,10 @@ public class BoardHole : MonoBehaviour
                     obj.transform.SetParent(objs[i].transform.GetChild(j));
                     BoxCollider boxCollider = objs[i].transform.GetChild(j).GetComponent<BoxCollider>();
                     if (boxCollider == null)
+                    {
+                        Destroy(obj);
                         return;
+                    }
                     obj.transform.localPosition = Vector3.zero;
                     obj.transform.localScale = boxCollider.bounds.size;
                     GetComponent<MeshFilter>().sharedMesh = CSG.Subtract(gameObject, obj, false, false);
