@@ -132,6 +132,7 @@ public class Camera3D
             {
                 yDeg += Input.GetAxis("Mouse X") * Cam.xRotSpeed;
                 xDeg -= Input.GetAxis("Mouse Y") * Cam.yRotSpeed;
+                xDeg = Mathf.Clamp(xDeg, yMinLimit, yMaxLimit);
                 desiredRotation = Quaternion.Euler(xDeg, yDeg, 0);
             }
             else if (Input.GetMouseButton(2))
