@@ -54,6 +54,7 @@ public class ClosetDrag
         {
             case Define.DefaultType.YiGui:
             case Define.DefaultType.ChuGui:
+                EvtListenerStatus(false);
                 EvtListenerStatus(true);
                 CommonUtils.SetLog("进入 衣柜&橱柜");
                 SelectionMgr.Instance.InitialSelectionMgr();
@@ -166,8 +167,8 @@ public class ClosetDrag
         }
 
 
-        // Clicks over UI never reach the scene.
-        if (EventSystem.current.IsPointerOverGameObject())
+        // Clicks over UI never reach the scene; a release is still processed.
+        if (EventSystem.current.IsPointerOverGameObject() && !Input.GetKeyUp(KeyCode.Mouse0))
             return;
 
         if (EnumList.payProject != EnumList.PayProjec.ChuGui && EnumList.payProject != EnumList.PayProjec.YiGui)
