@@ -271,6 +271,7 @@ public class ClosetJsonMgr  {
         abox.type = GetTypeByName(goName);
 
         goName = type;
+        abox.name = goName;
         Vector3 vec = abox.oriSize = ParseJsonToV3(data["size"]);
         Vector3 size = vec;
         Vector3 scale = ParseJsonToV3(data["scale"]);
@@ -403,7 +404,7 @@ public class ClosetJsonMgr  {
             goLayer = "drawer";
         }
 
-        abox.type = GetTypeByName(goName);
+        abox.type = GetTypeByName(goLayer);
         abox.name = goName;
         GameObject go = null;
         // An empty vertex list gives an empty holder GameObject. Otherwise a model is instantiated
