@@ -208,12 +208,12 @@ public class ClosetParameter
                 obj_scale_clone = bc.transform.localScale;
                 obj_scale_clone.y = obj_scale_clone.y + fix;
                 x_upPlate = bc.size.x * obj_scale_clone.x * obj_scale.x;
-                // Here a localScale.y is compared with a world-space width, so the lower bound
-                // mixes units. When it applies, the height becomes a world length equal to the
+                // Here the board's world-space height is compared with its world-space width. When
+                // the lower bound applies, the height becomes a world length equal to the
                 // board's own width, divided back into scale.
-                if (obj_scale_clone.y < x_upPlate)
+                if (obj_scale_clone.y * bc.size.y * obj_scale.y < x_upPlate)
                 {
-                    obj_scale_clone.y = x_upPlate / bc.size.y;
+                    obj_scale_clone.y = x_upPlate / (bc.size.y * obj_scale.y);
                 }
                 bc.transform.localScale = obj_scale_clone;
                 // Top-aligns Box661 with the cabinet top, keeping its x and z. Growth from fix
