@@ -208,6 +208,8 @@ public class ClosetScale
         // This includes the cabinet's own localScale, not only its ancestors'. A child's local
         // value times this gives its world size.
         Vector3 parent_scale = GetParentScale(obj.transform, obj.transform.localScale);
+        // The centre anchor already includes the collider centre offset; the pivot anchor does not.
+        float centerOffsetX = (obj.name.Contains("双门") || obj.name.Contains("双开") || obj.name.Contains("开门")) ? 0f : p_bc.center.x * parent_scale.x;
         //1.记录特殊子物体的instanceID。
         int rightPanel = 0;
         int frontDown = 0;
@@ -272,12 +274,12 @@ public class ClosetScale
                 tf.transform.localScale = boardThickness;
                 // The right panel sits on -right and the left panel on +right. The collider centre
                 // offset is subtracted or added to match.
-                tf.transform.position = pos - obj.transform.right * (childDisToParCenter - p_bc.center.x * parent_scale.x);
+                tf.transform.position = pos - obj.transform.right * (childDisToParCenter - centerOffsetX);
             }
             if (tf.name == "zuoceban")
             {
                 tf.transform.localScale = boardThickness;
-                tf.transform.position = pos + obj.transform.right * (childDisToParCenter + p_bc.center.x * parent_scale.x);
+                tf.transform.position = pos + obj.transform.right * (childDisToParCenter + centerOffsetX);
             }
             if (tf.name == "difengban")
             {
@@ -291,7 +293,7 @@ public class ClosetScale
                 tf.transform.localScale = boardThickness;
                 // Puts the plinth flush with the cabinet bottom and pushes it forward by half the
                 // cabinet depth.
-                tf.transform.position = pos - obj.transform.up * (parent_scale.y * p_bc.size.y * 0.5f - tf.transform.localScale.y * now_box_size.y * 0.5f + p_bc.center.y * parent_scale.y)
+                tf.transform.position = pos - obj.transform.up * (parent_scale.y * p_bc.size.y * 0.5f - tf.transform.localScale.y * now_box_size.y * parent_scale.y * 0.5f + p_bc.center.y * parent_scale.y)
                     + obj.transform.forward * (parent_scale.z * p_bc.size.z * 0.5f);
             }
             if (tf.name == "dingban")
@@ -1098,14 +1100,14 @@ public class ClosetScale
             // The back panel fills the height left after the top panel, the bottom panel and (when
             // shown) the front bottom panel.
             o_box_scale1.y = (o_box_scale.y * o_box_size.y - diban_qian.transform.localScale.y * diban_qian_size.y * o_box_scale.y - diban.transform.localScale.y * diban_collider.size.y * o_box_scale.y
-                         - dingban.transform.localScale.y * dingban_collider.size.y * o_box_scale.y) / beiban_collider.size.y;
+                         - dingban.transform.localScale.y * dingban_collider.size.y * o_box_scale.y) / beiban_collider.size.y / o_box_scale.y;
             o_pos1 = obj.transform.position + obj.transform.up * (o_box_scale.y * o_box_size.y * 0.5f - o_box_scale1.y * beiban_collider.size.y * 0.5f * o_box_scale.y
                      - dingban.transform.localScale.y * dingban_collider.size.y * o_box_scale.y) - obj.transform.forward * (o_box_size.z + o_box_size3.z * o_box_scale3.z + o_box_size4.z * o_box_scale4.z - o_box_scale1.z * beiban_collider.size.z) * o_box_scale.z * 0.5f;
         }
         else
         {
             o_box_scale1.y = (o_box_scale.y * o_box_size.y - diban.transform.localScale.y * diban_collider.size.y * o_box_scale.y
-                         - dingban.transform.localScale.y * dingban_collider.size.y * o_box_scale.y) / beiban_collider.size.y;
+                         - dingban.transform.localScale.y * dingban_collider.size.y * o_box_scale.y) / beiban_collider.size.y / o_box_scale.y;
             o_pos1 = obj.transform.position - obj.transform.forward * (o_box_size.z + o_box_size3.z * o_box_scale3.z + o_box_size4.z * o_box_scale4.z - o_box_scale1.z * beiban_collider.size.z) * o_box_scale.z * 0.5f;
         }
         beiban.transform.localScale = o_box_scale1;
@@ -1189,7 +1191,7 @@ public class ClosetScale
             {
                 if (Mathf.Abs(door_drawer[i].position.x - rightDoor[0].position.x) < 0.001f) //顶端
                 {
-                    if (Mathf.Abs(door_drawer[0].position.z - rightDoor[0].position.z) < 0.001f //前端
+                    if (Mathf.Abs(door_drawer[i].position.z - rightDoor[0].position.z) < 0.001f //前端
                         && door_drawer[i].name != rightDoor[0].name && door_drawer[i].name != leftDoor[0].name)
                     {
                         rightDoor.Add(door_drawer[i]);
@@ -1240,8 +1242,8 @@ public class ClosetScale
         float hight = o_box_size.y * o_box_scale.y;
         float doorHeight = 0;
         // The gap between the first two doors in the left column, centre distance minus half
-        // heights. This needs at least two entries there.
-        float gap = (leftDoor[0].position.y - leftDoor[1].position.y) - (leftDoor[0].localScale.y * leftDoor[0].GetComponent<BoxCollider>().size.y + leftDoor[1].localScale.y * leftDoor[1].GetComponent<BoxCollider>().size.y) * o_box_scale.y * 0.5f; //门之间的间距
+        // heights. With fewer than two entries there the gap is 0.
+        float gap = leftDoor.Count < 2 ? 0f : (leftDoor[0].position.y - leftDoor[1].position.y) - (leftDoor[0].localScale.y * leftDoor[0].GetComponent<BoxCollider>().size.y + leftDoor[1].localScale.y * leftDoor[1].GetComponent<BoxCollider>().size.y) * o_box_scale.y * 0.5f; //门之间的间距
 
         if (isShowCB)    //扫描地脚线
             doorHeight = hight;
