@@ -69,8 +69,9 @@ public class ComebinMesheDemo : MonoBehaviour
         GameObject combineObj = new GameObject("Combine");
         combineObj.transform.localScale = Vector3.one;
         combineObj.transform.localPosition = Vector3.zero;
-        // Needs at least three mesh filters or this throws.
-        Filters[2].gameObject.transform.parent = combineObj.transform;  //因为两个浮框的坐标不同.
+        // Only moved when there are at least three mesh filters.
+        if (Filters.Length > 2)
+            Filters[2].gameObject.transform.parent = combineObj.transform;  //因为两个浮框的坐标不同.
         int index = 0;
         foreach (var list in materials)
         {
