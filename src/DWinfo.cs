@@ -296,11 +296,11 @@ public class DWinfo : SelecteUtil
         for (int i = 1; i < segCout; i++)
         {
             var pv3 = pv - v3.normalized * length * i;
-            // Each inner point's height is taken from the circle twice, once from its X offset and
-            // once from its Z offset, and then blended by the point's X and Z values.
-            float yy1 = Mathf.Pow(r * r - (pv3.x - center.x) * (pv3.x - center.x), 0.5f) + center.y;
+            // Each inner point's height is taken from the circle at its horizontal distance from
+            // the arc centre.
+            float yy1 = Mathf.Pow(r * r - (pv3.x - center.x) * (pv3.x - center.x) - (pv3.z - center.z) * (pv3.z - center.z), 0.5f) + center.y;
             float yy2 = Mathf.Pow(r * r - (pv3.z - center.z) * (pv3.z - center.z), 0.5f) + center.y;
-            pv3 = new Vector3(pv3.x, yy1 * pv3.x / (pv3.x + pv3.z) + yy2 * pv3.z / (pv3.x + pv3.z), pv3.z);
+            pv3 = new Vector3(pv3.x, yy1, pv3.z);
 
             points.Add(pv3);
         }
@@ -556,9 +556,8 @@ public class DWinfo : SelecteUtil
 
         if (holeFrame != null && holeFrame.transform.childCount > 0)
         {
-            // Each pass destroys child 0 while childCount shrinks, so only about half the old
-            // children are removed per call.
-            for (int i = 0; i < holeFrame.transform.childCount; i++)
+            // One pass per existing child, each destroying child 0, so every old child is removed.
+            for (int i = holeFrame.transform.childCount - 1; i >= 0; i--)
             {
                 DestroyImmediate(holeFrame.transform.GetChild(0).gameObject);
             }
@@ -631,7 +630,8 @@ public class DWinfo : SelecteUtil
             go.transform.SetParent(transform);
             Vector3 cV3 = go.transform.InverseTransformPoint(pv21);
 
-            float angleDelta = Mathf.Atan(cV3.x / cV3.y) * 2;
+            float angleDelta = Mathf.Atan(new Vector2(cV3.x, cV3.z).magnitude / cV3.y) * 2;
+            Vector3 spanDir = new Vector3(pv21.x - mV3.x, 0, pv21.z - mV3.z).normalized;
 
             float angle = Mathf.Asin((r - arcHight) / r);
 
@@ -640,9 +640,8 @@ public class DWinfo : SelecteUtil
 
             for (int i = 0; i < segNumber; i++)
             {
-                // Arc points are built in world X and Y only, so they are only placed across the
-                // span when the wall runs along the X axis.
-                Vector3 pv30 = arcCenter + new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), 0);
+                // Arc points are built along the span direction and the world up axis.
+                Vector3 pv30 = arcCenter + spanDir * (r * Mathf.Cos(angle)) + Vector3.up * (r * Mathf.Sin(angle));
                 Vector3 pv40 = pv30 + v2;
 
                 points.Add(pv30);
@@ -650,7 +649,7 @@ public class DWinfo : SelecteUtil
 
                 angle += (angleDelta / segNumber);
 
-                Vector3 pv31 = arcCenter + new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), 0);
+                Vector3 pv31 = arcCenter + spanDir * (r * Mathf.Cos(angle)) + Vector3.up * (r * Mathf.Sin(angle));
                 Vector3 pv41 = pv31 + v2;
 
                 points.Add(pv41);
@@ -998,8 +997,8 @@ public class DWinfo : SelecteUtil
         {
             if (isJX)
             {
-                // The mirror resets the parent's Y and Z scale to 1.
-                gameObject.transform.parent.localScale = new Vector3(-gameObject.transform.parent.localScale.x, 1, 1);
+                // The mirror flips only the parent's X scale.
+                gameObject.transform.parent.localScale = new Vector3(-gameObject.transform.parent.localScale.x, gameObject.transform.parent.localScale.y, gameObject.transform.parent.localScale.z);
                 isJX = false;
             }
             else
