@@ -171,6 +171,6 @@ public class DragRectMgr
             JieGouDrag.lastEelecObj.transform.position = positionOffset;
         }
         JieGouDrag.lastEelecObj.transform.localScale = new Vector3(widthMove, localScale.y, localScale.z);
-        CreateUIBtn(new Vector3[] { P2, P3 }, obj);
+        CreateUIBtn(new Vector3[] { new Vector3(P1.x - center.x, P1.y, P1.z), new Vector3(P1.x + center.x, P1.y, P1.z) }, JieGouDrag.lastEelecObj);
     }
 }
