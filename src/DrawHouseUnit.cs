@@ -971,10 +971,11 @@ public class DrawHouseUnit : Region
                 this.vector = new Vector2(secHitPoint.x - fstHitPoint.x, secHitPoint.y - fstHitPoint.y);
                 mouseMoved = false;
             }
-            if (this.vector != Vector2.zero)
+            int typedLength;
+            if (this.vector != Vector2.zero && int.TryParse(input.InputText, out typedLength))
             {
                 // The typed value is converted back: 3250 becomes 3.25 along the direction.
-                this.vector = this.vector.normalized * ((int)int.Parse(input.InputText)/ 1000f);
+                this.vector = this.vector.normalized * (typedLength / 1000f);
                 DHPoint temp = new DHPoint(fstHitPoint.x + vector.x, fstHitPoint.y + vector.y);
 
                 //限位射线
