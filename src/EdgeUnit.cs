@@ -76,9 +76,8 @@ public class EdgeUnit : SelecteUtil
     /// </summary>
     public void ReBuildMesh()
     {
-        // The outline is taken from the quad's X and Z, and DHConfig.wallWidth is used here rather
-        // than e.width.
-        Vector3[] quad = AnalyticGeometry2D.Edge.GetQuad(e.p1, e.p2, DHConfig.wallWidth, 0)[0];
+        // The outline is taken from the quad's X and Z, using the wall's own e.width.
+        Vector3[] quad = AnalyticGeometry2D.Edge.GetQuad(e.p1, e.p2, e.width, 0)[0];
         Vector2[] shape = new Vector2[quad.Length];
         for (int i = 0; i < quad.Length; i++)
         {
