@@ -298,13 +298,13 @@ public class EditRegion : Region
         parent.position = origCenter + polygonInfo.transform.position + origNormal.normalized * 0.005f; // 加0.005是怕和原来在同一平面所以偏移一点防止漏掉
         // This undoes the flattening done in the constructor. First local +Z is turned onto
         // origUp, which is Vector3.forward (no turn) for floors. Then the resulting up is turned
-        // onto the original normal. Exactly opposite vectors get a fixed 180 degree turn about Y,
-        // as in the constructor.
+        // onto the original normal. Exactly opposite vectors get the inverse of the constructor's
+        // flattening turn, which maps up back onto the original normal.
         Quaternion effectRotation = Quaternion.FromToRotation(Vector3.forward, origUp);
         Vector3 newForward = effectRotation * Vector3.up;
         if (newForward.normalized == -origNormal.normalized)
         {
-            effectRotation = new Quaternion(0.0f, 1f, 0f, 0) * effectRotation;
+            effectRotation = Quaternion.Inverse(Quaternion.FromToRotation(origNormal, Vector3.up)) * effectRotation;
         }
         else
         {
@@ -502,7 +502,7 @@ public class EditRegion : Region
                 }
 
                 // Otherwise the plane takes the material stored under the surface key.
-                if (MatsUtil.Get(key) != null)
+                else if (MatsUtil.Get(key) != null)
                 {
                     MatsUtil.SetMat(new MatInfoEx(go, MatsUtil.Get(key)), go);
                 }
@@ -882,6 +882,7 @@ public class EditRegion : Region
         {
             Object.Destroy(item.Value);
         }
+        createdObjs.Clear();
         ClearEdgesAndPlans();
         InitialRegion(outPoly);
         ReEntity();
