@@ -19,9 +19,9 @@ public class EnglishManager {
             string[] tempStrs = item.Split('=');
             if (tempStrs.Length < 2)
                 continue;
-            // A duplicate key throws. Text after a second '=' is dropped, and a trailing '\r' is
+            // A duplicate key replaces the earlier value. Text after a second '=' is dropped, and a trailing '\r' is
             // kept.
-            dic.Add(tempStrs[0], tempStrs[1]);
+            dic[tempStrs[0]] = tempStrs[1];
         }
     }
 
