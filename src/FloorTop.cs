@@ -273,8 +273,8 @@ public class FloorTop : MonoBehaviour
         if (Cam.InAnimation)
             return;
         m_2dText.text = "顶面";
-        // Sends ViewType.Free, not Top, though the label becomes the top-view text.
-        Mess.OnViewState(Enums.ViewType.Free);
+        // Sends ViewType.Top, matching the top-view label.
+        Mess.OnViewState(Enums.ViewType.Top);
         CommonUtils.m_textColor("2D", m_PatternBtn, CommonUtils.SetColorType.SetBlue_Black);
     }
 
@@ -387,14 +387,15 @@ public class FloorTop : MonoBehaviour
                 if (i <= m_count)
                 {
                     Transform obj = m_inputGrid.transform.GetChild(i);
+                    obj.gameObject.SetActive(true);
                     obj.Find("m_DrawInput").GetComponent<DrawInput>().text = arg.arg_values[i].ToString();
                     obj.Find("Text").GetComponent<Text>().text = arg.arg_texts[i].ToString();
 
                 }
                 else
                 {
-                    // New rows are parented to this toolbar, not to m_inputGrid.
-                    GameObject tempObj = Singleton<UIManager>.Instance.AddPrefabs(this.gameObject.transform, "m_DrawInput", Vector3.one);
+                    // New rows are parented to m_inputGrid so later messages reuse them.
+                    GameObject tempObj = Singleton<UIManager>.Instance.AddPrefabs(m_inputGrid.transform, "m_DrawInput", Vector3.one);
                     tempObj.transform.Find("m_DrawInput").GetComponent<DrawInput>().text = arg.arg_values[i].ToString();
                     tempObj.transform.Find("Text").GetComponent<Text>().text = arg.arg_texts[i].ToString();
                 }
@@ -402,8 +403,8 @@ public class FloorTop : MonoBehaviour
         }
         else
         {
-            // Loops up to m_count, not childCount, so the last child stays active.
-            for (int i = 0; i < m_count; i++)
+            // Loops through m_count inclusive, so every child is hidden.
+            for (int i = 0; i <= m_count; i++)
             {
                 Transform obj = m_inputGrid.transform.GetChild(i);
                 obj.gameObject.SetActive(false);
