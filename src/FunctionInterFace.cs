@@ -975,19 +975,16 @@ public class FunctionInterFace
                 if (!m_assetManager)
                 {
                     m_assetManager = btn.AddComponent<DownAssetManager>();
-                    if (ReadJSON.ContainsKey(jsonShare[i], "layer"))
-                    {
-                        btn.GetComponent<DownAssetManager>().type = jsonShare[i]["layer"].ToString();
-                    }
-                    else
-                    {
-                        CommonUtils.SetLog(jsonShare[i] + "中不存在 “layer”关键字");
-                    }
+                }
+                if (ReadJSON.ContainsKey(jsonShare[i], "layer"))
+                {
+                    m_assetManager.type = jsonShare[i]["layer"].ToString();
                 }
                 else
                 {
-                    m_assetManager.commingType = m_type;
+                    CommonUtils.SetLog(jsonShare[i] + "中不存在 “layer”关键字");
                 }
+                m_assetManager.commingType = m_type;
             }
         }
 
