@@ -194,7 +194,7 @@ public class HistroyRecodMgr
                     HistroyData oldData;
                     if (currentID + 1 < HistroyRecodList.Count)
                     {
-                        if (HistroyRecodList.TryGetValue(currentID - 1, out oldData))
+                        if (HistroyRecodList.TryGetValue(currentID + 1, out oldData))
                         {
                             ModelMgr(oldData.objName, oldData, Visiable.unvisi);
                         }
