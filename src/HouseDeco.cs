@@ -538,14 +538,14 @@ public class HouseDeco
                 d.Add(ToolTypes.Rotation, delegate      //uv贴图旋转
                 {
                     List<Vector2> uv = new List<Vector2>(hit.collider.gameObject.GetComponent<MeshFilter>().mesh.uv);
-                    // The angle is given in degrees but passed to Mathf.Cos and Mathf.Sin, which
-                    // take radians.
-                    float angle = 90;
+                    // The angle is given in degrees and converted to radians for Mathf.Cos and
+                    // Mathf.Sin.
+                    float angle = 90 * Mathf.Deg2Rad;
                     for (int i = 0; i < uv.Count; i++)
                     {
                         Vector2 vec = uv[i] - new Vector2(0.5f, 0.5f);
-                        vec = new Vector2(uv[i].x * Mathf.Cos(angle) - uv[i].y * Mathf.Sin(angle),
-                            uv[i].x * Mathf.Sin(angle) + uv[i].y * Mathf.Cos(angle));
+                        vec = new Vector2(vec.x * Mathf.Cos(angle) - vec.y * Mathf.Sin(angle),
+                            vec.x * Mathf.Sin(angle) + vec.y * Mathf.Cos(angle));
                         vec = vec + new Vector2(0.5f, 0.5f);
                         uv[i] = vec;
                     }
@@ -696,6 +696,9 @@ public class HouseDeco
     public static void OnTilePropertyMaterialMoveChange(MessageDef.OnEditorYiZhuangTile arg)
     {
         MatInfoEx info = MatsUtil.Get(arg.arg_obj.name, 0);
+        // arg_Smesh is the edited mesh itself (MeshFilter.mesh hands out one copy), so the UVs are
+        // shifted by the change from the offset stored before.
+        float oldX = info.matUVInfo.ofstX, oldY = info.matUVInfo.ofstY;
         info.matUVInfo.ofstX = arg.arg_x;
         info.matUVInfo.ofstY = arg.arg_y;
 
@@ -710,7 +713,7 @@ public class HouseDeco
             for (int j = 0; j < newUvs.Length; j++)
             {
                 //	X方向的偏移 
-                newUvs[j] = new Vector2(uvs[j].x + info.matUVInfo.ofstX / 2000, uvs[j].y + info.matUVInfo.ofstY / 2000);
+                newUvs[j] = new Vector2(uvs[j].x + (info.matUVInfo.ofstX - oldX) / 2000, uvs[j].y + (info.matUVInfo.ofstY - oldY) / 2000);
             }
             t_mesh.uv = newUvs;
         }
@@ -718,7 +721,7 @@ public class HouseDeco
         {
 
             // Both offsets are zero at this point, so both branches run. The second writes last
-            // and uses the current x with the source mesh's y.
+            // and takes the stored offset off again.
             if (arg.arg_x == 0)
             {
                 for (int j = 0; j < newUvs.Length; j++)
@@ -733,7 +736,7 @@ public class HouseDeco
                 for (int j = 0; j < newUvs.Length; j++)
                 {
                     //	X方向的偏移 
-                    newUvs[j] = new Vector2(uvs[j].x + info.matUVInfo.ofstX / 2000, smshUvs[j].y);
+                    newUvs[j] = new Vector2(uvs[j].x - oldX / 2000, uvs[j].y - oldY / 2000);
 
                 }
                 t_mesh.uv = newUvs;
@@ -765,9 +768,10 @@ public class HouseDeco
             for (int i = 0; i < uv.Count; i++)
             {
                 Vector2 vec = uv[i] - new Vector2(0.5f, 0.5f);
-                // The angle is passed straight to Mathf.Cos and Mathf.Sin, which take radians.
-                vec = new Vector2(uv[i].x * Mathf.Cos(info.matUVInfo.angle) - uv[i].y * Mathf.Sin(info.matUVInfo.angle),
-                    uv[i].x * Mathf. Sin(info.matUVInfo.angle) + uv[i].y * Mathf.Cos(info.matUVInfo.angle));
+                // The angle is in degrees and is converted to radians for Mathf.Cos and Mathf.Sin.
+                float rad = info.matUVInfo.angle * Mathf.Deg2Rad;
+                vec = new Vector2(vec.x * Mathf.Cos(rad) - vec.y * Mathf.Sin(rad),
+                    vec.x * Mathf.Sin(rad) + vec.y * Mathf.Cos(rad));
                 vec = vec + new Vector2(0.5f, 0.5f);
                 uv[i] = vec;
             }
@@ -781,10 +785,9 @@ public class HouseDeco
     public static void OnTilePropertyMaterialWideAndHighChange(MessageDef.OnEditorYiZhuangTile arg)
     {
         MatInfoEx info = MatsUtil.Get(arg.arg_obj.name, 0);
-        // hitObj is set by MatInfoCheck and is null until the mouse has hovered an object with no
-        // pending click action.
-        int modleW =hitObj.GetComponent<MeshRenderer>().material.mainTexture.width;
-        int modleH =hitObj.GetComponent<MeshRenderer>().material.mainTexture.height;
+        // The texture size is read from the tile object being edited.
+        int modleW =arg.arg_obj.GetComponent<MeshRenderer>().material.mainTexture.width;
+        int modleH =arg.arg_obj.GetComponent<MeshRenderer>().material.mainTexture.height;
         Mesh t_mesh = arg.arg_obj.GetComponent<MeshFilter>().mesh;
         info.matUVInfo.height = arg.arg_high;
         info.matUVInfo.width = arg.arg_width;
