@@ -297,9 +297,9 @@ public class HouseMng
                 pointList.Reverse();
                 poly.polygon = pointList;
                 poly.polyNormal = Vector3.down;
-                // Raised after extrusion so the roof sits on top of the walls; RoofVisible then
-                // shifts it by ±2.
-                roof.transform.Translate(0, DHConfig.WallHeight, 0);
+                // Raised after extrusion so the roof sits on top of the walls, lowered by 2 when
+                // roofs are hidden; RoofVisible then shifts it by ±2.
+                roof.transform.Translate(0, DHConfig.WallHeight + (roofVisible ? 0f : -2f), 0);
 
                 roof.AddComponent<ObjectMeta>();
                 roof.layer = LyMgr.L_RoofLayer;
@@ -404,9 +404,8 @@ public class HouseMng
     public static bool ShowRoom { get => showRoom && (EnumList.viewMode == Enums.ViewType.Top || EnumList.viewMode == Enums.ViewType.TwoD); }
     public static void OnShowRoom(bool b)
     {
-        // Compares the view-dependent getter, not the raw flag, so in other views a change to true
-        // can be skipped.
-        if(ShowRoom == b) return;
+        // Compares the raw flag, not the view-dependent getter, so a change is kept in any view.
+        if(showRoom == b) return;
         showRoom = b;
         foreach (var item in roomsInfos)
         {
