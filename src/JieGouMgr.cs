@@ -280,9 +280,10 @@ public class JieGouMgr
         {
             moveing = false;
         }
-        // TemUpdate is added even when regain is true, and is removed only by cancelling or by
+        // TemUpdate is added only when regain is false, and is removed only by cancelling or by
         // selecting this part.
-        InputEvt.updateEvt += TemUpdate;
+        if (!regain)
+            InputEvt.updateEvt += TemUpdate;
         return obj;
     }
 
@@ -300,6 +301,7 @@ public class JieGouMgr
             SystemEvt.StopCoroutineCorouDelgate(coro);
             Debug.Log("释放结构体");
             GameObject.Destroy(obj);
+            MBaseEvent.Instane.mVisibleCtr(MEventType.EngineType.JIEGOU, true);
         }
         // Once the drag component reports this part as selected, placement ends, the coroutine
         // loop exits, and the part stays.
