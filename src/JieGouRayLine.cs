@@ -41,7 +41,7 @@ public class JieGouRayline
         {
             return;
         }
-        if (!obj && !JieGouDrag.lastEelecObj)
+        if (!obj || !JieGouDrag.lastEelecObj)
         {
             return;
         }
@@ -116,23 +116,22 @@ public class JieGouRayline
 
             if (obj.name == "0" || obj.name == "4")
             {
-                // Projects the mouse point onto the diagonal through corners 0 and 4. p1 is the
-                // diagonal's slope in the xz plane and is infinite when both corners share an x
-                // value.
-                float p1 = (pos0.z - pos4.z) / (pos0.x - pos4.x);
-                float mx = (p1 * p1 * pos4.x + p1 * (worldPosition.z - pos4.z) + worldPosition.x) / (p1 * p1 + 1);
-                float mz = p1 * (mx - pos4.x) + pos4.z;
-                worldPosition = new Vector3(mx, worldPosition.y, mz);
+                // Projects the mouse point onto the diagonal through corners 0 and 4 in the xz
+                // plane.
+                Vector3 dir = pos0 - pos4;
+                dir.y = 0;
+                Vector3 m = pos4 + Vector3.Project(worldPosition - pos4, dir);
+                worldPosition = new Vector3(m.x, worldPosition.y, m.z);
 
 
             }
             else if (obj.name == "2" || obj.name == "6")
             {
                 // Same projection onto the other diagonal, through corners 2 and 6.
-                float p1 = (pos2.z - pos6.z) / (pos2.x - pos6.x);
-                float mx = (p1 * p1 * pos6.x + p1 * (worldPosition.z - pos6.z) + worldPosition.x) / (p1 * p1 + 1);
-                float mz = p1 * (mx - pos6.x) + pos6.z;
-                worldPosition = new Vector3(mx, worldPosition.y, mz);
+                Vector3 dir = pos2 - pos6;
+                dir.y = 0;
+                Vector3 m = pos6 + Vector3.Project(worldPosition - pos6, dir);
+                worldPosition = new Vector3(m.x, worldPosition.y, m.z);
 
             }
 
@@ -439,7 +438,7 @@ public class JieGouRayline
             if (dlWay == StrokeMgr.DrawLineWay.Edge)
             {
                 point1 = new Vector3(center.x + size.x, center.y, center.z);
-                point2 = new Vector3(center.x, center.y, center.z + size.z);
+                point2 = new Vector3(center.x, center.y, center.z - size.z);
                 point3 = new Vector3(center.x - size.x, center.y, center.z);
                 point4 = new Vector3(center.x, center.y + size.y, center.z);
                 point5 = new Vector3(center.x, center.y - size.y, center.z);
