@@ -44,7 +44,7 @@ public class LoadDataManager : Singleton<LoadDataManager>
         string dataPath = GetDataConfigPath(fileName);
         if (File.Exists(dataPath))
         {
-            FileStream file = new FileStream(dataPath, FileMode.Open);
+            FileStream file = new FileStream(dataPath, FileMode.Open, FileAccess.Read);
             return file;
         }
         return null;
