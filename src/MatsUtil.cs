@@ -241,7 +241,7 @@ public class MatsUtil
             }
             else
             {
-                MatsUtil.SetMat(mat, hit.collider.gameObject);
+                MatsUtil.SetMat(new MatInfoEx(mat), hit.collider.gameObject);
             }
         }
     }
