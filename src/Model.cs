@@ -197,7 +197,6 @@ public class Model
         }
 
         IEnumerator waitRequest = Model.Get(int.Parse(data.goodID),pBar);
-        SystemEvt.StartCoroutineAction(waitRequest);
 
         while (waitRequest.MoveNext())
         {
