@@ -89,8 +89,9 @@ public class ModelAttach
         {
             Vector3 p = point - hit2.normal * (hit2.distance * Mathf.Cos(Mathf.Deg2Rad * (Vector3.Angle(hit2.normal, left))) - gap);
             trans.position = new Vector3(p.x, trans.position.y, p.z);
+            return new AttachInfo(hit2.normal);
         }
-        return new AttachInfo(hit2.normal);
+        return null;
     }
 
     /// <summary>
