@@ -44,7 +44,7 @@ public class ModelSelect : SelecteUtil
         }
 
         // 获取当前模型的尺寸 
-        initSize = this.GetSize(selectObj.transform);
+        initSize = Vector3.Scale(selectObj.GetComponent<MeshCollider>().sharedMesh.bounds.size, selectObj.transform.lossyScale) * 1000;
         scaleSize = selectObj.transform.localScale;
 
         // Sizes are in millimetres; offground converts metres to millimetres, e.g. a position y of

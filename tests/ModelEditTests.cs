@@ -95,13 +95,13 @@ public class ModelEditTests
             player.Send("down 0");
             player.Send("set " + Attrs + "width/Slider 1800");
             player.Send("up 0");
-            Assert.Contains("scale (1.5, 1.169, 1.167)", player.Where(table));
+            Assert.Contains("scale (1.5, 1.167, 1.167)", player.Where(table));
             Assert.Contains("input \"700\"", player.Tree(Attrs + "depth"));
             player.Send("type " + Attrs + "angle/InputField 90");
             player.Send("key Return");
             player.Send("type " + Attrs + "offground/InputField 300");
             player.Send("key Return");
-            Assert.Contains("at (2.5, 0.3, 2) rotation (0, 90, 0) scale (1.5, 1.169, 1.167)", player.Where(table));
+            Assert.Contains("at (2.5, 0.3, 2) rotation (0, 90, 0) scale (1.5, 1.167, 1.167)", player.Where(table));
             player.Send("click Canvas/UIProduct/bg/restore");
             Assert.Contains("at (2.5, 0, 2) rotation (0, 0, 0) scale (1, 1, 1)", player.Where(table));
             Assert.Contains("input \"450\"", player.Tree(Attrs + "height"));
