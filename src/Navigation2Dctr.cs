@@ -14,9 +14,14 @@ public class Navigation2Dctr : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
     {
-        // This subscribes but never unsubscribes, so the handler stays registered after this
+        // This subscribes here and unsubscribes in OnDestroy, so the handler is removed when this
         // object is destroyed.
         InputEvt.updateEvt += RayCheck;
+    }
+
+    void OnDestroy()
+    {
+        InputEvt.updateEvt -= RayCheck;
     }
 
 
