@@ -117,12 +117,12 @@ public class OrderMgr
 
         string orderFloor = JsonMapper.ToJson(HouseDeco.SaveMatInfo());
 
-        // The upload is stepped by hand, one frame per step, and the flag is released only after
-        // it finishes.
+        // The upload is stepped by hand, passing on each yielded instruction, and the flag is
+        // released only after it finishes.
         IEnumerator iee = UpToService(Detail(), Goods(), orderDesign,orderFloor);
         while (iee.MoveNext())
         {
-            yield return Message_Deal.IEwaitForEndOfFrame;
+            yield return iee.Current;
         }
         saving = false;
     }
@@ -474,7 +474,7 @@ public class OrderMgr
 
             form.AddField("buy_info", goods_info);
             form.AddField("order_detail", order_detail);
-            form.AddField("id", script.loginRegister.LoginSucces.OrderID);
+            form.AddField("id", script.loginRegister.LoginSucces.OrderID ?? string.Empty);
             form.AddField("delivery_id", "3");
             form.AddField("accept_time", "任意");
             form.AddField("payment", "15");
@@ -488,7 +488,7 @@ public class OrderMgr
             if (PlaneUIMgr.BaseInfo.telphone != null)
             {
                 form.AddField("mobile", PlaneUIMgr.BaseInfo.telphone);
-                form.AddField("room_type_id", script.loginRegister.LoginSucces.OrderID);
+                form.AddField("room_type_id", script.loginRegister.LoginSucces.OrderID ?? string.Empty);
                 if (PlaneUIMgr.BaseInfo.UserName != null)
                 {
                     form.AddField("accept_name", PlaneUIMgr.BaseInfo.UserName);
