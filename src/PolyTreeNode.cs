@@ -153,8 +153,7 @@ public class PolyTreeNode
     }
 
     /// <summary>
-    /// Empties the lists in place and recurses into children, but childs itself is kept, so child
-    /// nodes stay attached.
+    /// Empties the lists in place, recurses into children and then detaches them.
     /// </summary>
     public void Clear()
     {
@@ -192,6 +191,7 @@ public class PolyTreeNode
             {
                 childs[i].Clear();
             }
+            childs.Clear();
         }
     }
 
