@@ -460,13 +460,16 @@ public class Polygon
     
     internal static bool Contains(List<DHEdge> a, Vector3 p)
     {
-        // The point is taken from p.x and p.z. The ring is not closed here, so the edge from the
-        // last p1 back to the first is never tested.
-        List<Point> polyA = new List<Point>(a.Count);
+        // The point is taken from p.x and p.z. The ring is closed here if it is not already, so
+        // the edge from the last p1 back to the first is tested too.
+        List<Point> polyA = new List<Point>(a.Count + 1);
         Point point = new Point(p.x, p.z);
 
         for (int i = 0; i < a.Count; i++)
             polyA.Add(a[i].p1);
+
+        if (polyA.Count > 0 && polyA[0] != polyA[polyA.Count - 1])
+            polyA.Add(polyA[0]);
 
         return Contains(polyA, point);
     }   
