@@ -7,6 +7,7 @@ using UnityEngine;
 public class ReadJSON
 {
     private static bool m_thordFlag;
+    private static int m_loadingCount;
 
     /// <summary>
     /// 获取产品目录数据
@@ -30,13 +31,26 @@ public class ReadJSON
     /// <returns></returns>
     public static IEnumerator ReadFenLei(string m_url,CommIngType m_type)
     {
+        m_loadingCount++;
         WWW www = new WWW(m_url);
         yield return www;
-        // On a network error nothing is parsed and no tip is shown, so the progress panel stays
-        // open.
+        // On a network error nothing is parsed; the error is shown.
         if (www.isDone && www.error == null)
         {
             yield return ReadYiJi(www.text, m_type);
+        }
+        else
+        {
+            CommonUtils.SetTips_Data(www.error);
+        }
+        m_loadingCount--;
+        // The last start-up catalogue load to end, however it ended, closes the progress panel and
+        // opens the welcome panel; the hydro module's lamp load never does.
+        if (m_loadingCount == 0 && m_type != CommIngType.hy_Lamps)
+        {
+            CommInter.OnCloseWindow(PanelName.UIProgress, true);
+            CommInter.OnOpenWindow(PanelName.UIWelcomePanel, null, true, null, UIManager.UITrasType.DefUI);
+            ReceiveMessage.SetRectCanvasInit();
         }
     }
     /// <summary>
@@ -175,23 +189,12 @@ public class ReadJSON
     /// </summary>
     static void LoadJinDu(int i, int k, int j, int m)
     {
-        // Completion is judged from the first-level and third-level indexes alone, so the welcome
-        // screen opens on the last third-level item of every second-level entry under the last
-        // first-level entry, and j is not consulted.
-        if (i == m - 1 && k == j - 1)
-        {
-            CommInter.OnCloseWindow(PanelName.UIProgress, true);
-            CommInter.OnOpenWindow(PanelName.UIWelcomePanel, null, true, null, UIManager.UITrasType.DefUI);
-            ReceiveMessage.SetRectCanvasInit();
-        }
-        else
-        {
-            MessageDef.OnProgress arg = new MessageDef.OnProgress();
-            // Progress moves only per first-level entry: with 4 entries, every item under the
-            // second entry reports (1+1)/4 = 0.5.
-            arg.arg_progressRate = (i + 1f) / m;
-            MessageInterface<MessageDef.OnProgress>.Dispatch(arg);
-        }
+        // Only reports progress; ReadFenLei opens the welcome panel once every load has ended.
+        MessageDef.OnProgress arg = new MessageDef.OnProgress();
+        // Progress moves only per first-level entry: with 4 entries, every item under the
+        // second entry reports (1+1)/4 = 0.5.
+        arg.arg_progressRate = (i + 1f) / m;
+        MessageInterface<MessageDef.OnProgress>.Dispatch(arg);
     }
 
     public static bool ContainsKey(JsonData json, string str)
