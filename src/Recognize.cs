@@ -254,7 +254,7 @@ public class Recognize : DiagramRecognize
                 // it equals p2, search right or above.
                 if (tempLeft == templeftt)
                 {
-                    int j = 0;
+                    int j = -1;
                     float distence = 10000;
                     for (int i1 = 0; i1 < VLines.Count; i1++)
                     {
@@ -268,16 +268,18 @@ public class Recognize : DiagramRecognize
                             }
                         }
                     }
-                    // If no candidate qualified, j stays 0 and the edge is drawn to VLines[0]; an
-                    // empty VLines throws here.
-                    Point t = new Point(VLines[j].p1.x, tempLeft.y);
-                    Edge temp1 = new Edge(tempLeft, t);
-                    temp.Add(temp1);
+                    // If no candidate qualified, j stays -1 and no edge is drawn.
+                    if (j >= 0)
+                    {
+                        Point t = new Point(VLines[j].p1.x, tempLeft.y);
+                        Edge temp1 = new Edge(tempLeft, t);
+                        temp.Add(temp1);
+                    }
                 }
                 if (tempLeft == tempright)
                 {
 
-                    int m = 0;
+                    int m = -1;
                     float distenc = 10000;
                     for (int n = 0; n < VLines.Count; n++)
                     {
@@ -291,9 +293,12 @@ public class Recognize : DiagramRecognize
                             }
                         }
                     }
-                    Point t = new Point(VLines[m].p1.x, tempLeft.y);
-                    Edge temp1 = new Edge(tempLeft, t);
-                    temp.Add(temp1);
+                    if (m >= 0)
+                    {
+                        Point t = new Point(VLines[m].p1.x, tempLeft.y);
+                        Edge temp1 = new Edge(tempLeft, t);
+                        temp.Add(temp1);
+                    }
 
                 }
             }
@@ -304,7 +309,7 @@ public class Recognize : DiagramRecognize
                 {
 
 
-                    int x = 0;
+                    int x = -1;
                     float distence = 10000;
                     for (int i1 = 0; i1 < HLines.Count; i1++)
                     {
@@ -318,14 +323,17 @@ public class Recognize : DiagramRecognize
                             }
                         }
                     }
-                    // Same fallback to index 0 as above; an empty HLines throws.
-                    Point t = new Point(tempLeft.x, HLines[x].p1.y);
-                    Edge temp1 = new Edge(tempLeft, t);
-                    temp.Add(temp1);
+                    // As above, if no candidate qualified, no edge is drawn.
+                    if (x >= 0)
+                    {
+                        Point t = new Point(tempLeft.x, HLines[x].p1.y);
+                        Edge temp1 = new Edge(tempLeft, t);
+                        temp.Add(temp1);
+                    }
                 }
                 if (tempLeft == tempright)
                 {
-                    int m = 0;
+                    int m = -1;
                     float distenc = 10000;
                     for (int n = 0; n < HLines.Count; n++)
                     {
@@ -339,9 +347,12 @@ public class Recognize : DiagramRecognize
                             }
                         }
                     }
-                    Point t = new Point(tempLeft.x, HLines[m].p2.y);
-                    Edge temp1 = new Edge(tempLeft, t);
-                    temp.Add(temp1);
+                    if (m >= 0)
+                    {
+                        Point t = new Point(tempLeft.x, HLines[m].p2.y);
+                        Edge temp1 = new Edge(tempLeft, t);
+                        temp.Add(temp1);
+                    }
 
                 }
             }
