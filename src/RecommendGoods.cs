@@ -65,9 +65,9 @@ public class RecommendGoods
                     yield break;
                 }
 
-                // The last entry of data is never read because the loop stops at Count - 1.
-                // currentID ends at the last index placed.
-                for (int i = k; i < productdata.Count - 1; i++)
+                // Every entry of data from k on is read.
+                // currentID ends just past the last index placed, wrapping to 0 at the end of data.
+                for (int i = k; i < productdata.Count; i++)
                 {
                     // Stops once every grid slot has a product.
                     if (index == gridContent.transform.childCount)
@@ -75,7 +75,7 @@ public class RecommendGoods
                         yield break;
                     }
 
-                    currentID = i;
+                    currentID = (i + 1) % productdata.Count;
                     var goods_id = productdata[i]["goods_id"].ToString();
                     var img_url  = productdata[i]["img"].ToString();
 
@@ -83,6 +83,11 @@ public class RecommendGoods
                     SystemEvt.StartCoroutineAction.Invoke(DownTexture(index, goods_id, img_url, JsonProducts["data"]));
 
                     index++;
+                }
+
+                for (int j = index; j < gridContent.transform.childCount; j++)
+                {
+                    gridContent.transform.GetChild(j).gameObject.SetActive(false);
                 }
             }
         }
@@ -95,30 +100,39 @@ public class RecommendGoods
 
         if (www.isDone && www.error == null && gridContent != null)
         {
-            // i is the grid slot and also indexes data, so the slot's product data is taken from
-            // data[i], not from the start index k.
+            // i is the grid slot; the slot's product data is the entry of data with this goods_id.
+            JsonData item = null;
+            for (int n = 0; n < data.Count; n++)
+            {
+                if (data[n]["goods_id"].ToString() == goods_id)
+                {
+                    item = data[n];
+                    break;
+                }
+            }
+
             var tran = gridContent.transform.GetChild(i);
             tran.gameObject.SetActive(true);
             tran.name = goods_id;
             tran.Find("frame").GetComponent<RawImage>().texture = www.texture;
 
             var m_manager = tran.GetComponent<DownAssetManager>();
-            // The asset manager is set up only the first time; later refreshes of this slot keep
-            // its earlier jsonData and type.
+            // The asset manager is added only the first time; its jsonData and type follow the
+            // product now shown.
             if (!m_manager)
             {
                 m_manager             = tran.gameObject.AddComponent<DownAssetManager>();
                 m_manager.m_ison      = false;
-                m_manager.jsonData    = data[i];
+            }
+            m_manager.jsonData    = item;
 
-                if (ReadJSON.ContainsKey(data[i], "layer"))
-                {
-                    m_manager.type = data[i]["layer"].ToString();
-                }
-                else
-                {
-                    Debug.LogError("中不存在 “layer”关键字");
-                }
+            if (ReadJSON.ContainsKey(item, "layer"))
+            {
+                m_manager.type = item["layer"].ToString();
+            }
+            else
+            {
+                Debug.LogError("中不存在 “layer”关键字");
             }
         }
     }
