@@ -81,8 +81,7 @@ public class RegainHouseMgr
             yield return www;
             Debug.Log(www.text);
             #region 恢复门窗，模型
-            // On a network error nothing is restored, and the wait panel opened above is left
-            // open.
+            // On a network error nothing is restored, and the wait panel opened above is closed.
             if (www.isDone && www.error == null)
             {
                 JsonData json = JsonMapper.ToObject(www.text);
@@ -162,7 +161,7 @@ public class RegainHouseMgr
                         {
                             // Trim is attached under Room0_Floor, so the walls and room data must
                             // already be built at this point.
-                            GameObject kickingLine = HouseDeco.KickingLine(new Texture(), int.Parse(o.ToString()));
+                            GameObject kickingLine = HouseDeco.KickingLine(Texture2D.whiteTexture, int.Parse(o.ToString()));
                             kickingLine.transform.SetParent(GameObject.Find("Room0_Floor").transform);                
                         }
                     }
@@ -237,7 +236,12 @@ public class RegainHouseMgr
                 else
                 {
                     Debug.LogError("code == 100");
+                    CommInter.OnCloseWindow(PanelName.UIWaitFor, true);
                 }
+            }
+            else
+            {
+                CommInter.OnCloseWindow(PanelName.UIWaitFor, true);
             }
             #endregion
         }
