@@ -92,18 +92,14 @@ namespace RegionAlgorism
 
                     // If the other end of the new edge is an end of the split edge, the new edge
                     // lies along it and is already covered by the two halves, so faces are
-                    // recomputed and the method returns early. Any remaining edges in the list are
-                    // not processed.
+                    // recomputed and the loop moves on to the next edge in the list.
                     if (((RegPoint)edges[i].p1).attachEdge.p1 == edges[i].p2 ||
                         ((RegPoint)edges[i].p1).attachEdge.p2 == edges[i].p2)
                     {
                         ((RegPoint)edges[i].p1).attachEdge = null;
                         CalcWeges();
                         CalcRegion();
-                        if (origCount != regions.Count)
-                            return true;
-                        else
-                            return false;
+                        continue;
                     }
                     else
                     {
@@ -122,10 +118,7 @@ namespace RegionAlgorism
                         ((RegPoint)edges[i].p2).attachEdge = null;
                         CalcWeges();
                         CalcRegion();
-                        if (origCount != regions.Count)
-                            return true;
-                        else
-                            return false;
+                        continue;
                     }
                     else
                     {
@@ -316,13 +309,17 @@ namespace RegionAlgorism
         }
 
         /// <summary>
-        /// Fewer than three edges cannot bound a face, so only the index is reset.
+        /// Fewer than three edges cannot bound a face, so only the index is rebuilt and faces are cleared.
         /// </summary>
         public void CalcWithEdges()
         {
             if (allEdges.Count < 3)
             {
                 sortedVectors.Clear();
+                foreach (var e in allEdges.Values)
+                    AddVector(e);
+                wedges.Clear();
+                CalcRegion();
                 return;
             }
 
@@ -337,8 +334,8 @@ namespace RegionAlgorism
         }
 
         /// <summary>
-        /// Returns false on an angle clash at either end. If the clash is at p2, the p1 half stays
-        /// in the index.
+        /// Returns false on an angle clash at either end. If the clash is at p2, the p1 half is
+        /// removed from the index again.
         /// </summary>
         protected bool AddVector(Edge edge)
         {
@@ -363,6 +360,7 @@ namespace RegionAlgorism
             {
                 if (sortedVectors[edge1.p1].ContainsKey(deg1))
                 {
+                    RemoveVector(edge);
                     return false;
                 }
 
