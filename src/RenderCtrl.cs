@@ -115,6 +115,10 @@ public class RenderCtrl : MonoBehaviour
         if (rendCamera)
         {
             roomIndex = CheckWitchRoomIn(rendCamera.transform.position);   //获取相机当前位置在哪个房间范围内
+            if (roomIndex < 0)
+            {
+                roomIndex = 0;
+            }
 
             roomIndex_p = DrawHouseUnit.unique.CheckIndex(rendCamera.transform.position);
         }
@@ -141,8 +145,7 @@ public class RenderCtrl : MonoBehaviour
                 isRendeding = !isRendeding;
                 InitialCamera();
 
-                // rooms[roomIndex] throws when the camera stood outside every room, because
-                // CheckWitchRoomIn then returns -1.
+                // A camera outside every room lights the first room (roomIndex falls back to 0).
                 LightRenderManager.Intance.Reload(trans_lights.transform, rooms[roomIndex], lightfixtures);
 
                 MatChange();
