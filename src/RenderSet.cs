@@ -30,7 +30,8 @@ public class RenderSet
         // Destroys the top camera but leaves the static field pointing at it. PreRenderSet's null
         // check still works because Unity's destroyed-object comparison treats it as null, so a
         // new camera is instantiated on the next open.
-        GameObject.Destroy(renderTopCam.gameObject);
+        if (renderTopCam != null)
+            GameObject.Destroy(renderTopCam.gameObject);
 
         // In test mode the camera is not restored, which leaves the render view on screen for
         // inspection.
