@@ -219,6 +219,7 @@ public class RenderTexList
                             JsonData jsonObj = JsonMapper.ToObject(www2.text);
                             if (jsonObj["code"].ToString() == "200")
                             {
+                                doneId = jsonObj["data"][0]["id"].ToString();
                                 Done(obj, jsonObj["data"][0]["image"].ToString());
                             }
                         }
@@ -227,6 +228,14 @@ public class RenderTexList
                     // request fails.
                     CommonUtils.SetTips(true, jsondata["data"].ToString());
                 }
+                else
+                {
+                    UploadFailed(obj, "渲染图上传失败");
+                }
+            }
+            else
+            {
+                UploadFailed(obj, www.error);
             }
         }
     }
@@ -245,13 +254,15 @@ public class RenderTexList
             m_type = "1";
         }
         // The render type is read when Done runs, not when the upload started, so switching type
-        // mid-upload changes the click behaviour. This panorama link passes obj.name, the image
-        // URL, where CreateUI passes the record id.
+        // mid-upload changes the click behaviour. This panorama link passes the record id of the
+        // upload, as CreateUI does.
+        string m_id = doneId ?? url;
+        doneId = null;
         btn.onClick.AddListener(delegate {
             texUrl = obj.name;
             if (m_type == "0")
             {
-                Application.OpenURL(string.Format(script.common.IUrl.PanoramaImg,obj.name,script.loginRegister.LoginSucces.OrderID));
+                Application.OpenURL(string.Format(script.common.IUrl.PanoramaImg,m_id,script.loginRegister.LoginSucces.OrderID));
             }
             else
             {
@@ -377,4 +388,13 @@ public class RenderTexList
     private static string texUrl;
 
     private static Transform rawImage;
+
+    private static string doneId;
+
+    private static void UploadFailed(GameObject obj, string msg)
+    {
+        obj.transform.Find("waitfor").gameObject.SetActive(false);
+        obj.transform.Find("TextRendering").gameObject.SetActive(false);
+        CommonUtils.SetTips(true, msg);
+    }
 }
