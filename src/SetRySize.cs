@@ -7,9 +7,12 @@ public class SetRySize : MonoBehaviour {
 
     private void Start()
     {
-        // Subscribes on Start and never unsubscribes, so a destroyed instance stays in the static
-        // delegate.
+        // Subscribes on Start and unsubscribes in OnDestroy.
         ScaleOffset += SetScaleValue;
+    }
+    private void OnDestroy()
+    {
+        ScaleOffset -= SetScaleValue;
     }
     public void SetScaleValue(Vector3 scale, string name,GameObject model)
     {
