@@ -224,7 +224,7 @@ public class ShareFunction
         screenShot.wrapMode = TextureWrapMode.Repeat;
         screenShot.anisoLevel = 1;
 
-        screenShot.ReadPixels(rect, 50, 50);
+        screenShot.ReadPixels(rect, 0, 0);
         screenShot.Apply();
 
         camera.targetTexture = null;
@@ -387,7 +387,7 @@ public class ShareFunction
     //判断字符串是否包含字母
     public static bool HasAlphabet(string str)
     {
-        string pattern = @"[^\d]*";
+        string pattern = @"[^\d]+";
         Match match = Regex.Match(str, pattern);
         return match.Success;
     }
@@ -414,10 +414,10 @@ public class ShareFunction
             var bP = bottomPixels[i];
             var tP = topPixels[i];
 
-            var topAlpha = tP.a;
-
             //取得白色底通过透明度计算图片颜色，这样才能合成
             if (tP == Color.white) tP.a = 0;
+
+            var topAlpha = tP.a;
 
             var invertedAlpha = 1f - tP.a;
             var totalAlpha = topAlpha + invertedAlpha * bP.a;
