@@ -48,7 +48,7 @@ public class SpaceGuideLine
                 ipTexts[i] = GameObject.Instantiate(Resources.Load<InputField>("UIComp/InputField"));
                 ipTexts[i].transform.SetParent(fp.transform);
                 // Fields stay hidden until a measurement places them.
-                ipTexts[i].enabled = false;
+                ipTexts[i].gameObject.SetActive(false);
                 ipTexts[i].transform.localScale = Vector3.one;
             }
         }
@@ -57,7 +57,7 @@ public class SpaceGuideLine
         {
             foreach (var item in ipTexts)
             {
-                item.enabled = show;
+                item.gameObject.SetActive(show);
             }
         }
 
@@ -215,13 +215,13 @@ public class SpaceGuideLine
             float dist = DrawLineAndText(Start1, chk1.rHit.point, rotation, LineDir.X, t1);
             dits.Add(dist);
         }
-        else if (t1) t1.enabled = false;
+        else if (t1) t1.gameObject.SetActive(false);
         if (chk2.lHit.collider)
         {
             float dist = DrawLineAndText(Start2, chk2.lHit.point, rotation, LineDir.X, t2);
             dits.Add(dist);
         }
-        else if (t2) t2.enabled = false;
+        else if (t2) t2.gameObject.SetActive(false);
         return dits;
     }
     /// <summary>
@@ -252,13 +252,13 @@ public class SpaceGuideLine
             float dist = DrawLineAndText(Start1, chk1.uHit.point, rotation, LineDir.Y, t1);
             dits.Add(dist);
         }
-        else if (t1) t1.enabled = false;
+        else if (t1) t1.gameObject.SetActive(false);
         if (chk2.dHit.collider)
         {
             float dist = DrawLineAndText(Start2, chk2.dHit.point, rotation, LineDir.Y, t2);
             dits.Add(dist);
         }
-        else if (t2) t2.enabled = false;
+        else if (t2) t2.gameObject.SetActive(false);
         return dits;
     }
     /// <summary>
@@ -286,14 +286,14 @@ public class SpaceGuideLine
         // Only the back direction is measured on Z; the first field is always hidden.
         if (t1)
         {
-            t1.enabled = false;
+            t1.gameObject.SetActive(false);
         }
         if (chk2.bHit.collider)
         {
             float dist = DrawLineAndText(Start2, chk2.bHit.point, rotation, LineDir.Z, t2);
             dits.Add(dist);
         }
-        else if (t2) t2.enabled = false;
+        else if (t2) t2.gameObject.SetActive(false);
         return dits;
     }
 
@@ -341,7 +341,7 @@ public class SpaceGuideLine
         // Gaps under 1 mm are treated as touching: no line, hidden label, 0 returned.
         if (dist < 0.001f)
         {
-            if (iptxt) iptxt.enabled = false;
+            if (iptxt) iptxt.gameObject.SetActive(false);
             return 0;
         }
         #endregion
@@ -371,7 +371,7 @@ public class SpaceGuideLine
         Vector3 canvasPoint = new Vector3(canvasScreenPoint.x * canvasSize.width - canvasSize.width / 2, canvasScreenPoint.y * canvasSize.height - canvasSize.height / 2, pot.z);
         if (iptxt)
         {
-            iptxt.enabled = true;
+            iptxt.gameObject.SetActive(true);
             // Scene units are metres; e.g. 0.4536 shows as "454".
             iptxt.text = (dist * 1000.0f).ToString("0");
            
