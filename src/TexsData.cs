@@ -67,15 +67,15 @@ public class TexsData
 
     public static IEnumerator GetTextur(int ID)
     {
-        // Waits about 30 s (300 polls of 0.1 s) for another download of the same ID, then drops
+        // Waits about 30 s for another download of the same ID, then drops
         // the entry and yields null.
         if(textsInMemery.ContainsKey(ID))
         {
-            int times = 0;
+            float waitStart = Time.realtimeSinceStartup;
             while(textsInMemery[ID] == null)
             {
                 yield return new WaitForSeconds(0.1f);
-                if(times++>300)
+                if(Time.realtimeSinceStartup - waitStart > 30f)
                 {
                     Debug.Log("请求超时");
                     textsInMemery.Remove(ID);
@@ -113,7 +113,9 @@ public class TexsData
                     }
                     if (wwwpic.isDone && wwwpic.error == null)
                     {
-                        textsInMemery[ID] = new MyTex(wwwpic.bytes, wwwpic.texture.width, wwwpic.texture.height);
+                        Texture2D picTex = wwwpic.texture;
+                        textsInMemery[ID] = new MyTex(wwwpic.bytes, picTex.width, picTex.height);
+                        UnityEngine.Object.Destroy(picTex);
                         wwwpic.Dispose();
                         Texture2D tex = new Texture2D(textsInMemery[ID].width, textsInMemery[ID].height,
                             TextureFormat.RGB24, true);
@@ -161,11 +163,11 @@ public class TexsData
         long texID = long.Parse(s0[s0.Length - 1].Substring(0, s0[s0.Length - 1].Length - 4));
         if (textsInMemery.ContainsKey(texID))
         {
-            int times = 0;
+            float waitStart = Time.realtimeSinceStartup;
             while (textsInMemery[texID] == null)
             {
                 yield return new WaitForSeconds(0.1f);
-                if (times++ > 300)
+                if (Time.realtimeSinceStartup - waitStart > 30f)
                 {
                     Debug.Log("请求超时");
                     textsInMemery.Remove(texID);
@@ -188,7 +190,9 @@ public class TexsData
             }
             if (www.isDone && www.error == null)
             {
-                textsInMemery[texID] = new MyTex(www.bytes, www.texture.width, www.texture.height);
+                Texture2D sizeTex = www.texture;
+                textsInMemery[texID] = new MyTex(www.bytes, sizeTex.width, sizeTex.height);
+                UnityEngine.Object.Destroy(sizeTex);
                 www.Dispose();
                 Texture2D tex = new Texture2D(textsInMemery[texID].width, textsInMemery[texID].height,
                     TextureFormat.RGB24, true);
