@@ -119,6 +119,7 @@ public class Tile
         EditablePoly.ActiveObj.EditableMesh.AddSplitPolygon(plo);
         var picked = EditablePoly.ActiveObj.EditableMesh.FindEquivalentPolygon(plo);
 
+        if (picked != null)
         {
             MatInfoEx mat = new MatInfoEx(new List<Texture>() { DHConfig.bodaTex }, EditablePoly.ActiveObj.gameObject);
             mat.matUVInfo.mainTexIds = new List<string>() { DHConfig.defaultBodaID.ToString() };
@@ -189,9 +190,9 @@ public class Tile
             for (int i = 0; i < list.Count; i++)
             {
                 EditPolyEx.Context.EditableMesh.AddSplitPolygon(list[i]);
-                // Index 1 is assumed to be the waist band, which holds only when the copied list
-                // starts empty; the band gets the waist material.
-                if (i == 1)
+                // The waist band follows the copied faces and the upper band, at index count+1;
+                // the band gets the waist material.
+                if (i == count + 1)
                 {
                     var picked = EditablePoly.ActiveObj.EditableMesh.FindEquivalentPolygon(list[i]);
                     if (picked != null)
