@@ -36,7 +36,7 @@ public class TouchRangeCamera : UFrame
     {
         TouchWindowAttribute view;
         // Returns null for an unregistered name, including a typeName that was never set.
-        if (!views.TryGetValue(viewName, out view))
+        if (viewName == null || !views.TryGetValue(viewName, out view))
             return null;
 
         // The attribute creates the view on first use and reuses it afterwards.
@@ -71,6 +71,7 @@ public class TouchRangeCamera : UFrame
     /// </summary>
     void NewView(TouchBaseView touchView)
     {
+        if (touchView == null) return;
         TouchWindow.instance.drawLineBut.transform.GetChild(0).GetComponent<Text>().text = touchView.startButName;
         TouchWindow.instance.setPointBut.transform.GetChild(0).GetComponent<Text>().text = touchView.endButName;
         TouchWindow.instance.RangeCamHight = touchView.cameraHeight;
