@@ -228,9 +228,9 @@ public class TuoDongQiangMian : ModelSelect
         {
             if (EnumList.payProject == EnumList.PayProjec.NONE && EnumList.tihuan == EnumList.TiHuanMaterial.NO && mouseEvent == MouseEvent.down)
             {
-                // The drop is recorded only when the release ray also hits the floor layer.
+                // The drop is recorded only when the release ray also hits the floor or wall layer.
                 // Otherwise mouseEvent stays down.
-                var floorLayer = 1 << LayerMask.NameToLayer("FloorLayer");
+                var floorLayer = (1 << LayerMask.NameToLayer("FloorLayer")) | (1 << LayerMask.NameToLayer("WallLayer"));
                 RaycastHit rayInfo;
                 Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                 if (Physics.Raycast(ray, out rayInfo, Mathf.Infinity, floorLayer))
