@@ -100,8 +100,8 @@ public class TuoDongRoof : ModelSelect
     }
     private void OnMouseUp()
     {
-        // This checks that the button is still held, as in the drag handler.
-        if (EnumList.tihuan == EnumList.TiHuanMaterial.NO && Input.GetMouseButton(0) && EnumList.viewMode == Enums.ViewType.Top)
+        // This checks that the left button was just released.
+        if (EnumList.tihuan == EnumList.TiHuanMaterial.NO && Input.GetMouseButtonUp(0) && EnumList.viewMode == Enums.ViewType.Top)
         {
             var mask = 1 << LayerMask.NameToLayer("RoofLayer") | 1 << LayerMask.NameToLayer("FloorLayer");
             RaycastHit hitInfo;
