@@ -100,7 +100,7 @@ public class TuoDongWindow : ModelSelect
                 offground = (int)Mathf.Round(selectObj.transform.position.y * 1000f),
                 arg_width = new Vector2((float)oriSize.x * 0.5f, dwinfo.GetLength()),
                 arg_depth = new Vector2((float)oriSize.z * 0.5f, (float)oriSize.z * 1.5f),
-                arg_hight = new Vector2(200, DHConfig.WallHeight * 1000 - 30 - dwinfo.heightFromGround * 1300),
+                arg_hight = new Vector2(200, DHConfig.WallHeight * 1000 - 30 - dwinfo.heightFromGround * 1000),
                 arg_offground = new Vector2(0, DHConfig.WallHeight * 1000 - 30 - dwinfo.heightFromGround * 1000),
             };
             CommInter.OnOpenWindow(PanelName.UIProduct, new UIProductData(selectObj, arg), true, null, UIManager.UITrasType.DefUI);
