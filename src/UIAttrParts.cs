@@ -152,8 +152,8 @@ public class UIAttrParts : UIBase
         MessageInterface<MessageDef.OnAttr>.Dispatch(new MessageDef.OnAttr { arg_ison = true, arg_AttrData = list, arg_type = this.m_type });
     }
     /// <summary>
-    /// Clamps the first three boxes before reading all of them, so int.Parse throws on an empty or
-    /// non-numeric box and on a panel with fewer than three rows.
+    /// Clamps the first three boxes before reading all of them, so it throws on a panel with fewer
+    /// than three rows.
     /// </summary>
     void SetAttributeInput()
     {
@@ -180,7 +180,8 @@ public class UIAttrParts : UIBase
         float m_min = mSlider[i].minValue;
         float m_max = mSlider[i].maxValue;
 
-        float m_val = Mathf.Clamp(int.Parse(mInput[i].text), mSlider[i].minValue, mSlider[i].maxValue);
+        int parsed;
+        float m_val = int.TryParse(mInput[i].text, out parsed) ? Mathf.Clamp(parsed, m_min, m_max) : Mathf.Round(mSlider[i].value);
         mInput[i].text = ((int)m_val).ToString();
     }
 }
