@@ -78,6 +78,12 @@ public class UIAttrWallpaper : UIBase
            
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        MessageInterface<MessageDef.OnAttr>.msgHandler -= OnAttr_Mess;
+    }
+
     void OnCloseClicked()
     {
         CommInter.OnCloseWindow(PanelName.UIAttrWallpaper, true);
@@ -104,11 +110,11 @@ public class UIAttrWallpaper : UIBase
     {
         for (int i = 0; i < m_horData.Count; i++)
         {
-            // Unlike the parts panel, values are not rounded, so fractions show in the input box.
+            // As in the parts panel, values are rounded for the input box.
             mSlider[i].value = m_horData[i].arg_value;
             // Unity's overloaded bool test skips input fields that are missing or destroyed.
             if(mInput[i])
-                mInput[i].text = m_horData[i].arg_value.ToString();
+                mInput[i].text = Mathf.RoundToInt(m_horData[i].arg_value).ToString();
         }
     }
     void SetAttributeSlider()
