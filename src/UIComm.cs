@@ -315,9 +315,9 @@ public class UICommInput : MonoBehaviour
         }
         else if (_isDrawingPoint == EnumList.IsDrawingPoint.TopRight)
         {
-            // Unlike TopLeft and Top, this adds half the height, so TopRight lands at the same
-            // height as BottomRight.
-            gameObject.transform.localPosition = new Vector3(m_v3.x - m_vct2.x / 2, m_v3.y + m_vct2.y / 2);
+            // Like TopLeft and Top, this subtracts half the height, so the field hangs below the
+            // point.
+            gameObject.transform.localPosition = new Vector3(m_v3.x - m_vct2.x / 2, m_v3.y - m_vct2.y / 2);
         }
         else if (_isDrawingPoint == EnumList.IsDrawingPoint.Left)
         {
