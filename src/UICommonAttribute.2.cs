@@ -103,6 +103,7 @@ public class UICommonAttributeData : UIData
             }
         }
         m_ParaAttr = _parAttr;
+        CloseFunc = closeFunc;
 
         // _putPoID must be an integer string; int.Parse throws on null or on text that is not a
         // number.
@@ -457,8 +458,9 @@ public class UICommSliderPanel : UIBase
             UIEventTriggerListener.Get(btn.gameObject).onExit = OnBtnExit;
         }
 
-        // AddListener runs on every enable and is never removed, so after the panel is shown n
-        // times one click triggers n searches.
+        // The listener is removed before it is added again, so each enable keeps a single search
+        // handler.
+        searchBtn.onClick.RemoveListener(OnSearch);
         searchBtn.onClick.AddListener(OnSearch);
     }
 
