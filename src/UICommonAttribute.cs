@@ -568,9 +568,9 @@ public class UICommonAttribute : UIBase
     //输入框设置属性
     void OnInputText(int i)
     {
-        // This requires the selected object to be in CabinetObjsDic. Otherwise the indexer throws,
-        // even when i is 4 and the info is not used.
-        CabinetInfo info = CabinetData.CabinetObjsDic[SelectionMgr.selectedObj.name];
+        // Cabinet ranges apply only when the selected object is in CabinetObjsDic.
+        bool hasInfo = CabinetData.CabinetObjsDic.ContainsKey(SelectionMgr.selectedObj.name);
+        CabinetInfo info = hasInfo ? CabinetData.CabinetObjsDic[SelectionMgr.selectedObj.name] : default(CabinetInfo);
         float n;
         if (i == 4)
         {
@@ -583,7 +583,7 @@ public class UICommonAttribute : UIBase
             // (3) gets only the 0–360 slider clamp. Offground (4) is not clamped at all and is
             // written straight to CabinetData as a float.
             n = Mathf.Clamp(int.Parse(mInput[i].text), mSlider[i].minValue, mSlider[i].maxValue);
-            switch (i)
+            switch (hasInfo ? i : -1)
             {
                 case 0:
                     n = n < info.wMin ? info.wMin : n;
@@ -849,6 +849,7 @@ public class UICommonAttribute : UIBase
         for (int i = 0; i < mObj.Length; i++)
         {
             mSlider[i] = mObj[i].transform.Find("Slider").GetComponent<Slider>();
+            mSlider[i].onValueChanged.RemoveAllListeners();
             mSlider[i].onValueChanged.AddListener((arg0) =>
             {
                 // Slider changes are forwarded only while the pointer is down on a slider, so
@@ -859,11 +860,19 @@ public class UICommonAttribute : UIBase
                 }
             });
             mInput[i] = mObj[i].transform.Find("InputField").GetComponent<InputField>();
+            mInput[i].onEndEdit.RemoveAllListeners();
             mInput[i].onEndEdit.AddListener((str) => { SetAttributeInput(); });
 
             UIEventTriggerListener.Get(mSlider[i].gameObject).onDown = OnEnter;
             UIEventTriggerListener.Get(mSlider[i].gameObject).onUp = OnExit;
         }
+        MessageInterface<MessageDef.OnEditHandle>.msgHandler -= OnEditHandle;
+        MessageInterface<MessageDef.OnIsHandle>.msgHandler -= OnIsHandleArg;
+        MessageInterface<MessageDef.OnEditorAttribute>.msgHandler -= OnEditorAttributeArg;
+        MessageInterface<MessageDef.OnOffground>.msgHandler -= OnOffgroundArg;
+        MessageInterface<MessageDef.OnIsHandPoDir>.msgHandler -= OnIsHandPoDirArg;
+        MessageInterface<MessageDef.ChangeAdvAttr>.msgHandler -= OnChangeAdvAttr;
+        MessageInterface<MessageDef.EndDestroyObj>.msgHandler -= OnEndDestroyObj;
         MessageInterface<MessageDef.OnEditHandle>.msgHandler += OnEditHandle;
         MessageInterface<MessageDef.OnIsHandle>.msgHandler += OnIsHandleArg;
         MessageInterface<MessageDef.OnEditorAttribute>.msgHandler += OnEditorAttributeArg;
@@ -920,6 +929,7 @@ public class UICommonAttribute : UIBase
         if (!m_OnlyClenCanshu)
         {
             styleBaoshouHandel = null;
+            m_newParaAttr = null;
             int m_count = styleRepRectTrans.childCount;
             // The first two children of the style panel are kept, and only the ones added later
             // are destroyed. The loop runs in reverse so the child indices stay valid during
