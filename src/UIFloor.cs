@@ -119,9 +119,12 @@ public class UIFloor : UIBase
         // deleting a middle floor just closes the panel.
         if(id == minID)
         {
+            Message_Deal.floorMinID++;
             id += 1;
+            if (id == 0) id = 1;
         }else if(id == maxID)
         {
+            Message_Deal.floorMaxID--;
             id -= 1;
         }
         if(index != id)
