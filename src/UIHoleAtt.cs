@@ -106,6 +106,9 @@ public class UIHoleAtt : UIBase
     {
         // Setting a slider fires onValueChanged only when its value changes. The nested call
         // passes the same numbers, so it stops after one round.
+        width = Mathf.Clamp(width, (int)m_slider[0].minValue, (int)m_slider[0].maxValue);
+        hight = Mathf.Clamp(hight, (int)m_slider[1].minValue, (int)m_slider[1].maxValue);
+        arc = Mathf.Clamp(arc, (int)m_slider[2].minValue, (int)m_slider[2].maxValue);
         m_slider[0].value = width;
         m_input[0].text =width.ToString();
         m_slider[1].value = hight;
