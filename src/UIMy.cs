@@ -59,9 +59,9 @@ public class UIMy : MonoBehaviour
 
 		itemPage.Init(new PageItemData(1, 1, delegate(int id)
 		{
-			// The pager hands back a 1-based page number. Paging from here never carries the
-			// search text, so results go back to the unfiltered list.
-			SystemEvt.StartCoroutineAction (RefreshSpeciesList (id, wrapContent));
+			// The pager hands back a 1-based page number. Paging from here carries the text in
+			// the search box, so a search stays applied across pages.
+			SystemEvt.StartCoroutineAction (RefreshSpeciesList (id, wrapContent, m_input.text));
 		}));
 
         m_searchBtn.onClick.AddListener(OnSearch);
@@ -339,17 +339,17 @@ public class UIMy : MonoBehaviour
 			www.Dispose();
 			JsonData getData = data["data"];
 			DownAssetManager m_assetManager = m_obj.GetComponent<DownAssetManager>();
-			// The component is only configured when it is first added. A recycled cell keeps the
-			// type and data from the product it showed first.
+			// The component is added once and reconfigured each time, so a recycled cell takes
+			// the type and data of the product it now shows.
 			if (!m_assetManager)
 			{
 				m_assetManager = m_obj.AddComponent<DownAssetManager>();
-				m_assetManager.m_ison = false;
-				m_assetManager.jsonData = getData;
-				if (ReadJSON.ContainsKey(getData, "layer"))
-				{
-					m_assetManager.type = ((object)getData["layer"]).ToString();
-				}
+			}
+			m_assetManager.m_ison = false;
+			m_assetManager.jsonData = getData;
+			if (ReadJSON.ContainsKey(getData, "layer"))
+			{
+				m_assetManager.type = ((object)getData["layer"]).ToString();
 			}
 		}
 		SystemEvt.StopCorouttineAction(GetTypeByRid(url, m_obj));
