@@ -188,9 +188,9 @@ public class UIProduct : UIBase
                     float m_double = 0f;
                     if (sType == SampleScale.OPEN)
                     {
-                        float m_width = m_size.x;
-                        float m_depth = m_size.z;
-                        float m_height = m_size.y;
+                        float m_width = mSlider[0].value;
+                        float m_depth = mSlider[1].value;
+                        float m_height = mSlider[2].value;
 
                         if(m_id==0)
                         {
@@ -333,7 +333,7 @@ public class UIProduct : UIBase
     void SetAttributeInput()
     {
         // Every field is clamped before dispatch, so editing one field also normalises the others.
-        // A non-numeric entry throws in int.Parse.
+        // A non-numeric entry falls back to the slider's current value.
         OnInputText(0);
         OnInputText(1);
         OnInputText(2);
@@ -354,7 +354,12 @@ public class UIProduct : UIBase
     void OnInputText(int i)
     {
         // Clamps to the slider's range, which comes from the rounded inward bounds in Init.
-        float m_width = Mathf.Clamp(int.Parse(mInput[i].text), mSlider[i].minValue, mSlider[i].maxValue);
+        float m_parsed;
+        if (!float.TryParse(mInput[i].text, out m_parsed))
+        {
+            m_parsed = mSlider[i].value;
+        }
+        float m_width = Mathf.Clamp(m_parsed, mSlider[i].minValue, mSlider[i].maxValue);
         mInput[i].text = ((int)m_width).ToString();
     }
     protected override void OnDestroy()
@@ -454,6 +459,10 @@ public class UIProduct : UIBase
     }
     void OnXiangQingEnter(GameObject go)
     {
+        if (jsonData == null || m_info == null)
+        {
+            return;
+        }
         Message_Deal.IsCloseDetails=true;
         CommInter.OnOpenWindow(PanelName.UIProperty,new UIPropertyData(((object)jsonData["id"]).ToString(), ((object) jsonData["name"]).ToString(),
                 ((object) jsonData["seller_id"]).ToString(), m_info.m_texture));
