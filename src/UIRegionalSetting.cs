@@ -259,9 +259,11 @@ public class UIRegionalSetting : UIBase
         this.m_angle = m_horData.arg_angle;
         // Setting slider values fires their listeners, which dispatch OnEditorFloorTile again
         // while is_Drag is true.
+        is_Drag = false;
         mSlider[0].value = this.m_x;
         mSlider[1].value = this.m_y;
         mSlider[2].value = this.m_angle;
+        is_Drag = true;
         mInput[0].text = this.m_x.ToString();
         mInput[1].text = this.m_y.ToString();
         mInput[2].text = this.m_angle.ToString();
@@ -371,7 +373,7 @@ public class UIRegionalSetting : UIBase
     private void OnWidthInput(string arg0)
     {
         // Clamps the typed text to the slider range first, so the parsed width is within
-        // 0..borderMax. Non-numeric text throws in int.Parse.
+        // 0..borderMax. Non-numeric text falls back to the slider value.
         OnInputText(widthInput, widthSlider);
         MessageInterface<MessageDef.OnEditorWidthTile>.Dispatch(new MessageDef.OnEditorWidthTile
         {
@@ -423,7 +425,12 @@ public class UIRegionalSetting : UIBase
     private void OnInputText(InputField m_input, Slider m_slider)
     {
         // Example: "1500" in a 0..1000 field becomes "1000".
-        float value = Mathf.Clamp(int.Parse(m_input.text), m_slider.minValue, m_slider.maxValue);
+        float parsed;
+        if (!float.TryParse(m_input.text, out parsed))
+        {
+            parsed = m_slider.value;
+        }
+        float value = Mathf.Clamp(parsed, m_slider.minValue, m_slider.maxValue);
         m_input.text = ((int)value).ToString();
     }
 
