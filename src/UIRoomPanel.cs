@@ -39,6 +39,8 @@ public class UIRoomPanel : UIBase {
 
     private Text               m_nameText;
 
+    private Texture2D          m_floorTexture;
+
     public UIRoomPanel() {
     }
 
@@ -46,6 +48,7 @@ public class UIRoomPanel : UIBase {
         m_IsNull     = true;
         // Gives null when data is not a UIRoomPanelData.
         mMyData = data as UIRoomPanelData;
+        m_nameText = mMyData != null ? mMyData.m_nameText : null;
 
         return true;
     }
@@ -214,6 +217,8 @@ public class UIRoomPanel : UIBase {
         _floorTexture_01.SetPixels(_c);
         _floorTexture_01.Apply();
         
+        if (m_floorTexture) { Destroy(m_floorTexture); }
+        m_floorTexture = _floorTexture_01;
         transform.Find("m_bg/setTexture/set").GetComponent<RawImage>().texture = _floorTexture_01;
         
         
