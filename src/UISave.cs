@@ -124,11 +124,8 @@ public class UISave : UIBase {
     /// 房间名字
     /// </summary>
     void OnRoomName(string str) {
-        // The first non-empty name entered sticks; later edits are ignored until the window closes
-        // and clears the name.
-        if (PlaneUIMgr.BaseInfo.planeName == null || PlaneUIMgr.BaseInfo.planeName.Length == 0) {
-            PlaneUIMgr.BaseInfo.planeName = str;
-        }
+        // The latest entered name is kept as the plan name.
+        PlaneUIMgr.BaseInfo.planeName = str;
     }
 
     /// <summary>
@@ -284,8 +281,7 @@ public class UISave : UIBase {
 
     void OnClose() {
         CommInter.OnCloseWindow(PanelName.UISave, true);
-        // Clearing the name lets the next open of this window start without a name and lets the
-        // name handler accept a new one.
+        // Clearing the name lets the next open of this window start without a name.
         PlaneUIMgr.BaseInfo.planeName = null;
     }
 
@@ -311,6 +307,12 @@ public class UISave : UIBase {
 
         jibenText.color = CommonUtils.GetColor(m_flag);
         fangAnText.color = CommonUtils.GetColor(!m_flag);
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        MessageInterface<OnChangeCity>.msgHandler -= onChangeCity;
     }
 
     #endregion
