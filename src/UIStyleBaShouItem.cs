@@ -87,10 +87,16 @@ public class UIStyleBaShouItem : MonoBehaviour
         {
             arg_position = arg_po,//设置方向
             arg_angle = ArgAngel(arg_angle),
-            arg_dist = new Vector2(float.Parse(po_Input[0].text), float.Parse(po_Input[1].text)),//设置水平水直
+            arg_dist = new Vector2(ParseDist(po_Input[0].text), ParseDist(po_Input[1].text)),//设置水平水直
             arg_obj = arg_obj,
             arg_type = m_type
         });
+    }
+    private float ParseDist(string text)
+    {
+        float value;
+        float.TryParse(text, out value);
+        return value;
     }
     /// <summary>
     /// 这个方法返回逆时针旋转
