@@ -59,6 +59,8 @@ public class UITihuanMaterial : UIBase
         // Must follow the OnEnable subscription; each part is dispatched once and turned into a
         // left-hand button.
         OnRightInitItem();//加载组成部件列表
+        // No part is selected until a left-hand button is clicked.
+        mat = null;
         MaterialTiHuanController.styleModel = MaterialTiHuanController.EditorStyle.Plan;
 
         commonTogg.onValueChanged.AddListener((bool ison) => { OnCommonTogg(ison); });
