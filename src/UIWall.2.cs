@@ -172,12 +172,15 @@ public class UIWall : UIBase
     {
 
         m_slider[0].value = length;
+        length = (int)m_slider[0].value;
         m_input[0].text = length.ToString();
 
         m_slider[1].value = hegiht;
+        hegiht = (int)m_slider[1].value;
         m_input[1].text = hegiht.ToString();
 
         m_slider[2].value = depht;
+        depht = (int)m_slider[2].value;
         m_input[2].text = depht.ToString();
 
         // Every change sends all three sizes together with the wall edge from the data.
