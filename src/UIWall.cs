@@ -292,7 +292,7 @@ public class DHEdge : RegionAlgorism.RegEdge
             {
                 if (item.heightFromGround==0)
                 {
-                    downWindows.Add(Vector3.Distance(poly[3], item.transform.parent.position), item);
+                    downWindows.Add(Vector3.Distance(poly[3] + new Vector3(xCenter, h, zCenter), item.transform.parent.position), item);
                 }
                 else
                 {
