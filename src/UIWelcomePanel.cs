@@ -114,7 +114,7 @@ public class UIWelcomePanel : UIBase
         {
             PlaneUIMgr.BaseInfo.planeName = mapItem.lab.text;
             CommonUtils.SetErrorLog("执行还原户型+该订单名称" + PlaneUIMgr.BaseInfo.planeName);
-            if (info[i]["name"].ToString() != string.Empty)
+            if (info[i]["name"] != null && info[i]["name"].ToString() != string.Empty)
             {
                HouseMng.CurHuxingName = info[i]["name"].ToString();
             }
