@@ -140,6 +140,10 @@ public class UIYiGUI : UIBase
 
         // goodDrop gets one child per variant.
         Transform m_Child = go.transform.Find("goodDrop");
+        foreach (Transform old in m_Child.Find("Viewport/Content"))
+        {
+            GameObject.Destroy(old.gameObject);
+        }
         SystemEvt.StartCoroutineAction.Invoke(CreateGoodsList(go, m_Child, m_ids, m_names, m_srcs, m_goodnos));
     }
 
