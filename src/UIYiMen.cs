@@ -108,7 +108,7 @@ public class UIYiMen : UIBase
         // in the statics.
         EnumList.m_Shannumber = EnumList.Shannumber.two;
         EnumList.m_JiaocuoType = EnumList.JiaocuoType.InCross;
-        CommInter.OnCloseWindow(PanelName.UIYiMen, true);
+        OnClose();
     }
     //确定
     void OnSure()
