@@ -12,8 +12,8 @@ public class VRDownModel
         Loading = 1
     }
     /// <summary>
-    /// Blocks a second download while one is running. It is reset only at the end of a texture load
-    /// or a successful model load, so a failed request leaves it blocking.
+    /// Blocks a second download while one is running. It is reset when the goods info request
+    /// finishes, whether or not the load succeeded.
     /// </summary>
     static LoadState loadState = LoadState.NoLoad;
 
@@ -34,7 +34,7 @@ public class VRDownModel
             if (jsonResult["code"] + "" == "200")
             {
                 // The "may" field decides the path: "1" loads a model and "0" a texture. Without
-                // the field nothing loads and loadState stays Loading.
+                // the field nothing loads.
                 if (ReadJSON.ContainsKey(jsonResult["data"], "may"))//"may":是模型，"0":不是模型  
                 {
                     string may = jsonResult["data"]["may"] + "";
@@ -50,10 +50,12 @@ public class VRDownModel
                 }
                 else
                 {
+                    loadState = LoadState.NoLoad;
                     yield break;
                 }
             }
         }
+        loadState = LoadState.NoLoad;
     }
 
     //读取资源包
