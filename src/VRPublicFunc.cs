@@ -5,8 +5,8 @@ using UnityEngine;
 public class VRPublicFunc
 {
     /// <summary>
-    /// Returns the size in millimetres. bounds is already in world space, so multiplying by
-    /// localScale counts the scale twice whenever the scale is not 1.
+    /// Returns the size in millimetres. bounds is already in world space, so it already
+    /// includes the scale.
     /// </summary>
     public static Vector3 GetColliderSize(Transform trans)
     {
@@ -18,9 +18,9 @@ public class VRPublicFunc
             return Vector3.zero;
         }
 
-        Vector3 v3 = new Vector3(bc.bounds.size.x * trans.localScale.x,
-                                     bc.bounds.size.y * trans.localScale.y,
-                                      bc.bounds.size.z * trans.localScale.z);
+        Vector3 v3 = new Vector3(bc.bounds.size.x,
+                                     bc.bounds.size.y,
+                                      bc.bounds.size.z);
 
         Vector3 v3Return = v3 * 1000;
 
