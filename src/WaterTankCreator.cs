@@ -74,6 +74,7 @@ public class WaterTankCreator
         waterTank.transform.rotation = _rot;
 
         waterTank.transform.SetParent(cupBoard.transform);
+        cupBoardDic[cupBoard][0] = waterTank;
     }
 
     /// <summary>
