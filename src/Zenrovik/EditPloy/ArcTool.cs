@@ -156,6 +156,9 @@ namespace Zenrovik.EditPloy
                 if (stage_ == EArcStage.AssignProperties) {
                     EditorUndo.RecordScene(UndoFlag.Scene);
                 }
+                if (stage_ == EArcStage.DrawArc) {
+                    third_ = cursor_.Clone();
+                }
                 // Closing adds a filled polygon, but only when the two ends do not both sit on
                 // edges. Otherwise the points are registered as an open line.
                 if (Properties<ArcToolProperties>().close && !(spots_[0].IsOnEdge() && spots_[spots_.Count - 1].IsOnEdge())) {
