@@ -133,7 +133,7 @@ namespace Zenrovik.EditPloy
 
             // Turns the edge direction onto local +Y, because the guide's line and collider lie
             // along local Y.
-            gameobj.transform.rotation = Quaternion.FromToRotation(aux.dir, Vector3.up);
+            gameobj.transform.rotation = Quaternion.FromToRotation(Vector3.up, aux.dir);
 
 
             return aux;
