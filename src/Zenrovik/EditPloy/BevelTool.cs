@@ -428,7 +428,8 @@ namespace Zenrovik.EditPloy {
 							// A middle point is made only if there are unselected polygons to cut
 							// and an outside polygon was found.
 							if (tmp_res_polygons.Count > 0 && outside_polygon != null) {
-								sorted_groups.Add(new EdgeGroup(new Edge(pos, pos), EdgeGroupType.MiddlePoint) { polygons = new List<SimplePolygon> { outside_polygon } });
+								tmp_res_polygons.Add(outside_polygon);
+								sorted_groups.Add(new EdgeGroup(new Edge(pos, pos), EdgeGroupType.MiddlePoint) { polygons = tmp_res_polygons });
 							}
 						}
 					}
@@ -728,6 +729,7 @@ namespace Zenrovik.EditPloy {
 							// last accepted width, e.g. last 0.2 and requested 0.6 gives 0.4, then
 							// 0.3, then 0.25; at most ten tries are made.
 							prop.width = (prop.width + prevBevelWidth_) * .5f;
+							bctx = new BevelContext(prop, PropertiesNoValidate<BevelToolPropertiesNoValidate>(), sortedGroups_);
 						}
 						bevel_result = Bevel(bctx);
 						// A width under 0.0001 is snapped to zero and taken as valid, so the loop
