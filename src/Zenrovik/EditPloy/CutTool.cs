@@ -194,8 +194,12 @@ namespace Zenrovik.EditPloy
 					EditPolyEx.Context.EditableMesh.Join(below);
 				}
 			} else { 
-				// Nothing lies above the plane, so the whole mesh is cleared.
-				EditPolyEx.Context.EditableMesh.Clear(-1);
+				// Nothing lies above the plane; Both mode keeps the lower half, otherwise the whole mesh is cleared.
+				if(PropertiesNoValidate<CutToolNoValidateProperties>().type == ECutType.Both && below != null) {
+					EditPolyEx.Context.EditableMesh.ReplaceWith(below);
+				} else {
+					EditPolyEx.Context.EditableMesh.Clear(-1);
+				}
 			}
 			EditPolyEx.Context.CompileModel(-1);
 		}
