@@ -30,21 +30,21 @@ namespace Zenrovik.EditPloy
 
 					if(element.type == EElementType.Vertex) {
 						// A vertex selection detaches every polygon that uses that position. A
-						// polygon may be added more than once when several selected elements touch
+						// polygon is added only once even when several selected elements touch
 						// it.
 						VertexInfo VInfo = EditPolyEx.Context.VertexDict.FindVertexByPos(element.Vertex.pos);
 						for(int j=0; j<VInfo.tokens.Count; j++) {
-							cppolys.Add(VInfo.tokens[j].polygon);
+							if(!cppolys.Contains(VInfo.tokens[j].polygon)) cppolys.Add(VInfo.tokens[j].polygon);
 						}
 					}
 					else if(element.type == EElementType.Edge) {
 						List<SimplePolygon> polygons = EditPolyEx.Context.EditableMesh.FindPolygonsSharingEdge(element.Edge);
 						for(int j=0; polygons != null && j<polygons.Count; j++) {
-							cppolys.Add(polygons[j]);
+							if(!cppolys.Contains(polygons[j])) cppolys.Add(polygons[j]);
 						}
 					}
 					else if(element.type == EElementType.Polygon) {
-						cppolys.Add(element.Polygon);	
+						if(!cppolys.Contains(element.Polygon)) cppolys.Add(element.Polygon);	
 					}
 				}
 				DetachPolygons(cppolys);
