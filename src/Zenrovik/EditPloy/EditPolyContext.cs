@@ -237,7 +237,7 @@ namespace Zenrovik.EditPloy
         {
             get
             {
-                return ((Component)EditablePoly).transform.localToWorldMatrix;
+                return ((Component)editablePoly).transform.localToWorldMatrix;
             }
         }
 
@@ -370,10 +370,10 @@ namespace Zenrovik.EditPloy
                 // world units, before it is converted to local space.
                 hit.point += hit.normal.normalized * UModelerSettings.globalOffset;
                 hit.point = WorldToLocalTM.MultiplyPoint(hit.point);
-                // Normals use the transpose of the world-to-local matrix, which is the inverse
-                // transpose of local-to-world. This keeps them perpendicular to surfaces under
+                // Normals use the transpose of the local-to-world matrix, which is the inverse
+                // transpose of world-to-local. This keeps them perpendicular to surfaces under
                 // non-uniform scale. The result is not renormalised.
-                hit.normal = WorldToLocalTM.transpose.MultiplyVector(hit.normal);
+                hit.normal = LocalToWorldMatrix.transpose.MultiplyVector(hit.normal);
                 return true;
             }
             hit = new RaycastHit();
@@ -383,7 +383,7 @@ namespace Zenrovik.EditPloy
             if (groundPlane.Raycast(ray, out t))
             {
                 hit.point = WorldToLocalTM.MultiplyPoint(ray.origin + ray.direction * t);
-                hit.normal = WorldToLocalTM.transpose.MultiplyVector(groundPlane.Normal);
+                hit.normal = LocalToWorldMatrix.transpose.MultiplyVector(groundPlane.Normal);
                 return true;
             }
             return false;
