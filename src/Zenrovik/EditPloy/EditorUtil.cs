@@ -117,9 +117,8 @@ namespace Zenrovik.EditPloy
             Vector3 nearPos = positions[0];
             Vector3 localPos = EditPolyEx.Context.WorldToLocalTM.MultiplyPoint(EditPolyEx.CurrentCamera.transform.position);
 
-            // The loop starts at 1, so corner 0 is the result only when no other corner is
-            // strictly nearer than the sentinel; its own distance is never compared.
-            for (int i = 1; i < positions.Length; i++)
+            // Every corner, corner 0 included, is compared against the current minimum.
+            for (int i = 0; i < positions.Length; i++)
             {
                 float dt = Vector3.Distance(positions[i], localPos);
                 if (dt < minDist)
@@ -889,9 +888,8 @@ namespace Zenrovik.EditPloy
             {
                 if (edges[i].IsEquivalent(edge))
                 {
-                    // Removes the object passed in, not the equivalent entry found, so nothing is
-                    // removed if the list holds only an equal copy.
-                    edges.Remove(edge);
+                    // Removes the equivalent entry found, even if it is only an equal copy.
+                    edges.RemoveAt(i);
                     break;
                 }
             }
