@@ -101,7 +101,7 @@ namespace Zenrovik.EditPloy
                         ElementSet loop_set = ScriptableObject.CreateInstance<ElementSet>();
                         EdgeLoopSelection(edges[i], loop_set);
                         // Walks both directions from each edge by also starting from its inverse.
-                        EdgeLoopSelection(edges[i].Invert(), loop_set);
+                        EdgeLoopSelection(FindUnfoldestEdge(edges[i].Clone().Invert()), loop_set);
                         EditPolyEx.SelectedElements.Join(loop_set);
                     }
                     EditPolyEx.SelectedElements.RemoveDuplicatedEdges(false);
