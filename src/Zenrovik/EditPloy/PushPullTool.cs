@@ -89,8 +89,12 @@ namespace Zenrovik.EditPloy
 
         public override void End()
         {
-            // Commits a finished extrusion that is still pending, so switching tools does not lose
-            // it.
+            // Commits a finished or still-dragged extrusion that is pending, so switching tools
+            // does not lose it.
+            if (stage_ == EPushPullStage.PushPull)
+            {
+                stage_ = EPushPullStage.Done;
+            }
             Done();
 
             stage_ = EPushPullStage.Select;
