@@ -130,7 +130,7 @@ namespace Zenrovik.EditPloy
                     Snapper.SnapSpotToPrincipalAxis(ref cursor_, spots_[0]);
 
                 // Places the label at the midpoint of the measured segment, in screen space.
-                Input.transform.localPosition = ShareFunction.TurnToUGUI(Camera.main.WorldToScreenPoint((cursor_.pos + spots_[0].pos) / 2));
+                Input.transform.localPosition = ShareFunction.TurnToUGUI(Camera.main.WorldToScreenPoint(EditablePoly.ActiveObj.transform.TransformPoint((cursor_.pos + spots_[0].pos) / 2)));
                 var mm = 1000;
                 // Metres converted to whole millimetres. For example, 1.2345 becomes "1235mm".
                 string distText = (int)Math.Round((double)(mm * Vector3.Distance(cursor_.pos, spots_[0].pos))) + "mm";
