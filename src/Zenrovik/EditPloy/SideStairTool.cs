@@ -170,14 +170,20 @@ namespace Zenrovik.EditPloy
                     return;
                 }
 
-                // The plane is recomputed from both points on release; if none is found the stage
-                // stays PutSecondPoint.
+                // The plane is recomputed from both points on release; if none is found the
+                // preview is discarded and the stage returns to PutFirstPoint.
                 plane_ = FindBestPlane(first_, second_);
                 if (plane_ != null)
                 {
                     stage_ = ESideStairStage.Done;
 
                     UpdateProfile();
+                }
+                else
+                {
+                    EditPolyEx.Context.EditableMesh.Clear(1);
+                    EditPolyEx.Context.CompileAll();
+                    stage_ = ESideStairStage.PutFirstPoint;
                 }
             }
         }
