@@ -43,6 +43,7 @@ namespace Zenrovik.EditPloy {
 				// mesh. An empty but non-null list would fail on the index.
 				selectedPolygon_ = EditPolyEx.Context.EditableMesh.FindEquivalentPolygon(polygonList[polygonList.Count - 1]);
 				EditPolyEx.SelectedElements.SetPolygon(selectedPolygon_);
+				originalSelectedPolygon_ = null;
 				candidates_ = CalculatePivotCandidates(selectedPolygon_);
 				stage_ = ESnapToolStage.SelectPivot;
 			} else {
@@ -78,6 +79,7 @@ namespace Zenrovik.EditPloy {
 				SimplePolygon polygon = SelectPolygon();
 				if (polygon != null) {
 					selectedPolygon_ = polygon;
+					originalSelectedPolygon_ = null;
 					candidates_ = CalculatePivotCandidates(selectedPolygon_);
 					posIndex_ = lastValidPosIndex_ = -1;
 
