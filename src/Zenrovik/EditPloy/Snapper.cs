@@ -300,7 +300,7 @@ namespace Zenrovik.EditPloy {
 						cursor.snapStatus = ESnapStatus.AuxiliaryLine;
 						cursor.edge = lineOnScene;
 
-						Vector3 transformedHitPosOnScene = transform_to_world_pos ? EditPolyEx.Context.LocalToWorldMatrix.MultiplyPoint(hitPosOnScene) : hitPosOnScene;
+						Vector3 transformedHitPosOnScene = hitPosOnScene;
 						v = transformedHitPosOnScene;
 
 						Vector3 snappedPos = transformedHitPosOnScene;
