@@ -113,6 +113,7 @@ namespace Zenrovik.EditPloy
 								triangulated_polygons = new EditableMesh();
 							}
 
+							int first_triangle = triangulated_polygons.GetPolygonCount();
 							for (int j = 0; j < polygons.Count; ++j) {
 								triangulated_polygons.AddUnitedPolygon( polygons[j] );
 							}
@@ -129,11 +130,9 @@ namespace Zenrovik.EditPloy
 									modified_uv_islands.Add( uv_island );
 								}
 
-								// Every triangle gathered so far in triangulated_polygons is
-								// walked, not only this polygon's triangles, so triangles from an
-								// earlier split polygon are marked unwrapped and added to this
-								// island again.
-								for (int j = 0; j < triangulated_polygons.GetPolygonCount(); j++) {
+								// Only the triangles added for this polygon are walked, so
+								// triangles from an earlier split polygon keep their own island.
+								for (int j = first_triangle; j < triangulated_polygons.GetPolygonCount(); j++) {
 									SimplePolygon triangle = triangulated_polygons.GetPolygon( j );
 
 									triangle.EnableUnwrapped( true );
@@ -267,7 +266,7 @@ namespace Zenrovik.EditPloy
 							// Only edges lying within 0.001 of the target plane are kept as
 							// snapped edges. The far end is pushed onto the plane along its normal
 							// and then onto the nearest edge of the target polygon.
-							if (d0 < 0.001f && d1 < 0.001f) {
+							if (Mathf.Abs( d0 ) < 0.001f && Mathf.Abs( d1 ) < 0.001f) {
 								// 같은 평면에 있을 경우
 								int index = Comparer.IsEquivalent( edges[j].p0, transformed[0].pos ) ? 1 : 0;
 
