@@ -27,8 +27,8 @@ namespace Zenrovik.EditPloy
                 var yDir = localPos.y < localCamPos.y ? Vector3.up : -Vector3.up;
                 var zDir = localPos.z < localCamPos.z ? Vector3.forward : -Vector3.forward;
 
-                yDir = inv_rot * yDir;
-                zDir = inv_rot * zDir;
+                yDir = rotation * yDir;
+                zDir = rotation * zDir;
 
                 return new Vector3[]
                     {
@@ -48,8 +48,8 @@ namespace Zenrovik.EditPloy
                 var xDir = localPos.x < localCamPos.x ? Vector3.right : -Vector3.right;
                 var zDir = localPos.z < localCamPos.z ? Vector3.forward : -Vector3.forward;
 
-                xDir = inv_rot * xDir;
-                zDir = inv_rot * zDir;
+                xDir = rotation * xDir;
+                zDir = rotation * zDir;
 
                 return new Vector3[]
                     {
@@ -69,8 +69,8 @@ namespace Zenrovik.EditPloy
                 var yDir = localPos.y < localCamPos.y ? Vector3.up : -Vector3.up;
                 var xDir = localPos.x < localCamPos.x ? Vector3.right : -Vector3.right;
 
-                yDir = inv_rot * yDir;
-                xDir = inv_rot * xDir;
+                yDir = rotation * yDir;
+                xDir = rotation * xDir;
 
                 return new Vector3[]
                     {
