@@ -96,9 +96,13 @@ namespace Zenrovik.EditPloy
 
         public static void Switch()
         {
-            // Cycles focus and wraps to the first field. Hidden fields are still counted, and an
+            // Cycles focus and wraps to the first field. Hidden fields are skipped, and an
             // empty list throws.
-            SelectedIndex = (SelectedIndex + 1) % inputUtils.Count;
+            for (int n = 0; n < inputUtils.Count; n++)
+            {
+                SelectedIndex = (SelectedIndex + 1) % inputUtils.Count;
+                if (inputUtils[SelectedIndex].Active) break;
+            }
             inputUtils[SelectedIndex].SelectALL();
         }
 
