@@ -154,6 +154,7 @@ namespace Zenrovik.EditPloy.UVEditor
 				newOne.Add(new KeyValuePair<VertexInfo, Vector4>(kv.Key, new Vector4(kv.Key.uv.x, kv.Key.uv.y, 0f, 1f)));
 			}
 			dict_ = newOne;
+			initSelection_ = selectedElements_.Clone();
 		}
 
 		public void AddPolygonVerticesToDict(SimplePolygon polygon)
