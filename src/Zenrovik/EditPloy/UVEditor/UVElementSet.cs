@@ -81,13 +81,14 @@ public class UVElementSet : ScriptableObject
 	}
 
 	/// <summary>
-	/// Clones first so the sets share no elements; the cached box is not cleared here.
+	/// Clones first so the sets share no elements; the cached box is cleared here.
 	/// </summary>
 	public void ReplaceWith(UVElementSet elementSet)
 	{
 		UVElementSet uelementSet = elementSet.Clone();
 		this.elements_       = uelementSet.elements_;
 		this.sharedElements_ = uelementSet.sharedElements_;
+		Invalidate();
 	}
 
 	public int GetElementCount()
