@@ -176,6 +176,10 @@ namespace Zenrovik.EditPloy.UVEditor
             else
                 return false;
 
+            // A flat side has no size to stretch, so its scale stays at 1.
+            if (width == 0.0f) delta.x = 1.0f;
+            if (height == 0.0f) delta.y = 1.0f;
+
             // The scale is clamped at 2% so the selection can't collapse or flip past its anchor.
             delta.x = Mathf.Max(delta.x, 0.02f);
             delta.y = Mathf.Max(delta.y, 0.02f);
