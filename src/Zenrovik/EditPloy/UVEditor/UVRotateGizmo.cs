@@ -85,7 +85,7 @@ namespace Zenrovik.EditPloy.UVEditor
             Vector3 vector2 = (pos - position_).normalized;
             // Acos only gives an unsigned angle from 0 to 180; the sign is taken from which side
             // of the start direction the cursor lies.
-            float angle = UVSnapSettings.SnapAngle(Mathf.Rad2Deg * Mathf.Acos(Vector3.Dot(vector1, vector2)));
+            float angle = UVSnapSettings.SnapAngle(Mathf.Rad2Deg * Mathf.Acos(Mathf.Clamp(Vector3.Dot(vector1, vector2), -1.0f, 1.0f)));
             Line2D line = new Line2D(Vector2.zero, vector1);
 
             if (line.Distance(vector2) > 0.0f)
