@@ -27,8 +27,7 @@ namespace Zenrovik.EditPloy.UVEditor
                 ? new GUIContent[EditPolyEx.Context.MeshRenderer.sharedMaterials.Length]
                 : new GUIContent[0];
 
-            for (int i = 0; EditPolyEx.Context.MeshRenderer.sharedMaterials != null &&
-                            i < EditPolyEx.Context.MeshRenderer.sharedMaterials.Length;
+            for (int i = 0; i < list.Length;
                 i++)
             {
                 // An empty material slot leaves its list entry null.
