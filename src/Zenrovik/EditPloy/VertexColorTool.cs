@@ -286,7 +286,7 @@ namespace Zenrovik.EditPloy
         {
             EditorUndo.RecordScene(UndoFlag.CompactScene, null, "UModeler");
 
-            EditPolyEx.Context.EditableMesh.MovePolygonsBetweenShelves(1, 0);
+            Unshelve();
 
 
             EditPolyEx.SelectedElements.Clear();
