@@ -133,7 +133,7 @@ public class DWMng
 				RegainHouseMgr.dwCount--;
 			}
 		}
-		parObj = null;
+		if (regainInfo != null) parObj = null;
 	}
 	private static void TemUpdate()
 	{
@@ -143,7 +143,13 @@ public class DWMng
 			if (EventSystem.current.IsPointerOverGameObject()) return;
 			moveing = false;
 			InputEvt.updateEvt -= TemUpdate;
+			if (lastEdge != null) parObj.GetComponentInChildren<DWinfo>().CalcHole(lastEdge, null);
+			dwObjs.Remove(parObj.GetComponentInChildren<DWinfo>());
+			SystemEvt.StopCorouttineAction.Invoke(corouFixDw);
+			corouFixDw = null;
+			drag = false;
 			Object.Destroy(parObj);
+			parObj = null;
 			Debug.Log("释放门窗");
 		}
 		if (WaitMouseDwon())
@@ -151,6 +157,7 @@ public class DWMng
 			if (EventSystem.current.IsPointerOverGameObject()) return;
 			moveing = false;
 			InputEvt.updateEvt -= TemUpdate;
+			parObj = null;
 		}
 	}
 	private static bool WaitMouseDwon()
@@ -201,7 +208,7 @@ public class DWMng
 		}
 		// When a drag ends off any wall, or the last hole calculation failed, the item is removed
 		// from dwObjs and destroyed; otherwise the last edge becomes its wall.
-		if (drag) { if (lastEdge == null || !holeSucsess) { if (DWinfo.hole_frame.Count > 0) { for (int _i = 0; _i < DWinfo.hole_frame.Count; _i++) { DWinfo.hole_frame.RemoveAt(DWinfo.hole_frame.Count - 1); } } ; dwObjs.Remove(dwInfo); Object.DestroyImmediate(dwInfo.transform.parent.gameObject); } else if (lastEdge != null) dwInfo.wall = lastEdge; }
+		if (drag) { if (lastEdge == null || !holeSucsess) { if (DWinfo.hole_frame.Count > 0) { while (DWinfo.hole_frame.Count > 0) { DWinfo.hole_frame.RemoveAt(DWinfo.hole_frame.Count - 1); } } ; dwObjs.Remove(dwInfo); Object.DestroyImmediate(dwInfo.transform.parent.gameObject); } else if (lastEdge != null) dwInfo.wall = lastEdge; }
 		drag = false;
 		SystemEvt.StopCorouttineAction.Invoke(corouFixDw);
 		corouFixDw = null;
@@ -431,7 +438,6 @@ public class DWMng
 
 			//模型
 			IEnumerator Ie = Model.Get(ID, pBar);
-			SystemEvt.StartCoroutineAction(Ie);
 			while (Ie.MoveNext()) { yield return Message_Deal.IEwaitForEndOfFrame; }
 			Model.DownModel model = Ie.Current as Model.DownModel;
 
@@ -625,7 +631,7 @@ public class DWMng
 
 	public static void Clean()
 	{
-		Object.Destroy(parent);
+		if (parent != null) Object.Destroy(parent.gameObject);
 		dwObjs.Clear();
 	}
 }
