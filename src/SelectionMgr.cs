@@ -51,6 +51,9 @@ public class SelectionMgr {
     }
 
     public void InitialSelectionMgr() {
+        UFrame.UpdateEvt -= UpdateEvtHdl;
+        YiGui_BanJianDownLoad.LoadedObjEvt -= LoadedObjEvtHdl;
+        SystemEvt.CleanData -= Clear;
         UFrame.UpdateEvt += UpdateEvtHdl;
         YiGui_BanJianDownLoad.LoadedObjEvt += LoadedObjEvtHdl;
         SystemEvt.CleanData += Clear;
