@@ -11,15 +11,15 @@ public class ChineseManager {
     public ChineseManager(string language) {
         TextAsset text = Resources.Load<TextAsset>("Config/" + language);
         string content = text.text;
-        // Only the text before the second '=' becomes the value. A line with a repeated key makes
-        // Dictionary.Add throw.
+        // Only the text before the second '=' becomes the value. A line with a repeated key
+        // replaces the earlier value.
         string[] strs = content.Split('\n');
         foreach (string item in strs) {
             if (item == null) continue;
             string[] tempStrs = item.Split('=');
             // Lines without '=' are skipped. A trailing '\r' from CRLF files stays in the value.
             if (tempStrs.Length < 2) continue;
-            dic.Add(tempStrs[0], tempStrs[1]);
+            dic[tempStrs[0]] = tempStrs[1];
         }
     }
 
