@@ -203,8 +203,8 @@ public class OrderMgr
         System.Action temp2 = UFrame.DrawGridEvt;
         UFrame.DrawGridEvt = null;
 
-        bool tempRoomVis = HouseMng.ShowRoom;
-        bool tempAreaVis = HouseMng.ShouArea;
+        bool tempRoomVis = Message_Deal.ShowRoomName;
+        bool tempAreaVis = Message_Deal.ShowArea;
         HouseMng.OnShowRoom(showroomname);
         HouseMng.OnShowArea(showroomSize);
         HouseMng.SetHouseFLActive(bquancai);
@@ -262,8 +262,8 @@ public class OrderMgr
         System.Action temp2 = UFrame.DrawGridEvt;
         UFrame.DrawGridEvt = null;
         bool ui = HouseMng.UIactive;
-        bool tempRoomVis = HouseMng.ShowRoom;
-        bool tempAreaVis = HouseMng.ShouArea;
+        bool tempRoomVis = Message_Deal.ShowRoomName;
+        bool tempAreaVis = Message_Deal.ShowArea;
         HouseMng.OnShowRoom(showroomname);
         HouseMng.OnShowArea(showroomSize);
         capturecam.transform.eulerAngles = new Vector3(90, 0, 0);
