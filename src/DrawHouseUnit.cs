@@ -803,8 +803,8 @@ public class DrawHouseUnit : Region
         for (int i = 0; i < regions.Count; i++)
         {
 
-            // World x/z is tested as plan x/y.
-            if (Polygon.Contains(regions[i], new Point(point.x, point.z)))//判断鼠标所在是哪一个多边形
+            // World x/z is tested as plan x/y, on a copy of the room closed by its first point.
+            if (Polygon.Contains(new List<Point>(regions[i]) { regions[i][0] }, new Point(point.x, point.z)))//判断鼠标所在是哪一个多边形
             {
                 return i;
             }
