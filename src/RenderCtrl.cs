@@ -183,7 +183,8 @@ public class RenderCtrl : MonoBehaviour
         int index = -1;
         for (int i = 0; i < rooms.Count; i++)
         {
-            if (Polygon.Contains(rooms[i].vectors, new Vector2(position.x, position.z)))
+            // The room's outline is not closed, so a copy closed by its first point is tested.
+            if (Polygon.Contains(new List<Vector2>(rooms[i].vectors) { rooms[i].vectors[0] }, new Vector2(position.x, position.z)))
             {
                 roomIndex = i;
                 return i;
