@@ -153,10 +153,13 @@ public class RenderCtrl : MonoBehaviour
 
                 CreateAuxiliaryObject();
 
-                // The top camera is switched off before capture so that only rendCamera feeds the
-                // panorama.
-                RenderSet.renderTopCam.enabled = false;
-                RenderSet.renderTopCam.gameObject.SetActive(false);
+                // The top camera, where there is one (the MVR project makes none), is switched off
+                // before capture so that only rendCamera feeds the panorama.
+                if (RenderSet.renderTopCam != null)
+                {
+                    RenderSet.renderTopCam.enabled = false;
+                    RenderSet.renderTopCam.gameObject.SetActive(false);
+                }
 
                 CommInter.OnCloseWindow(PanelName.UIRender, true);
                 XuanRanPanel.Enter();
