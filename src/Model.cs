@@ -26,15 +26,15 @@ public class Model
     //获取模型
     public static IEnumerator Get(int ID, GameObject pBar = null)
     {
-        // A later request for an ID already being fetched checks every 0.1 s. After about 600
-        // checks (about 60 s) it removes the entry and yields null.
+        // A later request for an ID already being fetched checks every 0.1 s. After about 60 s it
+        // removes the entry and yields null.
         if(modelObjInMemery.ContainsKey(ID))
         {
-            int times = 0;
+            float waitStart = Time.realtimeSinceStartup;
             while (modelObjInMemery[ID] == null)
             {
                 yield return new WaitForSeconds(0.1f);
-                if (times++ > 600)
+                if (Time.realtimeSinceStartup - waitStart > 60f)
                 {
                     Debug.Log("请求超时");
                     modelObjInMemery.Remove(ID);
