@@ -150,12 +150,14 @@ public class VRDownModel
             yield return www;
             if (www.isDone && www.error == null)
             {
-                Texture2D downTexture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.ARGB32, true)
+                Texture2D sizeTex = www.texture;
+                Texture2D downTexture = new Texture2D(sizeTex.width, sizeTex.height, TextureFormat.ARGB32, true)
                 {
                     filterMode = FilterMode.Bilinear,
                     wrapMode = TextureWrapMode.Repeat,
                     anisoLevel = 1
                 };
+                UnityEngine.Object.Destroy(sizeTex);
                 www.LoadImageIntoTexture(downTexture);
                 pBar.GetComponent<MeshRenderer>().material.mainTexture = downTexture;
 
