@@ -130,7 +130,7 @@ public class UIAttrWallpaper : UIBase
         MessageInterface<MessageDef.OnAttr>.Dispatch(new MessageDef.OnAttr { arg_ison = true, arg_AttrData = list, arg_type = mMyData.m_type });
     }
     /// <summary>
-    /// Same rule as the parts panel: three rows are clamped and every box must parse as an int.
+    /// Same rule as the parts panel: three rows are clamped before every box is read.
     /// </summary>
     void SetAttributeInput()
     {
@@ -154,7 +154,8 @@ public class UIAttrWallpaper : UIBase
         float m_min = mSlider[i].minValue;
         float m_max = mSlider[i].maxValue;
 
-        float m_val = Mathf.Clamp(int.Parse(mInput[i].text), mSlider[i].minValue, mSlider[i].maxValue);
+        int parsed;
+        float m_val = int.TryParse(mInput[i].text, out parsed) ? Mathf.Clamp(parsed, m_min, m_max) : Mathf.Round(mSlider[i].value);
         mInput[i].text = ((int)m_val).ToString();
     }
 }
