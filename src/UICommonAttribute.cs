@@ -560,9 +560,8 @@ public class UICommonAttribute : UIBase
         OnInputText(2);
         OnInputText(3);
         OnInputText(4);
-        // OnInputText has already normalised each field to integer text, so these parses only fail
-        // if a field is empty or not a number. In that case the earlier parse inside OnInputText
-        // would already have thrown.
+        // OnInputText has already normalised each field to integer text, the slider's value where
+        // a field was empty or not a number, so these parses succeed.
         MessageInterface<MessageDef.OnEditorAttribute>.Dispatch(new MessageDef.OnEditorAttribute() { arg_ison = false, width = int.Parse(mInput[0].text), depth = int.Parse(mInput[1].text), hight = int.Parse(mInput[2].text), angle = int.Parse(mInput[3].text), offground = int.Parse(mInput[4].text) });
     }
     //输入框设置属性
@@ -574,7 +573,7 @@ public class UICommonAttribute : UIBase
         float n;
         if (i == 4)
         {
-            n = float.Parse(mInput[i].text);
+            if (!float.TryParse(mInput[i].text, out n)) n = Mathf.Round(mSlider[i].value);
             CabinetData.SetOffGround(SelectionMgr.selectedObj.name, n);
         }
         else
@@ -582,7 +581,8 @@ public class UICommonAttribute : UIBase
             // Values are clamped first to the slider range and then to the cabinet range. Angle
             // (3) gets only the 0–360 slider clamp. Offground (4) is not clamped at all and is
             // written straight to CabinetData as a float.
-            n = Mathf.Clamp(int.Parse(mInput[i].text), mSlider[i].minValue, mSlider[i].maxValue);
+            int parsed;
+            n = int.TryParse(mInput[i].text, out parsed) ? Mathf.Clamp(parsed, mSlider[i].minValue, mSlider[i].maxValue) : Mathf.Round(mSlider[i].value);
             switch (hasInfo ? i : -1)
             {
                 case 0:
