@@ -233,6 +233,8 @@ public class ClosetScale
         }
 
         //2.根据特殊子物体的实际大小，联动其它子物体大小，（确保boardThickness / parent_scale为实际厚度，且boardThickness < 1）
+        if (!CabinetData.CabinetObjsDic.ContainsKey(obj.name))
+            return;
         Dictionary<int, Vector3> oldChildScaleDic = CabinetData.CabinetObjsDic[obj.name].oriChildScale;
         foreach (Transform tf in obj.transform)
         {
