@@ -97,7 +97,7 @@ namespace Zenrovik.EditPloy
         {
             if (InputEvt.MouseMoveing)
             {
-                CursorIcon.localPosition = ShareFunction.TurnToUGUI(Camera.main.WorldToScreenPoint(cursor_.pos));
+                CursorIcon.localPosition = ShareFunction.TurnToUGUI(Camera.main.WorldToScreenPoint(EditablePoly.ActiveObj.transform.TransformPoint(cursor_.pos)));
             }
         }
 
