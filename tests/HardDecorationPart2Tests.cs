@@ -165,6 +165,7 @@ public class HardDecorationPart2Tests
             HouseDrawingTests.Press(player, List + "70191");
             player.Send("mouse 960 540");
             Assert.Contains("at (", Placed(player, "70191"));
+            Assert.DoesNotContain("UIWelcomePanel", player.Tree("Canvas")); // the lamps' loading ends without the start's welcome
             player.Send("click " + Left + "ToggObj/Toggle1"); // switches
             player.WaitForTree(Left + "parentPanel", "70151");
             Assert.Contains("Toggle1  toggle on", player.Tree(Left + "ToggObj"));

@@ -343,6 +343,14 @@ public class HouseDrawingTests
             player.Send("frames 3");
             Click(player, 1005, 545); // its centre 0.5 m from the corner: no room for a 1.5 m door
             Assert.DoesNotContain("7260-", player.Tree("ROOT/Door&Window"));
+            player.Send("click " + doors + "dankaimen");
+            player.Send("mouse 1150 560");
+            player.Send("frames 3");
+            player.Send("mouse 1160 565");
+            player.Send("frames 3");
+            player.Send("key Escape"); // Esc drops the door that follows the mouse, and the opening it cut
+            Assert.DoesNotContain("397-", player.Tree("ROOT/Door&Window"));
+            Assert.Contains("mesh 4 vertices", player.Where("ROOT/House3D/House0/Room0/walls/Room0wall1"));
             Press(player, doors + "tuilamen"); // with the pointer: each tool has its own place
             player.Send("mouse 1150 560");
             player.Send("frames 3");
