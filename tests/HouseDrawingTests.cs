@@ -299,6 +299,11 @@ public class HouseDrawingTests
             Assert.Equal(new[] { "2层", "1层", "负1层" }, Regex.Matches(floors, "Label  text \"(.*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
             player.Send("click Canvas/UIFloor/floors/content/2/del");
             Assert.Contains("text \"1层\"", player.Tree("Canvas/UITitle/bg/floor"));
+            player.Send("click Canvas/UITitle/bg/floor");
+            player.Send("click Canvas/UIFloor/floors/content/-1/del");
+            Assert.Contains("text \"1层\"", player.Tree("Canvas/UITitle/bg/floor"));
+            player.Send("click Canvas/UITitle/bg/floor"); // the deleted storeys are no longer listed
+            Assert.Equal(new[] { "1层" }, Regex.Matches(player.Tree("Canvas/UIFloor/floors/content"), "Label  text \"(.*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
             player.Send("click Canvas/UITitle/bg/floorSetting");
             player.Send("type Canvas/UIFloorSetting/panel/height 3200");
             player.Send("key Return");

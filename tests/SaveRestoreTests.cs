@@ -83,7 +83,9 @@ public class SaveRestoreTests
             Assert.Contains("请输入户型名称", player.Tree("TopCanvas"));
             Assert.Contains("UISave", player.Tree("Canvas"));
             Assert.False(File.Exists(shop.StateFile("orders")));
-            player.Send("type " + Save + "jibenPanel/InputField 我的家");
+            player.Send("type " + Save + "jibenPanel/InputField 我家");
+            player.Send("key Return");
+            player.Send("type " + Save + "jibenPanel/InputField 我的家"); // the name as last typed is saved
             player.Send("type " + Save + "jibenPanel/number 13800000000");
             // The plan tab: style, province and estate from the server's lists.
             player.Send("click " + Save + "tabs/fangan");

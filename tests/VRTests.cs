@@ -145,6 +145,7 @@ public class VRTests
             PointAt(player, at.Groups[1].Value + " 1.5 " + at.Groups[2].Value + " 90 0 0");
             player.Send("button trigger down");
             player.Send("button trigger up");
+            Assert.DoesNotContain("input \"-", player.Tree(Panel)); // the flipped copy's size counts its scale once
             player.Send("click " + Panel + "Replace");
             Assert.Contains("MainCanvas\n", player.Tree("VR").Replace("\r", ""));
             player.WaitForTree(Goods, "1015");
