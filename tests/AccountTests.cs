@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-/// <summary>Issue 3: register, log in and the ad banners, through the real UILogin window against the shop-server replacement.</summary>
+/// <summary>Register, log in and the ad banners, through the real UILogin window against the shop-server replacement.</summary>
 public class AccountTests
 {
     const string Login = "Canvas/UILogin/Login/", Register = "Canvas/UILogin/Register/";

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 5: the catalogue of the main window against the shop-server replacement: goods lists and paging, search, the
+/// The catalogue of the main window against the shop-server replacement: goods lists and paging, search, the
 /// brand hall, my records, template rooms, and placing a good's model (downloaded, decrypted, loaded and cached).
 /// </summary>
 public class CatalogueTests

@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 11: closets and kitchen cabinets, in a 6 m by 4 m room drawn from (0, 0) to (6, 4). The closet modes' walk-through
+/// Closets and kitchen cabinets, in a 6 m by 4 m room drawn from (0, 0) to (6, 4). The closet modes' walk-through
 /// camera stands in the room's middle; a drag over the floor turns it round to the south wall (z = 0), where the parts go.
 /// </summary>
 public class ClosetTests

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 17: the floor-plan library, from the welcome panel's "search house" button, against the shop-server replacement.</summary>
+/// <summary>The floor-plan library, from the welcome panel's "search house" button, against the shop-server replacement.</summary>
 public class FloorPlanLibraryTests
 {
     [Fact]

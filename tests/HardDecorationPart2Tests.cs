@@ -3,7 +3,7 @@ using Xunit;
 using static HardDecorationTests;
 
 /// <summary>
-/// Issue 10: hard decoration, part 2: surface regions, ceilings, trim lines, structures, hydro and electric, lights.
+/// Hard decoration, part 2: surface regions, ceilings, trim lines, structures, hydro and electric, lights.
 /// While a floor's regions are edited the view looks straight down on it, flattened round (0, 0): a point (x, z) of it is
 /// the screen pixel (960 + 108x, 540 + 108z).
 /// </summary>

@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 9: hard decoration (硬装) of a drawn 4 m by 3 m room: surface materials from the catalogue, paving patterns and
+/// Hard decoration (硬装) of a drawn 4 m by 3 m room: surface materials from the catalogue, paving patterns and
 /// their settings, tiles, medallions, wallpaper, material replacement and the tile tables. After entering, the 3D view
 /// looks at the room from the south: screen (960, 492) is the floor's middle (2, 1.5), (960, 540) the floor at (2, 2.2),
 /// (960, 600) the north wall.

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 7: the floor plan, from the welcome panel's draw-house button. The plan view looks down from (0, 10, 0) with an
+/// The floor plan, from the welcome panel's draw-house button. The plan view looks down from (0, 10, 0) with an
 /// orthographic size of 6, so a plan point (x, z) is the screen pixel (960 + 90x, 540 + 90z).
 /// </summary>
 public class HouseDrawingTests

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 2: the start opens the login window; Tab walks its inputs; an empty field gives the code's tip.</summary>
+/// <summary>The start opens the login window; Tab walks its inputs; an empty field gives the code's tip.</summary>
 public class LoginWindowTests
 {
     [Fact]

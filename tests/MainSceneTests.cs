@@ -2,7 +2,7 @@ using System.Collections.Specialized;
 using System.Net;
 using Xunit;
 
-/// <summary>Issue 4: the Main scene's start after logging in, its windows and toolbars, against the shop-server replacement.</summary>
+/// <summary>The Main scene's start after logging in, its windows and toolbars, against the shop-server replacement.</summary>
 public class MainSceneTests
 {
     /// <summary>Registers the user with the server, logs in through the login window (then sends <paramref name="then"/>)

@@ -2,7 +2,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-/// <summary>Issue 4: the welcome panel, the main window's tabs, the title bar and the toolbar, as a logged-in user works them.</summary>
+/// <summary>The welcome panel, the main window's tabs, the title bar and the toolbar, as a logged-in user works them.</summary>
 public class MainWindowTests
 {
     const string Main = "Canvas/UIMain/bg/", Frame = "Canvas/UIComm/GongJu/mainFrame/";

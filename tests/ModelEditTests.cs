@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 6: moving, turning and resizing the placed models of template room 901 (a sofa at (2.5, 1), a 1200 x 600 x 450
+/// Moving, turning and resizing the placed models of template room 901 (a sofa at (2.5, 1), a 1200 x 600 x 450
 /// tea table at (2.5, 2), walls 240 thick around 5 m by 4 m), seen from the 3D view.
 /// </summary>
 public class ModelEditTests

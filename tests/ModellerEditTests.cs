@@ -5,7 +5,7 @@ using Xunit;
 using Zenrovik.EditPloy;
 using static Modeller;
 
-/// <summary>Issue 13: the tools that add to, take from and tweak a model, each on a model drawn with the toolbar's tools.</summary>
+/// <summary>The tools that add to, take from and tweak a model, each on a model drawn with the toolbar's tools.</summary>
 public class ModellerEditTests
 {
     static readonly Vector3 Top = new Vector3(1, 1, 0.5f), Front = new Vector3(1, 0.5f, 0);
@@ -240,7 +240,7 @@ public class ModellerEditTests
         Assert.DoesNotContain(corners, v => Near(v, new Vector3(2, 1, 1)));
         Assert.True(Near(Extent.max, new Vector3(2, 1, 1)));
 
-        // Issue 24: one undo step brings back the first whole and the second where it was; redo cuts again.
+        // One undo step brings back the first whole and the second where it was; redo cuts again.
         Undo();
         Assert.Contains(Polygons.SelectMany(Positions), v => Near(v, new Vector3(2, 1, 1)));
         Assert.Equal(new[] { first, second }, Object.FindObjectsOfType<EditablePoly>().OrderBy(p => p == second));

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 12: the hard-decoration toolbar (FloorTop) opens the modeller from the start command; its buttons pick the tools.</summary>
+/// <summary>The hard-decoration toolbar (FloorTop) opens the modeller from the start command; its buttons pick the tools.</summary>
 public class ModellerPlayerTests
 {
     /// <summary>Logs in, closes the welcome panel and, once the camera has settled, enters hard decoration from the tool menu
@@ -119,7 +119,7 @@ public class ModellerPlayerTests
         }
     }
 
-    /// <summary>Issue 21: the tools that have no button (`tool`) and the buttons of their IMGUI panels (`press`).</summary>
+    /// <summary>The tools that have no button (`tool`) and the buttons of their IMGUI panels (`press`).</summary>
     [Fact]
     public void ToolAndPressReachTheToolsAndTheirPanels()
     {

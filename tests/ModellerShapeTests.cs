@@ -4,7 +4,7 @@ using Xunit;
 using Zenrovik.EditPloy;
 using static Modeller;
 
-/// <summary>Issue 13: the primitive shapes, each drawn with the mouse as its tool describes (drag the base, release, raise, click, SPACE).</summary>
+/// <summary>The primitive shapes, each drawn with the mouse as its tool describes (drag the base, release, raise, click, SPACE).</summary>
 public class ModellerShapeTests
 {
     static void Raise<T>(Vector3 from, Vector3 to, float height) where T : BaseTool

@@ -5,7 +5,7 @@ using Xunit;
 using Zenrovik.EditPloy;
 using static Modeller;
 
-/// <summary>Issue 12: the modeller's toolbar jobs (UModelerEditor's entry points), driven with the mouse and keys.</summary>
+/// <summary>The modeller's toolbar jobs (UModelerEditor's entry points), driven with the mouse and keys.</summary>
 public class ModellerToolbarTests
 {
     static readonly Vector3 O = Vector3.zero, Far = new Vector3(2, 0, 1);

@@ -6,7 +6,7 @@ using Zenrovik.EditPloy;
 using static Modeller;
 using static ModellerEditTests;
 
-/// <summary>Issue 13: tweaking, selecting and transforming a drawn model, and the misc tools.</summary>
+/// <summary>Tweaking, selecting and transforming a drawn model, and the misc tools.</summary>
 public class ModellerTweakTests
 {
     static readonly Vector3 Top = new Vector3(1, 1, 0.5f), Front = new Vector3(1, 0.5f, 0);

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 14: renders and lighting, on a saved plan with a lamp: the render panel and its settings, the render list and
+/// Renders and lighting, on a saved plan with a lamp: the render panel and its settings, the render list and
 /// the order's renders on the shop-server replacement, the render lights, the lamps' lights and the lighting bridge.
 /// </summary>
 public class RenderTests

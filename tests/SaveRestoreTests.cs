@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
-/// Issue 8: plans saved to the shop server through the toolbar's save button and the save window, listed on the welcome
+/// Plans saved to the shop server through the toolbar's save button and the save window, listed on the welcome
 /// panel and in my records, restored from them, saved again by the timer, and the new scene after a save. The plan is
 /// the house-drawing tests' 4 m by 3 m room (plan point (x, z) at pixel (960 + 90x, 540 + 90z)).
 /// </summary>

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 16: a tracing image under the plan, recognition of its wall lines, and construction drawings.</summary>
+/// <summary>A tracing image under the plan, recognition of its wall lines, and construction drawings.</summary>
 public class TracingImageTests
 {
     const string Panel = "Canvas/UILMTBtnPanel/", Lmt = "Canvas/UIComm/linmotu/";

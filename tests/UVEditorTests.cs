@@ -7,7 +7,7 @@ using Zenrovik.EditPloy.UVEditor;
 using static Modeller;
 using UV = Zenrovik.EditPloy.UVEditor.UVEditor;
 
-/// <summary>Issue 13: the UV editor, opened by the cube unwrap on a drawn box, driven with the mouse in UV space.</summary>
+/// <summary>The UV editor, opened by the cube unwrap on a drawn box, driven with the mouse in UV space.</summary>
 public class UVEditorTests
 {
     /// <summary>A box, all of it selected and cube unwrapped; the UV editor is then open on the island tool.</summary>

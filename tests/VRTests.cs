@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 15: the VR walk-through on a drawn 4 m by 3 m room (centre (2, 1.5)). The right controller's pose and buttons come
+/// The VR walk-through on a drawn 4 m by 3 m room (centre (2, 1.5)). The right controller's pose and buttons come
 /// from the Player's controller and button commands; the VR menus are clicked as UI.
 /// </summary>
 public class VRTests

@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// Issue 6: the views of a house with placed models (floor plan, ceiling plan, 3D, walk-through) switched with the
+/// The views of a house with placed models (floor plan, ceiling plan, 3D, walk-through) switched with the
 /// ViewMode bar, and walking with the keys.
 /// </summary>
 public class ViewCameraTests

@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>Issue 17: the interface language, the navigator, the follow-camera window with its joystick and the front-view picker.</summary>
+/// <summary>The interface language, the navigator, the follow-camera window with its joystick and the front-view picker.</summary>
 public class ViewWindowsTests
 {
     [Fact]
