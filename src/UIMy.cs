@@ -165,18 +165,18 @@ public class UIMy : MonoBehaviour
 			JsonData getData = data["data"];
 			// The code field is compared as text, so any value other than "200" is treated as no
 			// results.
-			if (((object)data["code"]).ToString() == "200")
+			if (data["code"].ToString() == "200")
 			{
 				int m_count = 0;
 				// The two list endpoints report the page total under different keys, page_count or
 				// extend_data.page_total, so both are checked.
 				if (ReadJSON.ContainsKey(data["data"], "page_count"))
 				{
-					m_count = int.Parse(((object)getData["page_count"]).ToString());
+					m_count = int.Parse(getData["page_count"].ToString());
 				}
 				else
 				{
-					m_count = int.Parse(((object)getData["extend_data"]["page_total"]).ToString());
+					m_count = int.Parse(getData["extend_data"]["page_total"].ToString());
 				}
 				CommonUtils.SetPageCount(itemPage.gameObject, m_count);
 				SystemEvt.StartCoroutineAction(JsonList(data));
@@ -279,9 +279,9 @@ public class UIMy : MonoBehaviour
 						if(mType==MyData.myDapei)
 						{
 							btn.transform.Find("BackImage").GetComponent<RawImage>().texture=tt;
-							btn.transform.Find("TimeText").GetComponent<Text>().text=((object)data[i]["create_time"]).ToString();
-	                        string m_id = ((object)data[i]["id"]).ToString();
-	                        string m_name = ((object)data[i]["name"]).ToString();
+							btn.transform.Find("TimeText").GetComponent<Text>().text=data[i]["create_time"].ToString();
+	                        string m_id = data[i]["id"].ToString();
+	                        string m_name = data[i]["name"].ToString();
 	                        btn.name = m_id;
 	                        btn.transform.Find("UserName").GetComponent<Text>().text = m_name;
 	                        Button go_Obj = btn.GetComponent<Button>();
@@ -302,7 +302,7 @@ public class UIMy : MonoBehaviour
 						{
 							btn.transform.Find("frame").GetComponent<RawImage>().texture=tt;
 							btn.transform.Find("Text").gameObject.SetActive(false);
-							string m_rid=((object)data[i]["rid"]).ToString();
+							string m_rid=data[i]["rid"].ToString();
 							btn.name = m_rid;
 							btn.GetComponent<Button>().interactable=true;
 
@@ -349,7 +349,7 @@ public class UIMy : MonoBehaviour
 			m_assetManager.jsonData = getData;
 			if (ReadJSON.ContainsKey(getData, "layer"))
 			{
-				m_assetManager.type = ((object)getData["layer"]).ToString();
+				m_assetManager.type = getData["layer"].ToString();
 			}
 		}
 		SystemEvt.StopCorouttineAction(GetTypeByRid(url, m_obj));

@@ -464,8 +464,8 @@ public class UIProduct : UIBase
             return;
         }
         Message_Deal.IsCloseDetails=true;
-        CommInter.OnOpenWindow(PanelName.UIProperty,new UIPropertyData(((object)jsonData["id"]).ToString(), ((object) jsonData["name"]).ToString(),
-                ((object) jsonData["seller_id"]).ToString(), m_info.m_texture));
+        CommInter.OnOpenWindow(PanelName.UIProperty,new UIPropertyData(jsonData["id"].ToString(), jsonData["name"].ToString(),
+                jsonData["seller_id"].ToString(), m_info.m_texture));
     }
     void OnXiangQingExit(GameObject go)
     {
