@@ -52,7 +52,7 @@ namespace Zenrovik.EditPloy
 			// Faces lying on a mirror plane were never added to the mesh, so they are also left
 			// out of post-processing.
 			this.polygonsNeedPostprocess_.Clear();
-			SimplePolygon[] array = new SimplePolygon[]
+			SimplePolygon[] shapeFaces = new SimplePolygon[]
 			{
 				this.side_polygons_[0],
 				this.side_polygons_[1],
@@ -60,11 +60,11 @@ namespace Zenrovik.EditPloy
 				this.front_polygon_,
 				this.top_polygon_
 			};
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < shapeFaces.Length; i++)
 			{
-				if (!MirrorHelper.IsOnMirrorPlane(array[i]))
+				if (!MirrorHelper.IsOnMirrorPlane(shapeFaces[i]))
 				{
-					this.polygonsNeedPostprocess_.Add(array[i]);
+					this.polygonsNeedPostprocess_.Add(shapeFaces[i]);
 				}
 			}
 			base.Register3DShape(floor_plane, floorPolygon);
@@ -73,125 +73,125 @@ namespace Zenrovik.EditPloy
 		protected override void RefreshEdMesh()
 		{
 			StairToolProperties stairToolProperties = this.Properties<StairToolProperties>();
-			// Whole steps of the given rise; the leftover height num2 becomes a shorter last step.
+			// Whole steps of the given rise; the leftover height leftoverHeight becomes a shorter last step.
 			// Height 1.0 with rise 0.33 gives 3 steps and a 0.01 remainder.
-			int num = (int)(stairToolProperties.height / stairToolProperties.rise);
-			float num2 = stairToolProperties.height - stairToolProperties.rise * (float)num;
+			int stepCount = (int)(stairToolProperties.height / stairToolProperties.rise);
+			float leftoverHeight = stairToolProperties.height - stairToolProperties.rise * (float)stepCount;
 			// Share of the height taken by the leftover step, used to give its tread a
 			// proportional depth.
-			float num3 = num2 / stairToolProperties.height;
+			float leftoverFraction = leftoverHeight / stairToolProperties.height;
 			PlaneEx planeEx = this.FindBestPlane(this.spot_[0], this.spot_[1]);
-			Vector2 vector = planeEx.ToPlaneCoord(this.spot_[0].pos);
-			Vector2 vector2 = planeEx.ToPlaneCoord(this.spot_[1].pos);
+			Vector2 startCoord = planeEx.ToPlaneCoord(this.spot_[0].pos);
+			Vector2 endCoord = planeEx.ToPlaneCoord(this.spot_[1].pos);
 			if (stairToolProperties.reverse)
 			{
-				MathUtil.Swap<Vector2>(ref vector, ref vector2);
+				MathUtil.Swap<Vector2>(ref startCoord, ref endCoord);
 			}
-			float num4 = vector2.x - vector.x;
-			float num5 = vector2.y - vector.y;
+			float deltaX = endCoord.x - startCoord.x;
+			float deltaY = endCoord.y - startCoord.y;
 			// Once properties are being edited the run axis is frozen, so changing typed values
 			// does not flip the stair; before that the longer drag axis wins.
-			bool flag = (this.stage_ == EShapeStage.AssignProperties) ? this.width_as_principal_ : (Mathf.Abs(num4) > Mathf.Abs(num5));
+			bool widthAsPrincipal = (this.stage_ == EShapeStage.AssignProperties) ? this.width_as_principal_ : (Mathf.Abs(deltaX) > Mathf.Abs(deltaY));
 			if (stairToolProperties.wideStep)
 			{
-				flag = !flag;
+				widthAsPrincipal = !widthAsPrincipal;
 			}
 			if (this.stage_ != EShapeStage.AssignProperties)
 			{
-				this.width_as_principal_ = flag;
+				this.width_as_principal_ = widthAsPrincipal;
 			}
-			float num6 = flag ? num4 : num5;
+			float runLength = widthAsPrincipal ? deltaX : deltaY;
 			// Tread depth for full steps. With depth 2, 3 steps and fraction 0.01, each tread is
-			// 0.99*2/3 = 0.66; num8 is what remains for the last tread.
-			float num7 = (num == 0) ? 0f : ((1f - num3) * Mathf.Abs(num6) / (float)num);
-			float num8 = Mathf.Abs(num6) - num7 * (float)num;
-			// Direction signs of the drag; flag2 picks winding so faces point outward whatever
+			// 0.99*2/3 = 0.66; lastTreadDepth is what remains for the last tread.
+			float treadDepth = (stepCount == 0) ? 0f : ((1f - leftoverFraction) * Mathf.Abs(runLength) / (float)stepCount);
+			float lastTreadDepth = Mathf.Abs(runLength) - treadDepth * (float)stepCount;
+			// Direction signs of the drag; flipWinding picks winding so faces point outward whatever
 			// direction was dragged.
-			float num9 = (num4 > 0f) ? 1f : -1f;
-			float num10 = (num5 > 0f) ? 1f : -1f;
-			bool flag2 = flag ? (num9 * num10 == 1f) : (num9 * num10 == -1f);
+			float signX = (deltaX > 0f) ? 1f : -1f;
+			float signY = (deltaY > 0f) ? 1f : -1f;
+			bool flipWinding = widthAsPrincipal ? (signX * signY == 1f) : (signX * signY == -1f);
 			using (new CanvasReconstructor(null))
 			{
 				EditPolyEx.Context.EditableMesh.Canvas = 1;
 				EditPolyEx.Context.EditableMesh.Clear(-1);
-				List<Vector3>[] array = new List<Vector3>[]
+				List<Vector3>[] sideProfiles = new List<Vector3>[]
 				{
 					new List<Vector3>(),
 					new List<Vector3>()
 				};
-				List<Vector3> list = new List<Vector3>();
-				List<Vector3> list2 = new List<Vector3>();
-				for (int i = 0; i <= num; i++)
+				List<Vector3> backPositions = new List<Vector3>();
+				List<Vector3> bottomPositions = new List<Vector3>();
+				for (int i = 0; i <= stepCount; i++)
 				{
-					float num11 = vector.x + (float)i * num7 * num9;
-					float num12 = (i < num) ? (vector.x + (float)(i + 1) * num7 * num9) : (num11 + num8 * num9);
-					float num13 = vector.y + (float)i * num7 * num10;
-					float num14 = (i < num) ? (vector.y + (float)(i + 1) * num7 * num10) : (num13 + num8 * num10);
-					float num15 = (float)i * stairToolProperties.rise;
-					float num16 = (i < num) ? ((float)(i + 1) * stairToolProperties.rise) : (num15 + num2);
+					float stepStartX = startCoord.x + (float)i * treadDepth * signX;
+					float stepEndX = (i < stepCount) ? (startCoord.x + (float)(i + 1) * treadDepth * signX) : (stepStartX + lastTreadDepth * signX);
+					float stepStartY = startCoord.y + (float)i * treadDepth * signY;
+					float stepEndY = (i < stepCount) ? (startCoord.y + (float)(i + 1) * treadDepth * signY) : (stepStartY + lastTreadDepth * signY);
+					float stepBottom = (float)i * stairToolProperties.rise;
+					float stepTop = (i < stepCount) ? ((float)(i + 1) * stairToolProperties.rise) : (stepBottom + leftoverHeight);
 					// A zero-height riser, when the height divides evenly by the rise, produces no
 					// face.
-					List<Vector3> positions = Comparer.IsEquivalent(num16, num15) ? null : new List<Vector3>(4);
+					List<Vector3> positions = Comparer.IsEquivalent(stepTop, stepBottom) ? null : new List<Vector3>(4);
 					if (positions != null)
 					{
-						if (flag)
+						if (widthAsPrincipal)
 						{
-							positions.Add(planeEx.FromPlaneCoord(new Vector2(num11, vector.y)) + planeEx.Normal * num15);
-							positions.Add(planeEx.FromPlaneCoord(new Vector2(num11, vector.y)) + planeEx.Normal * num16);
-							positions.Add(planeEx.FromPlaneCoord(new Vector2(num11, vector2.y)) + planeEx.Normal * num16);
-							positions.Add(planeEx.FromPlaneCoord(new Vector2(num11, vector2.y)) + planeEx.Normal * num15);
+							positions.Add(planeEx.FromPlaneCoord(new Vector2(stepStartX, startCoord.y)) + planeEx.Normal * stepBottom);
+							positions.Add(planeEx.FromPlaneCoord(new Vector2(stepStartX, startCoord.y)) + planeEx.Normal * stepTop);
+							positions.Add(planeEx.FromPlaneCoord(new Vector2(stepStartX, endCoord.y)) + planeEx.Normal * stepTop);
+							positions.Add(planeEx.FromPlaneCoord(new Vector2(stepStartX, endCoord.y)) + planeEx.Normal * stepBottom);
 						}
 						else
 						{
-							positions.Add(planeEx.FromPlaneCoord(new Vector2(vector.x, num13)) + planeEx.Normal * num15);
-							positions.Add(planeEx.FromPlaneCoord(new Vector2(vector.x, num13)) + planeEx.Normal * num16);
-							positions.Add(planeEx.FromPlaneCoord(new Vector2(vector2.x, num13)) + planeEx.Normal * num16);
-							positions.Add(planeEx.FromPlaneCoord(new Vector2(vector2.x, num13)) + planeEx.Normal * num15);
+							positions.Add(planeEx.FromPlaneCoord(new Vector2(startCoord.x, stepStartY)) + planeEx.Normal * stepBottom);
+							positions.Add(planeEx.FromPlaneCoord(new Vector2(startCoord.x, stepStartY)) + planeEx.Normal * stepTop);
+							positions.Add(planeEx.FromPlaneCoord(new Vector2(endCoord.x, stepStartY)) + planeEx.Normal * stepTop);
+							positions.Add(planeEx.FromPlaneCoord(new Vector2(endCoord.x, stepStartY)) + planeEx.Normal * stepBottom);
 						}
-						SimplePolygon simplePolygon = this.CreatePolygon(positions, flag2, null);
+						SimplePolygon riserPolygon = this.CreatePolygon(positions, flipWinding, null);
 						// The first riser is the stair front.
 						if (i == 0)
 						{
-							this.front_polygon_ = simplePolygon;
+							this.front_polygon_ = riserPolygon;
 						}
-						if (!MirrorHelper.IsOnMirrorPlane(simplePolygon))
+						if (!MirrorHelper.IsOnMirrorPlane(riserPolygon))
 						{
-							simplePolygon.AssignMatUVInfo(this.spot_[0].Polygon);
-							EditPolyEx.Context.EditableMesh.AddPolygon(simplePolygon);
+							riserPolygon.AssignMatUVInfo(this.spot_[0].Polygon);
+							EditPolyEx.Context.EditableMesh.AddPolygon(riserPolygon);
 						}
 					}
-					List<Vector3> list3 = new List<Vector3>(4);
-					Vector3 b = planeEx.Normal * num16;
-					bool flag3;
-					if (flag)
+					List<Vector3> treadPositions = new List<Vector3>(4);
+					Vector3 treadOffset = planeEx.Normal * stepTop;
+					bool hasTread;
+					if (widthAsPrincipal)
 					{
-						list3.Add(planeEx.FromPlaneCoord(new Vector2(num11, vector.y)) + b);
-						list3.Add(planeEx.FromPlaneCoord(new Vector2(num12, vector.y)) + b);
-						list3.Add(planeEx.FromPlaneCoord(new Vector2(num12, vector2.y)) + b);
-						list3.Add(planeEx.FromPlaneCoord(new Vector2(num11, vector2.y)) + b);
+						treadPositions.Add(planeEx.FromPlaneCoord(new Vector2(stepStartX, startCoord.y)) + treadOffset);
+						treadPositions.Add(planeEx.FromPlaneCoord(new Vector2(stepEndX, startCoord.y)) + treadOffset);
+						treadPositions.Add(planeEx.FromPlaneCoord(new Vector2(stepEndX, endCoord.y)) + treadOffset);
+						treadPositions.Add(planeEx.FromPlaneCoord(new Vector2(stepStartX, endCoord.y)) + treadOffset);
 						// A tread with no depth produces no face.
-						flag3 = !Comparer.IsEquivalent(num11, num12);
+						hasTread = !Comparer.IsEquivalent(stepStartX, stepEndX);
 					}
 					else
 					{
-						list3.Add(planeEx.FromPlaneCoord(new Vector2(vector.x, num13)) + b);
-						list3.Add(planeEx.FromPlaneCoord(new Vector2(vector.x, num14)) + b);
-						list3.Add(planeEx.FromPlaneCoord(new Vector2(vector2.x, num14)) + b);
-						list3.Add(planeEx.FromPlaneCoord(new Vector2(vector2.x, num13)) + b);
-						flag3 = !Comparer.IsEquivalent(num13, num14);
+						treadPositions.Add(planeEx.FromPlaneCoord(new Vector2(startCoord.x, stepStartY)) + treadOffset);
+						treadPositions.Add(planeEx.FromPlaneCoord(new Vector2(startCoord.x, stepEndY)) + treadOffset);
+						treadPositions.Add(planeEx.FromPlaneCoord(new Vector2(endCoord.x, stepEndY)) + treadOffset);
+						treadPositions.Add(planeEx.FromPlaneCoord(new Vector2(endCoord.x, stepStartY)) + treadOffset);
+						hasTread = !Comparer.IsEquivalent(stepStartY, stepEndY);
 					}
-					if (flag3)
+					if (hasTread)
 					{
-						SimplePolygon simplePolygon2 = this.CreatePolygon(list3, flag2, null);
+						SimplePolygon treadPolygon = this.CreatePolygon(treadPositions, flipWinding, null);
 						// The last tread is treated as the top for GetTopPolygon and ruler edges.
-						if (i == num)
+						if (i == stepCount)
 						{
-							this.top_polygon_ = simplePolygon2;
+							this.top_polygon_ = treadPolygon;
 						}
-						if (!MirrorHelper.IsOnMirrorPlane(simplePolygon2))
+						if (!MirrorHelper.IsOnMirrorPlane(treadPolygon))
 						{
-							simplePolygon2.AssignMatUVInfo(this.spot_[0].Polygon);
-							EditPolyEx.Context.EditableMesh.AddPolygon(simplePolygon2);
+							treadPolygon.AssignMatUVInfo(this.spot_[0].Polygon);
+							EditPolyEx.Context.EditableMesh.AddPolygon(treadPolygon);
 						}
 					}
 					// Riser corners build each side profile step by step; the first riser's bottom
@@ -200,62 +200,62 @@ namespace Zenrovik.EditPloy
 					{
 						if (i == 0)
 						{
-							list2.Add(positions[0]);
-							list2.Add(positions[3]);
+							bottomPositions.Add(positions[0]);
+							bottomPositions.Add(positions[3]);
 						}
-						array[0].Add(positions[0]);
-						array[0].Add(positions[1]);
-						array[1].Add(positions[3]);
-						array[1].Add(positions[2]);
+						sideProfiles[0].Add(positions[0]);
+						sideProfiles[0].Add(positions[1]);
+						sideProfiles[1].Add(positions[3]);
+						sideProfiles[1].Add(positions[2]);
 					}
 					// After the last step the side profiles are closed down to the base plane and
 					// the back and bottom faces are built from their final points.
-					if (i == num)
+					if (i == stepCount)
 					{
-						array[0].Add(list3[1]);
-						if (flag)
+						sideProfiles[0].Add(treadPositions[1]);
+						if (widthAsPrincipal)
 						{
-							array[0].Add(planeEx.FromPlaneCoord(new Vector2(num12, vector.y)));
+							sideProfiles[0].Add(planeEx.FromPlaneCoord(new Vector2(stepEndX, startCoord.y)));
 						}
 						else
 						{
-							array[0].Add(planeEx.FromPlaneCoord(new Vector2(vector.x, num14)));
+							sideProfiles[0].Add(planeEx.FromPlaneCoord(new Vector2(startCoord.x, stepEndY)));
 						}
 						// The two sides face opposite ways, so side 0 uses the inverted winding.
-						this.side_polygons_[0] = this.CreatePolygon(array[0], !flag2, null);
+						this.side_polygons_[0] = this.CreatePolygon(sideProfiles[0], !flipWinding, null);
 						if (!MirrorHelper.IsOnMirrorPlane(this.side_polygons_[0]) && this.side_polygons_[0] != null)
 						{
 							this.side_polygons_[0].AssignMatUVInfo(this.spot_[0].Polygon);
 							EditPolyEx.Context.EditableMesh.AddPolygon(this.side_polygons_[0]);
 						}
-						array[1].Add(list3[2]);
-						if (flag)
+						sideProfiles[1].Add(treadPositions[2]);
+						if (widthAsPrincipal)
 						{
-							array[1].Add(planeEx.FromPlaneCoord(new Vector2(num12, vector2.y)));
+							sideProfiles[1].Add(planeEx.FromPlaneCoord(new Vector2(stepEndX, endCoord.y)));
 						}
 						else
 						{
-							array[1].Add(planeEx.FromPlaneCoord(new Vector2(vector2.x, num14)));
+							sideProfiles[1].Add(planeEx.FromPlaneCoord(new Vector2(endCoord.x, stepEndY)));
 						}
-						this.side_polygons_[1] = this.CreatePolygon(array[1], flag2, null);
+						this.side_polygons_[1] = this.CreatePolygon(sideProfiles[1], flipWinding, null);
 						if (!MirrorHelper.IsOnMirrorPlane(this.side_polygons_[1]) && this.side_polygons_[1] != null)
 						{
 							this.side_polygons_[1].AssignMatUVInfo(this.spot_[0].Polygon);
 							EditPolyEx.Context.EditableMesh.AddPolygon(this.side_polygons_[1]);
 						}
-						list.Add(array[0][array[0].Count - 1]);
-						list.Add(array[1][array[1].Count - 1]);
-						list.Add(array[1][array[1].Count - 2]);
-						list.Add(array[0][array[0].Count - 2]);
-						this.back_polygon_ = this.CreatePolygon(list, flag2, null);
+						backPositions.Add(sideProfiles[0][sideProfiles[0].Count - 1]);
+						backPositions.Add(sideProfiles[1][sideProfiles[1].Count - 1]);
+						backPositions.Add(sideProfiles[1][sideProfiles[1].Count - 2]);
+						backPositions.Add(sideProfiles[0][sideProfiles[0].Count - 2]);
+						this.back_polygon_ = this.CreatePolygon(backPositions, flipWinding, null);
 						if (this.back_polygon_ != null && !MirrorHelper.IsOnMirrorPlane(this.back_polygon_))
 						{
 							this.back_polygon_.AssignMatUVInfo(this.spot_[0].Polygon);
 							EditPolyEx.Context.EditableMesh.AddPolygon(this.back_polygon_);
 						}
-						list2.Add(list[1]);
-						list2.Add(list[0]);
-						this.bottom_polygon_ = this.CreatePolygon(list2, flag2, null);
+						bottomPositions.Add(backPositions[1]);
+						bottomPositions.Add(backPositions[0]);
+						this.bottom_polygon_ = this.CreatePolygon(bottomPositions, flipWinding, null);
 						if (this.bottom_polygon_ != null)
 						{
 							// The bottom must face away from the build plane whatever the drag
