@@ -25,10 +25,10 @@ namespace Zenrovik.EditPloy
 			// Two rulers: the drag radius in the base plane and the height along the normal.
 			if ((this.stage_ == EShapeStage.DrawBase || this.stage_ == EShapeStage.Done || this.stage_ == EShapeStage.AssignProperties) && this.segments_ != null)
 			{
-				List<RulerEdge> list = new List<RulerEdge>();
-				list.Add(new RulerEdge(this.center_.pos, this.cursor_pos_, ColorSet.orange));
-				list.Add(new RulerEdge(this.center_.pos, this.center_.pos + this.height_ * this.center_.plane.Normal, ColorSet.orange));
-				return list;
+				List<RulerEdge> rulerEdges = new List<RulerEdge>();
+				rulerEdges.Add(new RulerEdge(this.center_.pos, this.cursor_pos_, ColorSet.orange));
+				rulerEdges.Add(new RulerEdge(this.center_.pos, this.center_.pos + this.height_ * this.center_.plane.Normal, ColorSet.orange));
+				return rulerEdges;
 			}
 			return null;
 		}
@@ -41,57 +41,57 @@ namespace Zenrovik.EditPloy
 		public static List<SimplePolygon> CreateSphere(Vector3 center, float radius, float starting_angle, Vector3 up, int slicenum, out SphereAdditionalInfo info)
 		{
 			info = default(SphereAdditionalInfo);
-			List<SimplePolygon> list = new List<SimplePolygon>();
+			List<SimplePolygon> polygons = new List<SimplePolygon>();
 			Quaternion rotation = Quaternion.FromToRotation(Vector3.up, up);
 			// Start values describe the pole at polar angle 0: height radius, ring radius 0.
-			float num = radius * Mathf.Cos(0f);
-			float num2 = radius * Mathf.Sin(0f);
-			Vector3 vector = Vector3.zero;
-			Vector3 vector2 = Vector3.zero;
+			float prevRingHeight = radius * Mathf.Cos(0f);
+			float prevRingRadius = radius * Mathf.Sin(0f);
+			Vector3 topPole = Vector3.zero;
+			Vector3 bottomPoint = Vector3.zero;
 			// Negated so the azimuth turns the same way as the angle measured from the cursor.
 			starting_angle = -starting_angle;
 			for (int i = 1; i <= slicenum; i++)
 			{
-				float num3 = 3.1415927f * (float)i / (float)slicenum;
-				float num4 = radius * Mathf.Cos(num3);
-				float num5 = radius * Mathf.Sin(num3);
+				float polarAngle = 3.1415927f * (float)i / (float)slicenum;
+				float ringHeight = radius * Mathf.Cos(polarAngle);
+				float ringRadius = radius * Mathf.Sin(polarAngle);
 				// Reset per ring to the starting azimuth; the inner loop then carries the previous
 				// column's cos and sin forward.
-				float num6 = Mathf.Cos(starting_angle);
-				float num7 = Mathf.Sin(starting_angle);
+				float prevAzimuthCos = Mathf.Cos(starting_angle);
+				float prevAzimuthSin = Mathf.Sin(starting_angle);
 				for (int j = 1; j <= slicenum; j++)
 				{
-					float num8 = 6.2831855f * (float)j / (float)slicenum + starting_angle;
-					float num9 = Mathf.Cos(num8);
-					float num10 = Mathf.Sin(num8);
+					float azimuthAngle = 6.2831855f * (float)j / (float)slicenum + starting_angle;
+					float azimuthCos = Mathf.Cos(azimuthAngle);
+					float azimuthSin = Mathf.Sin(azimuthAngle);
 					List<Vector3> edgeoutsidePositions = new List<Vector3>();
 					// Pole rings collapse one edge to a single point, so these faces are
 					// triangles.
 					if (i == 1 || i == slicenum)
 					{
-						Vector3 vector3 = rotation * new Vector3(num2 * num6, num, num2 * num7) + center;
-						edgeoutsidePositions.Add(vector3);
+						Vector3 prevRingPoint = rotation * new Vector3(prevRingRadius * prevAzimuthCos, prevRingHeight, prevRingRadius * prevAzimuthSin) + center;
+						edgeoutsidePositions.Add(prevRingPoint);
 						if (i == 1)
 						{
 							// Remembered as the top pole; together with the bottom pole it gives
 							// info.height.
-							vector = vector3;
-							edgeoutsidePositions.Add(rotation * new Vector3(num5 * num9, num4, num5 * num10) + center);
-							edgeoutsidePositions.Add(rotation * new Vector3(num5 * num6, num4, num5 * num7) + center);
+							topPole = prevRingPoint;
+							edgeoutsidePositions.Add(rotation * new Vector3(ringRadius * azimuthCos, ringHeight, ringRadius * azimuthSin) + center);
+							edgeoutsidePositions.Add(rotation * new Vector3(ringRadius * prevAzimuthCos, ringHeight, ringRadius * prevAzimuthSin) + center);
 						}
 						else if (i == slicenum)
 						{
-							vector2 = vector3;
-							edgeoutsidePositions.Add(rotation * new Vector3(num2 * num9, num, num2 * num10) + center);
-							edgeoutsidePositions.Add(rotation * new Vector3(num5 * num9, num4, num5 * num10) + center);
+							bottomPoint = prevRingPoint;
+							edgeoutsidePositions.Add(rotation * new Vector3(prevRingRadius * azimuthCos, prevRingHeight, prevRingRadius * azimuthSin) + center);
+							edgeoutsidePositions.Add(rotation * new Vector3(ringRadius * azimuthCos, ringHeight, ringRadius * azimuthSin) + center);
 						}
 					}
 					else
 					{
-						edgeoutsidePositions.Add(rotation * new Vector3(num5 * num6, num4, num5 * num7) + center);
-						edgeoutsidePositions.Add(rotation * new Vector3(num2 * num6, num, num2 * num7) + center);
-						edgeoutsidePositions.Add(rotation * new Vector3(num2 * num9, num, num2 * num10) + center);
-						edgeoutsidePositions.Add(rotation * new Vector3(num5 * num9, num4, num5 * num10) + center);
+						edgeoutsidePositions.Add(rotation * new Vector3(ringRadius * prevAzimuthCos, ringHeight, ringRadius * prevAzimuthSin) + center);
+						edgeoutsidePositions.Add(rotation * new Vector3(prevRingRadius * prevAzimuthCos, prevRingHeight, prevRingRadius * prevAzimuthSin) + center);
+						edgeoutsidePositions.Add(rotation * new Vector3(prevRingRadius * azimuthCos, prevRingHeight, prevRingRadius * azimuthSin) + center);
+						edgeoutsidePositions.Add(rotation * new Vector3(ringRadius * azimuthCos, ringHeight, ringRadius * azimuthSin) + center);
 						// With an even slicenum the lower edge of ring slicenum/2 lies at polar
 						// angle pi/2, so its corners are the equator points. Odd counts leave
 						// equator_positions null.
@@ -101,20 +101,20 @@ namespace Zenrovik.EditPloy
 							{
 								info.equator_positions = new List<Vector3>();
 							}
-							info.equator_positions.Add(rotation * new Vector3(num5 * num6, num4, num5 * num7) + center);
+							info.equator_positions.Add(rotation * new Vector3(ringRadius * prevAzimuthCos, ringHeight, ringRadius * prevAzimuthSin) + center);
 						}
 					}
-					list.Add(new SimplePolygon(edgeoutsidePositions, null, false, EPolygonFlag.None));
-					num6 = num9;
-					num7 = num10;
+					polygons.Add(new SimplePolygon(edgeoutsidePositions, null, false, EPolygonFlag.None));
+					prevAzimuthCos = azimuthCos;
+					prevAzimuthSin = azimuthSin;
 				}
-				num = num4;
-				num2 = num5;
+				prevRingHeight = ringHeight;
+				prevRingRadius = ringRadius;
 			}
 			// Distance between the two poles, about 2 * radius since the poles sit at angle 0 and
 			// pi.
-			info.height = Vector3.Distance(vector, vector2);
-			return list;
+			info.height = Vector3.Distance(topPole, bottomPoint);
+			return polygons;
 		}
 
 		protected override void RefreshEdMesh()
@@ -130,11 +130,11 @@ namespace Zenrovik.EditPloy
 				SphereAdditionalInfo sphereAdditionalInfo;
 				// The center is lifted by one radius along the base normal so the sphere rests on
 				// the clicked point instead of being cut by the base plane.
-				List<SimplePolygon> list = SphereTool.CreateSphere(this.center_.pos + this.center_.plane.Normal * sphereToolProperties.radius, sphereToolProperties.radius, this.CalculateAngle(this.cursor_.pos), this.center_.plane.Normal, sphereToolProperties.segment, out sphereAdditionalInfo);
-				for (int i = 0; i < list.Count; i++)
+				List<SimplePolygon> polygons = SphereTool.CreateSphere(this.center_.pos + this.center_.plane.Normal * sphereToolProperties.radius, sphereToolProperties.radius, this.CalculateAngle(this.cursor_.pos), this.center_.plane.Normal, sphereToolProperties.segment, out sphereAdditionalInfo);
+				for (int i = 0; i < polygons.Count; i++)
 				{
-					list[i].AssignMatUVInfo(this.center_.Polygon);
-					editableMesh.AddPurePolygon(list[i]);
+					polygons[i].AssignMatUVInfo(this.center_.Polygon);
+					editableMesh.AddPurePolygon(polygons[i]);
 				}
 				EditPolyEx.Context.CompileAll();
 			}
