@@ -257,8 +257,8 @@ internal class UVEditorWindow
 		}
 		// Zoom step scales with distance so it feels even at any zoom, clamped to the speed limits
 		// while keeping the scroll's sign.
-		float d = Mathf.Sign(Event.current.delta.y) * Mathf.Clamp(Mathf.Abs(Event.current.delta.y * UVEditor.cameraDistance * 0.01f), UVEditor.kMinZoomSpeed, UVEditor.kMaxZoomSpeed);
-		UVEditor.mainCamera.gameObject.transform.position -= UVEditor.mainCamera.gameObject.transform.forward * d;
+		float zoomStep = Mathf.Sign(Event.current.delta.y) * Mathf.Clamp(Mathf.Abs(Event.current.delta.y * UVEditor.cameraDistance * 0.01f), UVEditor.kMinZoomSpeed, UVEditor.kMaxZoomSpeed);
+		UVEditor.mainCamera.gameObject.transform.position -= UVEditor.mainCamera.gameObject.transform.forward * zoomStep;
 		// Camera z is held just inside the limits and kept negative, so orthographicSize never
 		// reaches either bound or zero.
 		UVEditor.mainCamera.gameObject.transform.position = new Vector3(UVEditor.mainCamera.gameObject.transform.position.x, UVEditor.mainCamera.gameObject.transform.position.y, -Mathf.Clamp(Mathf.Abs(UVEditor.mainCamera.gameObject.transform.position.z), UVEditor.kMinCameraZ + 0.001f, UVEditor.kMaxCameraZ - 0.001f));
@@ -279,10 +279,10 @@ internal class UVEditorWindow
 		// Mouse delta is turned into world units: a full-screen drag moves 2 × cameraDistance,
 		// twice the orthographic half-height. x is scaled by aspect, which works out to
 		// width-fraction times view width.
-		Vector2 vector = new Vector2(UVEditor.mainCamera.aspect * Event.current.delta.x / (float)Screen.width, Event.current.delta.y / (float)Screen.height) * UVEditor.cameraDistance * 2f;
+		Vector2 panDelta = new Vector2(UVEditor.mainCamera.aspect * Event.current.delta.x / (float)Screen.width, Event.current.delta.y / (float)Screen.height) * UVEditor.cameraDistance * 2f;
 		// x is negated so content follows the cursor; y is not, because GUI y grows downward while
 		// world up is positive.
-		UVEditor.mainCamera.gameObject.transform.position += -(UVEditor.mainCamera.gameObject.transform.right * vector.x) + UVEditor.mainCamera.gameObject.transform.up * vector.y;
+		UVEditor.mainCamera.gameObject.transform.position += -(UVEditor.mainCamera.gameObject.transform.right * panDelta.x) + UVEditor.mainCamera.gameObject.transform.up * panDelta.y;
 		Event.current.Use();
 	}
 
@@ -314,29 +314,29 @@ internal class UVEditorWindow
 		UVEditor.colorMaterial.SetPass(0);
 		GL.Begin(1);
 		float orthographicSize = UVEditor.mainCamera.orthographicSize;
-		float num = orthographicSize * UVEditor.mainCamera.aspect;
+		float halfViewWidth = orthographicSize * UVEditor.mainCamera.aspect;
 		// Grid spacing is 1/16 of the power of two closest to camera distance, so line density
 		// stays about the same while zooming.
-		float num2 = 0.0625f * (float)MathUtil.ComputeClosest2Power(UVEditor.cameraDistance);
-		Vector3 vector = new Vector3(UVEditor.mainCamera.gameObject.transform.position.x, UVEditor.mainCamera.gameObject.transform.position.y, 0f);
+		float gridSpacing = 0.0625f * (float)MathUtil.ComputeClosest2Power(UVEditor.cameraDistance);
+		Vector3 viewCenter = new Vector3(UVEditor.mainCamera.gameObject.transform.position.x, UVEditor.mainCamera.gameObject.transform.position.y, 0f);
 		GL.Color(Color.white * UVEditor.gridLightness);
 		// Lines start from 0 in both directions so one always falls on each axis, stopping at the
 		// visible edge.
-		for (float num3 = 0f; num3 < vector.y + orthographicSize; num3 += num2)
+		for (float lineUpY = 0f; lineUpY < viewCenter.y + orthographicSize; lineUpY += gridSpacing)
 		{
-			UVEditorUtil.DrawLine(new Vector3(vector.x - num, num3, 0f), new Vector3(vector.x + num, num3, 0f));
+			UVEditorUtil.DrawLine(new Vector3(viewCenter.x - halfViewWidth, lineUpY, 0f), new Vector3(viewCenter.x + halfViewWidth, lineUpY, 0f));
 		}
-		for (float num4 = 0f; num4 > vector.y - orthographicSize; num4 -= num2)
+		for (float lineDownY = 0f; lineDownY > viewCenter.y - orthographicSize; lineDownY -= gridSpacing)
 		{
-			UVEditorUtil.DrawLine(new Vector3(vector.x - num, num4, 0f), new Vector3(vector.x + num, num4, 0f));
+			UVEditorUtil.DrawLine(new Vector3(viewCenter.x - halfViewWidth, lineDownY, 0f), new Vector3(viewCenter.x + halfViewWidth, lineDownY, 0f));
 		}
-		for (float num5 = 0f; num5 < vector.x + num; num5 += num2)
+		for (float lineRightX = 0f; lineRightX < viewCenter.x + halfViewWidth; lineRightX += gridSpacing)
 		{
-			UVEditorUtil.DrawLine(new Vector3(num5, vector.y - orthographicSize, 0f), new Vector3(num5, vector.y + orthographicSize, 0f));
+			UVEditorUtil.DrawLine(new Vector3(lineRightX, viewCenter.y - orthographicSize, 0f), new Vector3(lineRightX, viewCenter.y + orthographicSize, 0f));
 		}
-		for (float num6 = 0f; num6 > vector.x - num; num6 -= num2)
+		for (float lineLeftX = 0f; lineLeftX > viewCenter.x - halfViewWidth; lineLeftX -= gridSpacing)
 		{
-			UVEditorUtil.DrawLine(new Vector3(num6, vector.y - orthographicSize, 0f), new Vector3(num6, vector.y + orthographicSize, 0f));
+			UVEditorUtil.DrawLine(new Vector3(lineLeftX, viewCenter.y - orthographicSize, 0f), new Vector3(lineLeftX, viewCenter.y + orthographicSize, 0f));
 		}
 		GL.End();
 	}
@@ -358,15 +358,15 @@ internal class UVEditorWindow
 		{
 			return;
 		}
-		// Ratio of short to long side, 0..1; the long side fills one UV unit. For 512×256: num =
+		// Ratio of short to long side, 0..1; the long side fills one UV unit. For 512×256: shortToLongRatio =
 		// 0.5, shown over (0,0)-(1,0.5).
-		float num = (float)((previewTexture.width <= previewTexture.height) ? previewTexture.width : previewTexture.height) / (float)((previewTexture.width <= previewTexture.height) ? previewTexture.height : previewTexture.width);
+		float shortToLongRatio = (float)((previewTexture.width <= previewTexture.height) ? previewTexture.width : previewTexture.height) / (float)((previewTexture.width <= previewTexture.height) ? previewTexture.height : previewTexture.width);
 		Vector3 zero = UVEditor.ToScreenCoord(Vector3.zero);
-		Vector3 vec = UVEditor.ToScreenCoord((previewTexture.width <= previewTexture.height) ? new Vector3(num, 1f, 0f) : new Vector3(1f, num, 0f));
+		Vector3 farCorner = UVEditor.ToScreenCoord((previewTexture.width <= previewTexture.height) ? new Vector3(shortToLongRatio, 1f, 0f) : new Vector3(1f, shortToLongRatio, 0f));
 		
-		// Screen y runs downward, so the UV top (vec.y) is the rect's top and the height is zero.y
-		// - vec.y.
-		GUI.DrawTexture(new Rect(zero.x, vec.y, vec.x - zero.x, zero.y - vec.y), previewTexture);
+		// Screen y runs downward, so the UV top (farCorner.y) is the rect's top and the height is zero.y
+		// - farCorner.y.
+		GUI.DrawTexture(new Rect(zero.x, farCorner.y, farCorner.x - zero.x, zero.y - farCorner.y), previewTexture);
 	}
 
 
@@ -404,10 +404,10 @@ internal class UVEditorWindow
 		guistyle.normal.textColor = Color.white * 0.75f;
 		// Label offsets scale with cameraDistance so they sit at a fixed screen distance from the
 		// axis tips at any zoom.
-		Vector3 vector = UVEditor.ToScreenCoord(Vector3.right + UVEditor.cameraDistance * (Vector3.up * 0.02f + Vector3.right * 0.01f));
-		GUI.Label(new Rect(vector.x, vector.y, 50f, 10f), "(1,0)", guistyle);
-		Vector3 vector2 = UVEditor.ToScreenCoord(Vector3.up + UVEditor.cameraDistance * (Vector3.up * 0.033f - Vector3.right * 0.03f));
-		GUI.Label(new Rect(vector2.x, vector2.y, 50f, 10f), "(0,1)", guistyle);
+		Vector3 xLabelPos = UVEditor.ToScreenCoord(Vector3.right + UVEditor.cameraDistance * (Vector3.up * 0.02f + Vector3.right * 0.01f));
+		GUI.Label(new Rect(xLabelPos.x, xLabelPos.y, 50f, 10f), "(1,0)", guistyle);
+		Vector3 yLabelPos = UVEditor.ToScreenCoord(Vector3.up + UVEditor.cameraDistance * (Vector3.up * 0.033f - Vector3.right * 0.03f));
+		GUI.Label(new Rect(yLabelPos.x, yLabelPos.y, 50f, 10f), "(0,1)", guistyle);
 	}
 
 	private static uint refreshCounter_;
