@@ -14,21 +14,21 @@ public class UVEditorUtil
 	{
 		// Both ends are taken to screen space first so the clipping below works in pixels, not UV
 		// units.
-		Vector3 vec = UVEditor.ToScreenCoord(v0);
-		Vector3 vec2 = UVEditor.ToScreenCoord(v1);
+		Vector3 screenStart = UVEditor.ToScreenCoord(v0);
+		Vector3 screenEnd = UVEditor.ToScreenCoord(v1);
 		// A point with screen y below 1 is treated as past the near edge; it is slid along the
 		// segment to where y reaches 0. If both ends are below 1 the line is still emitted, not
 		// dropped.
-		if (vec.y < 1f)
+		if (screenStart.y < 1f)
 		{
-			vec += (vec2 - vec) * (vec.y / (vec.y - vec2.y));
+			screenStart += (screenEnd - screenStart) * (screenStart.y / (screenStart.y - screenEnd.y));
 		}
-		if (vec2.y < 1f)
+		if (screenEnd.y < 1f)
 		{
-			vec2 += (vec - vec2) * (vec2.y / (vec2.y - vec.y));
+			screenEnd += (screenStart - screenEnd) * (screenEnd.y / (screenEnd.y - screenStart.y));
 		}
-		GL.Vertex(vec);
-		GL.Vertex(vec2);
+		GL.Vertex(screenStart);
+		GL.Vertex(screenEnd);
 	}
 
 	/// <summary>
@@ -40,8 +40,8 @@ public class UVEditorUtil
 	{
 		// Crossing with Vector3.forward gives the in-plane perpendicular to the shaft, used as the
 		// half-width of the base.
-		Vector3 v2 = Vector3.Cross(v1 - v0, Vector3.forward) * 0.15f * (1 + extra_arrow_width);
-		DrawTriangle(v1, v0 + (v1 - v0) * 0.675f * (1 - extra_arrow_length) + v2, v0 + (v1 - v0) * 0.675f * (1 - extra_arrow_length) - v2);
+		Vector3 halfWidth = Vector3.Cross(v1 - v0, Vector3.forward) * 0.15f * (1 + extra_arrow_width);
+		DrawTriangle(v1, v0 + (v1 - v0) * 0.675f * (1 - extra_arrow_length) + halfWidth, v0 + (v1 - v0) * 0.675f * (1 - extra_arrow_length) - halfWidth);
 	}
 
 	public static void DrawTriangle(Vector3 v0, Vector3 v1, Vector3 v2)
@@ -59,25 +59,25 @@ public class UVEditorUtil
 			List<Vector3> list = new List<Vector3>();
 			for (int i = 0; i < array.Length; i++)
 			{
-				Vector3 vector = array[i];
-				Vector3 vector2 = array[(i + 1) % array.Length];
+				Vector3 edgeStart = array[i];
+				Vector3 edgeEnd = array[(i + 1) % array.Length];
 				// Edges with both ends below the limit add nothing; a fully clipped triangle
 				// yields fewer than three points and draws nothing.
-				if (vector.y >= 1f || vector2.y >= 1f)
+				if (edgeStart.y >= 1f || edgeEnd.y >= 1f)
 				{
-					if (vector2.y < 1f)
+					if (edgeEnd.y < 1f)
 					{
-						vector2 += (vector - vector2) * (vector2.y / (vector2.y - vector.y));
-						list.Add(vector);
-						list.Add(vector2);
+						edgeEnd += (edgeStart - edgeEnd) * (edgeEnd.y / (edgeEnd.y - edgeStart.y));
+						list.Add(edgeStart);
+						list.Add(edgeEnd);
 					}
 					else
 					{
-						if (vector.y < 1f)
+						if (edgeStart.y < 1f)
 						{
-							vector += (vector2 - vector) * (vector.y / (vector.y - vector2.y));
+							edgeStart += (edgeEnd - edgeStart) * (edgeStart.y / (edgeStart.y - edgeEnd.y));
 						}
-						list.Add(vector);
+						list.Add(edgeStart);
 					}
 				}
 			}
@@ -195,10 +195,10 @@ public class UVEditorUtil
 		}
 		if (material.HasProperty("_NormalMap"))
 		{
-			Texture texture2 = material.GetTexture("_NormalMap");
-			if (texture2 != null)
+			Texture normalMap = material.GetTexture("_NormalMap");
+			if (normalMap != null)
 			{
-				return texture2;
+				return normalMap;
 			}
 		}
 		return null;
