@@ -47,7 +47,7 @@ namespace Zenrovik.EditPloy
         public float CalculateAngle(Vector3 pos, Vector3 from)
         {
             // 57.29578 converts radians to degrees, since it equals 180/π.
-            return 57.29578f * MathUtil.ComputeAngleOnDisc(plane.ToPlaneCoord((pos - center).normalized), plane.ToPlaneCoord(from).normalized);
+            return Mathf.Rad2Deg * MathUtil.ComputeAngleOnDisc(plane.ToPlaneCoord((pos - center).normalized), plane.ToPlaneCoord(from).normalized);
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Zenrovik.EditPloy
 			starting_angle = -starting_angle;
 			for (int i = 1; i <= slicenum; i++)
 			{
-				float polarAngle = 3.1415927f * (float)i / (float)slicenum;
+				float polarAngle = Mathf.PI * i / slicenum;
 				float ringHeight = radius * Mathf.Cos(polarAngle);
 				float ringRadius = radius * Mathf.Sin(polarAngle);
 				// Reset per ring to the starting azimuth; the inner loop then carries the previous
@@ -61,7 +61,7 @@ namespace Zenrovik.EditPloy
 				float prevAzimuthSin = Mathf.Sin(starting_angle);
 				for (int j = 1; j <= slicenum; j++)
 				{
-					float azimuthAngle = 6.2831855f * (float)j / (float)slicenum + starting_angle;
+					float azimuthAngle = 2f * Mathf.PI * j / slicenum + starting_angle;
 					float azimuthCos = Mathf.Cos(azimuthAngle);
 					float azimuthSin = Mathf.Sin(azimuthAngle);
 					List<Vector3> edgeoutsidePositions = new List<Vector3>();
