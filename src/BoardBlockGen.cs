@@ -48,11 +48,7 @@ public class BoardBlockGen
         // Works on a copy so the texture set here never changes the shared material asset.
         Material mat = GameObject.Instantiate(material);
         mat.mainTexture = matTex;
-        IEnumerator section = GetSectionFront(frontID);
-        while (section.MoveNext())
-        {
-            yield return section.Current;
-        }
+        yield return GetSectionFront(frontID);
         // After the download ends, suspends each frame until frontProfile holds a profile. The
         // field is never cleared, so a profile from an earlier run lets this go on at once.
         while (frontProfile == null)
@@ -159,18 +155,10 @@ public class BoardBlockGen
 
         Material mat = GameObject.Instantiate(material);
         mat.mainTexture = matTex;
-        IEnumerator section = GetSectionFront(frontID);
-        while (section.MoveNext())
-        {
-            yield return section.Current;
-        }
+        yield return GetSectionFront(frontID);
         if (dingxianProfile == null)
         {
             yield break;
-        }
-        while (dingxianProfile == null)
-        {
-            yield return Message_Deal.IEwaitForEndOfFrame;
         }
         List<GameObject> objs = MergeBox();
         //处理拐角多边形片数多于1个柜子的水台板
