@@ -219,8 +219,7 @@ public class RenderTexList
                             JsonData jsonObj = JsonMapper.ToObject(www2.text);
                             if (jsonObj["code"].ToString() == "200")
                             {
-                                doneId = jsonObj["data"][0]["id"].ToString();
-                                Done(obj, jsonObj["data"][0]["image"].ToString());
+                                Done(obj, jsonObj["data"][0]["image"].ToString(), jsonObj["data"][0]["id"].ToString());
                             }
                         }
                     }
@@ -241,7 +240,7 @@ public class RenderTexList
     }
 
 
-    public static void Done(GameObject obj, string url)
+    public static void Done(GameObject obj, string url, string id)
     {
         obj.transform.Find("waitfor").gameObject.SetActive(false);
         obj.transform.Find("TextRendering").gameObject.SetActive(false);
@@ -256,13 +255,11 @@ public class RenderTexList
         // The render type is read when Done runs, not when the upload started, so switching type
         // mid-upload changes the click behaviour. This panorama link passes the record id of the
         // upload, as CreateUI does.
-        string m_id = doneId ?? url;
-        doneId = null;
         btn.onClick.AddListener(delegate {
             texUrl = obj.name;
             if (m_type == "0")
             {
-                Application.OpenURL(string.Format(script.common.IUrl.PanoramaImg,m_id,script.loginRegister.LoginSucces.OrderID));
+                Application.OpenURL(string.Format(script.common.IUrl.PanoramaImg,id,script.loginRegister.LoginSucces.OrderID));
             }
             else
             {
@@ -388,8 +385,6 @@ public class RenderTexList
     private static string texUrl;
 
     private static Transform rawImage;
-
-    private static string doneId;
 
     private static void UploadFailed(GameObject obj, string msg)
     {
