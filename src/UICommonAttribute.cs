@@ -866,13 +866,7 @@ public class UICommonAttribute : UIBase
             UIEventTriggerListener.Get(mSlider[i].gameObject).onDown = OnEnter;
             UIEventTriggerListener.Get(mSlider[i].gameObject).onUp = OnExit;
         }
-        MessageInterface<MessageDef.OnEditHandle>.msgHandler -= OnEditHandle;
-        MessageInterface<MessageDef.OnIsHandle>.msgHandler -= OnIsHandleArg;
-        MessageInterface<MessageDef.OnEditorAttribute>.msgHandler -= OnEditorAttributeArg;
-        MessageInterface<MessageDef.OnOffground>.msgHandler -= OnOffgroundArg;
-        MessageInterface<MessageDef.OnIsHandPoDir>.msgHandler -= OnIsHandPoDirArg;
-        MessageInterface<MessageDef.ChangeAdvAttr>.msgHandler -= OnChangeAdvAttr;
-        MessageInterface<MessageDef.EndDestroyObj>.msgHandler -= OnEndDestroyObj;
+        RemoveHandlers();
         MessageInterface<MessageDef.OnEditHandle>.msgHandler += OnEditHandle;
         MessageInterface<MessageDef.OnIsHandle>.msgHandler += OnIsHandleArg;
         MessageInterface<MessageDef.OnEditorAttribute>.msgHandler += OnEditorAttributeArg;
@@ -885,6 +879,11 @@ public class UICommonAttribute : UIBase
     protected override void OnDestroy()
     {
         base.OnDestroy();
+        RemoveHandlers();
+    }
+
+    void RemoveHandlers()
+    {
         MessageInterface<MessageDef.OnEditHandle>.msgHandler -= OnEditHandle;
         MessageInterface<MessageDef.OnIsHandle>.msgHandler -= OnIsHandleArg;
         MessageInterface<MessageDef.OnEditorAttribute>.msgHandler -= OnEditorAttributeArg;
