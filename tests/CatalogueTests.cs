@@ -152,8 +152,10 @@ public class CatalogueTests
             player.WaitForTree(Rooms + "list", "现代客厅");
             Assert.DoesNotContain("UINull", player.Tree("Canvas"));
             HouseDrawingTests.Press(player, Rooms + "list/content/901");
-            string models = player.WaitForTree("Model", "&1003");
+            // The room's two goods download side by side and finish in no fixed order.
+            string models = player.Until("Model", t => t.Contains("&1001") && t.Contains("&1003"));
             Assert.Contains("&1001", models);
+            Assert.Contains("&1003", models);
             Assert.Contains("area", player.WaitForTree("Canvas/ImportObj", "area"));
             Assert.DoesNotContain("UIWaitFor", player.WaitForTree("TopCanvas", "TopCanvas"));
         }

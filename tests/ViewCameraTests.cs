@@ -17,7 +17,7 @@ public class ViewCameraTests
         player.Send("click Canvas/UIMain/bg/tags/Toggle1");
         player.WaitForTree("Canvas/UIMain/bg/panel/panel_1/list", "现代客厅");
         player.Send("click Canvas/UIMain/bg/panel/panel_1/list/content/901");
-        player.WaitForTree("Model", "&1003");
+        player.Until("Model", t => t.Contains("&1001") && t.Contains("&1003"));
         player.Send("frames 10");
         return player;
     }
