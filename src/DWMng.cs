@@ -208,7 +208,7 @@ public class DWMng
 		}
 		// When a drag ends off any wall, or the last hole calculation failed, the item is removed
 		// from dwObjs and destroyed; otherwise the last edge becomes its wall.
-		if (drag) { if (lastEdge == null || !holeSucsess) { if (DWinfo.hole_frame.Count > 0) { while (DWinfo.hole_frame.Count > 0) { DWinfo.hole_frame.RemoveAt(DWinfo.hole_frame.Count - 1); } } ; dwObjs.Remove(dwInfo); Object.DestroyImmediate(dwInfo.transform.parent.gameObject); } else if (lastEdge != null) dwInfo.wall = lastEdge; }
+		if (drag) { if (lastEdge == null || !holeSucsess) { DWinfo.hole_frame.Clear(); dwObjs.Remove(dwInfo); Object.DestroyImmediate(dwInfo.transform.parent.gameObject); } else if (lastEdge != null) dwInfo.wall = lastEdge; }
 		drag = false;
 		SystemEvt.StopCorouttineAction.Invoke(corouFixDw);
 		corouFixDw = null;
