@@ -454,16 +454,6 @@ public class LightingBoxValueManager:MonoBehaviour
                         {
                             lightGlowMats[idName.Value].lights.Remove(l);
                             Debug.Log("移除light");
-                            if (lightGlowMats[idName.Value].lights.Count <= 0)
-                            {
-                                // Once the last light of a type is removed, its key is dropped,
-                                // and AddLight no longer recognises that type afterwards. The
-                                // early return also avoids continuing to iterate the dictionary
-                                // after changing it.
-                                rendLightIdTy.Remove(idName.Key);
-                                Debug.Log("移除"+idName.Key);
-                                return;
-                            }
                         }
                     }
                     else

@@ -158,7 +158,26 @@ public class RenderTests
             string model = player.Until("Model", t => Regex.Matches(t, "TheLight").Count == 2);
             MatchCollection lamps = Regex.Matches(model, @"\S+&1006");
             string placed = lamps[lamps.Count - 1].Value; // the restored lamp comes first
-            string lamp = "Model/" + placed + "/TheLight", glow = "Model/" + placed + "/floorlamp(Clone)(Clone)/lightglow_shijia";
+            string lamp = "Model/" + placed + "/TheLight";
+            Assert.Matches(@"TheLight at \(\S+, 1, \S+\) .* light Point intensity 0 range 0 color RGBA\(0, 0, 0, 1\)", player.Where(lamp));
+            // With both lamps deleted, the lamp placed again still gets its light.
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
+            player.Send("frames 30");
+            foreach (string at in new[] { "4 1 3", lamp }) // the restored lamp's light, then the placed one's
+            {
+                player.Send("mouse " + at);
+                player.Send("down 0");
+                player.Send("frames 2");
+                player.Send("up 0");
+                player.Send("frames 10");
+                player.Send("click Canvas/UIComm/ProductTool/Del");
+            }
+            Assert.DoesNotContain("&1006", player.Tree("Model"));
+            player.Send("mouse 960 600");
+            player.Send("click " + Goods + "/1006");
+            placed = Regex.Match(player.WaitForTree("Model", "TheLight"), @"\S+&1006").Value;
+            lamp = "Model/" + placed + "/TheLight";
+            string glow = "Model/" + placed + "/floorlamp(Clone)(Clone)/lightglow_shijia";
             Assert.Matches(@"TheLight at \(\S+, 1, \S+\) .* light Point intensity 0 range 0 color RGBA\(0, 0, 0, 1\)", player.Where(lamp));
 
             OpenSettings(player);
