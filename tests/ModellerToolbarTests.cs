@@ -40,6 +40,17 @@ public class ModellerToolbarTests
         SimplePolygon square = Polygons.Single(p => !p.IsOpen());
         AssertCorners(square, O, new Vector3(1, 0, 0), new Vector3(1, 0, 1), new Vector3(0, 0, 1));
         AssertCorners(Polygons.Single(p => p.IsOpen()), new Vector3(3, 0, 0), new Vector3(4, 0, 0));
+
+        // In the house's top view, with no house surface picked yet, the line still follows the clicks.
+        Enums.ViewType view = EnumList.viewMode;
+        EnumList.viewMode = Enums.ViewType.Top;
+        try
+        {
+            Clicks(new Vector3(3, 0, 2), new Vector3(4, 0, 2));
+            Key(KeyCode.Space);
+        }
+        finally { EnumList.viewMode = view; }
+        Assert.Equal(2, Polygons.Count(p => p.IsOpen()));
     }
 
     [Fact]

@@ -308,8 +308,8 @@ namespace Zenrovik.EditPloy
             cursor_.ZAxis = false;
 
             // In roof mode, forces the cursor to wall height plus delta so roof outlines stay on
-            // one level.
-            if (EnumList.viewMode == Enums.ViewType.Top&& UModelerEditor.GetLastPolygonInfo.tag== "roof")
+            // one level; before any surface was picked there is no roof to keep to.
+            if (EnumList.viewMode == Enums.ViewType.Top&& UModelerEditor.GetLastPolygonInfo != null && UModelerEditor.GetLastPolygonInfo.tag== "roof")
             {
                 cursor_.pos= new Vector3(cursor_.pos.x, DHConfig.WallHeight + delta, cursor_.pos.z);
             }
