@@ -79,15 +79,15 @@ public class MainFrame : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Example: value 3 sets currentID to 3, and since 3 &lt; 4 the state becomes noraml, enabling
-    /// both buttons.
+    /// The recorded step is the newest, so there is nothing to redo: from value 1 on the state
+    /// becomes huifu (undo enabled, redo disabled).
     /// </summary>
     void GetCount(int value)
     {
         currentID = value;
-        if (currentID != -1 && currentID < value + 1)
+        if (currentID > 0)
         {
-            openType = OpenType.noraml;
+            openType = OpenType.huifu;
         }
     }
 
@@ -110,8 +110,6 @@ public class MainFrame : MonoBehaviour
         SystemEvt.CleanData += CleanData;
         valueCount += GetCount;
         string[] bname = new string[] { "m_measureBg", "chexiao", "huifu", "newApartment", "save_as_btn" };
-        // The button list and toggle wiring share this loop, so the toggle and clean listeners are
-        // added once per button, five times in all.
         for (int i = 0; i < bname.Length; i++)
         {
             Button _button = transform.Find(bname[i]).GetComponent<Button>();
@@ -139,32 +137,30 @@ public class MainFrame : MonoBehaviour
                     AddListen(_button);
                 }
             });
-
-            ShowRoomNameTogg = ShowRoomNameObj.GetComponent<Toggle>();
-            ShowAreaTogg = ShowAreaObj.GetComponent<Toggle>();
-            ShowTopFurnitureTogg = ShowTopFurnitureObj.GetComponent<Toggle>();
-            ShowBottomFurnitureTogg = ShowBottomFurnitureObj.GetComponent<Toggle>();
-            IsWallTogg = IsWallObj.GetComponent<Toggle>();
-
-            ShowRoomNameTogg.onValueChanged.AddListener(OnShowRoom);
-
-            ShowAreaTogg.onValueChanged.AddListener(OnShowArea);
-
-            ShowTopFurnitureTogg.onValueChanged.AddListener(OnTopFurniture);
-
-            ShowBottomFurnitureTogg.onValueChanged.AddListener(OnShowBottomFurniture);
-
-            // Only this toggle clears earlier listeners, so it keeps a single OnIsWall handler
-            // while the others pick up one per pass.
-            IsWallTogg.onValueChanged.RemoveAllListeners();
-            IsWallTogg.onValueChanged.AddListener(OnIsWall);
-
-            Transform cleanPnlTrans = transform.Find("cleans/Pnl");
-            Button furnitureBtn = cleanPnlTrans.Find("furnitureBtn").GetComponent<Button>();
-            Button cleansBtn = cleanPnlTrans.Find("canvasBtn").GetComponent<Button>();
-            furnitureBtn.onClick.AddListener(OnFurniture);
-            cleansBtn.onClick.AddListener(OnCanvas);
         }
+
+        ShowRoomNameTogg = ShowRoomNameObj.GetComponent<Toggle>();
+        ShowAreaTogg = ShowAreaObj.GetComponent<Toggle>();
+        ShowTopFurnitureTogg = ShowTopFurnitureObj.GetComponent<Toggle>();
+        ShowBottomFurnitureTogg = ShowBottomFurnitureObj.GetComponent<Toggle>();
+        IsWallTogg = IsWallObj.GetComponent<Toggle>();
+
+        ShowRoomNameTogg.onValueChanged.AddListener(OnShowRoom);
+
+        ShowAreaTogg.onValueChanged.AddListener(OnShowArea);
+
+        ShowTopFurnitureTogg.onValueChanged.AddListener(OnTopFurniture);
+
+        ShowBottomFurnitureTogg.onValueChanged.AddListener(OnShowBottomFurniture);
+
+        IsWallTogg.onValueChanged.RemoveAllListeners();
+        IsWallTogg.onValueChanged.AddListener(OnIsWall);
+
+        Transform cleanPnlTrans = transform.Find("cleans/Pnl");
+        Button furnitureBtn = cleanPnlTrans.Find("furnitureBtn").GetComponent<Button>();
+        Button cleansBtn = cleanPnlTrans.Find("canvasBtn").GetComponent<Button>();
+        furnitureBtn.onClick.AddListener(OnFurniture);
+        cleansBtn.onClick.AddListener(OnCanvas);
 
 
         MessageInterface<OnViewState>.msgHandler += OnPatternchange_Mess;
@@ -456,5 +452,8 @@ public class MainFrame : MonoBehaviour
         openType = OpenType.none;
         histroyType = HistroyType.None;
         HistroyRecodMgr.HistroyRecodList.Clear();
+        currentID = -1;
+        chexiaoCtr = KeyChexiaoCtr.no;
+        huifuCtr = KeyHuifuCtr.no;
     }
 }
