@@ -27,8 +27,8 @@ public class MergeDrag
 	public static void MergeDragUpdate()
 	{
         // Only runs while the handles are visible; a click that hits anything other than a
-        // structural part or a ceiling hides them. A click that hits nothing leaves them as they
-        // are.
+        // structural part, a ceiling or a water-channel object hides them. A click that hits
+        // nothing leaves them as they are.
         if (Input.GetMouseButtonDown(0) && pointsParent != null && pointsParent.activeSelf)
 		{
             if (EnumList.viewMode == Enums.ViewType.Free || EnumList.viewMode == Enums.ViewType.Top)
@@ -36,7 +36,7 @@ public class MergeDrag
                 RaycastHit hit;
                 if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity))
                 {
-                    if (!hit.collider.gameObject.CompareTag("JieGou") && !hit.collider.gameObject.CompareTag("Jiaju_roof"))
+                    if (!hit.collider.gameObject.CompareTag("JieGou") && !hit.collider.gameObject.CompareTag("Jiaju_roof") && !hit.collider.gameObject.CompareTag("PinHua"))
                     {
                         HideShowPoints(false);
                     }
@@ -99,13 +99,14 @@ public class MergeDrag
             }
         }
         // On a mode switch the old handle set is cleared and destroyed so that the count check
-        // below rebuilds all eight with the right drag components. Destroy is deferred to the end
-        // of the frame, so pointsParent is not yet null on the next check.
+        // below rebuilds all eight with the right drag components under a new parent. Destroy is
+        // deferred to the end of the frame, so the field is cleared at once.
         if (currClickType != clickMode)
         {
             currClickType = clickMode;
             dragPoints.Clear();
             UnityEngine.Object.Destroy(pointsParent);
+            pointsParent = null;
         }
         // Both materials are loaded once and kept in static fields; later calls reuse them.
         if (SelectedMat == null || UnselctedMat == null)
@@ -481,10 +482,9 @@ public class MergeDrag
         RaycastHit hit;
         if (Physics.Raycast(ray, out hit, Mathf.Infinity, 1 << LayerMask.NameToLayer("FloorLayer"))) //只计算地板层碰撞点
         {
-            Vector3 objSize = obj.GetComponent<BoxCollider>().bounds.size;
             Vector3 poss = hit.point + offset;
-            // This grows the height on every call, by 0.55 of the bounds height each drag frame.
-            poss.y = obj.transform.position.y + objSize.y / 2f * 1.1f;
+            // The object keeps its height; only its place across the floor follows the mouse.
+            poss.y = obj.transform.position.y;
             Debug.Log(poss.y);
 
             obj.transform.position = poss;
