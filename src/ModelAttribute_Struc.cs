@@ -68,9 +68,6 @@ public class ModelAttribute_Struc
     {
         if (obj_ == null || obj_.transform.localScale == Vector3.zero)
             return;
-        // Saved before the early return below, so even a rejected call changes the base used for
-        // scaling.
-        curreScale = obj_.transform.localScale;
         if (obj_.GetComponent<BoxCollider>() == null || EventSystem.current.IsPointerOverGameObject())
             return;
         if (attrName == AttrNameType.struct_ditai
@@ -90,7 +87,8 @@ public class ModelAttribute_Struc
             }
 
             // World size in millimetres: collider size times local scale times 1000. Example: size
-            // 1, scale 2 gives 2000.
+            // 1, scale 2 gives 2000. The scale is kept with it as the base that the slider scales.
+            curreScale = obj_.transform.localScale;
             colliderSize = new Vector3(boxCollider.size.x * obj_.transform.localScale.x*1000, boxCollider.size.y * obj_.transform.localScale.y*1000, boxCollider.size.z * obj_.transform.localScale.z*1000);
             Vector3 mathf_size = new Vector3(Mathf.Round(colliderSize.x), Mathf.Round(colliderSize.y),
                 Mathf.Round(colliderSize.z));
