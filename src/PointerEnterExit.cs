@@ -78,13 +78,14 @@ public class FloorLayerDataMgr
 
     public static string mTogtherGoodsData(string floorID, string orderGood)
     {
-        if (RegainHouseMgr.Floor_goods_List.Count == 0)
+        // An empty order has no entry to merge other floors' details into.
+        if (RegainHouseMgr.Floor_goods_List.Count == 0 || orderGood == string.Empty)
         {
             return orderGood;
         }
 
-        // Keyed by goods_id. Add throws if the same goods id is found twice on other floors, or
-        // twice in one detail list.
+        // Keyed by goods_id. A goods id found again on other floors, or twice in one detail list,
+        // replaces the earlier entry, so one other-floor detail is merged per good.
         Dictionary<string, AllLayerInfo> dic = new Dictionary<string, AllLayerInfo>();
         for (int i = 0; i < RegainHouseMgr.Floor_goods_List.Count; i++)
         {
@@ -101,7 +102,7 @@ public class FloorLayerDataMgr
                         info.k = k;
                         info.goodsDetail = details;
                         info.num = int.Parse(floorGoods[j]["goods_nums"].ToString());
-                        dic.Add(good_id, info);
+                        dic[good_id] = info;
                     }
                 }
             }
@@ -153,8 +154,7 @@ public class FloorLayerDataMgr
                 nstr += ";" + good_id + "|" + valueNum + "|[" + str_a + "]";
             }
         }
-        // Strips the leading separator that the loop adds in front of every entry. On an empty
-        // order string Substring still works, because splitting "" gives one entry.
+        // Strips the leading separator that the loop adds in front of every entry.
         if (nstr.Substring(0, 1) == ";")
         {
             nstr = nstr.Remove(0, 1);
@@ -187,7 +187,7 @@ public class FloorLayerDataMgr
             + '"' + "type" + '"' + ':' + '"' + goodsDetail[k]["type"].ToString() + '"' + ','
             + '"' + "floorTexIndex" + '"' + ':' + '"' + string.Empty + '"' + ','
             + '"' + "floorTexTiledType" + '"' + ':' + '"' + string.Empty + '"' + ','
-            + '"' + "FloorLayer" + '"' + ':' + '"' + "FloorLayer" + goodsDetail[k]["FloorLayer"].ToString() + '"' + '}' + ',';
+            + '"' + "FloorLayer" + '"' + ':' + '"' + goodsDetail[k]["FloorLayer"].ToString() + '"' + '}' + ',';
         return add_goods_detail;
     }
 
