@@ -52,8 +52,7 @@ public class Model
         }
 
         // The ID is reserved before the request so that parallel calls wait instead of downloading
-        // it again. The failure paths below do not remove this entry, so later calls for the ID
-        // wait until they time out.
+        // it again. The failure paths below remove this entry, so a later call can try again.
         modelObjInMemery.Add(ID, null);
 
         WWW www0 = new WWW(script.common.IUrl.goods_info + ID);
@@ -66,6 +65,7 @@ public class Model
             JsonData json = JsonMapper.ToObject(www0.text);
             if (json["code"].ToString() != "200")
             {
+                modelObjInMemery.Remove(ID);
                 yield return null;
                 Debug.Log("DonwLoad Err");
                 yield break;
@@ -74,6 +74,7 @@ public class Model
             if (url == null)
             {
                 Debug.Log("DonwLoad Err");
+                modelObjInMemery.Remove(ID);
                 yield return null;
                 yield break;
             }
@@ -99,6 +100,7 @@ public class Model
                 if (acr.assetBundle == null)
                 {
                     Debug.Log("DonwLoad Err");
+                    modelObjInMemery.Remove(ID);
                     yield return null;
                     yield break;
                 }
@@ -125,10 +127,15 @@ public class Model
             else
             {
                 Debug.Log("DonwLoad Err");
+                modelObjInMemery.Remove(ID);
                 yield return null;
                 yield break;
             }
 
+        }
+        else
+        {
+            modelObjInMemery.Remove(ID);
         }
     }
 
