@@ -144,15 +144,10 @@ public class DiagramRecognize
 
         for (int i = 0; i < VinformationP.Count; i++)
         {
-            for (int j = 0; j < OnlyPointLineV.Count; j++)
+            // Compares array references, not coordinates: OnlyPointLineV holds the same arrays.
+            if (!OnlyPointLineV.Contains(VinformationP[i]))
             {
-                // Compares array references, not coordinates. A segment is added once for every
-                // non-identical entry, so the result holds duplicates, and an empty OnlyPointLineV
-                // yields an empty result.
-                if (VinformationP[i] != OnlyPointLineV[j])
-                {
-                    OnePointLineNoV.Add(VinformationP[i]);
-                }
+                OnePointLineNoV.Add(VinformationP[i]);
             }
         }
         return OnePointLineNoV;
@@ -166,12 +161,9 @@ public class DiagramRecognize
 
         for (int i = 0; i < HinformationP.Count; i++)
         {
-            for (int j = 0; j < OnlyPointLineH.Count; j++)
+            if (!OnlyPointLineH.Contains(HinformationP[i]))
             {
-                if (HinformationP[i] != OnlyPointLineH[j])
-                {
-                    OnePointLineNoH.Add(HinformationP[i]);
-                }
+                OnePointLineNoH.Add(HinformationP[i]);
             }
         }
         return OnePointLineNoH;
