@@ -378,7 +378,9 @@ internal class UVEditorWindow
 			return;
 		}
 		int selectedMaterialIdx = UVEditorSettings.selectedMaterialIdx;
-		if (selectedMaterialIdx == -1 || EditPolyEx.Context == null || EditPolyEx.Context.MeshRenderer == null || EditPolyEx.Context.MeshRenderer.sharedMaterials == null)
+		// The last test guards a stale index after materials were removed, as DrawTexture does.
+		if (selectedMaterialIdx == -1 || EditPolyEx.Context == null || EditPolyEx.Context.MeshRenderer == null || EditPolyEx.Context.MeshRenderer.sharedMaterials == null
+			|| selectedMaterialIdx >= EditPolyEx.Context.MeshRenderer.sharedMaterials.Length)
 		{
 			return;
 		}
