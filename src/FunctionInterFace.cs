@@ -480,7 +480,7 @@ public class FunctionInterFace
             }
             else if (EnumList.m_commType == CommIngType.brandHall)
             {
-                url = string.Format(IUrl.brand_list_goods, species, string.Empty);//快速导购
+                url = string.Format(IUrl.brand_list_goods, string.Empty, species);//快速导购
             }
             SystemEvt.StartCoroutineAction(GetGoodsList(url, m_goods));
         }
