@@ -212,8 +212,8 @@ public class UIMy : MonoBehaviour
 		data=getData;
 		yield return true;
 
-		// Cell count is one less than the array length, so the last entry never gets a cell. For
-		// example, 11 entries give 10 cells.
+		// The data object holds the rows under "0".."n-1" and the page total under one more key,
+		// so it has one member more than there are rows. For example, 11 members give 10 cells.
 		int m_count = getData.Count-1;
 
 		m_wrapContent.viewCount=m_count;
