@@ -165,11 +165,8 @@ public class RenderTests
             player.Send("frames 30");
             foreach (string at in new[] { "4 1 3", lamp }) // the restored lamp's light, then the placed one's
             {
-                player.Send("mouse " + at);
-                player.Send("down 0");
-                player.Send("frames 2");
-                player.Send("up 0");
-                player.Send("frames 10");
+                ClosetTests.Click(player, at);
+                player.Send("frames 8");
                 player.Send("click Canvas/UIComm/ProductTool/Del");
             }
             Assert.DoesNotContain("&1006", player.Tree("Model"));
