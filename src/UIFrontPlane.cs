@@ -48,9 +48,9 @@ public class UIFrontPlane : UIBase
             Camera.main.gameObject.AddComponent<YiGuiCamerCtr>();
         }
         //视角摄像头旋转大小设置
-        YiGuiViewCtr.dragRect.SetActive(false);
-        YiGuiViewCtr.dragBar.SetActive(false);
-        YiGuiViewCtr.topCamera.SetActive(false);
+        if (YiGuiViewCtr.dragRect) YiGuiViewCtr.dragRect.SetActive(false);
+        if (YiGuiViewCtr.dragBar) YiGuiViewCtr.dragBar.SetActive(false);
+        if (YiGuiViewCtr.topCamera) YiGuiViewCtr.topCamera.SetActive(false);
 
         // Picking runs every frame from here until SureFront or CancleFront removes this handler.
         InputEvt.updateEvt += RayCheck;
@@ -82,9 +82,9 @@ public class UIFrontPlane : UIBase
         Camera.main.transform.position = center; //位置 
 
         //视角摄像头旋转大小设置
-        YiGuiViewCtr.topCamera.SetActive(true);
-        YiGuiViewCtr.dragRect.SetActive(true);
-        YiGuiViewCtr.dragBar.SetActive(true);
+        if (YiGuiViewCtr.topCamera) YiGuiViewCtr.topCamera.SetActive(true);
+        if (YiGuiViewCtr.dragRect) YiGuiViewCtr.dragRect.SetActive(true);
+        if (YiGuiViewCtr.dragBar) YiGuiViewCtr.dragBar.SetActive(true);
 
         if (!YiGuiViewCtr.topCamera)
         {
@@ -120,9 +120,9 @@ public class UIFrontPlane : UIBase
         Camera.main.clearFlags = CameraClearFlags.Color; //删除方式
         Camera.main.depth = -1; //深度
         //视角摄像头旋转大小设置
-        YiGuiViewCtr.topCamera.SetActive(true);
-        YiGuiViewCtr.dragRect.SetActive(true);
-        YiGuiViewCtr.dragBar.SetActive(true);
+        if (YiGuiViewCtr.topCamera) YiGuiViewCtr.topCamera.SetActive(true);
+        if (YiGuiViewCtr.dragRect) YiGuiViewCtr.dragRect.SetActive(true);
+        if (YiGuiViewCtr.dragBar) YiGuiViewCtr.dragBar.SetActive(true);
 
         if (clickObj)
         {
