@@ -185,10 +185,11 @@ public class RegainHouseMgr
                             Vector3 pos = new Vector3(float.Parse(floor["ZSXpx"][i].ToString()), 
                                 float.Parse(floor["ZSXpy"][i].ToString()),
                                 float.Parse(floor["ZSXpz"][i].ToString()));
-                            // The loop index i is also used as the House index, so decorating line
-                            // i is looked up under House{i}.
-                            HouseDeco.DecoratingLine(GameObject.Find("ROOT").transform.Find("House3D").Find("House" + i).Find("Room0")
-                                .Find("walls").Find(floor["ZSXname"][i].ToString()).gameObject, pos, 
+                            // Only the wall's name is saved: the wall is found by it under House3D,
+                            // in whichever house and room it stands.
+                            List<Transform> walls = new List<Transform>();
+                            ShareFunction.FindChild(HouseMng.House3D, new HashSet<string> { floor["ZSXname"][i].ToString() }, ref walls);
+                            HouseDeco.DecoratingLine(walls[0].gameObject, pos, 
                                 GetProfile(floor["ZSXJS"][0].ToString()));
                         }
                     }

@@ -197,9 +197,10 @@ public class SaveRestoreTests
 
     /// <summary>Opens plan 1, kept by the server as the seller's template room 901 (a 5 m by 4 m room with a sofa and a tea
     /// table), from the welcome panel; the plan view looks down on the room's middle.</summary>
-    static PlayerSession OpenSavedTemplateRoom(ShopProcess shop, string name)
+    static PlayerSession OpenSavedTemplateRoom(ShopProcess shop, string name, System.Action<JObject> change = null)
     {
         var room = (JObject)JArray.Parse(File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "data", "templates.json"))).Single(t => (string)t["id"] == "901");
+        if (change != null) change((JObject)room["order_detail"]["FloorLayer1"]);
         room["id"] = "1";
         room["uid"] = "1";
         room["name"] = name;
@@ -210,6 +211,24 @@ public class SaveRestoreTests
         player.Send("click Canvas/UIWelcomePanel/list/content/1");
         player.WaitForTree("Model", "&1003");
         return player;
+    }
+
+    [Fact]
+    public void APlanWithDecorativeLinesOnTwoWallsBringsBothBack()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = OpenSavedTemplateRoom(shop, "线条", floor =>
+        {
+            floor["ZSXJS"] = new JArray("[{\"x\":0,\"y\":0},{\"x\":0.02,\"y\":0},{\"x\":0.02,\"y\":0.05}]");
+            floor["ZSXname"] = new JArray("Room0wall0", "Room0wall2");
+            floor["ZSXpx"] = new JArray("0", "0");
+            floor["ZSXpy"] = new JArray("0", "0");
+            floor["ZSXpz"] = new JArray("1", "-1");
+        }))
+        {
+            foreach (string wall in new[] { "Room0wall0", "Room0wall2" })
+                Assert.Contains("mesh", player.Where("ROOT/House3D/House0/Room0/walls/" + wall + "/DecoratingLine_" + wall));
+        }
     }
 
     static JToken Plan(ShopProcess shop) { return JObject.Parse((string)Orders(shop).Single()["order_detail"])["FloorLayer1"]; }
