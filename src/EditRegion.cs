@@ -495,7 +495,7 @@ public class EditRegion : Region
                     }, go, Enums.YZ_type.ProgramTex, Enums.AlignmentType.LeftUp, 0.0f, 0.0f, 0.0f, 1, 0.6f, 0.6f);
                     matInfoEx.matUVInfo.mainTexIds = new List<string>
                     {
-                        DHConfig.yaoTex.ToString()
+                        DHConfig.defaultYaoID.ToString()
                     };
                     matInfoEx.matUVInfo.programMapType = Enums.ProgramMapType.WuFengZhiPu;
                     MatsUtil.SetMat(matInfoEx, go);
