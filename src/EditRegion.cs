@@ -813,8 +813,8 @@ public class EditRegion : Region
     }
 
     /// <summary>
-    /// Every edge is written as two consecutive points. Restore reads them back in pairs and drops
-    /// an odd trailing point.
+    /// Every edge is written as two consecutive points, each carrying the edge's type. Restore
+    /// reads them back in pairs and drops an odd trailing point.
     /// </summary>
     public static Dictionary<string, List<PointInfo>> GetSaveData()
     {
@@ -827,15 +827,15 @@ public class EditRegion : Region
 
             while (kk.MoveNext())
             {
-                points.Add(new PointInfo(kk.Current.Value.p1));
-                points.Add(new PointInfo(kk.Current.Value.p2));
+                points.Add(new PointInfo(kk.Current.Value.p1) { type = ((EdEdge)kk.Current.Value).type.ToString() });
+                points.Add(new PointInfo(kk.Current.Value.p2) { type = ((EdEdge)kk.Current.Value).type.ToString() });
             }
             dic.Add(t.Current.Key, points);
         }
         return dic;
     }
 
-    public static void Restore(Dictionary<string, List<Point>> infos)
+    public static void Restore(Dictionary<string, List<Point>> infos, Dictionary<string, List<Enums.EdgeType>> types)
     {
         var t = infos.GetEnumerator();
         while (t.MoveNext())
@@ -860,9 +860,11 @@ public class EditRegion : Region
                     int dw = t.Current.Value.Count / 2;
                     for (int j = 0; j < dw; j++)
                     {
-                        list.Add(new EdEdge(t.Current.Value[j * 2], t.Current.Value[j * 2 + 1], Enums.EdgeType.normal));
+                        list.Add(new EdEdge(t.Current.Value[j * 2], t.Current.Value[j * 2 + 1], types[t.Current.Key][j]));
                     }
-                    er.AddEdges(list);
+                    // The saved edges are the region's own, split and typed as they were: each goes
+                    // back as it is, as the outline, border and band edges were first added.
+                    foreach (Edge edge in list) er.AddNonCrossEdge(edge);
                     er.ReCalcRegion();
                     er.Done();
                 }

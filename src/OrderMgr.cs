@@ -840,6 +840,8 @@ public class PointInfo
 {
     public string px;
     public string pz;
+    /// <summary>An edit region's edge type, on both of the edge's points.</summary>
+    public string type;
     public PointInfo(Point p)
     {
         px = p.x.ToString();

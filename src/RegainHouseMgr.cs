@@ -454,17 +454,22 @@ public class RegainHouseMgr
             yield return Message_Deal.IEwaitForEndOfFrame;
         }
         Dictionary<string, List<AnalyticGeometry2D.Point>> infos = new Dictionary<string, List<AnalyticGeometry2D.Point>>();
+        Dictionary<string, List<Enums.EdgeType>> types = new Dictionary<string, List<Enums.EdgeType>>();
         foreach (KeyValuePair<string, JsonData> kv in edrgs)
         {
             List<AnalyticGeometry2D.Point> points = new List<AnalyticGeometry2D.Point>();
+            List<Enums.EdgeType> edgeTypes = new List<Enums.EdgeType>();
             for (int i = 0; i < kv.Value.Count; i++)
             {
                 points.Add(new EdPoint(float.Parse(kv.Value[i]["px"].ToString()),
                     float.Parse(kv.Value[i]["pz"].ToString())));
+                // An edge's type is on its points; a plan saved without types has normal edges.
+                if (i % 2 == 0) edgeTypes.Add(ReadJSON.ContainsKey(kv.Value[i], "type") ? (Enums.EdgeType)Enum.Parse(typeof(Enums.EdgeType), kv.Value[i]["type"].ToString()) : Enums.EdgeType.normal);
             }
             infos.Add(kv.Key, points);
+            types.Add(kv.Key, edgeTypes);
         }
-        EditRegion.Restore(infos);
+        EditRegion.Restore(infos, types);
         yield return null;
     }
 

@@ -195,6 +195,39 @@ public class SaveRestoreTests
         }
     }
 
+    [Fact]
+    public void AFloorsRegionsComeBackWithTheirBorderBandAndOutlineAndAreSavedSoAgain()
+    {
+        using (var shop = new ShopProcess())
+        using (var player = HardDecorationTests.InHardDecoration(shop))
+        {
+            player.Send("frames 60");
+            HardDecorationPart2Tests.EditFloorRegions(player);
+            player.Send("click Canvas/UIComm/FloorTile/tools/rectangle");
+            HardDecorationTests.Click(player, 852, 486);
+            HardDecorationTests.Click(player, 1068, 594);
+            player.Send("key Escape");
+            HardDecorationTests.Click(player, 1000, 580); // the rectangle's menu: a border strip round its inside
+            player.Send("click Canvas/CommOneTips/bg/btn2");
+            HardDecorationTests.Click(player, 1100, 400); // the outer region's menu: a waist band across it
+            player.Send("click Canvas/CommOneTips/bg/btn3");
+            player.Send("click Canvas/EditorBtn");
+            player.Send("click Canvas/UIHardFitting/panel/closeBtn");
+            SaveAs(player, "区域");
+            player.Send("click " + Frame + "newApartment");
+            player.WaitForTree("TopCanvas", "新建场景");
+            player.Send("click " + CatalogueTests.Main + "tags/Toggle5");
+            player.WaitForTree(CatalogueTests.Main + "panel/panel_5/list", "区域");
+            player.Send("click " + CatalogueTests.Main + "panel/panel_5/list/content/1/btn");
+            player.WaitForTree("ROOT/HouseFloor/Room0_Floor", "EditRegion_Room0_Floor");
+            player.Send("frames 60");
+            SaveAs(player, "区域"); // what came back is saved again
+            var types = Plan(shop)["EditeRegion"]["Room0_Floor"].Select(p => (string)p["type"]).ToArray();
+            Assert.Equal(new[] { "bodaLine", "normal", "outLine", "yaoLine" }, types.Distinct().OrderBy(t => t));
+            Assert.DoesNotContain("Exception", player.Output);
+        }
+    }
+
     /// <summary>Opens plan 1, kept by the server as the seller's template room 901 (a 5 m by 4 m room with a sofa and a tea
     /// table), from the welcome panel; the plan view looks down on the room's middle.</summary>
     static PlayerSession OpenSavedTemplateRoom(ShopProcess shop, string name, System.Action<JObject> change = null)
