@@ -176,7 +176,8 @@ public class DWinfo : SelecteUtil
             float dis = AnalyticGeometry2D.Point.Distance(e.p1, e.p2);
             // The wall is shorter than twice the limit, so the piece cannot fit at its current
             // length; it is shrunk to the wall length minus four gaps and one wall width. For a
-            // 1.0 wall with width 0.24 that gives 1.0 - 0.08 - 0.24 = 0.68.
+            // 1.0 wall with width 0.24 that gives 1.0 - 0.08 - 0.24 = 0.68. The shrunk piece is
+            // checked again, and no longer needs a shrink.
             if (dis < distalce *2f)
             {
                 if (!SetLength(dis - gap * 4 - DHConfig.wallWidth))
@@ -184,9 +185,8 @@ public class DWinfo : SelecteUtil
                     meshRenderer.materials[1].color = new Color32(250, 0, 0, 255);
                     return false;
                 }
+                return ChecklLegal(e);
             }
-            // Even after a successful shrink this placement is still reported illegal and tinted
-            // red; the shorter piece is only accepted on a later check.
             meshRenderer.materials[1].color = new Color32(250, 0, 0, 255);
             return false;
         }

@@ -329,6 +329,36 @@ public class HouseDrawingTests
     }
 
     [Fact]
+    public void ADoorTooLongForItsWallIsShrunkToFitAndKeepsItsOpening()
+    {
+        const string wall = "ROOT/House3D/House0/Room0/walls/Room0wall1";
+        using (var shop = new ShopProcess())
+        using (var player = StartDrawing(shop))
+        {
+            foreach (int[] p in new[] { new[] { 960, 540 }, new[] { 1104, 540 }, new[] { 1104, 810 }, new[] { 960, 810 }, new[] { 960, 540 } })
+                Click(player, p[0], p[1]); // a room 1.6 m wide
+            player.Send("key Escape");
+            player.Send("key Escape");
+            player.Send("click Canvas/UIMain/bg/panel/panel_0/doorsAndwindows/duikaimen"); // a 1.5 m door in the middle of its south wall
+            player.Send("mouse 1030 545");
+            player.Send("frames 3");
+            player.Send("mouse 1032 545");
+            player.Send("frames 3");
+            Click(player, 1032, 545);
+            player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
+            player.Send("frames 30");
+            player.Send("mouse 0.8 1 0");
+            player.Send("down 0");
+            player.Send("up 0");
+            player.WaitForTree("Canvas/UIProduct", "恢复默认");
+            Assert.Contains("mesh 8 vertices", player.Where(wall));
+            player.Send("click Canvas/UIProduct/bg/restore"); // back to 1.5 m: shrunk again, its opening stays
+            Assert.Contains("box (1.4, ", player.Where("ROOT/Door&Window/7260-0/skm(Clone)"));
+            Assert.Contains("mesh 8 vertices", player.Where(wall));
+        }
+    }
+
+    [Fact]
     public void ADoorOffAWallOrAtItsEndIsDroppedAndGoesWithItsWall()
     {
         const string doors = "Canvas/UIMain/bg/panel/panel_0/doorsAndwindows/";
