@@ -459,9 +459,8 @@ public class ClosetJsonMgr  {
         go.transform.SetParent(parent ? parent.transform : null);
         go.transform.localPosition = ParseJsonToV3(data["localPos"]);
         go.transform.localScale = ParseJsonToV3(data["scale"]);
-        // Groups get their stored collider. Pillars, lintels and leaves are replaced by downloaded
-        // models. Destroy is deferred to the end of the frame, so the returned box refers to an
-        // object that is about to be destroyed.
+        // Groups get their stored collider. Pillars and lintels are replaced by downloaded models,
+        // which LoadModelData puts in their box; other leaves stay as they are.
         if (go.transform.childCount > 0  && abox.type != BoxType.Pillar && abox.type != BoxType.Lintel)
         {
             var cols = go.AddComponent<BoxCollider>();
@@ -480,7 +479,7 @@ public class ClosetJsonMgr  {
                 AssetDownloadMgr.LoadModel(script.common.IUrl.goods_info + modelID, LoadHandleAlone, hd);
             }
             Alchemy.UFrame.inst.StartCoroutine(LoadModelData(data, abox, parent));
-            UnityEngine.Object.Destroy(go);
+            if (abox.type == BoxType.Pillar || abox.type == BoxType.Lintel) UnityEngine.Object.Destroy(go);
         }
         if (go.name.Contains("Handle"))
         {
@@ -508,6 +507,7 @@ public class ClosetJsonMgr  {
             var mainasset = bundleO.LoadAssetAsync<GameObject>(bundleO.mainAsset.name);
             yield return mainasset;
             var model = (GameObject)GameObject.Instantiate(mainasset.asset);
+            attr.box = model;
             model.name = attr.name;
             model.layer = LayerMask.NameToLayer("Board");
             model.transform.SetParent(parent.transform);

@@ -345,6 +345,7 @@ public class ClosetTests
             string boards = p.Tree(units[0]);
             foreach (string board in new[] { "youceban", "zuoceban", "dingban", "beiban", "cengban", "chouti_1", "pingbanmen" })
                 Assert.Contains(board, boards);
+            Assert.Contains("handle_bar", p.Tree(units[0] + "/chouti_1")); // a leaf without a model of its own stays
         }
     }
 
