@@ -87,9 +87,10 @@ public class UISearchUnit : UIHouseBase {
         Transform m_parent = m_trans.Find("scrollRect/gridLayoutContent");
 
         for (int i = 0; i < m_mianjiTrans.childCount; i++) {
-            // Every area button requests the same range, 60-70.
+            // Each area button requests the range that it is named by, as "60-70".
+            string m_range = m_mianjiTrans.GetChild(i).name;
             UIEventTriggerListener.Get(m_mianjiTrans.GetChild(i).gameObject).onClick = delegate {
-                SystemEvt.StartCoroutineAction(LoadTexCad("0", m_parent, string.Empty, "60-70"));
+                SystemEvt.StartCoroutineAction(LoadTexCad("0", m_parent, string.Empty, m_range));
             };
         }
 

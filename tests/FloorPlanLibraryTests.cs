@@ -53,6 +53,9 @@ public class FloorPlanLibraryTests
             Assert.Contains("501\n", twoRooms);
             Assert.DoesNotContain("503\n", twoRooms);
             Assert.Contains("501\n", Plans(player, unit, "mianji/60-70", t => !t.Contains("505\n") && t.Contains("501\n")));
+            string larger = Plans(player, unit, "mianji/80-100", t => !t.Contains("501\n") && t.Contains("505\n"));
+            Assert.Contains("502\n", larger);
+            Assert.DoesNotContain("501\n", larger);
             string none = Plans(player, unit, "fangxing/0", t => !t.Contains("501\n"));
             Assert.All(ids, id => Assert.DoesNotContain(id, none));
 
