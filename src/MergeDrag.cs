@@ -256,7 +256,8 @@ public class MergeDrag
     }
     /// <summary>
     /// Resizes the target so the dragged handle follows the mouse on the floor and the opposite
-    /// handle stays put. With no button held or no floor hit, j stays at the world origin.
+    /// handle stays put. A drag off the floor layer leaves the target as it is; with no button held,
+    /// j stays at the world origin.
     /// </summary>
     private static void OnDragPoint(GameObject target, GameObject targetPoint)
     {
@@ -276,6 +277,7 @@ public class MergeDrag
                 j = hit.point;
                 j.y = target.transform.position.y;
             }
+            else return;
         }
         //原来的包围盒大小
         BoxCollider b = target.transform.GetComponent<BoxCollider>();
