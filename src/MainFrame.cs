@@ -174,6 +174,10 @@ public class MainFrame : MonoBehaviour
     private void OnDestroy()
     {
         MessageInterface<OnViewState>.msgHandler -= OnPatternchange_Mess;
+        InputEvt.updateEvt -= OpenBtn;
+        InputEvt.updateEvt -= KeyBoardCtr;
+        SystemEvt.CleanData -= CleanData;
+        valueCount -= GetCount;
     }
 
     void OnPatternchange_Mess(OnViewState arg)
