@@ -1508,10 +1508,8 @@ namespace Zenrovik.EditPloy
                 if (editablePoly != null)
                 {
                     children.Add(editablePoly);
-                    // Search goes down only through children that carry an EditablePoly; a child
-                    // without one hides its whole subtree.
-                    FindAllChildrenUModelers(childTM, children);
                 }
+                FindAllChildrenUModelers(childTM, children);
             }
         }
 
