@@ -304,7 +304,7 @@ public class ClosetTests
             Assert.Contains("yimen_glass(Clone)", p.WaitForTree(frame, "yimen_glass(Clone)"));  // a pair of glass doors
             string unit = Drop(p, "11001", "单元柜", "1.6 0.5 0.01");
             string handle = unit + "/pingbanmen/handle_bar";
-            p.WaitForTree(unit, "handle_bar");
+            p.WaitForTree(unit + "/pingbanmen", "handle_bar"); // the door's own handle: the drawer's may come first
             float[] centre = Vec(p.Where(handle), "at");
             p.Send("click " + Tools + "Board");
             Click(p, Num(centre[0]) + " 1.4 0.647");             // the door
