@@ -827,8 +827,9 @@ public class EditRegion : Region
 
             while (kk.MoveNext())
             {
-                points.Add(new PointInfo(kk.Current.Value.p1) { type = ((EdEdge)kk.Current.Value).type.ToString() });
-                points.Add(new PointInfo(kk.Current.Value.p2) { type = ((EdEdge)kk.Current.Value).type.ToString() });
+                string type = ((EdEdge)kk.Current.Value).type.ToString();
+                points.Add(new PointInfo(kk.Current.Value.p1) { type = type });
+                points.Add(new PointInfo(kk.Current.Value.p2) { type = type });
             }
             dic.Add(t.Current.Key, points);
         }
@@ -855,16 +856,14 @@ public class EditRegion : Region
                 if (er != null)
                 {
                     er.Initial();
-                    List<Edge> list = new List<Edge>();
 
+                    // The saved edges are the region's own, split and typed as they were: each goes
+                    // back as it is, as the outline, border and band edges were first added.
                     int dw = t.Current.Value.Count / 2;
                     for (int j = 0; j < dw; j++)
                     {
-                        list.Add(new EdEdge(t.Current.Value[j * 2], t.Current.Value[j * 2 + 1], types[t.Current.Key][j]));
+                        er.AddNonCrossEdge(new EdEdge(t.Current.Value[j * 2], t.Current.Value[j * 2 + 1], types[t.Current.Key][j]));
                     }
-                    // The saved edges are the region's own, split and typed as they were: each goes
-                    // back as it is, as the outline, border and band edges were first added.
-                    foreach (Edge edge in list) er.AddNonCrossEdge(edge);
                     er.ReCalcRegion();
                     er.Done();
                 }
