@@ -26,7 +26,7 @@ public class HardDecorationPart2Tests
         player.Send("frames 30");
     }
 
-    static void Draw(PlayerSession player, string tool, params float[] xz)
+    internal static void Draw(PlayerSession player, string tool, params float[] xz)
     {
         player.Send("click Canvas/UIComm/FloorTile/tools/" + tool);
         for (int i = 0; i < xz.Length; i += 2)

@@ -203,10 +203,7 @@ public class SaveRestoreTests
         {
             player.Send("frames 60");
             HardDecorationPart2Tests.EditFloorRegions(player);
-            player.Send("click Canvas/UIComm/FloorTile/tools/rectangle");
-            HardDecorationTests.Click(player, 852, 486);
-            HardDecorationTests.Click(player, 1068, 594);
-            player.Send("key Escape");
+            HardDecorationPart2Tests.Draw(player, "rectangle", -1, -0.5f, 1, 0.5f);
             HardDecorationTests.Click(player, 1000, 580); // the rectangle's menu: a border strip round its inside
             player.Send("click Canvas/CommOneTips/bg/btn2");
             HardDecorationTests.Click(player, 1100, 400); // the outer region's menu: a waist band across it
