@@ -253,6 +253,7 @@ public class Model
         ModelInfo modelInfo = obj.GetComponent<ModelInfo>();
         if (modelInfo == null)
             modelInfo = obj.AddComponent<ModelInfo>();
+        modelInfo.info.json = json;
         IEnumerator wait = TexsData.GetTextur(json["img"].ToString());
 
         while (wait.MoveNext())
@@ -262,7 +263,6 @@ public class Model
 
         Texture2D tex = wait.Current as Texture2D;
         SystemEvt.StopCorouttineAction.Invoke(wait);
-        modelInfo.info.json = json;
         modelInfo.info.m_texture = tex;
         modelInfo.info.size = obj.GetComponent<BoxCollider>().size;
         yield break;
