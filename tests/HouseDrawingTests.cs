@@ -51,10 +51,11 @@ public class HouseDrawingTests
         Click(player, x, y);
     }
 
-    /// <summary>A 4 m by 3 m room from (0, 0) to (4, 3), closed on its first corner; Esc ends the chain, Esc again leaves drawing.</summary>
-    internal static void DrawRoom(PlayerSession player)
+    /// <summary>A 4 m by 3 m room from (0, 0) to (4, 3), closed on its first corner; Esc ends the chain, Esc again leaves drawing.
+    /// Another <paramref name="east"/> (90 pixels a metre from 960) gives another width.</summary>
+    internal static void DrawRoom(PlayerSession player, int east = 1320)
     {
-        foreach (int[] p in new[] { new[] { 960, 540 }, new[] { 1320, 540 }, new[] { 1320, 810 }, new[] { 960, 810 }, new[] { 960, 540 } })
+        foreach (int[] p in new[] { new[] { 960, 540 }, new[] { east, 540 }, new[] { east, 810 }, new[] { 960, 810 }, new[] { 960, 540 } })
             Click(player, p[0], p[1]);
         player.Send("key Escape");
         player.Send("key Escape");
@@ -335,10 +336,7 @@ public class HouseDrawingTests
         using (var shop = new ShopProcess())
         using (var player = StartDrawing(shop))
         {
-            foreach (int[] p in new[] { new[] { 960, 540 }, new[] { 1104, 540 }, new[] { 1104, 810 }, new[] { 960, 810 }, new[] { 960, 540 } })
-                Click(player, p[0], p[1]); // a room 1.6 m wide
-            player.Send("key Escape");
-            player.Send("key Escape");
+            DrawRoom(player, 1104); // a room 1.6 m wide
             player.Send("click Canvas/UIMain/bg/panel/panel_0/doorsAndwindows/duikaimen"); // a 1.5 m door in the middle of its south wall
             player.Send("mouse 1030 545");
             player.Send("frames 3");
@@ -347,9 +345,7 @@ public class HouseDrawingTests
             Click(player, 1032, 545);
             player.Send("click Canvas/UIComm/GongJu/ViewMode/3D");
             player.Send("frames 30");
-            player.Send("mouse 0.8 1 0");
-            player.Send("down 0");
-            player.Send("up 0");
+            ClosetTests.Click(player, "0.8 1 0");
             player.WaitForTree("Canvas/UIProduct", "恢复默认");
             Assert.Contains("mesh 8 vertices", player.Where(wall));
             player.Send("click Canvas/UIProduct/bg/restore"); // back to 1.5 m: shrunk again, its opening stays
